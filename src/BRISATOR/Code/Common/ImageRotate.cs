@@ -1,0 +1,164 @@
+namespace SybeTec.Code.Common
+{
+    using System;
+    using System.Drawing;
+    using System.Drawing.Imaging;
+
+    public class ImageRotate
+    {
+        private int _rotation;
+        private bool _hasChanged;
+        private float _brigh;
+        private float _contr;
+        private float _gamma;
+        public const float DEFAULT_BRIGH = 0f;
+        public const float DEFAULT_CONTR = 1f;
+        public const float DEFAULT_GAMMA = 1f;
+
+        public ImageRotate()
+        {
+            this._rotation = 0;
+            this._brigh = 0f;
+            this._contr = 1f;
+            this._gamma = 1f;
+        }
+
+        public bool HasChanged()
+        {
+            bool flag = this._hasChanged;
+            this._hasChanged = false;
+            return flag;
+        }
+
+        public void IncRotate(int i)
+        {
+            int rotation = this._rotation;
+            this._rotation += i;
+            if (this._rotation > 3)
+            {
+                this._rotation = 0;
+            }
+            if (this._rotation < 0)
+            {
+                this._rotation = 3;
+            }
+            if (rotation != this._rotation)
+            {
+                this._hasChanged = true;
+            }
+        }
+
+        public Image apply(Image img)
+        {
+            Image image = img;
+            if (this._rotation == 1)
+            {
+                image.RotateFlip(RotateFlipType.Rotate90FlipNone);
+            }
+            if (this._rotation == 2)
+            {
+                image.RotateFlip(RotateFlipType.Rotate180FlipNone);
+            }
+            if (this._rotation == 3)
+            {
+                image.RotateFlip(RotateFlipType.Rotate270FlipNone);
+            }
+            if ((this.brigh != 0.0) || (this.contr != 1.0) || (this.gamma != 1.0))
+            {
+                Graphics graphics = Graphics.FromImage(image);
+                try
+                {
+                    float num = this._brigh;
+                    float num2 = this._contr;
+                    ImageAttributes imageAttr = new ImageAttributes();
+                    imageAttr.SetColorMatrix(new ColorMatrix(new float[][] { new float[] { num2, 0f, 0f, 0f, 0f }, new float[] { 0f, num2, 0f, 0f, 0f }, new float[] { 0f, 0f, num2, 0f, 0f }, new float[] { 0f, 0f, 0f, 1f, 0f }, new float[] { num, num, num, 0f, 1f } }));
+                    imageAttr.SetGamma(this._gamma);
+                    graphics.DrawImage(image, new Rectangle(Point.Empty, image.Size), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, imageAttr);
+                }
+                finally
+                {
+                    if (graphics != null)
+                    {
+                        graphics.Dispose();
+                    }
+                }
+            }
+            return image;
+        }
+
+        public double brigh
+        {
+            get
+            {
+                return (double) this._brigh;
+            }
+            set
+            {
+                float num = this._brigh;
+                if (value == 9001.0)
+                {
+                    this._brigh = 0f;
+                }
+                else
+                {
+                    this._brigh = (float) Math.Max(value, -0.99);
+                    this._brigh = (float) Math.Min((double) this._brigh, 0.99);
+                }
+                if (num != this._brigh)
+                {
+                    this._hasChanged = true;
+                }
+            }
+        }
+
+        public double contr
+        {
+            get
+            {
+                return (double) this._contr;
+            }
+            set
+            {
+                float num = this._contr;
+                if (value == 9001.0)
+                {
+                    this._contr = 1f;
+                }
+                else
+                {
+                    this._contr = (float) Math.Max(value, 0.01);
+                    this._contr = (float) Math.Min((double) this._contr, 10.0);
+                }
+                if (num != this._contr)
+                {
+                    this._hasChanged = true;
+                }
+            }
+        }
+
+        public double gamma
+        {
+            get
+            {
+                return (double) this._gamma;
+            }
+            set
+            {
+                float num = this._gamma;
+                if (value == 9001.0)
+                {
+                    this._gamma = 1f;
+                }
+                else
+                {
+                    this._gamma = (float) Math.Max(value, 0.01);
+                    this._gamma = (float) Math.Min((double) this._gamma, 10.0);
+                }
+                if (num != this._gamma)
+                {
+                    this._hasChanged = true;
+                }
+            }
+        }
+    }
+}

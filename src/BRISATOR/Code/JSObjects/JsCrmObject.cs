@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+using SybeTec.Code.Common;
+using SybeTec.Code.Frameworks;
+using SybeTec.Code.Factorys;
+using SybeTec.Code.UIForms;
+using SybeTec.Code.DataManager;
+
+using Chromium;
+using Chromium.Remote;
+using Chromium.WebBrowser;
+
+using ChromeUI;
+
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace SybeTec.Code.JSObjects
+{
+    public partial class JsCrmObject : JSObject
+    {
+        void SaveRecord(JObject data)
+        {
+            try
+            {
+                string guid = CheckData.Check_String(data["guid"]);
+
+                Dictionary<string, string> ps = new Dictionary<string, string>();
+                ps["guid"] = guid;
+                ps["json"] = JsonConvert.SerializeObject(data);
+
+                string result = this.ParentForm.SybeTecHttpRequest("Post", "Crm/SaveRecord", ps, "");
+
+                bool success = false;
+                JObject jData = null;
+
+                if (String.Compare("Error", result) != 0)
+                {
+                    jData = JsonConvert.DeserializeObject(result) as JObject;
+                    if (!CheckData.Check_Bool(jData["error"]))
+                    {
+                        success = true;
+                    }
+                }
+
+                if (this.ParentForm.IsHandleCreated && !this.ParentForm.IsDisposed)
+                {
+                    this.ParentForm.BeginInvoke(new Action(() =>
+                    {
+                        if (success)
+                        {
+                            this.ParentForm.Chromium.ExecuteJavascript("showSuccess('" + Prompts.SucceededText() + "');");
+                            this.ParentForm.Chromium.Browser.GetFrame("master").ExecuteJavaScript("refresh();");
+                        }
+                        else if (jData != null && CheckData.Check_String(jData["state"]) == "152")
+                        {
+                            this.ParentForm.Chromium.ExecuteJavascript("showError('" + Prompts.RejectedText() + "');");
+                        }
+                        else
+                        {
+                            this.ParentForm.Chromium.ExecuteJavascript("showError('" + Prompts.FailedText() + "');");
+                        }
+                    }));
+                }
+
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("保存失败!" + ex.ToString());
+            }
+        }
+
+        void LoadRecord(JObject data)
+        {
+            try
+            {
+                string guid = CheckData.Check_String(data["guid"]);
+
+                Dictionary<string, string> ps = new Dictionary<string, string>();
+                ps["guid"] = guid;
+
+                string result = this.ParentForm.SybeTecHttpRequest("Post", "Crm/LoadRecord", ps, "");
+
+                bool success = false;
+                JObject jData = null;
+
+                if (String.Compare("Error", result) != 0)
+                {
+                    jData = JsonConvert.DeserializeObject(result) as JObject;
+                    if (!CheckData.Check_Bool(jData["error"]))
+                    {
+                        success = true;
+                    }
+                }
+
+                if (this.ParentForm.IsHandleCreated && !this.ParentForm.IsDisposed)
+                {
+                    this.ParentForm.BeginInvoke(new Action(() =>
+                    {
+                        if (success)
+                        {
+                            this.ParentForm.Chromium.Browser.GetFrame("master").ExecuteJavaScript("loadRecord(" + jData["data"] + ");");
+                        }
+                        else if (jData != null && CheckData.Check_String(jData["state"]) == "152")
+                        {
+                            this.ParentForm.Chromium.ExecuteJavascript("showError('" + Prompts.RejectedText() + "');");
+                        }
+                        else
+                        {
+                            this.ParentForm.Chromium.ExecuteJavascript("showError('" + Prompts.FailedText() + "');");
+                        }
+                    }));
+                }
+
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("获取失败!" + ex.ToString());
+            }
+        }
+
+    }
+}

@@ -1,0 +1,115 @@
+using Chromium.Remote;
+using System;
+using System.Collections.Generic;
+using SybeTec.Code.Common;
+using Newtonsoft.Json.Linq;
+using Chromium.WebBrowser;
+using SybeTec.Code.Model;
+using System.Web;
+using System.Management;
+using System.Windows.Forms;
+using Chromium;
+using Chromium.Event;
+using Newtonsoft.Json;
+using ICSharpCode.SharpZipLib.Tar;
+using NPOI.SS.Formula.Functions;
+
+namespace SybeTec.Code.JSObjects
+{
+    public partial class JsCrmObject : JSObject
+    {
+        private void GetVerifyCodeWorker(Action<bool, JObject> onCompleted)
+        {
+            try
+            {
+                bool success = false;
+                JObject jData = null;
+                string s = X5X8EwDJyP.SybeTecHttpRequest("{}", "CrmGetVerifyCode", null, "");
+                bool a = string.Compare("NO_RESPONSE", s) != 0;
+                if (a)
+                {
+                    jData = JsonConvert.DeserializeObject(s) as JObject;
+                    bool b = !CheckData.Check_Bool(jData["Error"]);
+                    if (b)
+                    {
+                        success = true;
+                    }
+                }
+
+                if (X5X8EwDJyP.IsHandleCreated && !X5X8EwDJyP.IsDisposed)
+                {
+                    X5X8EwDJyP.BeginInvoke(new Action(() =>
+                    {
+                        if (onCompleted != null)
+                        {
+                            onCompleted(success, jData);
+                        }
+                    }));
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("【CrmGetVerifyCode】" + ex.ToString());
+            }
+        }
+
+        private void VerifyCodeWorker(JObject data)
+        {
+            try
+            {
+                bool success = false;
+                JObject jData = null;
+                string d = CheckData.Check_String(data["code_b64"]);
+                string e = CheckData.Check_String(data["code_key"]);
+                string f = CheckData.Check_String(data["type"]);
+                string g = CheckData.Check_String(data["CHROME_OBJ"]);
+                string h = CheckData.Check_String(data["param5"]);
+                string k = CheckData.Check_String(data["param6"]);
+                string m = CheckData.Check_String(data["param7"]);
+                Dictionary<string, string> post = new Dictionary<string, string>();
+                post["code_b64"] = d;
+                post["code_key"] = e;
+                post["type"] = f;
+                post["CHROME_OBJ"] = g;
+                post["param5"] = h;
+                post["param6"] = k;
+                post["param7"] = m;
+                string s = X5X8EwDJyP.SybeTecHttpRequest("{}", "CrmVerifyCode", post, "");
+                bool a = string.Compare("NO_RESPONSE", s) != 0;
+                if (a)
+                {
+                    jData = JsonConvert.DeserializeObject(s) as JObject;
+                    bool b = !CheckData.Check_Bool(jData["Error"]);
+                    if (b)
+                    {
+                        success = true;
+                    }
+                }
+
+                if (X5X8EwDJyP.IsHandleCreated && !X5X8EwDJyP.IsDisposed)
+                {
+                    X5X8EwDJyP.BeginInvoke(new Action(() =>
+                    {
+                        if (success)
+                        {
+                            X5X8EwDJyP.Chromium.ExecuteJavascript("showCrmMessage('" + "success" + "');");
+                            X5X8EwDJyP.Chromium.Browser.GetFrame("main").ExecuteJavaScript("crmLoginComplete();");
+                        }
+                        else if (jData != null && CheckData.Check_String(jData["Code"]) == "1")
+                        {
+                            X5X8EwDJyP.Chromium.ExecuteJavascript("showCrmError('" + "retry" + "');");
+                        }
+                        else
+                        {
+                            X5X8EwDJyP.Chromium.ExecuteJavascript("showCrmError('" + "failed" + "');");
+                        }
+                    }));
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("【CrmVerifyCode】" + ex.ToString());
+            }
+        }
+    }
+}

@@ -1,0 +1,89 @@
+using Chromium.WebBrowser;
+using SybeTec.Code.Common;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+
+namespace SybeTec.Code.JSObjects
+{
+    public partial class JsCrmObject : JSObject
+    {
+        private sealed class CrmDataClosure
+        {
+            public JObject data;
+            public SaveFileDialog sfd;
+            public JsCrmObject sz;
+
+            internal void Run()
+            {
+                try
+                {
+                    cx state = new cx();
+                    state.tb = this;
+
+                    int calledId = CheckData.Check_Int(data["calledid"]);
+                    int dcName = CheckData.Check_Int(data["dcname"]);
+                    string urlKey = CheckData.Check_String(data["urlkey"]);
+                    string softType = CheckData.Check_String(data["softtype"]);
+                    string version = CheckData.Check_String(data["version"]);
+
+                    string value = this.sz.X5X8EwDJyP.SybeTecHttpRequest("post", "GetExpendData", new Dictionary<string, string>
+                    {
+                        {
+                            "calledid",
+                            CheckData.Check_String(calledId)
+                        },
+                        {
+                            "dcname",
+                            CheckData.Check_String(dcName)
+                        },
+                        {
+                            "urlkey",
+                            urlKey
+                        },
+                        {
+                            "softtype",
+                            softType
+                        },
+                        {
+                            "version",
+                            version
+                        }
+                    }, "");
+
+                    state.success = false;
+                    state.jData = null;
+                    if (string.Compare("EMPTY", value) != 0)
+                    {
+                        state.jData = (JsonConvert.DeserializeObject(value) as JObject);
+                        bool flag = !CheckData.Check_Bool(state.jData["Show"]);
+                        if (flag)
+                        {
+                            state.success = true;
+                        }
+                    }
+
+                    if (!this.sz.X5X8EwDJyP.IsHandleCreated || this.sz.X5X8EwDJyP.IsDisposed)
+                    {
+                        return;
+                    }
+                    this.sz.X5X8EwDJyP.BeginInvoke(new Action(state.tc));
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.Log("执行外呼任务失败:" + ex.ToString());
+                }
+            }
+        }
+
+        private sealed partial class cx
+        {
+            public bool success;
+            public JObject jData;
+            public CrmDataClosure tb;
+        }
+    }
+}

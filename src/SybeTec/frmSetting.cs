@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Web;
+using System.Windows.Forms;
+
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Chromium.Event;
+using SybeTec.Code;
+using SybeTec.Code.Common;
+using SybeTec.Code.Models;
+using Chromium;
+using Chromium.Remote;
+using Chromium.Remote.Event;
+using Net.HtmlUI;
+using HtmlUI.Code;
+using Chromium.WebBrowser;
+using SybeTec;
+
+namespace SybeTec.Forms
+{
+    public class frmSetting : WinFormium
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        private void Setting_Load(object sender, EventArgs e)
+        {
+            if (Config.AccountID==10000 || Config.AccountID==10001) {
+                this.ShowDevTools();
+            }
+        }
+
+        private void SettingLoad(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            this.ShowDevTools();
+        }
+
+        private void SettingPageLoadEnd(object sender, CfxOnLoadEndEventArgs e)
+        {
+            try
+            {
+                JObject obj2 = new JObject();
+                obj2.Add("currentColumns", Config.UserSetting.HistoryColumns);
+                obj2.Add("avatar", Config.Avatar);
+                obj2.Add("avatarURL", Config.AvatarURL);
+                obj2.Add("uploadURL", Config.UploadURL);
+                obj2.Add("serverURL", Config.ServerURL);
+                obj2.Add("groupID", Config.GroupID);
+                obj2.Add("operatorID", Config.OperatorID);
+                obj2.Add("operatorName", Config.OperatorName);
+                obj2.Add("SMSHost", Config.SMSHost);
+                obj2.Add("MPHost", Config.MPHost);
+                obj2.Add("generalNum", Config.Generalnum);
+                obj2.Add("maxGeneral", Config.MaxGeneral);
+                obj2.Add("generalIds", Config.GeneralIds);
+                obj2.Add("accountID", Config.AccountID);
+                obj2.Add("customerFields", Config.CustomerFieldsName);
+                obj2.Add("version", AppBox.AppTitle);
+                RoleItem item1 = OperatorCacheManager.GetCacheModel<RoleItem>("create_Role_Permission" + Config.RoleID, "");
+                obj2.Add("perView", item1 == null ? "" : PermissionHelper.GetOperatorPermissionString(item1.permission));
+                List<OperatorGroupItem> cacheList = OperatorCacheManager.GetCacheList<OperatorGroupItem>(null, "");
+                obj2.Add("operatorGroups", cacheList == null ? null : JToken.FromObject(cacheList));
+                List<SimpleOperatorItem> operators = OperatorCacheManager.GetOperators();
+                obj2.Add("operators", operators == null ? null : JToken.FromObject(operators));
+
+                obj2.Add("generals", JToken.FromObject(OperatorCacheManager.GetCacheList<GeneralItem>(null, "")));
+                this.ExecuteJavascript("ExecuteParms(" + JsonConvert.SerializeObject(obj2, Formatting.None) + ")");
+            }
+            catch (Exception exception1)
+            {
+                LogHelper.Log("页面加载异常:" + exception1.ToString());
+            }
+        }
+
+        protected override void WndProc(ref Message m)
+        {
+            base.WndProc(ref m);
+            switch (m.Msg)
+            {
+                case 0x210:
+                    {
+                        switch ((int)m.WParam)
+                        {
+                            case 0x10447:
+                                {
+                                    this.Chromium.ShowDevTools();
+                                }
+                                break;
+                        }
+                    }
+                    break;
+            }
+        }
+
+        public string SybeTecHttpRequest(string api, string act, Dictionary<string, string> dicdata, string uploadfile = "")
+        {
+            string url = Config.ServerURL + "/FENSALIX_Server/Handle/" + api + ".ashx?accountId=" + Config.AccountID + "&timeStamp=" + DateTime.Now.Ticks + "&opId=" + Config.OperatorID + "&sessionId=" + Config.SID;
+            return RequestCommon.HttpGet(url, act, dicdata, uploadfile);
+        }
+
+        public string GetSettings(List<SettingParam> parms, long groupid = 1L, string other = "1")
+        {
+            Dictionary<string, string> dicdata = new Dictionary<string, string>();
+            dicdata.Add("groupID", groupid.ToString());
+            dicdata.Add("flag", other);
+            dicdata.Add("parms", JsonConvert.SerializeObject(parms, Formatting.None));
+            string url = Config.ServerURL + "/FENSALIX_Server/Handle/API_Setting.ashx?accountId=" + Config.AccountID + "&timeStamp=" + DateTime.Now.Ticks;
+            return RequestCommon.HttpGetData(url, "gets", dicdata);
+        }
+
+        public string UpdateSettings(List<object> parms, long groupid = 1L)
+        {
+            Dictionary<string, string> dicdata = new Dictionary<string, string>();
+            dicdata.Add("groupID", groupid.ToString());
+            dicdata.Add("parms", HttpUtility.UrlEncode(JsonConvert.SerializeObject(parms, Formatting.None)));
+            string url = Config.ServerURL + "/FENSALIX_Server/Handle/API_Setting.ashx?accountId=" + Config.AccountID + "&timeStamp=" + DateTime.Now.Ticks;
+            return RequestCommon.HttpGetData(url, "update", dicdata);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (this.components != null))
+            {
+                this.components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            this.AutoScaleDimensions = new SizeF(6F, 12F);
+            this.AutoScaleMode = AutoScaleMode.Font;
+            this.ClientSize = new Size(1042, 613);
+            this.MinimumSize = new Size(1050, 640);
+            this.Load += new EventHandler(this.Setting_Load);
+            this.Name = "frmSetting";
+            this.StartPosition = FormStartPosition.CenterScreen;
+            this.Text = "frmSetting";
+            this.WindowState = FormWindowState.Maximized;
+            this.ResumeLayout(false);
+        }
+    }
+}

@@ -1,0 +1,155 @@
+namespace SybeTec.Code.JSObjects
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Threading.Tasks;
+    using Chromium.WebBrowser;
+    using SybeTec.Code.Common;
+    using SybeTec.Code.Cca;
+    using Newtonsoft.Json;
+    using Newtonsoft.Json.Linq;
+
+    public partial class JsOperatorObject : JSObject
+    {
+        public void getMenu()
+        {
+            Task.Factory.StartNew(() =>
+            {
+                try
+                {
+                    bool success = false;
+                    Dictionary<string, string> parmDic = new Dictionary<string, string>();
+                    string json = mainForm.SybeTecHttpRequest(Resources.JsOperatorObject,
+                        Resources.MenuGet, parmDic, "");
+                    JObject o = JsonConvert.DeserializeObject(json) as JObject;
+                    if (!CheckData.Check_Bool(o[Resources.IsError]))
+                    {
+                        success = true;
+                    }
+                    if (mainForm.IsHandleCreated && !mainForm.IsDisposed)
+                    {
+                        mainForm.BeginInvoke(new System.Action(() =>
+                        {
+                            if (success)
+                            {
+                                mainForm.Chromium.ExecuteJavascript(Resources.SuccessDialog + TipsText.GetMenuSuccessTip() + "')");
+                                mainForm.Chromium.Browser
+                                .GetFrame("mainFrame")
+                                .ExecuteJavaScript(Resources.AfterSuccess);
+                            }
+                            else
+                            {
+                                mainForm.Chromium.ExecuteJavascript("BasicInfoPageRef.control.Dialog('" + TipsText.GetFailedTip() + "')");
+                            }
+                        }));
+                    }
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.Log(Resources.RequestDataerr + ex.ToString());
+                }
+            });
+        }
+        public void getChildMenu(JObject data)
+        {
+            Task.Factory.StartNew(() =>
+            {
+                try
+                {
+                    bool success;
+                    string error;
+                    Dictionary<string, string> parmDic = new Dictionary<string, string>();
+                    parmDic[Resources.Account] = CheckData.Check_String(data[Resources.Account]);
+                    string json = mainForm.SybeTecHttpRequest(Resources.JsOperatorObject,
+                        Resources.ChildMenuGet, parmDic, "");
+                    success = false;
+                    JObject o = null;
+                    error = string.Empty;
+                    if (string.Compare(Resources.RequestFail, json) != 0)
+                    {
+                        o = JsonConvert.DeserializeObject(json) as JObject;
+                        if (!CheckData.Check_Bool(o[Resources.IsError]))
+                        {
+                            success = true;
+                        }
+                        else
+                        {
+                            error = CheckData.Check_String(o[Resources.ErrorMsg]);
+                        }
+                    }
+                    if (mainForm.IsHandleCreated && !mainForm.IsDisposed)
+                    {
+                        mainForm.BeginInvoke(new System.Action(() =>
+                        {
+                            if (success)
+                            {
+                                mainForm.Chromium.ExecuteJavascript(Resources.SuccessDialog + TipsText.GetChildMenuSuccessTip() + "')");
+                                mainForm.Chromium.Browser
+                                .GetFrame("mainFrame")
+                                .ExecuteJavaScript(Resources.AfterSuccess);
+                            }
+                            else
+                            {
+                                string tip = TipsText.GetFailedTip();
+                                if (string.Compare(error, "error") == 0)
+                                {
+                                    tip = TipsText.GetErrorTip();
+                                }
+                                mainForm.Chromium.ExecuteJavascript("BasicInfoPageRef.control.Dialog('" + tip + "')");
+                            }
+                        }));
+                    }
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.Log(Resources.RequestDataerr + ex.ToString());
+                }
+            });
+        }
+        public void UserLogin(JObject data)
+        {
+            Task.Factory.StartNew(() =>
+            {
+                try
+                {
+                    bool success;
+                    Dictionary<string, string> parmDic = new Dictionary<string, string>();
+                    parmDic[Resources.Account] = CheckData.Check_String(data[Resources.Account]);
+                    parmDic[Resources.Password] = CheckData.Check_String(data[Resources.Password]);
+                    string json = mainForm.SybeTecHttpRequest(Resources.JsOperatorObject,
+                        Resources.UserLogin, parmDic, "");
+                    success = false;
+                    JObject o = null;
+                    if (string.Compare(Resources.RequestFail, json) != 0)
+                    {
+                        o = JsonConvert.DeserializeObject(json) as JObject;
+                        if (!CheckData.Check_Bool(o[Resources.IsError]))
+                        {
+                            success = true;
+                        }
+                    }
+                    if (mainForm.IsHandleCreated && !mainForm.IsDisposed)
+                    {
+                        mainForm.BeginInvoke(new System.Action(() =>
+                        {
+                            if (success)
+                            {
+                                mainForm.Chromium.Browser
+                                .GetFrame("mainFrame").
+                                ExecuteJavaScript("AfterLogin(" + JsonConvert.SerializeObject(CheckData.Check_String(data[Resources.user])) + ")");
+                            }
+                            else
+                            {
+                                mainForm.Chromium.ExecuteJavascript(string.Format("BasicInfoPageRef.control.Dialog('{0}')", CommonHelper.GetResourceString(new String[] { "Tips", "AccountOrPasswordIsWrong" })));
+                            }
+                        }));
+                    }
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.Log(Resources.LoginDataerr + ex.ToString());
+                }
+            });
+        }
+    }
+}

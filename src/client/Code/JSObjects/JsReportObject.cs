@@ -1,0 +1,123 @@
+using System;
+using SybeTec.Code.BLL;
+using SybeTec.Code.Data;
+using SybeTec.Code.Common;
+using System.Windows.Forms;
+using Newtonsoft.Json;
+using SybeTec.Code.Models;
+
+namespace SybeTec.Code.JSObjects
+{
+    public partial class JsReportObject: Chromium.WebBrowser.JSObject
+    {
+        public void GetCustomerWorkList(string times,string operatorname)
+        {
+            try
+            {
+                DateTime begintime= DateTime.Now;
+                DateTime endtime = DateTime.Now;
+                if (!string.IsNullOrEmpty(times))
+                {
+                    bool isrange = times.IndexOf(';') > -1;
+                    if (isrange)
+                    {
+                        string[] alltimes = times.Split(';');
+
+                        bool isday = alltimes.Length > 1; //确认是否传入日期范围
+                        if (isday)
+                        {
+                            string minday = ((string[])times.Split(';'))[0];
+                            string maxday = ((string[])times.Split(';'))[1];
+
+                            begintime = CheckData.Check_DateTime(minday);
+                            endtime = CheckData.Check_DateTime(maxday);
+                        }
+                    }
+                    else
+                    {
+                        int days = CheckData.Check_Int(times);
+
+                        if (days < -1)
+                        {
+                            days++;
+                        }
+                        begintime = DateTime.Now.AddDays(days);
+                        endtime = DateTime.Now;
+                        if (days == -1)
+                        {
+                            endtime = DateTime.Now.AddDays(-1);
+                        }
+                    }
+                }
+                endtime = new DateTime(endtime.Year, endtime.Month, endtime.Day,23,59,59);
+                begintime = new DateTime(begintime.Year, begintime.Month, begintime.Day,0,0,0);
+
+                var list = new HistoryData().GetCustomerWorkList(begintime, endtime, operatorname);
+                if (mainwin.IsHandleCreated&& !mainwin.IsDisposed)
+                    mainwin.BeginInvoke(new Action(() =>
+                        {
+                            mainwin.Chromium.ExecuteJavascript("GetCustomerWorkList" + "(" + JsonConvert.ToString(JsonConvert.SerializeObject(list), '\'') + "," + 500 + ")");
+                        }));
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("GetCustomerWorkList:" + ex.ToString());
+            }
+        }
+
+        public void GetCustomerAttendanceList(string times,string operatorname)
+        {
+            try
+            {
+                DateTime begintime = DateTime.Now;
+                DateTime endtime = DateTime.Now;
+                if (!string.IsNullOrEmpty(times))
+                {
+                    bool isrange = times.IndexOf(';') > -1;
+                    if (isrange)
+                    {
+                        string[] alltimes = times.Split(';');
+
+                        bool isday = alltimes.Length > 1; //确认是否传入日期范围
+                        if (isday)
+                        {
+                            string minday = ((string[])times.Split(';'))[0];
+                            string maxday = ((string[])times.Split(';'))[1];
+
+                            begintime = CheckData.Check_DateTime(minday);
+                            endtime = CheckData.Check_DateTime(maxday);
+                        }
+                    }
+                    else
+                    {
+                        int days = CheckData.Check_Int(times);
+
+                        if (days < -1)
+                        {
+                            days++;
+                        }
+                        begintime = DateTime.Now.AddDays(days);
+                        endtime = DateTime.Now;
+                        if (days == -1)
+                        {
+                            endtime = DateTime.Now.AddDays(-1);
+                        }
+                    }
+                }
+                endtime = new DateTime(endtime.Year, endtime.Month, endtime.Day, 23, 59, 59);
+                begintime = new DateTime(begintime.Year, begintime.Month, begintime.Day, 0, 0, 0);
+
+                var list = new HistoryData().GetCustomerAttendanceList(begintime, endtime, operatorname);
+                if (mainwin.IsHandleCreated && !mainwin.IsDisposed)
+                    mainwin.BeginInvoke(new Action(() =>
+                    {
+                        mainwin.Chromium.ExecuteJavascript("GetCustomerAttendanceList" + "(" + JsonConvert.ToString(JsonConvert.SerializeObject(list), '\'') + "," + 500 + ")");
+                    }));
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("GetCustomerAttendanceList:" + ex.ToString());
+            }
+        }
+    }
+}

@@ -1,0 +1,94 @@
+using Chromium;
+using Chromium.Event;
+using Chromium.Remote.Event;
+using SybeTec.Code.Common;
+using SybeTec.Code;
+using SybeTec.Code.Models;
+using Net.HtmlUI;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace SybeTec.Forms
+{
+    public class frmReport : WinFormium
+    {
+        private void frmReport_Load(object sender, EventArgs e)
+        {
+            if (Config.AccountID == 10000)
+            {
+                DevToolsMenu.Attach(this);
+            }
+        }
+
+        protected override void WndProc(ref Message m)
+        {
+            base.WndProc(ref m);
+            if (m.Msg == DevToolsMenu.MessageId && (int)m.WParam == DevToolsMenu.CommandId)
+            {
+                this.Chromium.ShowDevTools();
+            }
+        }
+
+        private void frmReport_OnHandleShowDevTools(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            ShowDevTools();
+        }
+
+        private void Chromium_OnLoadEnd(object sender, CfxOnLoadEndEventArgs e)
+        {
+            try
+            {
+                JObject jsObject = new JObject();
+                jsObject.Add("AppTitle", (JToken)AppInfo.AppTitle);
+                jsObject.Add("AccountID", (JToken)Config.AccountID);
+                jsObject.Add("OperatorID", (JToken)Config.OperatorID);
+                jsObject.Add("OperatorName", (JToken)Config.OperatorName);
+                jsObject.Add("GroupID", (JToken)Config.GroupID);
+                jsObject.Add("ServerURL", (JToken)Config.ServerURL);
+                jsObject.Add("AvatarURL", (JToken)Config.AvatarURL);
+                jsObject.Add("MPHost", (JToken)Config.MPHost);
+                jsObject.Add("SMSHost", (JToken)Config.SMSHost);
+                jsObject.Add("Avatar", (JToken)Config.Avatar);
+                jsObject.Add("HistoryColumns", (JToken)Config.UserSetting.HistoryColumns);
+                RoleItem roleModel = OperatorCacheManager.GetCacheModel<RoleItem>("" + Config.RoleID, "");
+                jsObject.Add("DataPermissions", (JToken)(roleModel == null ? "" : (string)PermissionHelper.GetOperatorPermissionString(roleModel.permission)));
+                List<OperatorGroupItem> cacheList = OperatorCacheManager.GetCacheList<OperatorGroupItem>(null, "");
+                jsObject.Add("OperatorGroups", (JToken)(cacheList == null ? null : (JToken.FromObject(cacheList))));
+                List<SimpleOperatorItem> operators = OperatorCacheManager.GetOperators();
+                jsObject.Add("Operators", (JToken)(operators == null ? null : (JToken.FromObject(operators))));
+                this.ExecuteJavascript("DataManager.init(" + JsonConvert.SerializeObject(jsObject, Formatting.None) + ");");
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("报表页出现异常:" + ex.ToString());
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(992, 573);
+            this.MinimumSize = new System.Drawing.Size(1000, 600);
+            this.components = new System.ComponentModel.Container();
+            this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
+            this.Text = "报表";
+            this.Load += new System.EventHandler(this.frmReport_Load);
+        }
+
+        private System.ComponentModel.IContainer components = null;
+    }
+
+}
