@@ -6,7 +6,6 @@ using System.Web;
 using System.Windows.Forms;
 using SybeTec.Code;
 using SybeTec.Code.Common;
-using SybeTec.Code.Controls;
 using SybeTec.Code.Data;
 using SybeTec.Code.Models;
 using Newtonsoft.Json;

@@ -16,6 +16,20 @@ namespace SybeTec.Code.Data
     {
         static ReaderWriterLockSlim rwLock = new ReaderWriterLockSlim();
 
+        public const string FilePrefix = "setting_";
+
+        /// <summary>
+        /// 打开账号缓存目录下操作员的设置库（不存在时从模板复制）
+        /// </summary>
+        public SettingData(long accountId, long operatorId)
+        {
+            string file = GetSqliteFile("SettingData.db", FilePrefix + operatorId + ".db", Config.GetAccountCacheDir(accountId));
+            if (file != null)
+            {
+                _ConnectionString = GetSQLiteConnectionString(file);
+            }
+        }
+
         private static string GetString(int id)
         {
             return StringTable.Get(id);

@@ -5,15 +5,11 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using SybeTec.Code;
-using SybeTec.Data;
-using PC;
 using Chromium;
 using Chromium.Event;
 using Chromium.WebBrowser;
 using Chromium.WebBrowser.Event;
 using Net.HtmlUI;
-using ChromeUI;
-using SQliteNet;
 
 namespace SybeTec.Forms
 {
@@ -86,7 +82,7 @@ namespace SybeTec.Forms
         /// 检查是否登录
         /// </summary>
         /// <returns></returns>
-        private bool GetLogin()
+        internal bool GetLogin()
         {
             if (!string.IsNullOrWhiteSpace(SybeTec.Code.Config.Auth_Did)
                 && !string.IsNullOrWhiteSpace(SybeTec.Code.Config.Auth_Code)

@@ -5,7 +5,6 @@ using System.Data;
 using SybeTec.Code.DS;
 using SybeTec.Code.Models;
 using SybeTec.Code.Common;
-using SybeTec.Code.Delegate;
 using System.Threading;
 
 namespace SybeTec.Code

@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
+
+namespace SybeTec.Code.Common
+{
+    /// <summary>
+    /// 数据检查与转换：宽松转换（失败取默认值），实体与数据行互转
+    /// </summary>
+    public static class CheckData
+    {
+        static object Plain(object obj)
+        {
+            if (obj is JValue)
+            {
+                return ((JValue)obj).Value;
+            }
+            if (obj == DBNull.Value)
+            {
+                return null;
+            }
+            return obj;
+        }
+
+        public static string Check_String(this object obj)
+        {
+            obj = Plain(obj);
+            return obj == null ? string.Empty : obj.ToString();
+        }
+
+        public static long Check_Long(this object obj)
+        {
+            long result;
+            obj = Plain(obj);
+            if (obj is bool) return (bool)obj ? 1 : 0;
+            if (obj is IConvertible && !(obj is string))
+            {
+                try { return Convert.ToInt64(obj); } catch { return 0; }
+            }
+            return long.TryParse(Check_String(obj), out result) ? result : 0;
+        }
+
+        public static int Check_Int(this object obj)
+        {
+            long value = Check_Long(obj);
+            return value > int.MaxValue || value < int.MinValue ? 0 : (int)value;
+        }
+
+        public static double Check_Double(this object obj)
+        {
+            double result;
+            obj = Plain(obj);
+            if (obj is IConvertible && !(obj is string) && !(obj is bool))
+            {
+                try { return Convert.ToDouble(obj); } catch { return 0; }
+            }
+            return double.TryParse(Check_String(obj), out result) ? result : 0;
+        }
+
+        public static bool Check_Bool(this object obj)
+        {
+            bool result;
+            obj = Plain(obj);
+            if (obj is bool) return (bool)obj;
+            string text = Check_String(obj);
+            if (bool.TryParse(text, out result)) return result;
+            return Check_Long(text) != 0;
+        }
+
+        public static DateTime Check_DateTime(this object obj)
+        {
+            DateTime result;
+            obj = Plain(obj);
+            if (obj is DateTime) return (DateTime)obj;
+            return DateTime.TryParse(Check_String(obj), out result) ? result : DateTime.MinValue;
+        }
+
+        /// <summary>
+        /// 按目标类型转换值
+        /// </summary>
+        public static object ChangeValue(object value, Type type)
+        {
+            value = Plain(value);
+            Type target = Nullable.GetUnderlyingType(type) ?? type;
+            if (value == null) return type.IsValueType && target == type ? Activator.CreateInstance(type) : null;
+            if (target.IsInstanceOfType(value)) return value;
+            if (target == typeof(string)) return Check_String(value);
+            if (target == typeof(long)) return Check_Long(value);
+            if (target == typeof(int)) return Check_Int(value);
+            if (target == typeof(bool)) return Check_Bool(value);
+            if (target == typeof(double)) return Check_Double(value);
+            if (target == typeof(DateTime)) return Check_DateTime(value);
+            if (target.IsEnum) return Enum.ToObject(target, Check_Int(value));
+            return Convert.ChangeType(value, target);
+        }
+
+        static IEnumerable<MemberInfo> Members(Type type)
+        {
+            return type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.CanWrite && p.GetIndexParameters().Length == 0).Cast<MemberInfo>()
+                .Concat(type.GetFields(BindingFlags.Public | BindingFlags.Instance));
+        }
+
+        static Type MemberType(MemberInfo member)
+        {
+            return member is PropertyInfo ? ((PropertyInfo)member).PropertyType : ((FieldInfo)member).FieldType;
+        }
+
+        static object GetMember(MemberInfo member, object item)
+        {
+            return member is PropertyInfo ? ((PropertyInfo)member).GetValue(item, null) : ((FieldInfo)member).GetValue(item);
+        }
+
+        static void SetMember(MemberInfo member, object item, object value)
+        {
+            value = ChangeValue(value, MemberType(member));
+            if (member is PropertyInfo) ((PropertyInfo)member).SetValue(item, value, null);
+            else ((FieldInfo)member).SetValue(item, value);
+        }
+
+        /// <summary>
+        /// 按名称给实体的字段或属性赋值
+        /// </summary>
+        public static void SetField<T>(T item, string name, object value)
+        {
+            MemberInfo member = Members(typeof(T)).FirstOrDefault(m => string.Compare(m.Name, name, true) == 0);
+            if (member != null)
+            {
+                SetMember(member, item, value);
+            }
+        }
+
+        public static T RowToModel<T>(DataRow row) where T : new()
+        {
+            T item = new T();
+            foreach (MemberInfo member in Members(typeof(T)))
+            {
+                if (row.Table.Columns.Contains(member.Name))
+                {
+                    SetMember(member, item, row[member.Name]);
+                }
+            }
+            return item;
+        }
+
+        public static List<T> RowsToList<T>(DataRow[] rows) where T : new()
+        {
+            return rows == null ? new List<T>() : rows.Select(r => RowToModel<T>(r)).ToList();
+        }
+
+        public static T RowsToModel<T>(DataRow[] rows) where T : new()
+        {
+            return rows == null || rows.Length == 0 ? default(T) : RowToModel<T>(rows[0]);
+        }
+
+        public static T ChangeType<T>(object item)
+        {
+            return item is T ? (T)item : default(T);
+        }
+
+        /// <summary>
+        /// 用实体的值更新数据行的同名列
+        /// </summary>
+        public static void ModifyModel<T>(DataRow row, T item)
+        {
+            foreach (MemberInfo member in Members(typeof(T)))
+            {
+                if (row.Table.Columns.Contains(member.Name))
+                {
+                    row[member.Name] = GetMember(member, item) ?? DBNull.Value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// 实体转为数据行（列名即字段名），供ImportRow使用
+        /// </summary>
+        public static DataRow ModelToRow<T>(T item)
+        {
+            DataTable table = new DataTable(typeof(T).Name);
+            foreach (MemberInfo member in Members(typeof(T)))
+            {
+                Type type = MemberType(member);
+                table.Columns.Add(member.Name, Nullable.GetUnderlyingType(type) ?? type);
+            }
+            DataRow row = table.NewRow();
+            ModifyModel<T>(row, item);
+            table.Rows.Add(row);
+            return row;
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System.ComponentModel;
+using Chromium.Event;
+using SybeTec.Code;
+using SybeTec.Code.Models;
+
+namespace SybeTec.Forms
+{
+    public partial class frmLogin
+    {
+        private IContainer components = null;
+        private SettingItem settingItem;
+        private bool isCancel;
+
+        public frmLogin()
+        {
+            InitializeComponent();
+        }
+
+        private void BeCtxtMnu(object sender, CfxOnBeforeContextMenuEventArgs e)
+        {
+            CustomMenuHandler.ContextMenuHandler_OnBeforeContextMenu(sender, e);
+        }
+
+        private void CmdCtxtMnu(object sender, CfxOnContextMenuCommandEventArgs e)
+        {
+            CustomMenuHandler.ContextMenuHandler_OnContextMenuCommand(sender, e);
+        }
+    }
+}

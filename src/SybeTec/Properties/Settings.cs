@@ -1,0 +1,27 @@
+using System.Configuration;
+
+namespace SybeTec.Properties
+{
+    /// <summary>
+    /// 用户设置（代理等），保存在用户配置文件中
+    /// </summary>
+    internal sealed class Settings : ApplicationSettingsBase
+    {
+        public static Settings Default { get; } = (Settings)Synchronized(new Settings());
+
+        [UserScopedSetting, DefaultSettingValue("0")]
+        public int UseProxy { get { return (int)this["UseProxy"]; } set { this["UseProxy"] = value; } }
+
+        [UserScopedSetting, DefaultSettingValue("")]
+        public string ProxyAddress { get { return (string)this["ProxyAddress"]; } set { this["ProxyAddress"] = value; } }
+
+        [UserScopedSetting, DefaultSettingValue("0")]
+        public int ProxyPort { get { return (int)this["ProxyPort"]; } set { this["ProxyPort"] = value; } }
+
+        [UserScopedSetting, DefaultSettingValue("")]
+        public string ProxyUsername { get { return (string)this["ProxyUsername"]; } set { this["ProxyUsername"] = value; } }
+
+        [UserScopedSetting, DefaultSettingValue("")]
+        public string ProxyPassword { get { return (string)this["ProxyPassword"]; } set { this["ProxyPassword"] = value; } }
+    }
+}

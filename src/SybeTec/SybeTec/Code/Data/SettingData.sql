@@ -1,0 +1,1 @@
+create table SettingItems(paramname text primary key, paramvalue text);

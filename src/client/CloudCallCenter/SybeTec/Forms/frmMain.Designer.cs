@@ -1,0 +1,65 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using SybeTec.Code;
+
+namespace SybeTec.Forms
+{
+    public partial class frmMain
+    {
+        private IContainer components = null;
+        private NotifyIcon notifyIcon;
+        private ContextMenuStrip contextMenuStrip;
+        private ToolStripMenuItem menuItemShow;
+        private ToolStripMenuItem menuItemOnline;
+        private ToolStripMenuItem menuItemBusy;
+        private ToolStripMenuItem menuItemLeave;
+        private ToolStripMenuItem menuItemHide;
+        private Timer timerPatchVersion;
+        private Timer timer4;
+
+        public frmMain()
+        {
+            InitializeComponent();
+        }
+
+        private void InitializeComponent()
+        {
+            this.components = new Container();
+            this.notifyIcon = new NotifyIcon(this.components);
+            this.contextMenuStrip = new ContextMenuStrip(this.components);
+            this.menuItemShow = new ToolStripMenuItem();
+            this.menuItemOnline = new ToolStripMenuItem();
+            this.menuItemBusy = new ToolStripMenuItem();
+            this.menuItemLeave = new ToolStripMenuItem();
+            this.menuItemHide = new ToolStripMenuItem();
+            this.timerPatchVersion = new Timer(this.components);
+            this.timer4 = new Timer(this.components);
+            this.SuspendLayout();
+            this.menuItemShow.Text = Properties.Resources.HideWindow;
+            this.menuItemShow.Click += (s, e) => ShowWindow(true);
+            this.menuItemOnline.Text = "上线";
+            this.menuItemBusy.Text = "忙碌";
+            this.menuItemLeave.Text = "离开";
+            this.menuItemHide.Text = "隐身";
+            this.contextMenuStrip.Items.AddRange(new ToolStripItem[] { this.menuItemShow, this.menuItemOnline, this.menuItemBusy, this.menuItemLeave, this.menuItemHide });
+            this.contextMenuStrip.Opening += new CancelEventHandler(this.contextMenuStrip_Opening);
+            this.notifyIcon.ContextMenuStrip = this.contextMenuStrip;
+            this.notifyIcon.Icon = Properties.Resources.Online;
+            this.notifyIcon.Text = AppResource.AppTitle;
+            this.notifyIcon.Visible = true;
+            this.notifyIcon.MouseClick += new MouseEventHandler(this.frmMain_MouseClick);
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
+            this.AutoScaleMode = AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(1200, 800);
+            this.Name = "frmMain";
+            this.Text = AppResource.AppTitle;
+            this.Icon = AppResource.Logo();
+            this.StartPosition = FormStartPosition.CenterScreen;
+            this.Load += new EventHandler(this.frmMain_Load);
+            this.FormClosing += new FormClosingEventHandler(this.frmMain_Closing);
+            this.LoadHandler.OnLoadEnd += this.LoadEvent;
+            this.ResumeLayout(false);
+        }
+    }
+}

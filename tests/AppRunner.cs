@@ -1,0 +1,61 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Net.HtmlUI;
+using SybeTec.Forms;
+
+namespace SybeTec.Tests
+{
+    /// <summary>
+    /// Starts the program as its user does (its Main, on an STA thread) and waits for its windows and scripts.
+    /// </summary>
+    public sealed class AppRunner : IDisposable
+    {
+        readonly Thread thread;
+
+        AppRunner(string[] args)
+        {
+            thread = new Thread(() => typeof(frmMain).Assembly.EntryPoint.Invoke(null, new object[] { args }));
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+        }
+
+        public static AppRunner Start(params string[] args)
+        {
+            return new AppRunner(args);
+        }
+
+        public static T Wait<T>(Func<T> probe, string what, int seconds = 30) where T : class
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < end)
+            {
+                T found = probe();
+                if (found != null) return found;
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("waited for " + what);
+        }
+
+        public T WaitForForm<T>() where T : Form
+        {
+            return Wait(() => Application.OpenForms.Cast<Form>().ToList().OfType<T>().FirstOrDefault(f => f.IsHandleCreated), typeof(T).Name);
+        }
+
+        public static string WaitForScript(Formium form, string part)
+        {
+            return Wait(() => form.ScriptLog.FirstOrDefault(s => s.Contains(part)), "a script holding " + part);
+        }
+
+        public void Dispose()
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+            {
+                try { form.Invoke(new Action(form.Close)); } catch (InvalidOperationException) { }
+            }
+            thread.Join(10000);
+        }
+    }
+}
