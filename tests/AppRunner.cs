@@ -16,6 +16,9 @@ namespace SybeTec.Tests
 
         AppRunner(string[] args)
         {
+            // a new process starts with no OAuth arguments; this one keeps the last run's
+            Code.Config.Auth_Did = Code.Config.Auth_Code = string.Empty;
+            Code.Config.Auth_Aid = 0;
             thread = new Thread(() => typeof(frmMain).Assembly.EntryPoint.Invoke(null, new object[] { args }));
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;
@@ -44,6 +47,20 @@ namespace SybeTec.Tests
             return Wait(() => Application.OpenForms.Cast<Form>().ToList().OfType<T>().FirstOrDefault(f => f.IsHandleCreated), typeof(T).Name);
         }
 
+        /// <summary>
+        /// Starts the program and logs in through the login window as its page would.
+        /// </summary>
+        public static AppRunner StartLoggedIn(string operatorName = "admin", string password = "123456")
+        {
+            AppRunner app = Start();
+            frmLogin login = app.WaitForForm<frmLogin>();
+            login.CallFunction("fo.Login", "[{\"AccountID\":10000,\"OperatorID\":0,\"OperatorName\":\"" + operatorName + "\",\"Password\":\"" + password + "\",\"LoginStatus\":1,\"RemeberPassword\":true,\"AutoLogin\":false}]");
+            app.Main = Wait(() => Application.OpenForms.Cast<Form>().ToList().OfType<frmMain>().FirstOrDefault(f => f.Visible), "the main window");
+            return app;
+        }
+
+        public frmMain Main { get; private set; }
+
         public static string WaitForScript(Formium form, string part)
         {
             return Wait(() => form.ScriptLog.FirstOrDefault(s => s.Contains(part)), "a script holding " + part);
@@ -51,6 +68,10 @@ namespace SybeTec.Tests
 
         public void Dispose()
         {
+            foreach (frmMain main in Application.OpenForms.Cast<Form>().ToList().OfType<frmMain>())
+            {
+                main.Invoke(new Action(main.Exit));
+            }
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {
                 try { form.Invoke(new Action(form.Close)); } catch (InvalidOperationException) { }

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace SybeTec.Tests
 {
+    [Collection("app")]
     public class StartTests
     {
         [Fact]

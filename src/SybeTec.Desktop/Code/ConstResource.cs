@@ -58,6 +58,7 @@ namespace SybeTec.Code
             { "frmOAuth_roles", "ROLE" },
             { "frmOAuth_generals", "GENERAL" },
             { "frmOAuth_operatorid", "operatorid" },
+            { "frmOAuth_operatorname", "operatorname" },
             { "frmOAuth_groupid", "groupid" },
             { "frmOAuth_roleid", "roleid" },
             { "frmOAuth_sid", "sid" },

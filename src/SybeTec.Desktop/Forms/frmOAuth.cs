@@ -214,6 +214,7 @@ namespace SybeTec.Forms
 							}
 							Config.UpdateURL = updateUrl;
 							Config.OperatorID = CheckData.Check_Long(data[ConstResource.str("frmOAuth_operatorid")]);
+							Config.OperatorName = CheckData.Check_String(data[ConstResource.str("frmOAuth_operatorname")]);
 							Config.GroupID = CheckData.Check_Long(data[ConstResource.str("frmOAuth_groupid")]);
 							Config.RoleID = CheckData.Check_Long(data[ConstResource.str("frmOAuth_roleid")]);
 							Config.LoginStatus = CheckData.Check_Int(data[ConstResource.str("frmOAuth_loginstatus")]);

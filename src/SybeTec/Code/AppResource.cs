@@ -1,3 +1,4 @@
+using System;
 using System.Configuration;
 using System.Drawing;
 
@@ -20,7 +21,7 @@ namespace SybeTec.Code
         /// </summary>
         public static string DefaultHost()
         {
-            return ConfigurationManager.AppSettings["DefaultHost"] ?? string.Empty;
+            return Setting("DefaultHost");
         }
 
         /// <summary>
@@ -28,7 +29,18 @@ namespace SybeTec.Code
         /// </summary>
         public static string LoginServiceUrl()
         {
-            return ConfigurationManager.AppSettings["LoginServiceUrl"] ?? string.Empty;
+            return Setting("LoginServiceUrl");
+        }
+
+        /// <summary>
+        /// 读取程序配置文件的appSettings（每次读文件，修改后不必重启）
+        /// </summary>
+        static string Setting(string key)
+        {
+            Configuration config = ConfigurationManager.OpenMappedExeConfiguration(
+                new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile }, ConfigurationUserLevel.None);
+            KeyValueConfigurationElement element = config.AppSettings.Settings[key];
+            return element == null ? string.Empty : element.Value;
         }
     }
 

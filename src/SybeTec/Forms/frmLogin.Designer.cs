@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using Chromium.Event;
 using SybeTec.Code;
+using SybeTec.Code.JSObjects;
 using SybeTec.Code.Models;
 
 namespace SybeTec.Forms
@@ -14,6 +15,7 @@ namespace SybeTec.Forms
         public frmLogin()
         {
             InitializeComponent();
+            this.GlobalObject.Add("JsLoginObject", new JsLoginObject(this));
         }
 
         private void BeCtxtMnu(object sender, CfxOnBeforeContextMenuEventArgs e)

@@ -311,7 +311,7 @@ namespace SybeTec.Forms
                             Config.OperatorID = jObject["Data"]["operatorid"].Check_Long();
                             Config.GroupID = jObject["Data"]["groupid"].Check_Long();
                             Config.RoleID = jObject["Data"]["roleid"].Check_Long();
-                            RoleItem role = SybeTec.Code.OperatorCacheManager.GetCacheModel<RoleItem>("ROLE_" + Config.RoleID, "");
+                            RoleItem role = SybeTec.Code.OperatorCacheManager.GetCacheModel<RoleItem>("roleid=" + Config.RoleID, "");
                             Config.Permission = role != null ? role.permission : 0L;
                             Config.SID = jObject["Data"]["sid"].Check_Long();
                             Config.HistoryPWD = jObject["Data"]["historypwd"].Check_String();
@@ -321,7 +321,7 @@ namespace SybeTec.Forms
                             Config.RecordURL = jObject["Data"]["recordurl"].Check_String();
                             Config.LoginStatus = data["LoginStatus"].Check_Int();
                             Config.LoginTicks = jObject["Data"]["loginticks"].Check_Long();
-                            OperatorItem operatorItem = SybeTec.Code.OperatorCacheManager.GetCacheModel<OperatorItem>("OPERATOR_" + Config.OperatorID, "");
+                            OperatorItem operatorItem = SybeTec.Code.OperatorCacheManager.GetCacheModel<OperatorItem>("operatorid=" + Config.OperatorID, "");
                             Config.Avatar = operatorItem.avatar;
                             Config.Generalnum = operatorItem.generalnum;
                             Config.GeneralIds = operatorItem.generalids;

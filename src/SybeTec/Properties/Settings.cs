@@ -7,6 +7,14 @@ namespace SybeTec.Properties
     /// </summary>
     internal sealed class Settings : ApplicationSettingsBase
     {
+        /// <summary>
+        /// 网页登录地址（程序配置LoginUrl）
+        /// </summary>
+        public static string Url
+        {
+            get { return ConfigurationManager.AppSettings["LoginUrl"] ?? string.Empty; }
+        }
+
         public static Settings Default { get; } = (Settings)Synchronized(new Settings());
 
         [UserScopedSetting, DefaultSettingValue("0")]

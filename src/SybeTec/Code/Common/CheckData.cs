@@ -79,6 +79,17 @@ namespace SybeTec.Code.Common
         }
 
         /// <summary>
+        /// 用默认浏览器打开网址
+        /// </summary>
+        public static void OpenBrowser(string url)
+        {
+            if (!string.IsNullOrEmpty(url))
+            {
+                System.Diagnostics.Process.Start(url);
+            }
+        }
+
+        /// <summary>
         /// 按目标类型转换值
         /// </summary>
         public static object ChangeValue(object value, Type type)

@@ -4,6 +4,7 @@ using Chromium.Remote.Event;
 using Chromium.WebBrowser;
 using SybeTec.Code.Common;
 using SybeTec.Forms;
+using SybeTec.Properties;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -24,9 +25,9 @@ namespace SybeTec.Code.JSObjects
             JSFunction BackCancel = AddFunction("BackCancel");
             BackCancel.Execute += new CfrV8HandlerExecuteEventHandler(BackCancel_Execute);
             JSFunction IsLogin = AddFunction("IsLogin");
-            IsLogin.Execute += new CfrV8HandlerExecuteEventHandler(IsLogin_Execute);
+            IsLogin.Execute += new CfrV8HandlerExecuteEventHandler(DeleteAccount_Execute);
             JSFunction DeleteAccount = AddFunction("DeleteAccount");
-            DeleteAccount.Execute += new CfrV8HandlerExecuteEventHandler(DeleteAccount_Execute);
+            DeleteAccount.Execute += new CfrV8HandlerExecuteEventHandler(IsLogin_Execute);
         }
         private void GoTologin_Execute(object sender, CfrV8HandlerExecuteEventArgs e)
         {

@@ -67,7 +67,7 @@ namespace SybeTec.Forms
 
             UpdateStatus();
 
-            this.Text = string.Format(Properties.Resources.MainTitleFormat, Application.ProductVersion, Config.AccountID, Config.OperatorName);
+            this.Text = string.Format(Properties.Resources.MainTitleFormat, AppResource.AppTitle, Config.AccountID, Config.OperatorName);
             notifyIcon.Text = string.Format(Properties.Resources.TrayTextFormat, Application.ProductVersion, Config.AccountID, Config.OperatorName);
 
             SyncClientCache();
@@ -221,7 +221,10 @@ namespace SybeTec.Forms
                 e.Cancel = true;
                 return;
             }
-            Application.Exit();
+            if (e.CloseReason != CloseReason.ApplicationExitCall)
+            {
+                Application.Exit();
+            }
         }
 
         private void contextMenuStrip_Opening(object sender, CancelEventArgs e)
@@ -305,6 +308,7 @@ namespace SybeTec.Forms
         {
             try
             {
+                SysShutDown = true;
                 Application.Exit();
             }
             catch (Exception ex)

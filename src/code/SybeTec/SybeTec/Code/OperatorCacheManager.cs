@@ -116,6 +116,8 @@ namespace SybeTec.Code
                 string name = typeof(T).Name;
                 switch (name)
                 {
+                    case "OperatorItem":
+                    case "SimpleOperatorItem":
                     case "DummyOperatorItem":
                         if (ds.Operators == null || ds.Operators.Rows.Count == 0) return list;
                         list = Code.Common.CheckData.RowsToList<T>(ds.Operators.Select(where, orderby));
@@ -188,6 +190,8 @@ namespace SybeTec.Code
                 string name = typeof(T).Name;
                 switch (name)
                 {
+                    case "OperatorItem":
+                    case "SimpleOperatorItem":
                     case "DummyOperatorItem":
                         if (ds.Operators == null || ds.Operators.Rows.Count == 0) return model;
                         model = Code.Common.CheckData.RowsToModel<T>(ds.Operators.Select(where, orderby));
