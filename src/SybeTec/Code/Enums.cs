@@ -26,6 +26,52 @@ namespace SybeTec.Code
         Offline
     }
 
+    /// <summary>
+    /// 字典类别，unknown表示不限类别
+    /// </summary>
+    public enum EnumDictionaryKind
+    {
+        unknown = 0,
+        MedicalBoxColor = 1,
+        BinColor = 2
+    }
+
+    /// <summary>
+    /// 操作员权限（按位组合）
+    /// </summary>
+    [System.Flags]
+    public enum EnumOperatorPermission : long
+    {
+        chat = 1,
+        history = 2,
+        report = 4,
+        crm = 8,
+        outbound = 16,
+        batchoutbound = 32,
+        sms = 64,
+        setting = 128,
+        operators = 256,
+        workorder = 512,
+        knowledge = 1024,
+        all = 2147483647
+    }
+
+    /// <summary>
+    /// 账号权限（按位组合）
+    /// </summary>
+    [System.Flags]
+    public enum EnumAccountPermission : long
+    {
+        chat = 1,
+        call = 2,
+        crm = 4,
+        sms = 8,
+        report = 16,
+        workorder = 32,
+        robot = 64,
+        all = 2147483647
+    }
+
     public delegate void SynchCompletedHandler();
     public delegate void HistorySyncCompletedHandler();
     public delegate void HistorySyncFailHandler(object data);

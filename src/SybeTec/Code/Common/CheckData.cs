@@ -172,13 +172,13 @@ namespace SybeTec.Code.Common
         }
 
         /// <summary>
-        /// 用实体的值更新数据行的同名列
+        /// 用实体的值更新数据行的同名列（except列除外）
         /// </summary>
-        public static void ModifyModel<T>(DataRow row, T item)
+        public static void ModifyModel<T>(DataRow row, T item, string except = "")
         {
             foreach (MemberInfo member in Members(typeof(T)))
             {
-                if (row.Table.Columns.Contains(member.Name))
+                if (row.Table.Columns.Contains(member.Name) && member.Name != except)
                 {
                     row[member.Name] = GetMember(member, item) ?? DBNull.Value;
                 }

@@ -41,6 +41,27 @@ namespace SybeTec.Code.Common
             return Execute(sql, parameters);
         }
 
+        /// <summary>
+        /// 按条件列更新数据
+        /// </summary>
+        public int Update(string table, Dictionary<string, object> data, string condColumn, object condValue)
+        {
+            return Update(table, data, new Dictionary<string, object> { { condColumn.TrimStart('@'), condValue } });
+        }
+
+        /// <summary>
+        /// 按条件（列=值，多列为且）更新数据
+        /// </summary>
+        public int Update(string table, Dictionary<string, object> data, Dictionary<string, object> cond)
+        {
+            Dictionary<string, object> parameters = new Dictionary<string, object>();
+            foreach (KeyValuePair<string, object> pair in data) parameters["@" + pair.Key.TrimStart('@')] = pair.Value;
+            foreach (KeyValuePair<string, object> pair in cond) parameters["@w_" + pair.Key.TrimStart('@')] = pair.Value;
+            string sql = "update " + table + " set " + string.Join(",", data.Keys.Select(k => k.TrimStart('@') + "=@" + k.TrimStart('@')))
+                + " where " + string.Join(" and ", cond.Keys.Select(k => k.TrimStart('@') + "=@w_" + k.TrimStart('@')));
+            return Execute(sql, parameters);
+        }
+
         public object ExecuteScalar(string sql, Dictionary<string, object> parameters = null)
         {
             Prepare(sql, parameters);
