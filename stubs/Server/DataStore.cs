@@ -13,7 +13,7 @@ namespace SybeTecServer
     /// All server data, in memory. Loaded from seed.json at start; writes stay in memory.
     /// Handlers lock <see cref="Sync"/> while they read or change it.
     /// </summary>
-    public class DataStore
+    public partial class DataStore
     {
         public readonly object Sync = new object();
 
@@ -98,7 +98,7 @@ namespace SybeTecServer
     }
 
     /// <summary>One call-centre account: its settings (the login reply's account-wide fields) and its data.</summary>
-    public class Account
+    public partial class Account
     {
         public long accountid;
         public string name = "";
@@ -150,7 +150,7 @@ namespace SybeTecServer
     /// An operator (agent). The wire fields are exactly those of the client's OperatorItem
     /// (a superset of DummyOperatorItem: + maxreception); password and disabled are server-only.
     /// </summary>
-    public class Operator
+    public partial class Operator
     {
         public long operatorid;
         public string operatorname = "";
