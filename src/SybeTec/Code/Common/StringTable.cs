@@ -22,6 +22,20 @@ namespace SybeTec.Code.Common
             { 73798, "--读取设置失败:没有设置数据库" },
             { 73876, "select * from SettingItems" },
             { 73932, "--读取设置异常:" },
+            { 39102, "province" },
+            { 119264, "callway" },
+            { 121758, "intention" },
+            { 129112, "Constraint1" },
+            { 129138, "http://www.w3.org/2001/XMLSchema" },
+            { 129206, "urn:schemas-microsoft-com:xml-diffgram-v1" },
+            { 129292, "namespace" },
+            { 129314, "tableTypeName" },
+            { 133310, "isp" },
+            { 133440, "recordefileurl" },
+            { 133472, "ivrtime" },
+            { 133554, "ansCode" },
+            { 133618, "seathanguptime" },
+            { 134120, "CloudTaskDataTable" },
         };
 
         public static string Get(int id)
