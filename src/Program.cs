@@ -29,5 +29,13 @@ namespace SybeTec
             }
             Application.Run(main);
         }
+
+        /// <summary>
+        /// 程序名称
+        /// </summary>
+        public static string AppTitle
+        {
+            get { return AppResource.AppTitle; }
+        }
     }
 }

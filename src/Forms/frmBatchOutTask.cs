@@ -46,7 +46,7 @@ namespace SybeTec.Forms
                     jsObj.Add("AvatarURL", Config.AvatarURL);
                     jsObj.Add("Avatar", Config.Avatar);
                     jsObj.Add("UserSetting", JToken.FromObject(Config.UserSetting));
-                    var roleItem = OperatorCacheManager.GetCacheModel<RoleItem>("RoleID" + Config.RoleID, "");
+                    var roleItem = OperatorCacheManager.GetCacheModel<RoleItem>("roleid=" + Config.RoleID, "");
                     jsObj.Add("RoleItem", roleItem == null ? "" : PermissionHelper.GetOperatorPermissionString(roleItem.permission));
                     jsObj.Add("AccountPermission", PermissionHelper.GetAccountPermissionString(Config.AccountPermission));
                     jsObj.Add("MPHost", Config.MPHost);
@@ -101,7 +101,7 @@ namespace SybeTec.Forms
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
-            if (m.Msg == Win32.WM_SYSCOMMAND && (int)m.WParam == Win32.WINDOW_MINSIZE)
+            if (m.Msg == WinAPI.WM_SYSCOMMAND && (int)m.WParam == WinAPI.WINDOW_MINSIZE)
             {
                 this.Chromium.ShowDevTools();
             }
@@ -128,6 +128,7 @@ namespace SybeTec.Forms
         {
             InitializeComponent();
             GlobalObject.AddFunction("showDevTools").Execute += showdevtools_event;
+            GlobalObject.Add("JsBatchOutTaskObject", new Code.JSObjects.JsBatchOutTaskObject(this));
             LoadHandler.OnLoadEnd += browser_LoadEnd;
         }
         /// <summary>
@@ -154,7 +155,7 @@ namespace SybeTec.Forms
         {
             if (Config.AccountID == 10000 || Config.AccountID == 10001)
             {
-                Win32.SetFormIcon(this);
+                WinAPI.SetFormIcon(this);
             }
             if (outcallid != 0)
             {

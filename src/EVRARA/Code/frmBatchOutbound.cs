@@ -29,8 +29,8 @@ namespace SybeTec.Forms
                 if (e.Frame.IsMain)
                 {
                     JObject resultData = new JObject();
-                    resultData.Add("app_title", (string)AppInfo.AppTitle);
-                    RoleItem roleItem = OperatorCacheManager.GetCacheModel<RoleItem>("Role_" + Config.RoleID, "");
+                    resultData.Add("app_title", (string)AppResource.AppTitle);
+                    RoleItem roleItem = OperatorCacheManager.GetCacheModel<RoleItem>("roleid=" + Config.RoleID, "");
 
                     resultData.Add("operator_permission", roleItem == null ? "" : PermissionHelper.GetOperatorPermissionString(roleItem.permission));
                     resultData.Add("mp_host", Config.MPHost);
@@ -64,7 +64,7 @@ namespace SybeTec.Forms
         void frm_message_receiver_Load(object sender, EventArgs e)
         {
             if (Config.AccountID == 10000 || Config.AccountID == 10001)
-                User.RegisterDevToolsKey(this);
+                WinAPI.RegisterDevToolsKey(this);
         }
 
         void ShowDevTools_Execute(object sender, CfrV8HandlerExecuteEventArgs e)
@@ -75,7 +75,7 @@ namespace SybeTec.Forms
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
-            if (m.Msg == User.WM_KEYDOWN && m.WParam.ToInt32() == User.DevToolsKey)
+            if (m.Msg == WinAPI.WM_KEYDOWN && m.WParam.ToInt32() == WinAPI.DevToolsKey)
             {
                 this.Chromium.ShowDevTools();
             }

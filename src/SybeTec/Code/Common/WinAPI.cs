@@ -14,5 +14,28 @@ namespace SybeTec.Code.Common
             Form form = Application.OpenForms.Cast<Form>().ToList().FirstOrDefault(f => !f.IsDisposed && f.IsHandleCreated && f.Text == title);
             return form == null ? 0 : form.Handle.ToInt32();
         }
+
+        public const int WM_KEYDOWN = 0x0100;
+        public const int WM_SYSCOMMAND = 0x0112;
+        //SC_MINIMIZE
+        public const int WINDOW_MINSIZE = 0xF020;
+        //打开开发者工具的按键(F12)
+        public const int DevToolsKey = (int)Keys.F12;
+
+        /// <summary>
+        /// 按键消息先交给窗口，窗口收到开发者工具键时打开开发者工具
+        /// </summary>
+        public static void RegisterDevToolsKey(Form form)
+        {
+            form.KeyPreview = true;
+        }
+
+        /// <summary>
+        /// 设置窗口图标为程序图标
+        /// </summary>
+        public static void SetFormIcon(Form form)
+        {
+            form.Icon = AppResource.Logo();
+        }
     }
 }

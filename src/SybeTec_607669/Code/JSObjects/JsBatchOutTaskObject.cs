@@ -24,12 +24,12 @@ namespace SybeTec.Code.JSObjects
 
             this.AddFunction("BatchAssignOutTask").Execute += new CfrV8HandlerExecuteEventHandler(OnBatchAssignOutTask);
             this.AddFunction("BatchAssignOutTaskFile").Execute += new CfrV8HandlerExecuteEventHandler(OnBatchAssignOutTaskFile);
-            this.AddFunction("BatchRefuseOutTask").Execute += new CfrV8HandlerExecuteEventHandler(OnOpenBrowser);
+            this.AddFunction("BatchRefuseOutTask").Execute += new CfrV8HandlerExecuteEventHandler(OnBatchRefuseOutTask);
             this.AddFunction("BatchDeleteOutTask").Execute += new CfrV8HandlerExecuteEventHandler(OnBatchDeleteOutTask);
             this.AddFunction("DownloadBatchCallOutFile").Execute += new CfrV8HandlerExecuteEventHandler(OnDownloadBatchCallOutFile);
             this.AddFunction("BatchGetStatDetailData").Execute += new CfrV8HandlerExecuteEventHandler(OnBatchGetStatDetailData);
             this.AddFunction("Batch_BrowseFile").Execute += new CfrV8HandlerExecuteEventHandler(OnBrowseFile);
-            this.AddFunction("Batch_CloseDialog").Execute += new CfrV8HandlerExecuteEventHandler(OnBatchRefuseOutTask);
+            this.AddFunction("Batch_CloseDialog").Execute += new CfrV8HandlerExecuteEventHandler(OnOpenBrowser);
         }
 
         void OnBatchAssignOutTask(object sender, CfrV8HandlerExecuteEventArgs e)
@@ -291,7 +291,7 @@ namespace SybeTec.Code.JSObjects
                             para["page"] = CheckData.Check_String(currPage);
                             para["pageSize"] = CheckData.Check_String(pageSize);
 
-                            string jsonRet = batchForm.SybeTecHttpRequest("BatchOutTaskHandler", "DownloadBatchCallOutFile", para, "");
+                            string jsonRet = batchForm.SybeTecHttpRequest("BatchOutTaskHandle", "DownloadBatchCallOutFile", para, "");
 
                             bool success = false;
                             JObject jData = null;
@@ -360,7 +360,7 @@ namespace SybeTec.Code.JSObjects
                     {
                         try
                         {
-                            string jsonRet = batchForm.SybeTecHttpRequest("BatchOutTaskHandler", "BatchGetStatDetailData", null, "");
+                            string jsonRet = batchForm.SybeTecHttpRequest("BatchOutTaskHandle", "BatchGetStatDetailData", null, "");
 
                             bool success = false;
                             JObject jData = null;
