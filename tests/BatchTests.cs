@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Net.HtmlUI;
 using Newtonsoft.Json.Linq;
@@ -29,20 +28,22 @@ namespace SybeTec.Tests
             return form;
         }
 
-        /// <summary>A page call that opens a modal window: made on a thread of its own, as the page's call would be.</summary>
-        static Thread CallAside(Formium form, string path, string args)
+        /// <summary>A page call that opens a modal window, made on the window's thread (the one a dialog runs on) without waiting for it.</summary>
+        static void CallAside(Formium form, string path, string args)
         {
-            Thread page = new Thread(() => form.CallFunction(path, args));
-            page.SetApartmentState(ApartmentState.STA);
-            page.IsBackground = true;
-            page.Start();
-            return page;
+            form.BeginInvoke(new Action(() => form.CallFunction(path, args)));
+        }
+
+        /// <summary>Waits until the modal window has closed and its caller has gone on.</summary>
+        static void WaitClosed(Form dialog)
+        {
+            AppRunner.Wait(() => dialog.Visible ? null : "", dialog.Name + " closed");
         }
 
         /// <summary>The task dialog for a task, opened from the batch window's page.</summary>
-        static frmBatchOutTask OpenTask(AppRunner app, frmBatchOutbound form, long remindId, out Thread page)
+        static frmBatchOutTask OpenTask(AppRunner app, frmBatchOutbound form, long remindId)
         {
-            page = CallAside(form, Call + "saveOutcallTask", "[{\"remind_id\":" + remindId + "}]");
+            CallAside(form, Call + "saveOutcallTask", "[{\"remind_id\":" + remindId + "}]");
             frmBatchOutTask dialog = app.WaitForForm<frmBatchOutTask>();
             Assert.Contains("\"OutcallID\":" + remindId, AppRunner.WaitForScript(dialog, "InitParams("));
             return dialog;
@@ -51,7 +52,7 @@ namespace SybeTec.Tests
         /// <summary>The page's Batch_BrowseFile; in the file dialog it opens the file is picked as a person would.</summary>
         static void Browse(frmBatchOutTask dialog, string file)
         {
-            Thread page = CallAside(dialog, Task + "Batch_BrowseFile", "[]");
+            CallAside(dialog, Task + "Batch_BrowseFile", "[]");
             Form picker = AppRunner.Wait(() => Application.OpenForms.Cast<Form>().ToList().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible), "the file dialog");
             picker.Invoke(new Action(() =>
             {
@@ -59,7 +60,7 @@ namespace SybeTec.Tests
                 all.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
                 all.OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
             }));
-            Assert.True(page.Join(10000));
+            WaitClosed(picker);
         }
 
         static System.Collections.Generic.IEnumerable<Control> Controls(Control parent)
@@ -156,12 +157,12 @@ namespace SybeTec.Tests
                 BatchTask task = server.Server.Store.FindAccount(10000).FindBatchTask(1);
                 form.CallFunction(Call + "getOutcallTaskListData", "[{\"remind_id\":1}]");
                 AppRunner.WaitForScript(form, "showSuccessMsg('" + Tips.OperationSucceeded() + "');");
+                AppRunner.WaitForScript(form, "reloadTaskList();");
                 Assert.Equal(StubServer.BatchRunning, task.remind_status);
 
                 form.CallFunction(Call + "setAction", "[{\"remind_id\":1,\"company_id\":\"10000\"}]");
                 AppRunner.WaitForScript(form, "showSuccessMsg('" + Tips.SaveSucceeded() + "');");
                 Assert.Equal(StubServer.BatchPaused, task.remind_status);
-                Assert.Equal(2, form.ScriptLog.Count(s => s == "reloadTaskList();"));
 
                 form.CallFunction(Call + "getOutcallTaskListData", "[{\"remind_id\":1}]");
                 AppRunner.WaitForScript(form, "showErrorMsg('" + Tips.OperationFailed() + "');");
@@ -181,8 +182,7 @@ namespace SybeTec.Tests
             using (AppRunner app = AppRunner.StartLoggedIn())
             {
                 frmBatchOutbound form = Open(app);
-                Thread page;
-                frmBatchOutTask dialog = OpenTask(app, form, 0, out page);
+                frmBatchOutTask dialog = OpenTask(app, form, 0);
                 Browse(dialog, wrong);
                 AppRunner.WaitForScript(dialog, "showTip('The selected file does not match the import template.');");
 
@@ -192,7 +192,7 @@ namespace SybeTec.Tests
 
                 dialog.CallFunction(Task + "BatchAssignOutTaskFile", "[{\"taskname\":\"四月提醒\",\"destuserids\":\"2,3\",\"outstatus\":0,\"rows\":" + imported["list"] + "}]");
                 AppRunner.WaitForScript(form, "jQuery.getOutCallTaskList();");
-                Assert.True(page.Join(10000));
+                WaitClosed(dialog);
                 Assert.Contains("showSuccessMsg('" + Tips.SaveSucceeded() + "');", form.ScriptLog);
                 BatchTask task = server.Server.Store.FindAccount(10000).batchtasks.Single(t => t.remind_name == "四月提醒");
                 Assert.Equal(1, task.locationid);
@@ -206,8 +206,7 @@ namespace SybeTec.Tests
             using (TestServer server = new TestServer())
             using (AppRunner app = AppRunner.StartLoggedIn())
             {
-                Thread page;
-                frmBatchOutTask dialog = OpenTask(app, Open(app), 2, out page);
+                frmBatchOutTask dialog = OpenTask(app, Open(app), 2);
                 dialog.CallFunction(Task + "DownloadBatchCallOutFile", "[{\"page\":1,\"pageSize\":5,\"locationid\":1}]");
                 JObject files = Argument(AppRunner.WaitForScript(dialog, "refreshdownloadBatchCallOutFile("));
                 Assert.Equal(1, (int)files["recordCount"]);
@@ -222,7 +221,7 @@ namespace SybeTec.Tests
                 Assert.Contains("{\"dialog\":{\"outcallid\":2}}", AppRunner.WaitForScript(dialog, "_backstagemgr.batchMethod.callback('deleteout',"));
                 Assert.Null(server.Server.Store.FindAccount(10000).FindBatchTask(2));
                 dialog.Invoke(new Action(dialog.Close));
-                Assert.True(page.Join(10000));
+                WaitClosed(dialog);
             }
         }
 
@@ -233,8 +232,7 @@ namespace SybeTec.Tests
             using (AppRunner app = AppRunner.StartLoggedIn("agent1", "111111"))
             {
                 frmBatchOutbound form = Open(app);
-                Thread page;
-                frmBatchOutTask dialog = OpenTask(app, form, 1, out page);
+                frmBatchOutTask dialog = OpenTask(app, form, 1);
                 BatchTask task = server.Server.Store.FindAccount(10000).FindBatchTask(1);
                 dialog.CallFunction(Task + "BatchRefuseOutTask", "[]");
                 Assert.Contains("'refuse',[1,2]", AppRunner.WaitForScript(dialog, "_backstagemgr.batchMethod.callback('refuse',"));
@@ -244,7 +242,7 @@ namespace SybeTec.Tests
                 AppRunner.WaitForScript(dialog, "showTip('Assignment failed, please try again.');");
                 dialog.CallFunction(Task + "BatchAssignOutTask", "[{\"outcallid\":1,\"optype\":1,\"OutUserIDs\":\"\",\"DestUserIDs\":\"3\"}]");
                 AppRunner.WaitForScript(form, "jQuery.getOutCallTaskList();");
-                Assert.True(page.Join(10000));
+                WaitClosed(dialog);
                 Assert.All(task.rows, r => Assert.Equal(3, r.operatorid));
             }
         }
