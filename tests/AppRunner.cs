@@ -55,11 +55,17 @@ namespace SybeTec.Tests
             AppRunner app = Start();
             frmLogin login = app.WaitForForm<frmLogin>();
             login.CallFunction("fo.Login", "[{\"AccountID\":10000,\"OperatorID\":0,\"OperatorName\":\"" + operatorName + "\",\"Password\":\"" + password + "\",\"LoginStatus\":1,\"RemeberPassword\":true,\"AutoLogin\":false}]");
-            app.Main = Wait(() => Application.OpenForms.Cast<Form>().ToList().OfType<frmMain>().FirstOrDefault(f => f.Visible), "the main window");
+            app.Main = WaitForMain();
             return app;
         }
 
         public frmMain Main { get; private set; }
+
+        /// <summary>The main window once shown and loaded (its title set).</summary>
+        public static frmMain WaitForMain()
+        {
+            return Wait(() => Application.OpenForms.Cast<Form>().ToList().OfType<frmMain>().FirstOrDefault(f => f.Visible && f.Text.Contains("|")), "the main window");
+        }
 
         public static string WaitForScript(Formium form, string part)
         {

@@ -101,7 +101,7 @@ namespace SybeTec.Tests
                 frmLogin login = app.WaitForForm<frmLogin>();
                 Assert.Equal(true, ((Chromium.Remote.CfrV8Value)login.CallFunction("JsLoginObject.BackCancel", "[]")).BoolValue);
                 login.CallFunction("JsLoginObject.IsLogin", "[" + Admin.Replace("admin", "agent1").Replace("123456", "111111") + "]");
-                frmMain main = AppRunner.Wait(() => Application.OpenForms.Cast<Form>().ToList().OfType<frmMain>().FirstOrDefault(f => f.Visible), "the main window");
+                frmMain main = AppRunner.WaitForMain();
                 Assert.Equal("FENSALIX|10000|agent1", main.Text);
             }
         }
@@ -118,7 +118,7 @@ namespace SybeTec.Tests
                 }
                 using (AppRunner app = AppRunner.Start("did-10000-2", "code-agent1", "10000"))
                 {
-                    frmMain main = AppRunner.Wait(() => Application.OpenForms.Cast<Form>().ToList().OfType<frmMain>().FirstOrDefault(f => f.Visible), "the main window");
+                    frmMain main = AppRunner.WaitForMain();
                     Assert.Equal("FENSALIX|10000|agent1", main.Text);
                 }
             }
