@@ -27,7 +27,7 @@ namespace SybeTec.Code.JSObjects
             this.AddFunction("GetSingleSMSList").Execute += new CfrV8HandlerExecuteEventHandler(GetSingleSmsList);
             this.AddFunction("ExportExcel").Execute += new CfrV8HandlerExecuteEventHandler(ExportExcel);
         }
-        string[] sendStates = new string[] { "SMS_Sending_failure", "SMS_Sending_Send_ItWillBeReceivedwithinAfewseconds", "SMS_Sending_OfflineWillbeSentAfterConnection" };
+        string[] sendStates = new string[] { LangResource.SMS_Sending_failure, LangResource.SMS_Sending_Send_ItWillBeReceivedwithinAfewseconds, LangResource.SMS_Sending_OfflineWillbeSentAfterConnection };
 
         private static bool ParseResult(string ret, out JObject jData)
         {
@@ -45,7 +45,7 @@ namespace SybeTec.Code.JSObjects
 
         private void ShowErrorMessage(JObject jData)
         {
-            string code = CheckData.Check_String(jData["code"]);
+            string code = CheckData.Check_String(jData == null ? null : jData["code"]);
             string msg = LangResource.Common_OperationFailed;
             if (string.Compare(code, "-1") == 0)
             {
@@ -162,7 +162,7 @@ namespace SybeTec.Code.JSObjects
                 row["contact"] = CheckData.Check_String(row["contact_name"]) + " / " + CheckData.Check_String(row["contact_company"]);
                 row["content"] = CheckData.Check_String(row["content"]);
                 row["send_time"] = CheckData.Check_String(row["create_time"]);
-                row["state_text"] = sendStates[CheckData.Check_Int(row["send_state"])];
+                row["state_text"] = (uint)CheckData.Check_Int(row["send_state"]) < sendStates.Length ? sendStates[CheckData.Check_Int(row["send_state"])] : CheckData.Check_String(row["send_state"]);
                 if (CheckData.Check_DateTime(row["create_time"]) == DateTime.MinValue)
                 {
                     row["send_time"] = "";

@@ -55,7 +55,7 @@ namespace SybeTec.Code.JSObjects
                                 if (string.Compare("", requestStr) != 0)
                                 {
                                     jData = JsonConvert.DeserializeObject(requestStr) as JObject;
-                                    if (!CheckData.Check_Bool(jData["success"]))
+                                    if (CheckData.Check_Bool(jData["success"]))
                                     {
                                         success = true;
                                     }
@@ -127,7 +127,7 @@ namespace SybeTec.Code.JSObjects
                                 if (string.Compare("", requestStr) != 0)
                                 {
                                     jResult = JsonConvert.DeserializeObject(requestStr) as JObject;
-                                    if (!CheckData.Check_Bool(jResult["success"]))
+                                    if (CheckData.Check_Bool(jResult["success"]))
                                     {
                                         success = true;
                                     }
@@ -190,7 +190,7 @@ namespace SybeTec.Code.JSObjects
                                 if (string.Compare("", requestStr) != 0)
                                 {
                                     jResult = JsonConvert.DeserializeObject(requestStr) as JObject;
-                                    if (!CheckData.Check_Bool(jResult["success"]))
+                                    if (CheckData.Check_Bool(jResult["success"]))
                                     {
                                         success = true;
                                     }
@@ -252,7 +252,7 @@ namespace SybeTec.Code.JSObjects
                             if (string.Compare("", requestStr) != 0)
                             {
                                 jResult = JsonConvert.DeserializeObject(requestStr) as JObject;
-                                if (!CheckData.Check_Bool(jResult["success"]))
+                                if (CheckData.Check_Bool(jResult["success"]))
                                 {
                                     success = true;
                                 }

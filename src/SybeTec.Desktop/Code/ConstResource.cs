@@ -133,6 +133,18 @@ namespace SybeTec.Code
             Func<string> value;
             return table.TryGetValue(key, out value) ? value() : string.Empty;
         }
+
+        //短信窗口的提示文字
+        public const string Common_OperationSucceeded = "操作成功！";
+        public const string Common_OperationFailed = "操作失败！";
+        public const string Common_DeleteSucceeded = "删除成功！";
+        public const string Common_NotLogin = "登录已失效，请重新登录！";
+        public const string Common_NoPermission = "没有操作权限！";
+        public const string Common_ParamError = "参数错误！";
+        public const string SMS_ExportFileName = "短信记录";
+        public const string SMS_Sending_failure = "发送失败";
+        public const string SMS_Sending_Send_ItWillBeReceivedwithinAfewseconds = "已发送，几秒内送达";
+        public const string SMS_Sending_OfflineWillbeSentAfterConnection = "离线，连接后发送";
     }
 
     /// <summary>

@@ -42,5 +42,12 @@ namespace SybeTec.Properties
                 return new Icon(ms);
             }
         }
+
+        internal static string Tangram_RequestFailed { get { return "请求失败，请稍后重试！"; } }
+        internal static string Tangram_ErrorCode1 { get { return "短信余额不足！"; } }
+        internal static string Tangram_ErrorCode2 { get { return "任务当前状态不能进行此操作！"; } }
+        internal static string Tangram_ErrorCode3 { get { return "参数错误！"; } }
+        internal static string Tangram_SaveSuccess { get { return "保存成功！"; } }
+        internal static string Tangram_OperateSuccess { get { return "操作成功！"; } }
     }
 }

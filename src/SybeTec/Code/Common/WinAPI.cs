@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace SybeTec.Code.Common
@@ -13,6 +14,29 @@ namespace SybeTec.Code.Common
         {
             Form form = Application.OpenForms.Cast<Form>().ToList().FirstOrDefault(f => !f.IsDisposed && f.IsHandleCreated && f.Text == title);
             return form == null ? 0 : form.Handle.ToInt32();
+        }
+
+        public const int WM_SYSCOMMAND = 0x0112;
+        //系统菜单中"开发者工具"的命令ID
+        public const int IDM_DEVTOOLS = 1;
+        private const int MF_STRING = 0;
+        private const int MF_SEPARATOR = 0x0800;
+
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
+        private static extern IntPtr GetSystemMenu(IntPtr hWnd, bool bRevert);
+
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
+        private static extern bool AppendMenu(IntPtr hMenu, int uFlags, int uIDNewItem, string lpNewItem);
+
+        /// <summary>
+        /// 开发账号的窗口设置：系统菜单加入"开发者工具"（只有Windows有系统菜单）
+        /// </summary>
+        public static void ApplyWindowSetting(Form form)
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT) return;
+            IntPtr menu = GetSystemMenu(form.Handle, false);
+            AppendMenu(menu, MF_SEPARATOR, 0, string.Empty);
+            AppendMenu(menu, MF_STRING, IDM_DEVTOOLS, "开发者工具");
         }
     }
 }

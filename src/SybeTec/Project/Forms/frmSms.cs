@@ -1,5 +1,6 @@
 using SybeTec.Code;
 using SybeTec.Code.Common;
+using SybeTec.Code.JSObjects;
 using SybeTec.Code.Models;
 using Chromium;
 using Chromium.Event;
@@ -18,6 +19,11 @@ namespace SybeTec.Forms
 {
     public class frmSms : WinFormium
     {
+        public frmSms()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// 网页初始化完成时触发
         /// </summary>
@@ -30,7 +36,7 @@ namespace SybeTec.Forms
                 if (!e.Frame.IsMain) return;
 
                 JObject passData = new JObject();
-                passData.Add("AppTitle", (string)AppInfo.AppTitle);
+                passData.Add("AppTitle", (string)AppResource.AppTitle);
                 passData.Add("AccountID", Config.AccountID);
                 passData.Add("OperatorID", Config.OperatorID);
                 passData.Add("OperatorName", Config.OperatorName);
@@ -40,7 +46,7 @@ namespace SybeTec.Forms
                 passData.Add("AvatarURL", Config.AvatarURL);
                 passData.Add("Avatar", Config.Avatar);
                 passData.Add("UserSetting", JToken.FromObject(Config.UserSetting));
-                RoleItem role = OperatorCacheManager.GetCacheModel<RoleItem>("Role_" + Config.RoleID, "");
+                RoleItem role = OperatorCacheManager.GetCacheModel<RoleItem>("roleid=" + Config.RoleID, "");
                 passData.Add("PermissionString", role == null ? "" : PermissionHelper.GetOperatorPermissionString(role.permission));
                 passData.Add("AccountPermission", PermissionHelper.GetAccountPermissionString(Config.AccountPermission));
                 passData.Add("MPHost", Config.MPHost);
@@ -67,7 +73,7 @@ namespace SybeTec.Forms
         {
             if (Config.AccountID == 10000 || Config.AccountID == 10001)
             {
-                WinApi.ApplyWindowSetting(this);
+                WinAPI.ApplyWindowSetting(this);
             }
         }
 
@@ -89,7 +95,7 @@ namespace SybeTec.Forms
         {
             base.WndProc(ref m);
 
-            if (m.Msg == WinApi.WM_SYSCOMMAND && ((int)m.WParam) == WinApi.SC_CLOSE)
+            if (m.Msg == WinAPI.WM_SYSCOMMAND && ((int)m.WParam) == WinAPI.IDM_DEVTOOLS)
             {
                 this.Chromium.ShowDevTools();
             }
@@ -111,7 +117,7 @@ namespace SybeTec.Forms
                 return "";
             }
             //api数据
-            string url = Config.SMSHost + "/api/v1/sms/" + api + "&aid=" + Config.AccountID + "&_t=" + DateTime.Now.Ticks + "&token=" + token.token;
+            string url = Config.SMSHost + "/api/v1/sms/" + api + "?aid=" + Config.AccountID + "&_t=" + DateTime.Now.Ticks + "&token=" + token.token;
             return RequestCommon.HttpGet(url, act, dicdata, uploadfile);
         }
 
@@ -144,6 +150,12 @@ namespace SybeTec.Forms
             this.Text = "frmSms";
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
             this.Load += new System.EventHandler(this.frmSms_Load);
+            this.GlobalObject.Add("JsSMSSingleMsgObject", new JsSMSSingleMsgObject(this));
+            this.GlobalObject.Add("JsSMSMassMsgObject", new JsSMSMassMsgObject(this));
+            this.GlobalObject.Add("JsSMSTriggerObject", new JsSMSTriggerObject(this));
+            this.GlobalObject.Add("JsSMSTriggerLogObject", new JsSMSTriggerLogObject(this));
+            this.GlobalObject.AddFunction("ShowDevTools").Execute += this.ShowDevTools_Execute;
+            this.LoadHandler.OnLoadEnd += this.OnLoadEnd;
             this.ResumeLayout(false);
         }
 

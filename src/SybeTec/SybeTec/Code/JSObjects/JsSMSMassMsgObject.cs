@@ -54,7 +54,7 @@ namespace SybeTec.Code.JSObjects
                                 {"title",title}
                             }, "");
 
-                            if (string.Compare("Error", result) != 0)
+                            if (string.Compare("", result) != 0)
                             {
                                 jData = JsonConvert.DeserializeObject(result) as JObject;
                                 if (!CheckData.Check_Bool(jData["error"]))
@@ -143,7 +143,7 @@ namespace SybeTec.Code.JSObjects
                                 {"data",HttpUtility.UrlEncode(JsonConvert.SerializeObject(data, Formatting.None))}
                             }, "");
 
-                            if (string.Compare("Error", result) != 0)
+                            if (string.Compare("", result) != 0)
                             {
                                 jData = JsonConvert.DeserializeObject(result) as JObject;
                                 if (!CheckData.Check_Bool(jData["error"]))
@@ -219,7 +219,7 @@ namespace SybeTec.Code.JSObjects
                                 {"id",(string)CheckData.Check_String(data["id"])}
                             }, "");
 
-                            if (string.Compare("Error", result) != 0)
+                            if (string.Compare("", result) != 0)
                             {
                                 jData = JsonConvert.DeserializeObject(result) as JObject;
                                 if (!CheckData.Check_Bool(jData["error"]))
@@ -295,7 +295,7 @@ namespace SybeTec.Code.JSObjects
                                 {"data",HttpUtility.UrlEncode(JsonConvert.SerializeObject(data, Formatting.None))}
                             }, "");
 
-                            if (string.Compare("Error", result) != 0)
+                            if (string.Compare("", result) != 0)
                             {
                                 jData = JsonConvert.DeserializeObject(result) as JObject;
                                 if (!CheckData.Check_Bool(jData["error"]))

@@ -1,6 +1,4 @@
 using SybeTec.Code.Common;
-using SybeTec.Code.DBHelper.Response;
-using SybeTec.Code.Network;
 using SybeTec.Forms;
 using Chromium;
 using Chromium.Remote.Event;
@@ -19,6 +17,8 @@ namespace SybeTec.Code.JSObjects
     /// </summary>
     public partial class JsSMSTriggerLogObject : JSObject
     {
+        private frmSms frm;
+
         internal JsSMSTriggerLogObject(frmSms frm)
                 : base()
         {
