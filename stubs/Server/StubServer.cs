@@ -36,6 +36,7 @@ namespace SybeTecServer
             listener.Prefixes.Add(BaseUrl);
             RegisterLoginRoutes();
             RegisterBatchRoutes();
+            RegisterSmsRoutes();
         }
 
         /// <summary>Serve every request to path (any action). A path ending in "/*" matches everything below it (req.PathArg = the rest).</summary>
