@@ -37,6 +37,8 @@ namespace SybeTec.Code.Common
         public static void SetFormIcon(Form form)
         {
             form.Icon = AppResource.Logo();
+        }
+
         //系统菜单中"开发者工具"的命令ID
         public const int IDM_DEVTOOLS = 1;
         private const int MF_STRING = 0;
@@ -48,8 +50,11 @@ namespace SybeTec.Code.Common
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
         private static extern bool AppendMenu(IntPtr hMenu, int uFlags, int uIDNewItem, string lpNewItem);
 
+        /// <summary>
         /// 开发账号的窗口设置：系统菜单加入"开发者工具"（只有Windows有系统菜单）
+        /// </summary>
         public static void ApplyWindowSetting(Form form)
+        {
             if (Environment.OSVersion.Platform != PlatformID.Win32NT) return;
             IntPtr menu = GetSystemMenu(form.Handle, false);
             AppendMenu(menu, MF_SEPARATOR, 0, string.Empty);
