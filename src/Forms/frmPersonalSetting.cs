@@ -383,10 +383,10 @@ namespace SybeTec.Forms
                         settingName = "Remind2";
                         break;
                     case 3:
-                        settingName = "NewWaitRemind";
+                        settingName = "NewWaitSoundFile";
                         break;
                     default:
-                        settingName = "NewChatRemind";
+                        settingName = "NewChatSoundFile";
                         break;
                 }
 

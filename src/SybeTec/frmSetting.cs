@@ -9,12 +9,12 @@ using Newtonsoft.Json.Linq;
 using Chromium.Event;
 using SybeTec.Code;
 using SybeTec.Code.Common;
+using SybeTec.Code.JSObjects;
 using SybeTec.Code.Models;
 using Chromium;
 using Chromium.Remote;
 using Chromium.Remote.Event;
 using Net.HtmlUI;
-using HtmlUI.Code;
 using Chromium.WebBrowser;
 using SybeTec;
 
@@ -23,6 +23,18 @@ namespace SybeTec.Forms
     public class frmSetting : WinFormium
     {
         private System.ComponentModel.IContainer components = null;
+
+        public frmSetting()
+        {
+            InitializeComponent();
+            this.GlobalObject.Add("JsOperatorObject", new JsOperatorObject(this));
+            this.GlobalObject.Add("JsUserInfoObject", new JsUserInfoObject(this));
+            this.GlobalObject.Add("JsOnDutyObject", new JsOnDutyObject(this));
+            this.GlobalObject.Add("JsCustomObject", new JsCustomObject(this));
+            this.GlobalObject.Add("JsVoiceSettings", new JsVoiceSettings(this));
+            this.GlobalObject.Add("JsCostSettings", new JsCostSettings(this));
+            this.LoadHandler.OnLoadEnd += SettingPageLoadEnd;
+        }
 
         private void Setting_Load(object sender, EventArgs e)
         {
@@ -56,8 +68,8 @@ namespace SybeTec.Forms
                 obj2.Add("generalIds", Config.GeneralIds);
                 obj2.Add("accountID", Config.AccountID);
                 obj2.Add("customerFields", Config.CustomerFieldsName);
-                obj2.Add("version", AppBox.AppTitle);
-                RoleItem item1 = OperatorCacheManager.GetCacheModel<RoleItem>("create_Role_Permission" + Config.RoleID, "");
+                obj2.Add("version", AppResource.AppTitle);
+                RoleItem item1 = OperatorCacheManager.GetCacheModel<RoleItem>("roleid=" + Config.RoleID, "");
                 obj2.Add("perView", item1 == null ? "" : PermissionHelper.GetOperatorPermissionString(item1.permission));
                 List<OperatorGroupItem> cacheList = OperatorCacheManager.GetCacheList<OperatorGroupItem>(null, "");
                 obj2.Add("operatorGroups", cacheList == null ? null : JToken.FromObject(cacheList));

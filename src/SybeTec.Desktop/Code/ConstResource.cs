@@ -133,6 +133,13 @@ namespace SybeTec.Code
             Func<string> value;
             return table.TryGetValue(key, out value) ? value() : string.Empty;
         }
+
+        public static string PasswordFormatError { get { return "密码须为6-20位，且同时包含字母和数字！"; } }
+        public static string OperateSuccess { get { return "操作成功！"; } }
+        public static string OperateFailed { get { return "操作失败！"; } }
+        public static string NameRepeated { get { return "名称已存在！"; } }
+        public static string OldPasswordError { get { return "原密码错误！"; } }
+        public static string GetUserInfoFailed { get { return "获取用户信息失败！"; } }
     }
 
     /// <summary>

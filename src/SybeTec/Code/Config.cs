@@ -144,5 +144,86 @@ namespace SybeTec.Code
             ChatHost = host;
             ChatPort = port;
         }
+
+        //头像地址：头像文件名接在其后
+        public static string AvatarURL
+        {
+            get { return ServerURL + Consts.ServiceOperatorImgDownloadUri + AccountID + "/"; }
+        }
+
+        //页面上传文件的地址
+        public static string UploadURL
+        {
+            get { return ServerURL + "upload/"; }
+        }
+
+        //公众号服务地址（账号未开通时为空）
+        public static string MPHost = string.Empty;
+
+        //头像图片、提醒声音、上传语音文件的大小上限(字节)
+        public static long Pic_Size_Max = 2 * 1024 * 1024;
+        public static long Sound_Size_Max = 1024 * 1024;
+        public static long Voice_Size_Max = 10 * 1024 * 1024;
+
+        /// <summary>
+        /// 操作员自定义的提醒声音目录
+        /// </summary>
+        public static string CustomSoundDir
+        {
+            get
+            {
+                string dir = AccountCacheDir + "Sound" + Path.DirectorySeparatorChar + OperatorID + Path.DirectorySeparatorChar;
+                Directory.CreateDirectory(dir);
+                return dir;
+            }
+        }
+
+        /// <summary>
+        /// 提醒声音文件：设置的声音，其次自定义目录中的声音，否则程序自带的声音
+        /// </summary>
+        public static string GetSoundFile(RemindKind kind)
+        {
+            string file = null;
+            if (UserSetting != null)
+            {
+                if (kind == RemindKind.NewWait) file = UserSetting.NewWaitSoundFile;
+                if (kind == RemindKind.NewChat) file = UserSetting.NewChatSoundFile;
+            }
+            if (string.IsNullOrEmpty(file) || !File.Exists(file))
+            {
+                file = CustomSoundDir + kind + ".wav";
+            }
+            if (!File.Exists(file))
+            {
+                file = AppStartPath + "Sound" + Path.DirectorySeparatorChar + kind + ".wav";
+            }
+            return file;
+        }
+
+        /// <summary>
+        /// 保存设置到本地设置库，并更新当前设置
+        /// </summary>
+        public static bool UpdateSetting(string name, object value)
+        {
+            bool result = SettingManage != null && SettingManage.UpdateSetting(name, value);
+            if (result && UserSetting != null)
+            {
+                CheckData.SetField<SettingItem>(UserSetting, name, value);
+            }
+            return result;
+        }
+
+        public static bool UpdateSettings(Dictionary<string, object> settings)
+        {
+            bool result = SettingManage != null && SettingManage.UpdateSettings(settings);
+            if (result && UserSetting != null)
+            {
+                foreach (KeyValuePair<string, object> item in settings)
+                {
+                    CheckData.SetField<SettingItem>(UserSetting, item.Key, item.Value);
+                }
+            }
+            return result;
+        }
     }
 }

@@ -80,4 +80,23 @@ namespace SybeTec.Code
     public delegate void UntreatedNotifyHandler(int count1, int count2);
     public delegate void OnSynchDataSuccessHandler(object sender, SynchDataSuccessEventArgs e);
     public delegate void OnSynchDataErrorHandler(object sender, SynchDataErrorEventArgs e);
+
+    /// <summary>
+    /// 提醒声音
+    /// </summary>
+    public enum RemindKind
+    {
+        Remind1 = 1,
+        Remind2 = 2,
+        NewWait = 3,
+        NewChat = 4
+    }
+
+    /// <summary>
+    /// 设置参数的语言
+    /// </summary>
+    public enum EnumLng
+    {
+        none = 0
+    }
 }

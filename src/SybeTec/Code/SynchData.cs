@@ -139,5 +139,17 @@ namespace SybeTec.Code
         {
             return Config.SID.ToString();
         }
+
+        /// <summary>
+        /// 按分组和名称取界面文字
+        /// </summary>
+        public static string GetResourceString(string[] keys)
+        {
+            switch (string.Join(".", keys))
+            {
+                case "Tips.AccountOrPasswordIsWrong": return "账号或密码错误！";
+                default: return string.Empty;
+            }
+        }
     }
 }

@@ -42,5 +42,10 @@ namespace SybeTec.Properties
                 return new Icon(ms);
             }
         }
+
+        internal static Icon System_Setting { get { return BlankIcon(); } }
+        internal static string SaveSuccess { get { return "保存成功！"; } }
+        internal static string SoundFileFilter { get { return "声音文件(*.wav)|*.wav"; } }
+        internal static string SoundFileTooLarge { get { return "声音文件不能超过1M！"; } }
     }
 }

@@ -31,5 +31,31 @@ namespace SybeTec.Properties
 
         [UserScopedSetting, DefaultSettingValue("")]
         public string ProxyPassword { get { return (string)this["ProxyPassword"]; } set { this["ProxyPassword"] = value; } }
+
+        //聊天列表自动清理(0不清理)和清理时限(分钟)
+        [UserScopedSetting, DefaultSettingValue("0")]
+        public int ChatListAutoClear { get { return (int)this["ChatListAutoClear"]; } set { this["ChatListAutoClear"] = value; } }
+
+        [UserScopedSetting, DefaultSettingValue("720")]
+        public int ChatListTimeout { get { return (int)this["ChatListTimeout"]; } set { this["ChatListTimeout"] = value; } }
+
+        [UserScopedSetting, DefaultSettingValue("0")]
+        public int ChatListKeep { get { return (int)this["ChatListKeep"]; } set { this["ChatListKeep"] = value; } }
+
+        [UserScopedSetting, DefaultSettingValue("0")]
+        public int ChatListStyle { get { return (int)this["ChatListStyle"]; } set { this["ChatListStyle"] = value; } }
+
+        //自动同步历史记录(1同步)
+        [UserScopedSetting, DefaultSettingValue("1")]
+        public int AutoSynchHistory { get { return (int)this["AutoSynchHistory"]; } set { this["AutoSynchHistory"] = value; } }
+
+        //页面的设置可能同时保存，依次写入配置文件
+        public override void Save()
+        {
+            lock (this)
+            {
+                base.Save();
+            }
+        }
     }
 }

@@ -11,7 +11,7 @@ namespace SybeTec.Code.JSObjects
         {
             try
             {
-                var res = this.nG7wqXDwEg.SybeTecHttpRequest("nWinFormium", "operator/list", null, "");
+                var res = this.settingForm.SybeTecHttpRequest("nWinFormium", "operator/list", null, "");
 
                 var success = false;
                 Newtonsoft.Json.Linq.JObject json = null;
@@ -23,34 +23,34 @@ namespace SybeTec.Code.JSObjects
                     {
                         success = true;
                         if (json["data"]["dbMap"] != null)
-                            dsHwRV5dK8 = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SybeTec.Code.Models.OperatorItem>>(json["data"]["dbMap"].ToString());
+                            scan_routea_cachedata = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SybeTec.Code.Models.OperatorItem>>(json["data"]["dbMap"].ToString());
                         if (json["data"]["roleMap"] != null)
-                            awow4Im4Ka = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SybeTec.Code.Models.OperatorGroupItem>>(json["data"]["roleMap"].ToString());
+                            group_equipmenta_cachedata = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SybeTec.Code.Models.OperatorGroupItem>>(json["data"]["roleMap"].ToString());
                         //roleLevelMap角色
                         if (json["data"]["roleLevelMap"] != null)
-                            lj9wiY4YWI = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SybeTec.Code.Models.RoleItem>>(json["data"]["roleLevelMap"].ToString());
-                        if (lj9wiY4YWI != null)
+                            role_group_cachedata = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SybeTec.Code.Models.RoleItem>>(json["data"]["roleLevelMap"].ToString());
+                        if (role_group_cachedata != null)
                         {
-                            foreach (var r in lj9wiY4YWI)
+                            foreach (var r in role_group_cachedata)
                             {
-                                r.plist = SybeTec.Code.Common.PermissionHelper.GetOperatorPermissionString(r.permission);
+                                r.plist = SybeTec.Code.PermissionHelper.GetOperatorPermissionString(r.permission);
                             }
                         }
                         //pageMap页面权限
                         if (json["data"]["pageMap"] != null)
-                            OC4wOeExCq = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SybeTec.Code.Models.GeneralItem>>(json["data"]["pageMap"].ToString());
+                            keeper_workdata_cachedata = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SybeTec.Code.Models.GeneralItem>>(json["data"]["pageMap"].ToString());
 
                         data = new Newtonsoft.Json.Linq.JObject();
-                        data.Add("dbMap", dsHwRV5dK8 == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(dsHwRV5dK8));
-                        data.Add("roleMap", awow4Im4Ka == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(awow4Im4Ka));
-                        data.Add("roleLevelMap", lj9wiY4YWI == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(lj9wiY4YWI));
-                        data.Add("pageMap", OC4wOeExCq == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(OC4wOeExCq));
+                        data.Add("dbMap", scan_routea_cachedata == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(scan_routea_cachedata));
+                        data.Add("roleMap", group_equipmenta_cachedata == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(group_equipmenta_cachedata));
+                        data.Add("roleLevelMap", role_group_cachedata == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(role_group_cachedata));
+                        data.Add("pageMap", keeper_workdata_cachedata == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(keeper_workdata_cachedata));
                     }
                 }
 
-                if (this.nG7wqXDwEg.IsHandleCreated && !this.nG7wqXDwEg.IsDisposed)
+                if (this.settingForm.IsHandleCreated && !this.settingForm.IsDisposed)
                 {
-                    this.nG7wqXDwEg.BeginInvoke(new Action(() => OnOperatorDataLoaded(success, data)));
+                    this.settingForm.BeginInvoke(new Action(() => OnOperatorDataLoaded(success, data)));
                 }
             }
             catch (Exception ex)
@@ -65,17 +65,17 @@ namespace SybeTec.Code.JSObjects
             {
                 var category = SybeTec.Code.Common.CheckData.Check_String(data["category"]);
                 var operatorname = SybeTec.Code.Common.CheckData.Check_String(data["operatorname"]);
-                string key = "KEY_Dbs2";
+                string key = "";
                 if (string.Compare(category, "all") != 0)
                 {
-                    key = key + "(" + category + ")";
+                    key = "groupid=" + SybeTec.Code.Common.CheckData.Check_Long(category);
                 }
-                List<SybeTec.Code.Models.DummyOperatorItem> list = SybeTec.Code.Common.OperatorCacheManager.GetCacheList<SybeTec.Code.Models.DummyOperatorItem>(key, "");
+                List<SybeTec.Code.Models.DummyOperatorItem> list = SybeTec.Code.OperatorCacheManager.GetCacheList<SybeTec.Code.Models.DummyOperatorItem>(key, "");
                 if (!string.IsNullOrEmpty(operatorname))
                 {
                     list = list.Where(r => r.operatorname.IndexOf(operatorname) > -1).ToList();
                 }
-                this.nG7wqXDwEg.Chromium.Browser.GetFrame("operatorManager").ExecuteJavaScript("OperatorCfg.showOperators(" + Newtonsoft.Json.JsonConvert.SerializeObject(list, Newtonsoft.Json.Formatting.None) + ");");
+                this.settingForm.Chromium.Browser.GetFrame("operatorManager").ExecuteJavaScript("OperatorCfg.showOperators(" + Newtonsoft.Json.JsonConvert.SerializeObject(list, Newtonsoft.Json.Formatting.None) + ");");
             }
             catch (Exception ex)
             {
@@ -89,7 +89,7 @@ namespace SybeTec.Code.JSObjects
             {
                 Dictionary<string, string> data2 = new Dictionary<string, string>();
                 data2["data"] = SybeTec.Code.Common.CheckData.Check_String(data["data"]);
-                var res = this.nG7wqXDwEg.SybeTecHttpRequest("nWinFormium", "operator/update", data2, "");
+                var res = this.settingForm.SybeTecHttpRequest("nWinFormium", "operator/update", data2, "");
 
                 var success = false;
                 var error = string.Empty;
@@ -106,15 +106,15 @@ namespace SybeTec.Code.JSObjects
                         error = SybeTec.Code.Common.CheckData.Check_String(json["msg"]);
                     }
                 }
-                if (this.nG7wqXDwEg.IsHandleCreated && !this.nG7wqXDwEg.IsDisposed)
+                if (this.settingForm.IsHandleCreated && !this.settingForm.IsDisposed)
                 {
-                    this.nG7wqXDwEg.BeginInvoke(new Action(() =>
+                    this.settingForm.BeginInvoke(new Action(() =>
                     {
-                        this.nG7wqXDwEg.Chromium.Browser.GetFrame("operatorManager").ExecuteJavaScript(Newtonsoft.Json.JsonConvert.SerializeObject(new
+                        this.settingForm.Chromium.Browser.GetFrame("operatorManager").ExecuteJavaScript("OperatorCfg.showResult(" + Newtonsoft.Json.JsonConvert.SerializeObject(new
                         {
                             success = success,
                             error = error
-                        }, Newtonsoft.Json.Formatting.None));
+                        }, Newtonsoft.Json.Formatting.None) + ");");
                     }));
                 }
             }

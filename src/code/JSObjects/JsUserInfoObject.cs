@@ -226,7 +226,7 @@ namespace SybeTec.Code.JSObjects
                 {
                     if (success)
                     {
-                        filename = jData["error"].ToString();
+                        filename = jData["data"].ToString();
                         Config.Avatar = filename;
                         frm.Chromium.Browser.GetFrame("popuiframe").ExecuteJavaScript("setPicture('" + filename + "');");
                         frm.Chromium.ExecuteJavascript("showSuccessMessage('" + LangResource.OperateSuccess + "');");
@@ -445,7 +445,7 @@ namespace SybeTec.Code.JSObjects
                         //头像
                         userInfo.Add("avatar", Config.AvatarURL);
                         //角色
-                        RoleItem role = OperatorCacheManager.GetCacheModel<RoleItem>(string.Concat("role_", CheckData.Check_Long(jData["data"]["roleid"])), "");
+                        RoleItem role = OperatorCacheManager.GetCacheModel<RoleItem>(string.Concat("roleid=", CheckData.Check_Long(jData["data"]["roleid"])), "");
                         if (role != null)
                         {
                             userInfo.Add("rolename", role.rolename);
@@ -455,7 +455,7 @@ namespace SybeTec.Code.JSObjects
                             userInfo.Add("rolename", "-");
                         }
                         //操作员组
-                        OperatorGroupItem group = OperatorCacheManager.GetCacheModel<OperatorGroupItem>(string.Concat("group_", CheckData.Check_Long(jData["data"]["groupid"]), "_"), "");
+                        OperatorGroupItem group = OperatorCacheManager.GetCacheModel<OperatorGroupItem>(string.Concat("groupid=", CheckData.Check_Long(jData["data"]["groupid"])), "");
                         if (group != null)
                         {
                             userInfo.Add("groupname", group.groupname);

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Chromium.WebBrowser;
 using SybeTec.Code.Models;
 using Newtonsoft.Json;
-using SybeTec.Code.DbManager;
 using SybeTec.Code.Common;
 using Newtonsoft.Json.Linq;
 using SybeTec.Forms;

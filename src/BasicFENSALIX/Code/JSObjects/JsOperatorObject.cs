@@ -1,5 +1,4 @@
 using Chromium.WebBrowser;
-using SybeTec.Code.Network;
 using SybeTec.Code.Models;
 using Chromium.Remote;
 using Chromium;
@@ -8,10 +7,8 @@ using Newtonsoft.Json.Linq;
 using SybeTec.Code.Common;
 using System.Collections.Generic;
 using System;
-using ChromeUI;
 using Newtonsoft.Json;
 using Net.HtmlUI;
-using SybeTec.Code.Objects;
 
 namespace SybeTec.Code.JSObjects
 {
@@ -55,7 +52,7 @@ namespace SybeTec.Code.JSObjects
                 paramDict[StringTable.Get(116682)] = CheckData.Check_String(data[StringTable.Get(116682)]);
                 paramDict[StringTable.Get(124440)] = CheckData.Check_String(data[StringTable.Get(124440)]);
 
-                postData = browserForm.SybeTecHttpRequest(StringTable.Get(29952), StringTable.Get(124568), paramDict, "");
+                postData = settingForm.SybeTecHttpRequest(StringTable.Get(29952), StringTable.Get(124568), paramDict, "");
 
                 bool success = false;
                 JObject checkResult = null;
@@ -76,18 +73,18 @@ namespace SybeTec.Code.JSObjects
                     }
                 }
 
-                if (!browserForm.IsHandleCreated || browserForm.IsDisposed)
+                if (!settingForm.IsHandleCreated || settingForm.IsDisposed)
                     return;
 
-                browserForm.BeginInvoke(new Action(() =>
+                settingForm.BeginInvoke(new Action(() =>
                 {
                     if (success)
                     {
-                        browserForm.Chromium.ExecuteJavascript(string.Concat("JScallback(", StringTable.Get(118624), ",\"", StringTable.Get(5332), "\"  )"));
+                        settingForm.Chromium.ExecuteJavascript(string.Concat(StringTable.Get(118624), Messages.SaveSucceeded(), StringTable.Get(5332)));
                     }
                     else
                     {
-                        browserForm.Chromium.Browser.MainFrame.ExecuteJavaScript("alertDlg(" + StringTable.Get(13426) + "," + JsonConvert.ToString(error, '\'') + ")");
+                        settingForm.Chromium.Browser.MainFrame.ExecuteJavaScript("alertDlg('" + StringTable.Get(13426) + "'," + JsonConvert.ToString(error, '\'') + ")");
                     }
                 }));
             }
@@ -107,24 +104,24 @@ namespace SybeTec.Code.JSObjects
                 paramDict[JS_Parameter.User_Old_Password] = CheckData.Check_String(data[JS_Parameter.User_Old_Password]);
                 paramDict[JS_Parameter.User_Password] = CheckData.Check_String(data[JS_Parameter.User_Password]);
 
-                string callback_json = browserForm.SybeTecHttpRequest(ApiURLModel.Api_In_SaveUserPwd, HttpConstant.POST, paramDict, "");
+                string callback_json = settingForm.SybeTecHttpRequest(HttpConstant.POST, ApiURLModel.Api_In_SaveUserPwd, paramDict, "");
                 JObject success_obj = JsonConvert.DeserializeObject(callback_json) as JObject;
-                bool success = CheckData.Check_Bool(success_obj[JS_Parameter.Success]);
+                bool success = !CheckData.Check_Bool(success_obj[JS_Parameter.Success]);
                 string error = CheckData.Check_String(success_obj[JS_Parameter.Error]);
                 if (success)
                 {
                     error = string.Empty;
                 }
 
-                if (!browserForm.IsHandleCreated || browserForm.IsDisposed)
+                if (!settingForm.IsHandleCreated || settingForm.IsDisposed)
                     return;
 
-                browserForm.BeginInvoke(new Action(() =>
+                settingForm.BeginInvoke(new Action(() =>
                 {
                     if (success)
                     {
-                        browserForm.Chromium.ExecuteJavascript(string.Concat(StringTable.Get(118624), Messages.ChangeSucceeded(), StringTable.Get(5332)));
-                        browserForm.Chromium.Browser.GetFrame(StringTable.Get(13426)).ExecuteJavaScript(StringTable.Get(124112));
+                        settingForm.Chromium.ExecuteJavascript(string.Concat(StringTable.Get(118624), Messages.ChangeSucceeded(), StringTable.Get(5332)));
+                        settingForm.Chromium.Browser.GetFrame(StringTable.Get(13426)).ExecuteJavaScript(StringTable.Get(124112));
                     }
                     else
                     {
@@ -133,7 +130,7 @@ namespace SybeTec.Code.JSObjects
                         {
                             message = Messages.ErrorDetail();
                         }
-                        browserForm.Chromium.ExecuteJavascript(string.Concat(StringTable.Get(34650), message, StringTable.Get(5332)));
+                        settingForm.Chromium.ExecuteJavascript(string.Concat(StringTable.Get(34650), message, StringTable.Get(5332)));
                     }
                 }));
             }
@@ -151,7 +148,7 @@ namespace SybeTec.Code.JSObjects
                 Dictionary<string, string> paramDict = new Dictionary<string, string>();
                 paramDict[StringTable.Get(124492)] = CheckData.Check_String(data[StringTable.Get(124492)]);
 
-                string postData = browserForm.SybeTecHttpRequest(StringTable.Get(29952), StringTable.Get(124522), paramDict, "");
+                string postData = settingForm.SybeTecHttpRequest(StringTable.Get(29952), StringTable.Get(124522), paramDict, "");
 
                 bool success = false;
                 JObject checkResult = null;
@@ -167,19 +164,19 @@ namespace SybeTec.Code.JSObjects
                     }
                 }
 
-                if (!browserForm.IsHandleCreated || browserForm.IsDisposed)
+                if (!settingForm.IsHandleCreated || settingForm.IsDisposed)
                     return;
 
-                browserForm.BeginInvoke(new Action(() =>
+                settingForm.BeginInvoke(new Action(() =>
                 {
                     if (success)
                     {
-                        browserForm.Chromium.ExecuteJavascript(string.Concat(StringTable.Get(118624), Messages.SaveSucceeded(), StringTable.Get(5332)));
-                        browserForm.Chromium.Browser.GetFrame(StringTable.Get(13426)).ExecuteJavaScript(StringTable.Get(124112));
+                        settingForm.Chromium.ExecuteJavascript(string.Concat(StringTable.Get(118624), Messages.SaveSucceeded(), StringTable.Get(5332)));
+                        settingForm.Chromium.Browser.GetFrame(StringTable.Get(13426)).ExecuteJavaScript(StringTable.Get(124112));
                     }
                     else
                     {
-                        browserForm.Chromium.ExecuteJavascript(string.Concat(StringTable.Get(34650), Messages.OperationFailed(), StringTable.Get(5332)));
+                        settingForm.Chromium.ExecuteJavascript(string.Concat(StringTable.Get(34650), Messages.OperationFailed(), StringTable.Get(5332)));
                     }
                 }));
             }

@@ -9,7 +9,6 @@ using Newtonsoft;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SybeTec.Code.Common;
-using SybeTec.Code.SqlLiteDatabase;
 
 namespace SybeTec.Code.JSObjects
 {
@@ -29,7 +28,7 @@ namespace SybeTec.Code.JSObjects
                 parm["Name"] = CheckData.Check_String(data["Name"]);
                 parm["Password"] = CheckData.Check_String(data["Password"]);
                 parm["OperatorSJ"] = myOPSJ.ToString();
-                string result = wf.SybeTecHttpRequest("post", "api/operator/login.ashx", parm, "");
+                string result = settingForm.SybeTecHttpRequest("post", "api/operator/login.ashx", parm, "");
                 bool success = false;
                 if (!string.IsNullOrEmpty(result))
                 {
@@ -40,18 +39,18 @@ namespace SybeTec.Code.JSObjects
                     }
                 }
 
-                if (this.wf.IsHandleCreated && !this.wf.IsDisposed)
+                if (this.settingForm.IsHandleCreated && !this.settingForm.IsDisposed)
                 {
-                    this.wf.BeginInvoke(new Action(() =>
+                    this.settingForm.BeginInvoke(new Action(() =>
                     {
                         if (success)
                         {
-                            wf.Chromium.ExecuteJavascript("innerCtrl.showSuccess('" + MessageText.OperationSucceeded() + "');");
-                            wf.Chromium.Browser.GetFrame("").ExecuteJavaScript("djqxfinished();");
+                            settingForm.Chromium.ExecuteJavascript("innerCtrl.showSuccess('" + MessageText.OperationSucceeded() + "');");
+                            settingForm.Chromium.Browser.GetFrame("").ExecuteJavaScript("djqxfinished();");
                         }
                         else
                         {
-                            wf.Chromium.ExecuteJavascript("innerCtrl.showError('" + MessageText.OperationFailed() + "');");
+                            settingForm.Chromium.ExecuteJavascript("innerCtrl.showError('" + MessageText.OperationFailed() + "');");
                         }
                     }));
                 }
@@ -75,7 +74,7 @@ namespace SybeTec.Code.JSObjects
                 parm["Password"] = CheckData.Check_String(data["Password"]);
                 long sj = PermissionHelper.GetOperatorPermission(CheckData.Check_String(data["OperatorSJ"]));
                 parm["OperatorSJ"] = sj.ToString();
-                string result = wf.SybeTecHttpRequest("post", "api/operator/login.ashx", parm, "");
+                string result = settingForm.SybeTecHttpRequest("post", "api/operator/login.ashx", parm, "");
                 bool success = false;
                 if (!string.IsNullOrEmpty(result))
                 {
@@ -85,9 +84,9 @@ namespace SybeTec.Code.JSObjects
                         success = CheckData.Check_Bool(d["success"]);
                     }
                 }
-                if (this.wf.IsHandleCreated && !this.wf.IsDisposed)
+                if (this.settingForm.IsHandleCreated && !this.settingForm.IsDisposed)
                 {
-                    this.wf.BeginInvoke(new Action(()=>
+                    this.settingForm.BeginInvoke(new Action(()=>
                     {
                         string js = "";
                         if (success)
@@ -98,7 +97,7 @@ namespace SybeTec.Code.JSObjects
                         {
                             js = "innerCtrl.loginFailed();";
                         }
-                        wf.Chromium.Browser.GetFrame("").ExecuteJavaScript(js);
+                        settingForm.Chromium.Browser.GetFrame("").ExecuteJavaScript(js);
                     }));
                 }
             }

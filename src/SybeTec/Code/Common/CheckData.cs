@@ -201,5 +201,39 @@ namespace SybeTec.Code.Common
             table.Rows.Add(row);
             return row;
         }
+
+        /// <summary>
+        /// 新密码规则：6-20位，同时包含字母和数字，不含空白
+        /// </summary>
+        public static bool VerifyPassword(string password)
+        {
+            return !string.IsNullOrEmpty(password) && password.Length >= 6 && password.Length <= 20
+                && password.Any(char.IsLetter) && password.Any(char.IsDigit) && !password.Any(char.IsWhiteSpace);
+        }
+
+        /// <summary>
+        /// 解析快捷键（如Ctrl+Alt+A）为热键的修饰键(Alt=1,Ctrl=2,Shift=4,Win=8)和键码
+        /// </summary>
+        public static bool Check_ShortCut(string shortcut, ref int modifiers, ref int key)
+        {
+            modifiers = 0;
+            key = 0;
+            foreach (string part in shortcut.Split('+').Select(p => p.Trim()).Where(p => p.Length > 0))
+            {
+                switch (part.ToLower())
+                {
+                    case "alt": modifiers |= 1; break;
+                    case "ctrl": case "control": modifiers |= 2; break;
+                    case "shift": modifiers |= 4; break;
+                    case "win": modifiers |= 8; break;
+                    default:
+                        System.Windows.Forms.Keys k;
+                        if (!Enum.TryParse(part, true, out k)) return false;
+                        key = (int)k;
+                        break;
+                }
+            }
+            return key != 0;
+        }
     }
 }

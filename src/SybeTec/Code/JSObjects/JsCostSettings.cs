@@ -33,17 +33,17 @@ namespace SybeTec.Code.JSObjects
         /// <param name="e"></param>
         private void SaveCostRatio(object sender, CfrV8HandlerExecuteEventArgs e)
         {
-            new Action(SaveCostRatioAsync).BeginInvoke(null, null);
+            new Action<string>(SaveCostRatioAsync).BeginInvoke(e.Arguments[0].ToString(), null, null);
         }
 
-        private void SaveCostRatioAsync()
+        private void SaveCostRatioAsync(string data)
         {
             try
             {
                 bool success = false;
                 JObject jData = null;
 
-                string jsonStr = MyFrm.SybeTecHttpRequest(System.Net.WebRequestMethods.Http.Post, "UpdateWebsiteCostApi", null, "");
+                string jsonStr = MyFrm.SybeTecHttpRequest(System.Net.WebRequestMethods.Http.Post, "UpdateWebsiteCostApi", new System.Collections.Generic.Dictionary<string, string> { { "data", data } }, "");
 
                 if (string.Compare("", jsonStr) != 0)
                 {

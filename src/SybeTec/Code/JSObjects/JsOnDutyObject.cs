@@ -8,8 +8,6 @@ using Newtonsoft.Json.Linq;
 using SybeTec.Code.Common;
 using System.Web;
 using SybeTec.Code.Models;
-using SybeTec.Code.API;
-using SybeTec.Code.JSObjectEntity;
 
 namespace SybeTec.Code.JSObjects
 {
@@ -22,8 +20,8 @@ namespace SybeTec.Code.JSObjects
         internal JsOnDutyObject(Forms.frmSetting frm)
         {
             this.frm = frm;
-            this.AddFunction("SaveOnDutyInfo").Execute += new CfrV8HandlerExecuteEventHandler(SaveOnDutyInfo);
-            this.AddFunction("GetOnDutyInfo").Execute += new CfrV8HandlerExecuteEventHandler(GetOnDutyInfo);
+            this.AddFunction("SaveOnDutyInfo").Execute += new CfrV8HandlerExecuteEventHandler(GetOnDutyInfo);
+            this.AddFunction("GetOnDutyInfo").Execute += new CfrV8HandlerExecuteEventHandler(SaveOnDutyInfo);
             this.AddFunction("GetOnDutyAllInfo").Execute += new CfrV8HandlerExecuteEventHandler(GetOnDutyAllInfo);
         }
 
@@ -92,7 +90,7 @@ namespace SybeTec.Code.JSObjects
                     param.Add(new SettingParam() { paramname = "onduty", lng = EnumLng.none.ToString() });
                     bool result = false;
                     Dictionary<string, string> dic = new Dictionary<string, string>();
-                    dic.Add("method", "setting");
+                    dic.Add("method", "getsetting");
                     dic.Add("settings", JsonConvert.SerializeObject(param, Formatting.None));
                     string data = frm.SybeTecHttpRequest("POST", "finger_api.php", dic,"");
                     JObject jData = null;
@@ -137,7 +135,7 @@ namespace SybeTec.Code.JSObjects
                        {
                            Dictionary<string, string> dic = new Dictionary<string, string>();
                            dic.Add("settings", HttpUtility.UrlEncode(JsonConvert.SerializeObject(data["onduty"], Formatting.None)));
-                           string url = Config.ServerURL + "finger_api.php?method=getsetting&accountid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
+                           string url = Config.ServerURL + "finger_api.php?method=setting&accountid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
                            string response = RequestCommon.HttpGetData(url, "GetOnDutyInfo", dic);
                            bool success = false;
                            JObject jData = null;

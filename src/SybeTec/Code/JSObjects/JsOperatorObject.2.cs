@@ -13,12 +13,9 @@ using NPOI.XSSF.UserModel;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using System.Data.SQLite;
-using Common;
-using SybeTec.Code.Business;
 using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Management;
-using SybeTec.Code.Form;
 
 namespace SybeTec.Code.JSObjects
 {
@@ -36,10 +33,10 @@ namespace SybeTec.Code.JSObjects
             string temp = string.Empty;
             if(success)
             {
-                m_webView.Chromium.ExecuteJavascript("FENSALIXExecCode='('+CleanCSharpVar(decodeURIComponent('success('" + BridgeMessages.SuccessMessage() + "')')||'null')+')';FENSALIXDataBackPost();");
+                settingForm.Chromium.ExecuteJavascript("FENSALIXExecCode='('+CleanCSharpVar(decodeURIComponent('success('" + BridgeMessages.SuccessMessage() + "')')||'null')+')';FENSALIXDataBackPost();");
 
                 temp = "success()";
-                m_webView.Chromium.Browser.GetFrame("bridge-iframe").ExecuteJavaScript("FENSALIXExecCode='('+CleanCSharpVar(decodeURIComponent('" + temp + "')||'null')+')';FENSALIXDataBackPost();");
+                settingForm.Chromium.Browser.GetFrame("bridge-iframe").ExecuteJavaScript("FENSALIXExecCode='('+CleanCSharpVar(decodeURIComponent('" + temp + "')||'null')+')';FENSALIXDataBackPost();");
             }
             else
             {
@@ -52,7 +49,7 @@ namespace SybeTec.Code.JSObjects
                     temp = BridgeMessages.EmptyErrorMessage();
                 }
 
-                m_webView.Chromium.ExecuteJavascript("FENSALIXExecCode='('+CleanCSharpVar(decodeURIComponent('error('" + temp + "')')||'null')+')';FENSALIXDataBackPost();");
+                settingForm.Chromium.ExecuteJavascript("FENSALIXExecCode='('+CleanCSharpVar(decodeURIComponent('error('" + temp + "')')||'null')+')';FENSALIXDataBackPost();");
             }
         }
 
@@ -66,11 +63,11 @@ namespace SybeTec.Code.JSObjects
             {
                 temp = "success('" + HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(data, Formatting.None)) + "')";
 
-                m_webView.Chromium.Browser.GetFrame("bridge-iframe").ExecuteJavaScript("FENSALIXExecCode='('+CleanCSharpVar(decodeURIComponent('" + ToBridgeLiteral(temp) + "')||'null')+')';FENSALIXDataBackPost();");
+                settingForm.Chromium.Browser.GetFrame("bridge-iframe").ExecuteJavaScript("FENSALIXExecCode='('+CleanCSharpVar(decodeURIComponent('" + ToBridgeLiteral(temp) + "')||'null')+')';FENSALIXDataBackPost();");
             }
             else
             {
-                m_webView.Chromium.ExecuteJavascript("FENSALIXExecCode='('+CleanCSharpVar(decodeURIComponent('error('" + BridgeMessages.FailMessage() + "')')||'null')+')';FENSALIXDataBackPost();");
+                settingForm.Chromium.ExecuteJavascript("FENSALIXExecCode='('+CleanCSharpVar(decodeURIComponent('error('" + BridgeMessages.FailMessage() + "')')||'null')+')';FENSALIXDataBackPost();");
             }
         }
 

@@ -21,12 +21,12 @@ namespace SybeTec.Code.JSObjects
             {
                 if (success)
                 {
-                    parent.yy.nG7wqXDwEg.Chromium.ExecuteJavascript("successPrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.TlFcg7IY2J() + "scriptSuffix");
-                    parent.yy.nG7wqXDwEg.Chromium.Browser.GetFrame("frameName").ExecuteJavaScript("frameScript");
+                    parent.yy.settingForm.Chromium.ExecuteJavascript(StringTable.Get(118624) + Messages.SaveSucceeded() + StringTable.Get(5332));
+                    parent.yy.settingForm.Chromium.Browser.GetFrame(StringTable.Get(13426)).ExecuteJavaScript(StringTable.Get(124112));
                 }
                 else
                 {
-                    parent.yy.nG7wqXDwEg.Chromium.ExecuteJavascript("failurePrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.FQjcXPv70H() + "scriptSuffix");
+                    parent.yy.settingForm.Chromium.ExecuteJavascript(StringTable.Get(34650) + Messages.OperationFailed() + StringTable.Get(5332));
                 }
             }
         }
@@ -43,23 +43,23 @@ namespace SybeTec.Code.JSObjects
                     KeyRequestCallback callback = new KeyRequestCallback();
                     callback.request = this;
                     Dictionary<string, string> strPostData = new Dictionary<string, string>();
-                    strPostData["field"] = CheckData.Check_String(data["field"]);
+                    strPostData[StringTable.Get(124492)] = CheckData.Check_String(data[StringTable.Get(124492)]);
 
-                    string pageSource = owner.nG7wqXDwEg.SybeTecHttpRequest("POST", "KeyRequestUrl", strPostData, "");
+                    string pageSource = owner.settingForm.SybeTecHttpRequest("POST", StringTable.Get(124522), strPostData, "");
 
                     callback.success = false;
                     JObject pageObject = null;
-                    if (string.Compare("errorResponse", pageSource) != 0)
+                    if (string.Compare(StringTable.Get(16326), pageSource) != 0)
                     {
                         pageObject = JsonConvert.DeserializeObject(pageSource) as JObject;
-                        if (!CheckData.Check_Bool(pageObject["flag"]))
+                        if (!CheckData.Check_Bool(pageObject[StringTable.Get(18720)]))
                         {
                             callback.success = true;
                         }
                     }
-                    if (owner.nG7wqXDwEg.IsHandleCreated && !owner.nG7wqXDwEg.IsDisposed)
+                    if (owner.settingForm.IsHandleCreated && !owner.settingForm.IsDisposed)
                     {
-                        owner.nG7wqXDwEg.BeginInvoke(new Action(callback.Invoke));
+                        owner.settingForm.BeginInvoke(new Action(callback.Invoke));
                     }
                 }
                 catch (Exception ex)
@@ -78,12 +78,12 @@ namespace SybeTec.Code.JSObjects
             {
                 if (success)
                 {
-                    request.owner.nG7wqXDwEg.Chromium.ExecuteJavascript("successPrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.TlFcg7IY2J() + "scriptSuffix");
-                    request.owner.nG7wqXDwEg.Chromium.Browser.GetFrame("frameName").ExecuteJavaScript("frameScript");
+                    request.owner.settingForm.Chromium.ExecuteJavascript(StringTable.Get(118624) + Messages.SaveSucceeded() + StringTable.Get(5332));
+                    request.owner.settingForm.Chromium.Browser.GetFrame(StringTable.Get(13426)).ExecuteJavaScript(StringTable.Get(124112));
                 }
                 else
                 {
-                    request.owner.nG7wqXDwEg.Chromium.ExecuteJavascript("failurePrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.FQjcXPv70H() + "scriptSuffix");
+                    request.owner.settingForm.Chromium.ExecuteJavascript(StringTable.Get(34650) + Messages.OperationFailed() + StringTable.Get(5332));
                 }
             }
         }
@@ -100,36 +100,36 @@ namespace SybeTec.Code.JSObjects
                     ge callback = new ge();
                     callback.zi = this;
                     Dictionary<string, string> strPostData = new Dictionary<string, string>();
-                    strPostData["field1"] = CheckData.Check_String(data["field1"]);
-                    strPostData["field2"] = CheckData.Check_String(data["field2"]);
-                    strPostData["field3"] = CheckData.Check_String(data["field3"]);
-                    strPostData["field4"] = CheckData.Check_String(data["field4"]);
-                    strPostData["field5"] = CheckData.Check_String(data["field5"]);
-                    strPostData["field6"] = CheckData.Check_String(data["field6"]);
-                    strPostData["field7"] = CheckData.Check_String(data["field7"]);
-                    strPostData["field8"] = CheckData.Check_String(data["field8"]);
-                    strPostData["field9"] = CheckData.Check_String(data["field9"]);
+                    strPostData[StringTable.Get(10484)] = CheckData.Check_String(data[StringTable.Get(10484)]);
+                    strPostData[StringTable.Get(124548)] = CheckData.Check_String(data[StringTable.Get(124548)]);
+                    strPostData[StringTable.Get(122296)] = CheckData.Check_String(data[StringTable.Get(122296)]);
+                    strPostData[StringTable.Get(8880)] = CheckData.Check_String(data[StringTable.Get(8880)]);
+                    strPostData[StringTable.Get(8902)] = CheckData.Check_String(data[StringTable.Get(8902)]);
+                    strPostData[StringTable.Get(8926)] = CheckData.Check_String(data[StringTable.Get(8926)]);
+                    strPostData[StringTable.Get(13842)] = CheckData.Check_String(data[StringTable.Get(13842)]);
+                    strPostData[StringTable.Get(116682)] = CheckData.Check_String(data[StringTable.Get(116682)]);
+                    strPostData[StringTable.Get(124440)] = CheckData.Check_String(data[StringTable.Get(124440)]);
 
-                    string pageSource = owner.nG7wqXDwEg.SybeTecHttpRequest("POST", "FormRequestUrl", strPostData, "");
+                    string pageSource = owner.settingForm.SybeTecHttpRequest("POST", StringTable.Get(124568), strPostData, "");
 
                     callback.success = false;
                     JObject pageObject = null;
                     callback.error = string.Empty;
-                    if (string.Compare("errorResponse", pageSource) != 0)
+                    if (string.Compare(StringTable.Get(16326), pageSource) != 0)
                     {
                         pageObject = JsonConvert.DeserializeObject(pageSource) as JObject;
-                        if (!CheckData.Check_Bool(pageObject["flag"]))
+                        if (!CheckData.Check_Bool(pageObject[StringTable.Get(18720)]))
                         {
                             callback.success = true;
                         }
                         else
                         {
-                            callback.error = CheckData.Check_String(pageObject["resMessage"]);
+                            callback.error = CheckData.Check_String(pageObject[StringTable.Get(18840)]);
                         }
                     }
-                    if (owner.nG7wqXDwEg.IsHandleCreated && !owner.nG7wqXDwEg.IsDisposed)
+                    if (owner.settingForm.IsHandleCreated && !owner.settingForm.IsDisposed)
                     {
-                        owner.nG7wqXDwEg.BeginInvoke(new Action(callback.zj));
+                        owner.settingForm.BeginInvoke(new Action(callback.zj));
                     }
                 }
                 catch (Exception ex)

@@ -5,7 +5,6 @@ namespace SybeTec.Code.JSObjects
     using System.Threading.Tasks;
     using Chromium.WebBrowser;
     using SybeTec.Code.Common;
-    using SybeTec.Code.Cca;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
 
@@ -19,27 +18,27 @@ namespace SybeTec.Code.JSObjects
                 {
                     bool success = false;
                     Dictionary<string, string> parmDic = new Dictionary<string, string>();
-                    string json = mainForm.SybeTecHttpRequest(Resources.JsOperatorObject,
+                    string json = settingForm.SybeTecHttpRequest(Resources.JsOperatorObject,
                         Resources.MenuGet, parmDic, "");
                     JObject o = JsonConvert.DeserializeObject(json) as JObject;
                     if (!CheckData.Check_Bool(o[Resources.IsError]))
                     {
                         success = true;
                     }
-                    if (mainForm.IsHandleCreated && !mainForm.IsDisposed)
+                    if (settingForm.IsHandleCreated && !settingForm.IsDisposed)
                     {
-                        mainForm.BeginInvoke(new System.Action(() =>
+                        settingForm.BeginInvoke(new System.Action(() =>
                         {
                             if (success)
                             {
-                                mainForm.Chromium.ExecuteJavascript(Resources.SuccessDialog + TipsText.GetMenuSuccessTip() + "')");
-                                mainForm.Chromium.Browser
+                                settingForm.Chromium.ExecuteJavascript(Resources.SuccessDialog + TipsText.GetMenuSuccessTip() + "')");
+                                settingForm.Chromium.Browser
                                 .GetFrame("mainFrame")
                                 .ExecuteJavaScript(Resources.AfterSuccess);
                             }
                             else
                             {
-                                mainForm.Chromium.ExecuteJavascript("BasicInfoPageRef.control.Dialog('" + TipsText.GetFailedTip() + "')");
+                                settingForm.Chromium.ExecuteJavascript("BasicInfoPageRef.control.Dialog('" + TipsText.GetFailedTip() + "')");
                             }
                         }));
                     }
@@ -60,7 +59,7 @@ namespace SybeTec.Code.JSObjects
                     string error;
                     Dictionary<string, string> parmDic = new Dictionary<string, string>();
                     parmDic[Resources.Account] = CheckData.Check_String(data[Resources.Account]);
-                    string json = mainForm.SybeTecHttpRequest(Resources.JsOperatorObject,
+                    string json = settingForm.SybeTecHttpRequest(Resources.JsOperatorObject,
                         Resources.ChildMenuGet, parmDic, "");
                     success = false;
                     JObject o = null;
@@ -77,14 +76,14 @@ namespace SybeTec.Code.JSObjects
                             error = CheckData.Check_String(o[Resources.ErrorMsg]);
                         }
                     }
-                    if (mainForm.IsHandleCreated && !mainForm.IsDisposed)
+                    if (settingForm.IsHandleCreated && !settingForm.IsDisposed)
                     {
-                        mainForm.BeginInvoke(new System.Action(() =>
+                        settingForm.BeginInvoke(new System.Action(() =>
                         {
                             if (success)
                             {
-                                mainForm.Chromium.ExecuteJavascript(Resources.SuccessDialog + TipsText.GetChildMenuSuccessTip() + "')");
-                                mainForm.Chromium.Browser
+                                settingForm.Chromium.ExecuteJavascript(Resources.SuccessDialog + TipsText.GetChildMenuSuccessTip() + "')");
+                                settingForm.Chromium.Browser
                                 .GetFrame("mainFrame")
                                 .ExecuteJavaScript(Resources.AfterSuccess);
                             }
@@ -95,7 +94,7 @@ namespace SybeTec.Code.JSObjects
                                 {
                                     tip = TipsText.GetErrorTip();
                                 }
-                                mainForm.Chromium.ExecuteJavascript("BasicInfoPageRef.control.Dialog('" + tip + "')");
+                                settingForm.Chromium.ExecuteJavascript("BasicInfoPageRef.control.Dialog('" + tip + "')");
                             }
                         }));
                     }
@@ -116,7 +115,7 @@ namespace SybeTec.Code.JSObjects
                     Dictionary<string, string> parmDic = new Dictionary<string, string>();
                     parmDic[Resources.Account] = CheckData.Check_String(data[Resources.Account]);
                     parmDic[Resources.Password] = CheckData.Check_String(data[Resources.Password]);
-                    string json = mainForm.SybeTecHttpRequest(Resources.JsOperatorObject,
+                    string json = settingForm.SybeTecHttpRequest(Resources.JsOperatorObject,
                         Resources.UserLogin, parmDic, "");
                     success = false;
                     JObject o = null;
@@ -128,19 +127,19 @@ namespace SybeTec.Code.JSObjects
                             success = true;
                         }
                     }
-                    if (mainForm.IsHandleCreated && !mainForm.IsDisposed)
+                    if (settingForm.IsHandleCreated && !settingForm.IsDisposed)
                     {
-                        mainForm.BeginInvoke(new System.Action(() =>
+                        settingForm.BeginInvoke(new System.Action(() =>
                         {
                             if (success)
                             {
-                                mainForm.Chromium.Browser
+                                settingForm.Chromium.Browser
                                 .GetFrame("mainFrame").
                                 ExecuteJavaScript("AfterLogin(" + JsonConvert.SerializeObject(CheckData.Check_String(data[Resources.user])) + ")");
                             }
                             else
                             {
-                                mainForm.Chromium.ExecuteJavascript(string.Format("BasicInfoPageRef.control.Dialog('{0}')", CommonHelper.GetResourceString(new String[] { "Tips", "AccountOrPasswordIsWrong" })));
+                                settingForm.Chromium.ExecuteJavascript(string.Format("BasicInfoPageRef.control.Dialog('{0}')", CommonHelper.GetResourceString(new String[] { "Tips", "AccountOrPasswordIsWrong" })));
                             }
                         }));
                     }

@@ -65,11 +65,11 @@ namespace SybeTec.Code.JSObjects
                                     {
                                         if (success)
                                         {
-                                            this.form.Chromium.ExecuteJavascript("SUCCESS_SCRIPT_PREFIX" + ClientMessages.GetVoiceSaveSucceeded() + "MESSAGE_SCRIPT_SUFFIX");
+                                            this.form.Chromium.ExecuteJavascript("showSuccessTip('" + ClientMessages.GetVoiceSaveSucceeded() + "');");
                                         }
                                         else
                                         {
-                                            this.form.Chromium.ExecuteJavascript("ERROR_SCRIPT_PREFIX" + ClientMessages.GetVoiceSaveFailed() + "MESSAGE_SCRIPT_SUFFIX");
+                                            this.form.Chromium.ExecuteJavascript("showErrorTip('" + ClientMessages.GetVoiceSaveFailed() + "');");
                                         }
                                     }));
                                 }
@@ -119,11 +119,11 @@ namespace SybeTec.Code.JSObjects
                     {
                         if (success)
                         {
-                            this.form.Chromium.Browser.GetFrame("VOICE_FRAME").ExecuteJavaScript("SHOW_VOICE_SCRIPT_PREFIX" + JsonConvert.SerializeObject(jData["VOICE_DATA"], Formatting.None) + "SHOW_VOICE_SCRIPT_SUFFIX");
+                            this.form.Chromium.Browser.GetFrame("ContentPanel").ExecuteJavaScript("showVoice(" + JsonConvert.SerializeObject(jData["VOICE_DATA"], Formatting.None) + ");");
                         }
                         else
                         {
-                            this.form.Chromium.ExecuteJavascript("ERROR_SCRIPT_PREFIX" + ClientMessages.GetVoiceLoadFailed() + "MESSAGE_SCRIPT_SUFFIX");
+                            this.form.Chromium.ExecuteJavascript("showErrorTip('" + ClientMessages.GetVoiceLoadFailed() + "');");
                         }
                     }));
                 }
@@ -160,11 +160,11 @@ namespace SybeTec.Code.JSObjects
                     {
                         if (success)
                         {
-                            this.form.Chromium.Browser.GetFrame("VOICE_FRAME").ExecuteJavaScript("SHOW_VOICE_SCRIPT_PREFIX" + JsonConvert.SerializeObject(jData["VOICE_DATA"], Formatting.None) + "SHOW_VOICE_SCRIPT_SUFFIX");
+                            this.form.Chromium.Browser.GetFrame("ContentPanel").ExecuteJavaScript("showVoice(" + JsonConvert.SerializeObject(jData["VOICE_DATA"], Formatting.None) + ");");
                         }
                         else
                         {
-                            this.form.Chromium.ExecuteJavascript("ERROR_SCRIPT_PREFIX" + ClientMessages.GetVoiceLoadFailed() + "MESSAGE_SCRIPT_SUFFIX");
+                            this.form.Chromium.ExecuteJavascript("showErrorTip('" + ClientMessages.GetVoiceLoadFailed() + "');");
                         }
                     }));
                 }

@@ -1,6 +1,5 @@
 using Chromium.Remote;
 using Chromium.Remote.Event;
-using SybeTec.Code.Handlers;
 using SybeTec.Code.Models;
 using SybeTec.Forms;
 using Newtonsoft.Json;
