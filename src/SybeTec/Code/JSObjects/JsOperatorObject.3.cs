@@ -125,6 +125,7 @@ namespace SybeTec.Code.JSObjects
             {
                 List<OperatorItem> list = JsonConvert.DeserializeObject<List<OperatorItem>>(cachedata) ?? new List<OperatorItem>();
                 OperatorItem item = list.FirstOrDefault(r => r.operatorid == CheckData.Check_Long(data["operatorid"]));
+                if (!obj.settingForm.IsHandleCreated || obj.settingForm.IsDisposed) return;
                 obj.settingForm.BeginInvoke(new Action(() =>
                 {
                     obj.settingForm.Chromium.Browser.GetFrame("operatorManager").ExecuteJavaScript("OperatorCfg.showEditData(" + JsonConvert.SerializeObject(item, Formatting.None, Consts.DateTimeConverter) + ");");
