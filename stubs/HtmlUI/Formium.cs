@@ -87,8 +87,14 @@ namespace Net.HtmlUI
         /// of the JSON array <paramref name="jsonArguments"/>, on the calling thread, as the page would; returns what
         /// the function returned (the CfrV8Value set with SetReturnValue, or the delegate's return value), or null.
         /// </summary>
+        /// <remarks>The call reaches the handler on the window's thread: under Mono a window may only be made on the
+        /// thread that runs the windows, and handlers open dialogs and forms.</remarks>
         public object CallFunction(string path, string jsonArguments)
         {
+            if (InvokeRequired && IsHandleCreated && !IsDisposed)
+            {
+                return Invoke(new Func<object>(() => Chromium.CallFunction(path, jsonArguments)));
+            }
             return Chromium.CallFunction(path, jsonArguments);
         }
 

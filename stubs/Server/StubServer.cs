@@ -37,6 +37,7 @@ namespace SybeTecServer
             RegisterLoginRoutes();
             RegisterBatchRoutes();
             RegisterSmsRoutes();
+            RegisterSettingsRoutes();
         }
 
         /// <summary>Serve every request to path (any action). A path ending in "/*" matches everything below it (req.PathArg = the rest).</summary>

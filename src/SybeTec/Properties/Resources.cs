@@ -49,5 +49,9 @@ namespace SybeTec.Properties
         internal static string Tangram_ErrorCode3 { get { return "参数错误！"; } }
         internal static string Tangram_SaveSuccess { get { return "保存成功！"; } }
         internal static string Tangram_OperateSuccess { get { return "操作成功！"; } }
+        internal static Icon System_Setting { get { return BlankIcon(); } }
+        internal static string SaveSuccess { get { return "保存成功！"; } }
+        internal static string SoundFileFilter { get { return "声音文件(*.wav)|*.wav"; } }
+        internal static string SoundFileTooLarge { get { return "声音文件不能超过1M！"; } }
     }
 }

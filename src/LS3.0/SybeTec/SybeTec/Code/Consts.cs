@@ -23,12 +23,16 @@ namespace SybeTec.Code
         public const string JS_GET_TRIGGER_LOG_LIST_CALLBACK = "LoadTriggerLogSuccess(";
         public const string JS_FUNC_END = ")";
         public const string EXT_GET_TRIGER_LIST = "extGetTriggerLogList";
+
+        //设置窗口中操作员列表所在的框架
+        public const string FRAMENAMEMAIN = "mainFrame";
+        //操作员头像的下载路径（后接账号ID）
+        public const string ServiceOperatorImgDownloadUri = "upload/avatar/";
     }
 
     public class ConstsApi
     {
         //触发日志的接口(与触发器相同)
         public const string DEFAULT_API = "POST";
-
     }
 }

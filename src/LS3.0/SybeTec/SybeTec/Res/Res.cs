@@ -14,6 +14,6 @@ namespace SybeTec.Res
         public const string MenuHandlerError = "--右键菜单命令异常:";
         public const string MenuHandlerOnBeforeError = "--右键菜单加载异常:";
         //JSON日期格式
-        public const string YYYY_MM_DD = "yyyy-MM-dd";
+        public const string YYYY_MM_DD = "yyyy-MM-dd HH:mm:ss";
     }
 }
