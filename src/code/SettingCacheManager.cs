@@ -305,7 +305,7 @@ public class SettingCacheManager
                     if (!CheckData.Check_Bool(jObject["code"]))
                     {
                         tokenItem = JsonConvert.DeserializeObject<TokenItem>(jObject["data"].ToString());
-                        tokenItem.kind = 0;
+                        tokenItem.kind = 1;
                         AddCacheModel(tokenItem);
                     }
                     else

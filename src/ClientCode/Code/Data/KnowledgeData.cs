@@ -19,6 +19,18 @@ namespace SybeTec.Code.Data
         /// </summary>
         private static System.Threading.ReaderWriterLockSlim _rwLock_5017 = new System.Threading.ReaderWriterLockSlim();
 
+        /// <summary>
+        /// 打开当前账号缓存目录下的知识问答库（不存在时从模板复制）
+        /// </summary>
+        public KnowledgeData()
+        {
+            string file = GetSqliteFile("KnowledgeData.db", "knowledge.db");
+            if (file != null)
+            {
+                _ConnectionString = GetSQLiteConnectionString(file);
+            }
+        }
+
 
         /// <summary>
         /// 获取知识问答类型最新的ticks
@@ -155,7 +167,7 @@ namespace SybeTec.Code.Data
 
                             if (types != null&&types.Count>0)
                             {
-                                sql =@"insert into knowledge_type(id,name,pid,seq,ticks,isdel,createtime,operatorid) 
+                                sql =@"insert or replace into knowledge_type(id,name,pid,seq,ticks,isdel,createtime,operatorid) 
                                    values(@id,@name,@pid,@seq,@ticks,@isdel,@createtime,@operatorid);";
                            foreach (KnowledgeTypeItem item in types)
                                 {
@@ -176,7 +188,7 @@ namespace SybeTec.Code.Data
 
                             if (questions != null&&questions.Count>0)
                             {
-                                sql = @"insert into knowledge_question(id,question,typeid,keywords,seq,ticks,isdel,question1,question2,question3,question4,question5,question6,question7,question8,question9,answer,span,contenttype,contentlink,coverimage,summary,passed,createtime,operatorid) 
+                                sql = @"insert or replace into knowledge_question(id,question,typeid,keywords,seq,ticks,isdel,question1,question2,question3,question4,question5,question6,question7,question8,question9,answer,span,contenttype,contentlink,coverimage,summary,passed,createtime,operatorid) 
                                   values(@id,@question,@typeid,@keywords,@seq,@ticks,@isdel,@question1,@question2,@question3,@question4,@question5,@question6,@question7,@question8,@question9,@answer,@span,@contenttype,@contentlink,@coverimage,@summary,@passed,@createtime,@operatorid);
 ";
 

@@ -19,6 +19,18 @@ namespace SybeTec.Code.Data
             m_lock = new ReaderWriterLockSlim();
         }
 
+        /// <summary>
+        /// 打开当前账号缓存目录下的工单库（不存在时从模板复制）
+        /// </summary>
+        public WorkOrderData()
+        {
+            string file = GetSqliteFile("WorkOrderData.db", "workorder.db");
+            if (file != null)
+            {
+                _ConnectionString = GetSQLiteConnectionString(file);
+            }
+        }
+
         #region [ 获取最大时间戳 ]
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -327,8 +339,8 @@ namespace SybeTec.Code.Data
                                 dicData["@groupid"] = item.groupid;
                                 dicData["@cc"] = item.cc;
                                 dicData["@channel"] = item.channel;
-                                dicData["@deadline"] = item.deadline;
-                                dicData["@handletime"] = item.handletime;
+                                dicData["@deadline"] = item.deadline == DateTime.MinValue ? (object)DBNull.Value : item.deadline;
+                                dicData["@handletime"] = item.handletime == DateTime.MinValue ? (object)DBNull.Value : item.handletime;
                                 dicData["@handler"] = item.handler;
                                 dicData["@replys"] = item.replys;
                                 dicData["@level"] = item.level;
@@ -396,7 +408,7 @@ namespace SybeTec.Code.Data
 
                         try
                         {
-                            helper.Update("c_workorderitem", dicData, "@id", id);
+                            helper.Update("c_workorderitem", dicData, "id", id);
                         }
                         catch (Exception ex)
                         {

@@ -16,6 +16,19 @@ namespace SybeTec.Code.Data
     public class DictionaryData : BaseData
     {
         private static System.Threading.ReaderWriterLockSlim readerWriterLock = new System.Threading.ReaderWriterLockSlim();
+
+        /// <summary>
+        /// 打开当前账号缓存目录下的字典库（不存在时从模板复制）
+        /// </summary>
+        public DictionaryData()
+        {
+            string file = GetSqliteFile("DictionaryData.db", "dictionary.db");
+            if (file != null)
+            {
+                _ConnectionString = GetSQLiteConnectionString(file);
+            }
+        }
+
         /// <summary>
 
         /// 获取数据字典最大的ticks

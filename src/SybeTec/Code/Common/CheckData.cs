@@ -201,5 +201,10 @@ namespace SybeTec.Code.Common
             table.Rows.Add(row);
             return row;
         }
+
+        public static List<T> TableToList<T>(DataTable table) where T : new()
+        {
+            return table == null ? new List<T>() : RowsToList<T>(table.Select());
+        }
     }
 }

@@ -91,5 +91,23 @@ namespace SybeTec.Code.Common
                 conn.ChangePassword(newPassword);
             }
         }
+
+        /// <summary>
+        /// 在命令的连接上开启事务，之后的语句都在其中执行
+        /// </summary>
+        public void BeginTransaction()
+        {
+            cmd.Transaction = cmd.Connection.BeginTransaction();
+        }
+
+        public void Commit()
+        {
+            cmd.Transaction.Commit();
+        }
+
+        public void Rollback()
+        {
+            cmd.Transaction.Rollback();
+        }
     }
 }

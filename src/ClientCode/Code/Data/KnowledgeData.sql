@@ -1,0 +1,2 @@
+create table knowledge_type(id integer primary key, name text, pid integer, seq int, ticks integer, isdel int, createtime text, operatorid integer);
+create table knowledge_question(id integer primary key, question text, typeid integer, keywords text, seq int, ticks integer, isdel int, question1 text, question2 text, question3 text, question4 text, question5 text, question6 text, question7 text, question8 text, question9 text, answer text, span int, contenttype int, contentlink text, coverimage text, summary text, passed int, createtime text, operatorid integer);

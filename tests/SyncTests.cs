@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using SybeTec.Code;
+using SybeTec.Code.Common;
+using SybeTec.Code.Data;
+using SybeTec.Code.Models;
+using Xunit;
+
+namespace SybeTec.Tests
+{
+    [Collection("app")]
+    public class SyncTests
+    {
+        /// <summary>A sync request as SynchCommonData builds it (RequestCommon, action searchkey), its reply read as it reads it.</summary>
+        static JObject Download(string url, Dictionary<string, string> fields, bool packed)
+        {
+            string reply = RequestCommon.HttpGetData(url + "/" + Config.AccountID + "?v=" + DateTime.Now.Ticks, "searchkey", fields);
+            return JsonConvert.DeserializeObject(packed ? GZipUtil.DecompressString(reply) : reply) as JObject;
+        }
+
+        static void DeleteLocal(string file)
+        {
+            if (File.Exists(Config.AccountCacheDir + file)) File.Delete(Config.AccountCacheDir + file);
+        }
+
+        [Fact]
+        public void DictionarySyncReachesTheSettingCache()
+        {
+            using (new TestServer())
+            using (AppRunner.StartLoggedIn())
+            {
+                DeleteLocal("dictionary.db");
+                SettingCacheManager.GetCacheList<DictionaryItem>();
+                DictionaryData data = new DictionaryData();
+                int rounds = 0;
+                List<DictionaryItem> items;
+                do
+                {
+                    JObject obj = Download(Config.ServerURL + "/WebApi/Client/DownLoadDictionaryData",
+                        new Dictionary<string, string> { { "ticks", data.GetMaxTicks().ToString() }, { "maxcount", "4" } }, false);
+                    Assert.True(obj["success"].Check_Bool());
+                    items = JsonConvert.DeserializeObject<List<DictionaryItem>>(obj["custom"].ToString());
+                    Assert.True(data.UpdateLocalDictionary(items));
+                    rounds++;
+                } while (items.Count >= 4);
+                Assert.Equal(2, rounds);
+                SettingCacheManager.ReloadCahce<DictionaryItem>();
+                Assert.Equal(new[] { "已接通", "无人接听", "空号" }, SettingCacheManager.GetCacheList<DictionaryItem>("kind=4", "seq").Select(d => d.name));
+                Assert.Equal("VIP客户组", SettingCacheManager.GetCacheModel<DictionaryItem>("dictid=21").name);
+            }
+        }
+
+        [Fact]
+        public void WorkOrderSyncCountsTheUntreated()
+        {
+            using (new TestServer())
+            using (AppRunner.StartLoggedIn())
+            {
+                DeleteLocal("workorder.db");
+                WorkOrderData data = new WorkOrderData();
+                for (int round = 0; round < 2; round++)
+                {
+                    JObject obj = Download(Config.ServerURL + "/WebApi/Client/DownLoadWorkOrders",
+                        new Dictionary<string, string> { { "ticks", data.GetMaxTicks().ToString() }, { "maxcount", "1000" }, { "operatorid", Config.OperatorID.ToString() } }, true);
+                    Assert.True(obj["success"].Check_Bool());
+                    List<WorkOrderItem> items = JsonConvert.DeserializeObject<List<WorkOrderItem>>(obj["custom"].ToString());
+                    Assert.Equal(round == 0 ? 5 : 0, items.Count);
+                    Assert.True(data.UpdateLocalData(items));
+                }
+                // admin handles 101 (untreated) and 103 (handled); agent1 handles 102 (untreated)
+                Assert.Equal(1, data.GetUntreatedCount(Config.OperatorID));
+                Assert.Equal(2, data.GetUntreatedCount(0));
+            }
+        }
+
+        [Fact]
+        public void StateCheckAndCloudTasksArePolled()
+        {
+            using (TestServer server = new TestServer())
+            using (AppRunner.StartLoggedIn())
+            {
+                JObject state = Download(Config.ServerURL + "/WebApi/Client/ChecHandleState", null, false);
+                Assert.True(state["success"].Check_Bool());
+                Assert.Equal(new[] { 2, 1, 2 }, new[] { "untreatedlm", "untreatedwo", "untreatedawo" }.Select(k => state["custom"][k].Check_Int()));
+
+                string mp = "http://127.0.0.1:" + server.Server.Port + "/WebApi/Mobile/GetCloudTask";
+                Dictionary<string, string> ask = new Dictionary<string, string> { { "token", "" }, { "appid", "app10000" }, { "openid", "o-fans-1" }, { "apptype", "1" }, { "kind", "2" } };
+                JObject tasks = Download(mp, ask, false);
+                Assert.True(tasks["success"].Check_Bool());
+                Assert.Equal(new[] { "ct-2" }, tasks["custom"].Select(t => t["id"].Check_String()));
+                ask["appid"] = "app-other";
+                JObject refused = Download(mp, ask, false);
+                Assert.False(refused["success"].Check_Bool());
+            }
+        }
+
+        [Fact]
+        public void KnowledgeSyncIsSearched()
+        {
+            Config.AccountID = 10000;
+            DeleteLocal("knowledge.db");
+            KnowledgeData data = new KnowledgeData();
+            List<KnowledgeTypeItem> types = new List<KnowledgeTypeItem> { new KnowledgeTypeItem { id = 1, name = "售后", ticks = 1 } };
+            KnowledgeQuestionItem refund = new KnowledgeQuestionItem { id = 7, typeid = 1, question = "怎么退款", question1 = "如何退款", answer = "七天内可申请退款", ticks = 5 };
+            KnowledgeQuestionItem gone = new KnowledgeQuestionItem { id = 8, typeid = 1, question = "旧问题", answer = "旧答案", isdel = 1, ticks = 3 };
+            Assert.True(data.UpdateLocalData(types, new List<KnowledgeQuestionItem> { refund, gone }));
+            refund.answer = "十五天内可申请退款";
+            refund.ticks = 9;
+            Assert.True(data.UpdateLocalData(types, new List<KnowledgeQuestionItem> { refund }));
+
+            Assert.Equal(new[] { "十五天内可申请退款" }, data.GetAnswers("<p>如何退款</p>").Select(a => a.answer));
+            Assert.Empty(data.GetAnswers("旧问题"));
+            Assert.Null(data.GetAnswers(""));
+            Assert.Null(data.GetAnswers(new string('问', 101)));
+            Assert.Equal(9, data.GetQuestionMaxTicks());
+        }
+
+        [Fact]
+        public void WorkOrdersCreatedLocallyAreListedAndCounted()
+        {
+            Config.AccountID = 10000;
+            DeleteLocal("workorder.db");
+            WorkOrderData data = new WorkOrderData();
+            // two not yet on the server (id 0), one already there; admin (1) of group 1
+            Assert.True(data.AddWorkOrderItem(new WorkOrderItem { state = 0, allotoperatorid = 1, groupid = 1, visitorid = "v-9", content = "新建一" }));
+            Assert.True(data.AddWorkOrderItem(new WorkOrderItem { state = 0, allotoperatorid = 1, groupid = 1, visitorid = "v-8", content = "新建二", createtime = DateTime.Now.AddMinutes(1) }));
+            Assert.True(data.AddWorkOrderItem(new WorkOrderItem { id = 301, state = 1, visitorid = "v-9", content = "处理中" }));
+
+            int count = 0;
+            Assert.Equal(new[] { "新建二" }, data.GetWorkOrderList(1, 1, ref count, "state=0", " order by createtime desc").Select(w => w.content));
+            Assert.Equal(2, count);
+            Assert.Equal(new[] { "处理中", "新建一" }, data.GetWorkOrderListByVisitorID("v-9").Select(w => w.content).OrderBy(c => c, StringComparer.Ordinal));
+            Assert.Equal(new[] { 0, 2, 2, 0, 1 }, data.GetCount(1));
+            WorkOrderCount wc = data.GetWorkOrderCount(1, 1);
+            Assert.Equal(new[] { 2, 2, 2, 0, 1 }, new[] { wc.waitme, wc.ccme, wc.waitallot, wc.waitreply, wc.processing });
+            Assert.Equal(0, data.GetMaxTicks());
+        }
+
+        [Fact]
+        public void SmsAccessTokenIsKeptUntilReset()
+        {
+            using (TestServer server = new TestServer())
+            using (AppRunner.StartLoggedIn())
+            {
+                List<SybeTecServer.AccessTokenRecord> issued = server.Server.Store.FindAccount(10000).accesstokens;
+                SettingCacheManager.ResetSMSAccessToken();
+                TokenItem first = SettingCacheManager.GetSMSAccessToken(true);
+                Assert.Equal(first.token, SettingCacheManager.GetSMSAccessToken(true).token);
+                Assert.Equal(new[] { first.token }, issued.Select(t => t.token));
+
+                Assert.True(SettingCacheManager.ResetSMSAccessToken());
+                TokenItem second = SettingCacheManager.GetSMSAccessToken(true);
+                Assert.NotEqual(first.token, second.token);
+                Assert.Equal(2, issued.Count);
+
+                // a failed request leaves no token
+                SettingCacheManager.ResetSMSAccessToken();
+                server.Server.Stop();
+                Assert.Null(SettingCacheManager.GetSMSAccessToken(true));
+            }
+        }
+    }
+}
