@@ -13,13 +13,21 @@ namespace SybeTec.Tests
     public sealed class AppRunner : IDisposable
     {
         readonly Thread thread;
+        Control anchor;
 
         AppRunner(string[] args)
         {
             // a new process starts with no OAuth arguments; this one keeps the last run's
             Code.Config.Auth_Did = Code.Config.Auth_Code = string.Empty;
             Code.Config.Auth_Aid = 0;
-            thread = new Thread(() => typeof(frmMain).Assembly.EntryPoint.Invoke(null, new object[] { args }));
+            Code.SettingCacheManager.ResetSMSAccessToken();
+            thread = new Thread(() =>
+            {
+                // a handle on the program's thread, to end its message loop should closing its windows not do it
+                anchor = new Control();
+                anchor.CreateControl();
+                typeof(frmMain).Assembly.EntryPoint.Invoke(null, new object[] { args });
+            });
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;
             thread.Start();
@@ -82,7 +90,14 @@ namespace SybeTec.Tests
             {
                 try { form.Invoke(new Action(form.Close)); } catch (InvalidOperationException) { }
             }
-            thread.Join(10000);
+            if (!thread.Join(5000) && anchor != null)
+            {
+                anchor.BeginInvoke(new Action(Application.ExitThread));
+            }
+            if (!thread.Join(15000))
+            {
+                throw new TimeoutException("the program did not end; open: " + string.Join(",", Application.OpenForms.Cast<Form>().ToList().Select(f => f.Name)));
+            }
         }
     }
 }

@@ -66,10 +66,10 @@ namespace SybeTec.Tests
                 frmSms sms = OpenSms(app);
                 sms.CallFunction("JsSMSSingleMsgObject.Send_SMSMsg", "[{\"func_num\":\"13811112222\",\"sim_id\":\"1\",\"msg\":\"\"}]");
                 AppRunner.WaitForScript(sms, "Messenger.prototype.Show('" + LangResource.Common_ParamError + "'");
-                // signed out on the server: no SMS token, the request is not sent
-                lock (server.Server.Store.Sync) server.Server.Store.Sessions.Clear();
+                // signed out on the server: the kept SMS token is refused
+                lock (server.Server.Store.Sync) { server.Server.Store.Sessions.Clear(); Account(server).smstokens.Clear(); }
                 sms.CallFunction("JsSMSSingleMsgObject.Send_SMSMsg", "[{\"func_num\":\"13811112222\",\"sim_id\":\"1\",\"msg\":\"你好\"}]");
-                AppRunner.WaitForScript(sms, "Messenger.prototype.Show('" + LangResource.Common_OperationFailed + "'");
+                AppRunner.WaitForScript(sms, "Messenger.prototype.Show('" + LangResource.Common_NotLogin + "'");
                 Assert.Equal(3, Account(server).sms.Count);
             }
         }

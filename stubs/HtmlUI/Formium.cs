@@ -91,7 +91,7 @@ namespace Net.HtmlUI
         /// thread that runs the windows, and handlers open dialogs and forms.</remarks>
         public object CallFunction(string path, string jsonArguments)
         {
-            if (InvokeRequired && IsHandleCreated && !IsDisposed)
+            if (OffWindowThread && IsHandleCreated && !IsDisposed)
             {
                 return Invoke(new Func<object>(() => Chromium.CallFunction(path, jsonArguments)));
             }
@@ -110,8 +110,17 @@ namespace Net.HtmlUI
 
         protected override void OnHandleCreated(EventArgs e)
         {
+            windowThread = Thread.CurrentThread;
             base.OnHandleCreated(e);
             FlushLines();
+        }
+
+        // The thread that runs this window (Mono's InvokeRequired does not always tell).
+        private Thread windowThread;
+
+        private bool OffWindowThread
+        {
+            get { return InvokeRequired || (windowThread != null && windowThread != Thread.CurrentThread); }
         }
 
         protected override void OnShown(EventArgs e)
@@ -134,7 +143,7 @@ namespace Net.HtmlUI
             if (IsDisposed || !IsHandleCreated) return;
             try
             {
-                if (InvokeRequired) BeginInvoke(new Action(FlushLines));
+                if (OffWindowThread) BeginInvoke(new Action(FlushLines));
                 else FlushLines();
             }
             catch (InvalidOperationException)

@@ -38,6 +38,7 @@ namespace SybeTecServer
             RegisterBatchRoutes();
             RegisterSmsRoutes();
             RegisterSettingsRoutes();
+            RegisterSyncRoutes();
         }
 
         /// <summary>Serve every request to path (any action). A path ending in "/*" matches everything below it (req.PathArg = the rest).</summary>

@@ -235,5 +235,13 @@ namespace SybeTec.Code.Common
             }
             return key != 0;
         }
+
+        /// <summary>
+        /// 数据表转为实体列表
+        /// </summary>
+        public static List<T> TableToList<T>(DataTable table) where T : new()
+        {
+            return table == null ? new List<T>() : RowsToList<T>(table.Select());
+        }
     }
 }
