@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using System.Data.SQLite;
-using SybeTec.Code.Handler.CCOperational.Message;
 using SybeTec.Code.Common;
 using SybeTec.Code.Models;
 using System.Threading;
@@ -67,7 +66,7 @@ namespace SybeTec.Code.Data
 
 									_HistoryAttendanceItem.operatorname = CheckData.Check_String(_DataRow["operator"]);
 
-									OperatorItem _OperatorItem = OperatorCacheManager.GetCacheModel<OperatorItem>("OperatorItem_" + _HistoryAttendanceItem.operatorname + "", "");
+									OperatorItem _OperatorItem = OperatorCacheManager.GetCacheModel<OperatorItem>("operatorname='" + EscapeSql(_HistoryAttendanceItem.operatorname) + "'", "");
 									if (_OperatorItem == null)
 									{
 										continue;

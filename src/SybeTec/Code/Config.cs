@@ -144,5 +144,10 @@ namespace SybeTec.Code
             ChatHost = host;
             ChatPort = port;
         }
+
+        public static string MPHost = string.Empty;
+        public static string WeiboHost = string.Empty;
+        public static string UploadURL = string.Empty;
+        public static string AvatarURL = string.Empty;
     }
 }

@@ -31,5 +31,12 @@ namespace SybeTec.Properties
 
         [UserScopedSetting, DefaultSettingValue("")]
         public string ProxyPassword { get { return (string)this["ProxyPassword"]; } set { this["ProxyPassword"] = value; } }
+
+        /// <summary>
+        /// 报表导出的默认文件名和导出时的提示
+        /// </summary>
+        public static string TeamReportName = "坐席报表";
+        public static string HistoryReportName = "通话统计报表";
+        public static string LoadingText = "正在导出，请稍候...";
     }
 }

@@ -92,7 +92,7 @@ namespace SybeTec.Code.JSObjects
                             string url = Config.ServerURL + "/HistoryData.aspx?p=" + Config.AccountID + "&format=json&time=" + DateTime.Now.Ticks;
                             string content = RequestCommon.HttpGetData(url, "CommonData_Erro_RequestFail", pargs);
                             JObject result = null;
-                            if (string.Compare("-1", content) != 0)
+                            if (string.Compare("连接服务器发生异常", content) != 0)
                             {
                                 result = JsonConvert.DeserializeObject(content) as JObject;
                                 if (!SybeTec.Code.Common.CheckData.Check_Bool(result["error"]))
@@ -205,18 +205,18 @@ namespace SybeTec.Code.JSObjects
                         DataTable data = null;
                         data = new HistoryData().GetHistoryData(begin, end, sql, order, 60000, 0);
                         Dictionary<string, string> title = new Dictionary<string, string>();
-                        title.Add("userid", "HistoryData_ExportUser");
-                        title.Add("usertel", "HistoryData_ExportUserTel");
-                        title.Add("fansexten", "HistoryData_ExportFansExten");
-                        title.Add("calltypename", "HistoryData_ExportCallType");
-                        title.Add("calltime", "HistoryData_ExportCallTime");
-                        title.Add("caller", "HistoryData_ExportCaller");
-                        title.Add("callee", "HistoryData_ExportCallee");
-                        title.Add("callresultname", "HistoryData_ExportDict");
-                        title.Add("operatorname", "HistoryData_ExportOperator");
-                        title.Add("duration", "HistoryData_ExportDuration");
-                        title.Add("filesize", "HistoryData_ExportFileSize");
-                        title.Add("statusname", "HistoryData_ExportStatus");
+                        title.Add("userid", PageLanguages.PageLang.HistoryData_ExportUser);
+                        title.Add("usertel", PageLanguages.PageLang.HistoryData_ExportUserTel);
+                        title.Add("fansexten", PageLanguages.PageLang.HistoryData_ExportFansExten);
+                        title.Add("calltypename", PageLanguages.PageLang.HistoryData_ExportCallType);
+                        title.Add("ActualTime", PageLanguages.PageLang.HistoryData_ExportCallTime);
+                        title.Add("caller", PageLanguages.PageLang.HistoryData_ExportCaller);
+                        title.Add("callee", PageLanguages.PageLang.HistoryData_ExportCallee);
+                        title.Add("callresultname", PageLanguages.PageLang.HistoryData_ExportDict);
+                        title.Add("operatorname", PageLanguages.PageLang.HistoryData_ExportOperator);
+                        title.Add("HandleTime", PageLanguages.PageLang.HistoryData_ExportDuration);
+                        title.Add("filesize", PageLanguages.PageLang.HistoryData_ExportFileSize);
+                        title.Add("statusname", PageLanguages.PageLang.HistoryData_ExportStatus);
                         if (data != null && data.Rows.Count > 0)
                         {
                             data.Columns.Add("calltypename");
@@ -226,7 +226,7 @@ namespace SybeTec.Code.JSObjects
                             data.Columns.Add("operatorname");
                             data.Columns.Add("callresultname");
                             List<SimpleOperatorItem> roleitems = OperatorCacheManager.GetOperators();
-                            List<DictionaryItem> items = SettingCacheManager.GetCacheList<DictionaryItem>("", "dicts");
+                            List<DictionaryItem> items = SettingCacheManager.GetCacheList<DictionaryItem>("", "seq");
                             int calltype = 0;
                             int status = 0;
                             for (int n = 0; n < data.Rows.Count; n++)
@@ -236,7 +236,7 @@ namespace SybeTec.Code.JSObjects
                                 calltype = SybeTec.Code.Common.CheckData.Check_Int(row["calltype"]);
                                 status = SybeTec.Code.Common.CheckData.Check_Int(row["status"]);
                                 row["usertel"] = tel;
-                                row["calltypename"] = calltype == 0 ? "HistoryData_CallOut" : "HistoryData_CallIn";
+                                row["calltypename"] = calltype == 0 ? PageLanguages.PageLang.HistoryData_CallOut : PageLanguages.PageLang.HistoryData_CallIn;
                                 if (calltype == 0)
                                 {
                                     row["caller"] = tel;
@@ -251,28 +251,28 @@ namespace SybeTec.Code.JSObjects
                                 switch (status)
                                 {
                                     case 0:
-                                        statusname = "HistoryData_Status0";
+                                        statusname = PageLanguages.PageLang.HistoryData_Status0;
                                         break;
                                     case 1:
-                                        statusname = "HistoryData_Status1";
+                                        statusname = PageLanguages.PageLang.HistoryData_Status1;
                                         break;
                                     case 2:
-                                        statusname = "HistoryData_Status2";
+                                        statusname = PageLanguages.PageLang.HistoryData_Status2;
                                         break;
                                     case 3:
-                                        statusname = "HistoryData_Status3";
+                                        statusname = PageLanguages.PageLang.HistoryData_Status3;
                                         break;
                                     case 4:
-                                        statusname = "HistoryData_Status4";
+                                        statusname = PageLanguages.PageLang.HistoryData_Status4;
                                         break;
                                     default:
-                                        statusname = "HistoryData_StatusOther";
+                                        statusname = PageLanguages.PageLang.HistoryData_StatusOther;
                                         break;
                                 }
                                 row["statusname"] = statusname;
                                 for (int r = 0; r < roleitems.Count; r++)
                                 {
-                                    if (SybeTec.Code.Common.CheckData.Check_Long(row["operatorid"]) == roleitems[r].operatorid)
+                                    if (SybeTec.Code.Common.CheckData.Check_Long(row["InOperatorID"]) == roleitems[r].operatorid)
                                     {
                                         row["operatorname"] = roleitems[r].operatorname;
                                         break;

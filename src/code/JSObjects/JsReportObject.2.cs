@@ -55,11 +55,11 @@ namespace SybeTec.Code.JSObjects
 
                     HistoryData data = new HistoryData();
                     List<CallInWork> list = data.GetCallInWorkList(begintime, endtime, operatorid);
-                    if (this.winformium.IsHandleCreated && !this.winformium.IsDisposed)
+                    if (this.fReport.IsHandleCreated && !this.fReport.IsDisposed)
                     {
-                        this.winformium.BeginInvoke(new Action(() =>
+                        this.fReport.BeginInvoke(new Action(() =>
                             {
-                                this.winformium.Chromium.ExecuteJavascript("HandleReportCallBack(" + JsonConvert.SerializeObject(list) + ",500)");
+                                this.fReport.Chromium.ExecuteJavascript("HandleReportCallBack(" + JsonConvert.SerializeObject(list) + ",500)");
                             }));
                     }
                 }
@@ -113,11 +113,11 @@ namespace SybeTec.Code.JSObjects
 
                     HistoryData data = new HistoryData();
                     List<CallOutWork> list = data.GetCallOutWorkList(begintime, endtime, operatorid);
-                    if (this.winformium.IsHandleCreated && !this.winformium.IsDisposed)
+                    if (this.fReport.IsHandleCreated && !this.fReport.IsDisposed)
                     {
-                        this.winformium.BeginInvoke(new Action(() =>
+                        this.fReport.BeginInvoke(new Action(() =>
                             {
-                                this.winformium.Chromium.ExecuteJavascript("HandleReportCallBack(" + JsonConvert.SerializeObject(list) + ",500)");
+                                this.fReport.Chromium.ExecuteJavascript("HandleReportCallBack(" + JsonConvert.SerializeObject(list) + ",500)");
                             }));
                     }
                 }

@@ -16,7 +16,7 @@ namespace SybeTec.Code.JSObjects
             {
                 DateTime begintime = DateTime.Now;
                 DateTime endtime = DateTime.Now;
-                long operatorid = 0;
+                long operatorid = this.operatorid;
                 if (!string.IsNullOrEmpty(times))
                 {
                     if (times.IndexOf(';') > -1)
@@ -57,11 +57,11 @@ namespace SybeTec.Code.JSObjects
                 endtime = new DateTime(endtime.Year, endtime.Month, endtime.Day, 23, 59, 59);
 
                 Dictionary<string, object> list = new HistoryData().GetReportCall(begintime, endtime, operatorid);
-                if (this.sXDUo0PyXf.IsHandleCreated && !this.sXDUo0PyXf.IsDisposed)
+                if (this.fReport.IsHandleCreated && !this.fReport.IsDisposed)
                 {
-                    this.sXDUo0PyXf.BeginInvoke(new Action(() =>
+                    this.fReport.BeginInvoke(new Action(() =>
                     {
-                        this.sXDUo0PyXf.Chromium.ExecuteJavascript("funcationback(" + JsonConvert.SerializeObject(list) + ",500);");
+                        this.fReport.Chromium.ExecuteJavascript("funcationback(" + JsonConvert.SerializeObject(list) + ",500);");
                     }));
                 }
 
@@ -79,7 +79,7 @@ namespace SybeTec.Code.JSObjects
             {
                 DateTime begintime = DateTime.Now;
                 DateTime endtime = DateTime.Now;
-                long operatorid = 0;
+                long operatorid = this.operatorid;
                 if (!string.IsNullOrEmpty(times))
                 {
                     if (times.IndexOf(';') > -1)
@@ -120,11 +120,11 @@ namespace SybeTec.Code.JSObjects
                 endtime = new DateTime(endtime.Year, endtime.Month, endtime.Day, 23, 59, 59);
 
                 List<Models.CallOutItem> list = new HistoryData().GetReportCallOut(begintime, endtime, operatorid);
-                if (this.sXDUo0PyXf.IsHandleCreated && !this.sXDUo0PyXf.IsDisposed)
+                if (this.fReport.IsHandleCreated && !this.fReport.IsDisposed)
                 {
-                    this.sXDUo0PyXf.BeginInvoke(new Action(() =>
+                    this.fReport.BeginInvoke(new Action(() =>
                     {
-                        this.sXDUo0PyXf.Chromium.ExecuteJavascript("funcationback(" + JsonConvert.SerializeObject(list) + ",500);");
+                        this.fReport.Chromium.ExecuteJavascript("funcationback(" + JsonConvert.SerializeObject(list) + ",500);");
                     }));
                 }
 

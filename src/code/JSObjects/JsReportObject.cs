@@ -8,6 +8,7 @@ using SybeTec.Code.Common;
 using SybeTec.Code.Data;
 using SybeTec.Code.Models;
 using SybeTec.Forms;
+using SybeTec.Properties;
 using Chromium;
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
@@ -39,6 +40,8 @@ namespace SybeTec.Code.JSObjects
             AddFunction("GetTeams").Execute += OnGetTeams;
             AddFunction("GetHistory").Execute += OnGetHistory;
             AddFunction("OnSaveExcel").Execute += OnSaveExcel;
+            AddFunction("OnCreateReport").Execute += OnCreateReport;
+            AddFunction("OnExportReport").Execute += OnExportReport;
         }
 
         private void OnGetTeams(object sender, CfrV8HandlerExecuteEventArgs e)
@@ -55,14 +58,14 @@ namespace SybeTec.Code.JSObjects
                 var endtime = DateTime.Now;
                 new Action(() =>
                 {
-                    var data = GetReportData(times, EntitySettings.Default.LoginUid, 0, ref dicFormPathValue);
+                    var data = GetReportData(times, CheckData.Check_Long(operatorid), 0, ref dicFormPathValue);
                     WriteToFile(fReport.dlgFilePath, times + "_" + begintime,
                         ".xlsx", ref data);
                 }).BeginInvoke(null, null);
             }
             catch (Exception ex)
             {
-                LogHelper.WriteLog("GetTeams error:" + ex);
+                LogHelper.Log("GetTeams error:" + ex);
             }
         }
 
@@ -79,21 +82,17 @@ namespace SybeTec.Code.JSObjects
                 };
                 sfd.FileName = Settings.TeamReportName + ".xlsx";
                 if (sfd.ShowDialog() != DialogResult.OK) return;
-                fReport.wbReport.ExecuteScriptAsync("showLoading('" + Settings.LoadingText + "')");
+                fReport.Chromium.ExecuteJavascript("showLoading('" + Settings.LoadingText + "')");
                 var filename = sfd.FileName;
                 var times = jo["datatype"].ToString();
                 var operatorid = Convert.ToInt64(jo["num"]);
                 var datatype = Convert.ToInt32(jo["page"]);
                 var operatorname = jo["name"].ToString();
-                new Action(() =>
-                {
-                    var data = GetReportData(times, operatorid, datatype, ref dicFormPathValue);
-                    data.ToExcelCommon(filename, filename.Contains(".xlsx"));
-                }).BeginInvoke(null, null);
+                new Action(new hj { times = times, operatorid = operatorid, datatype = datatype, operatorname = operatorname, filename = filename, abr = this }.abs).BeginInvoke(null, null);
             }
             catch (Exception ex)
             {
-                LogHelper.WriteLog("OnSaveExcel error:" + ex);
+                LogHelper.Log("OnSaveExcel error:" + ex);
             }
         }
 
@@ -110,23 +109,16 @@ namespace SybeTec.Code.JSObjects
                 };
                 sfd.FileName = Settings.HistoryReportName + ".xlsx";
                 if (sfd.ShowDialog() != DialogResult.OK) return;
-                fReport.wbReport.ExecuteScriptAsync("showLoading('" + Settings.LoadingText + "')");
+                fReport.Chromium.ExecuteJavascript("showLoading('" + Settings.LoadingText + "')");
                 var filename = sfd.FileName;
                 var times = jo["datatype"].ToString();
                 var operatorid = Convert.ToInt64(jo["num"]);
                 var datatype = Convert.ToInt32(jo["page"]);
-                new Action(() =>
-                {
-                    var data = GetReportData(times, operatorid, datatype, ref dicFormPathValue);
-                    var option =
-                        JsonConvert.DeserializeObject<ExcelOption>(File.ReadAllText(Settings.ExcelOptionFilePath));
-                    var stream = CheckData.ToDataStream(data, option);
-                    File.WriteAllBytes(filename, stream.ToArray());
-                }).BeginInvoke(null, null);
+                new Action(new hl { times = times, operatorid = operatorid, datatype = datatype, filename = filename, abv = this }.abw).BeginInvoke(null, null);
             }
             catch (Exception ex)
             {
-                LogHelper.WriteLog("GetHistory error:" + ex);
+                LogHelper.Log("GetHistory error:" + ex);
             }
         }
 
@@ -172,35 +164,35 @@ namespace SybeTec.Code.JSObjects
             {
                 var inboundItems = new HistoryData().GetReportInbound(beginTime, endTime, num);
                 tDataTable = inboundItems.ToDataTable();
-                columnName.Add("ContactorUid", "员工id");
-                columnName.Add("InCall", "振入");
-                columnName.Add("InCallAnswer", "振入接听");
-                columnName.Add("InCallUnanswer", "振入未接听");
-                columnName.Add("CustomerCall", "CCID结果");
-                columnName.Add("CustomerCallAnswer", "CCID接听");
-                columnName.Add("CustomerCallUnanswer", "CCID未接听");
-                columnName.Add("SumIdleDuration", "总休息时长");
-                columnName.Add("SumConnectDuration", "自动外呼接通时长");
+                columnName.Add("calltimes", "时段");
+                columnName.Add("inboundnum", "来电数");
+                columnName.Add("missnum", "未接数");
+                columnName.Add("throughnum", "接通数");
+                columnName.Add("missrate", "未接率");
+                columnName.Add("throughrate", "接通率");
+                columnName.Add("servicesrate", "服务率");
+                columnName.Add("responsetime", "平均响应时长");
+                columnName.Add("duration", "平均通话时长");
 
                 foreach (DataRow r in tDataTable.Rows)
                 {
-                    r["SumIdleDuration"] = CheckData.TimeFormat(r["SumIdleDuration"].ToString());
-                    r["SumConnectDuration"] = CheckData.TimeFormat(r["SumConnectDuration"].ToString());
+                    r["responsetime"] = CheckData.TimeFormat(r["responsetime"].ToString());
+                    r["duration"] = CheckData.TimeFormat(r["duration"].ToString());
                 }
             }
             else
             {
                 var callOutItems = new HistoryData().GetReportCallOut(beginTime, endTime, num);
                 tDataTable = callOutItems.ToDataTable();
-                columnName.Add("ContactorUid", "员工id");
-                columnName.Add("PreviewCall", "预览外呼结果");
-                columnName.Add("PreviewCallAnswer", "预览外呼接听");
-                columnName.Add("PreviewCallUnanswer", "预览外呼未接听");
-                columnName.Add("SumConnectDuration", "自动外呼接通时长");
+                columnName.Add("calltimes", "时段");
+                columnName.Add("calloutsum", "外呼数");
+                columnName.Add("callnum", "接通数");
+                columnName.Add("callrate", "接通率");
+                columnName.Add("duration", "平均通话时长");
 
                 foreach (DataRow r in tDataTable.Rows)
                 {
-                    r["SumConnectDuration"] = CheckData.TimeFormat(r["SumConnectDuration"].ToString());
+                    r["duration"] = CheckData.TimeFormat(r["duration"].ToString());
                 }
             }
 

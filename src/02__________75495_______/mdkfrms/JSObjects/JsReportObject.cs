@@ -70,21 +70,21 @@ namespace SybeTec.Code.JSObjects
                     OperatorItem operatoritem = OperatorCacheManager.GetCacheModel<OperatorItem>(GetString(8354) + Convert.ToInt64(row[GetString(5810)]), "");
                     if (operatoritem != null)
                     {
-                        row[GetString(10484)] = operatoritem.Name;
+                        row[GetString(10484)] = operatoritem.friendlyname;
                     }
                     else
                     {
                         row[GetString(10484)] = GetString(32066);
                     }
-                    row[GetString(31844)] = FormatCell(row[GetString(31844)].ToString());
-                    row[GetString(31888)] = FormatCell(row[GetString(31888)].ToString());
+                    row[GetString(31844)] = CheckData.TimeFormat(row[GetString(31844)].ToString());
+                    row[GetString(31888)] = CheckData.TimeFormat(row[GetString(31888)].ToString());
                 }
             }
             else if (reportType == 1)
             {
                 List<CallOutWork> outworklist = new HistoryData().GetCallOutWorkList(begintime, endtime, operatorId);
                 dataTable = CheckData.ToDataTable<CallOutWork>(outworklist);
-                columns.Add(GetString(5810), GetString(32018));
+                columns.Add(GetString(10484), GetString(32018));
                 columns.Add(GetString(32080), GetString(31948));
                 columns.Add(GetString(32104), GetString(31978));
                 columns.Add(GetString(32128), GetString(32008));
@@ -96,41 +96,41 @@ namespace SybeTec.Code.JSObjects
                     OperatorItem operatoritem2 = OperatorCacheManager.GetCacheModel<OperatorItem>(GetString(8354) + Convert.ToInt64(row[GetString(5810)]), "");
                     if (operatoritem2 != null)
                     {
-                        row[GetString(10484)] = operatoritem2.Name;
+                        row[GetString(10484)] = operatoritem2.friendlyname;
                     }
                     else
                     {
                         row[GetString(10484)] = GetString(32066);
                     }
-                    row[GetString(31888)] = FormatCell(row[GetString(31888)].ToString());
+                    row[GetString(31888)] = CheckData.TimeFormat(row[GetString(31888)].ToString());
                 }
             }
             else if (reportType == 2)
             {
                 List<CustomerWork> customerworklist = new HistoryData().GetCustomerWorkList(begintime, endtime, filter);
                 dataTable = CheckData.ToDataTable<CustomerWork>(customerworklist);
-                columns.Add(GetString(10484), GetString(32018));
+                columns.Add("operatorname", GetString(32018));
                 columns.Add(GetString(32154), GetString(32184));
                 columns.Add(GetString(32198), GetString(32224));
                 foreach (DataRow row in dataTable.Rows)
                 {
-                    row[GetString(32154)] = FormatCell(row[GetString(32238)].ToString());
-                    row[GetString(32198)] = FormatCell(row[GetString(31888)].ToString());
+                    row[GetString(32154)] = CheckData.TimeFormat(row[GetString(32238)].ToString());
+                    row[GetString(32198)] = CheckData.TimeFormat(row[GetString(31888)].ToString());
                 }
             }
             else if (reportType == 3)
             {
                 List<CustomerAttendance> list = new HistoryData().GetCustomerAttendanceList(begintime, endtime, filter);
                 dataTable = CheckData.ToDataTable<CustomerAttendance>(list);
-                columns.Add(GetString(10484), GetString(32018));
+                columns.Add("operatorname", GetString(32018));
                 columns.Add(GetString(32154), GetString(32262));
                 columns.Add(GetString(32274), GetString(32300));
                 columns.Add(GetString(32312), GetString(32340));
                 foreach (DataRow row in dataTable.Rows)
                 {
-                    row[GetString(32154)] = FormatCell(row[GetString(32238)].ToString());
-                    row[GetString(32274)] = FormatCell(row[GetString(32352)].ToString());
-                    row[GetString(32312)] = FormatCell(row[GetString(32372)].ToString());
+                    row[GetString(32154)] = CheckData.TimeFormat(row[GetString(32238)].ToString());
+                    row[GetString(32274)] = CheckData.TimeFormat(row[GetString(32352)].ToString());
+                    row[GetString(32312)] = CheckData.TimeFormat(row[GetString(32372)].ToString());
                 }
             }
 
@@ -159,7 +159,7 @@ namespace SybeTec.Code.JSObjects
             }
             catch (Exception ex)
             {
-                WriteLog(GetString(32394) + ex.ToString());
+                LogHelper.Log(GetString(32394) + ex.ToString());
             }
         }
 
@@ -185,7 +185,7 @@ namespace SybeTec.Code.JSObjects
             }
             catch (Exception ex)
             {
-                WriteLog(GetString(32450) + ex.ToString());
+                LogHelper.Log(GetString(32450) + ex.ToString());
             }
         }
     }

@@ -6,7 +6,6 @@ using SybeTec.Code.Models;
 using Newtonsoft.Json;
 using System;
 using System.Windows.Forms;
-using SybeTec.Code.DBConfig;
 using System.Management;
 using Net.HtmlUI;
 //给JS使用的对象
@@ -50,10 +49,10 @@ namespace SybeTec.Code.JSObjects
                 endtime = new DateTime(endtime.Year, endtime.Month, endtime.Day, 23, 59, 59);
 
                 var list = new HistoryData().GetReportInbound(begintime,endtime,operatorid);
-                if (winFormIUnstance.IsHandleCreated && !winFormIUnstance.IsDisposed)
+                if (fReport.IsHandleCreated && !fReport.IsDisposed)
                 {
-                    winFormIUnstance.BeginInvoke(new Action(() => {
-                        winFormIUnstance.Chromium.ExecuteJavascript("ShowReport" + "(" + JsonConvert.SerializeObject(list)+","+500+")");
+                    fReport.BeginInvoke(new Action(() => {
+                        fReport.Chromium.ExecuteJavascript("ShowReport" + "(" + JsonConvert.SerializeObject(list)+","+500+")");
                     }));
                 }
             }

@@ -1,9 +1,9 @@
 using System;
 using System.Text;
+using SybeTec.Code.Common;
 using SybeTec.Code.Models;
 using System.Data;
 using System.Data.SQLite;
-using SybeTec.Code.Util;
 using System.IO;
 using System.Runtime.CompilerServices;
 
@@ -27,16 +27,11 @@ namespace SybeTec.Code.Data
                     using (SQLiteConnection cn = new SQLiteConnection(_ConnectionString))
                     {
                         cn.Open();
-                        using (SQLiteCommand cd = new SQLiteCommand(cn))
-                        {
-                            cd.CommandText = @"ALTER TABLE 聊天记录 ADD [会话类型] int default 0;";
-                            cd.ExecuteScalar();
-                        }
                         using (SQLiteTransaction sts = (SQLiteTransaction)cn.BeginTransaction())
                         {
                             using (SQLiteCommand cd0 = new SQLiteCommand(cn))
                             {
-                                cd0.CommandText = @"select SQLITE_SEQUENCE.seq from SQLITE_SEQUENCE WHERE name ='聊天记录'";
+                                cd0.CommandText = @"select ifnull((select SQLITE_SEQUENCE.seq from SQLITE_SEQUENCE WHERE name ='聊天记录'),0)+1";
                                 SQLiteParameter p0 = new SQLiteParameter("@MsgLocalID", System.Data.DbType.Int64);
                                 cd0.Parameters.Add(p0);
                                 using (SQLiteCommand cd = new SQLiteCommand(cn))
@@ -76,7 +71,7 @@ namespace SybeTec.Code.Data
                                         cd1.Parameters.Add(p17);
                                         SQLiteParameter p18 = new SQLiteParameter("@end_time", DbType.Int64);
                                         cd1.Parameters.Add(p18);
-                                        int row_count = 0, synRowCount = mark.SynRowCount;
+                                        int row_count = 0, synRowCount = mark.replylogreadline;
                                         long msgLocalID = 0, insert_start_time = 0;
                                         using (StreamReader sr = new StreamReader(ms, Encoding.UTF8))
                                         {
@@ -95,9 +90,9 @@ namespace SybeTec.Code.Data
                                                 {
                                                     continue;
                                                 }
-                                                msgLocalID = values[0].ToInt64();
+                                                msgLocalID = values[0].Check_Long();
                                                 p0.Value = msgLocalID;
-                                                insert_start_time = cd0.ExecuteScalar().ToInt64();
+                                                insert_start_time = cd0.ExecuteScalar().Check_Long();
                                                 if (insert_start_time == 0)
                                                 {
                                                     continue;
@@ -106,9 +101,9 @@ namespace SybeTec.Code.Data
                                                 p2.Value = values[1];
                                                 p5.Value = values[3];
                                                 p6.Value = values[4].Base64Decode();
-                                                p7.Value = values[5].ToInt32();
-                                                p8.Value = values[6].ToInt32();
-                                                p9.Value = new DateTime(values[7].ToInt64());
+                                                p7.Value = values[5].Check_Int();
+                                                p8.Value = values[6].Check_Int();
+                                                p9.Value = new DateTime(values[7].Check_Long());
                                                 p10.Value = msgLocalID;
                                                 p11.Value = values[8];
                                                 p12.Value = values[9].Base64Decode();
@@ -117,19 +112,19 @@ namespace SybeTec.Code.Data
                                                 p15.Value = 1;
                                                 if (values.Length > 10)
                                                 {
-                                                    p15.Value = values[10].ToInt32();
+                                                    p15.Value = values[10].Check_Int();
                                                 }
                                                 cd.ExecuteNonQuery();
                                             }
                                         }
-                                        mark.SynRowCount = mark.SynRowCount + row_count;
-                                        p16.Value = mark.SynStartTime;
-                                        p17.Value = mark.SynRowCount;
-                                        p18.Value = mark.SynTotalRowCount;
-                                        cd1.CommandText = "INSERT OR REPLACE INTO syn_data(start_time,row_count,[end_time]) VALUES (@start_time,@row_count,@end_time);";
+                                        mark.replylogreadline = mark.replylogreadline + row_count;
+                                        p16.Value = mark.datamonth;
+                                        p17.Value = mark.replylogreadline;
+                                        p18.Value = mark.replylogticks;
+                                        cd1.CommandText = "update HistorySynMarkItem set replylogreadline=@row_count,replylogticks=@end_time where dm=@start_time";
                                         if (cd1.ExecuteNonQuery() == 0)
                                         {
-                                            cd1.CommandText = "INSERT INTO SQLITE_SEQUENCE (name,seq) VALUES(\'聊天记录\',0)";
+                                            cd1.CommandText = "insert into HistorySynMarkItem(dm,replylogreadline,replylogticks) values(@start_time,@row_count,@end_time)";
                                             cd1.ExecuteNonQuery();
                                         }
                                         result = true;
@@ -142,7 +137,7 @@ namespace SybeTec.Code.Data
                 }
                 catch (Exception ex)
                 {
-                    LogDebug("SaveReplyLogData data error:" + ex.ToString());
+                    LogHelper.Log("SaveReplyLogData data error:" + ex.ToString());
                 }
                 finally
                 {
@@ -151,7 +146,7 @@ namespace SybeTec.Code.Data
             }
             else
             {
-                LogDebug("SaveReplyLogData connection string is empty");
+                LogHelper.Log("SaveReplyLogData connection string is empty");
             }
             return result;
         }

@@ -19,7 +19,7 @@ namespace SybeTec.Code.Data
 
             if (string.IsNullOrEmpty(_ConnectionString))
             {
-                Log("文件不存在！");
+                LogHelper.Log("文件不存在！");
                 return res;
             }
 
@@ -53,7 +53,7 @@ namespace SybeTec.Code.Data
                         var i = 0L;
                         using (var count = new SQLiteCommand(conn)
                         {
-                            CommandText = "SELECT COUNT(*) FROM hismachinedatadetail"
+                            CommandText = "SELECT COUNT(*) FROM T_Record"
                         })
                         {
                             i = Convert.ToInt64(count.ExecuteScalar());
@@ -63,7 +63,7 @@ namespace SybeTec.Code.Data
                         using (var cmd = new SQLiteCommand(conn)
                         {
                             CommandText =
-                                "replace INTO hismachinedatamaster(fileid,fileowner,starttime) VALUES(@fileid,@fileowner,@starttime)"
+                                "replace INTO T_Record(callid,userid,fansid,usertel,fanstel,fansexten,filename,CallType,status,HandleTime,AcceptTime,begintime,endtime,remark,memo,filesize,updatetime,InOperatorID,dictid,ActualTime,DistributeLastTime,userprice,fansprice,total) VALUES(@col0,@col1,@col2,@col3,@col4,@col5,@col6,@col7,@col8,@col9,@col10,@col11,@col12,@col13,@col14,@col15,@col16,@col17,@col18,@col19,@col21,@col23,@col24,@col27)"
                         })
                         using (var cmdDetail = new SQLiteCommand(conn)
                         {
@@ -86,7 +86,7 @@ namespace SybeTec.Code.Data
                                 #region 历史数据保存
 
                                 var rows = 0;
-                                var pMaster = mark.Mid;
+                                var pMaster = mark.historyreadline;
                                 string senHot = string.Empty;
                                 int fixVariyFlag = 0;
 
@@ -275,18 +275,18 @@ namespace SybeTec.Code.Data
                                     }
                                 }
 
-                                mark.Mid = mark.Mid + rows;
-                                parStartTime.Value = mark.StartTime;
-                                parFileId.Value = mark.FileId;
-                                parMaterId.Value = mark.Mid;
-                                parRowId.Value = mark.LastRow;
+                                mark.historyreadline = mark.historyreadline + rows;
+                                parStartTime.Value = mark.datamonth;
+                                parFileId.Value = mark.historynumber;
+                                parMaterId.Value = mark.historyreadline;
+                                parRowId.Value = mark.historyticks;
 
                                 cmdMachine.CommandText =
-                                    "INSERT INTO hismachine(starttime,fileid,sourcefileid,endtime,uniqueid,machineid) VALUES(@starttime,@fileid,@sourcefileid,@endtime,@uniqueid,@machineid)";
+                                    "update HistorySynMarkItem set historynumber=@fileid,historyreadline=@machinedatamasterid,historyticks=@data_id where dm=@starttime";
                                 if (cmdMachine.ExecuteNonQuery() == 0)
                                 {
                                     cmdMachine.CommandText =
-                                        "INSERT INTO hismachine(starttime,fileid,sourcefileid,endtime,uniqueid,machineid) VALUES(@starttime,@fileid,@sourcefileid,@endtime,@uniqueid,@machineid)";
+                                        "insert into HistorySynMarkItem(dm,historynumber,historyreadline,historyticks) values(@starttime,@fileid,@machinedatamasterid,@data_id)";
                                     cmdMachine.ExecuteNonQuery();
                                 }
 
@@ -297,7 +297,7 @@ namespace SybeTec.Code.Data
                             }
                             catch (Exception ex)
                             {
-                                Log("保存历史数据文件：" + ex.ToString());
+                                LogHelper.Log("保存历史数据文件：" + ex.ToString());
                                 trans.Rollback();
                             }
                         }
@@ -305,7 +305,7 @@ namespace SybeTec.Code.Data
                 }
                 catch (Exception ex)
                 {
-                    Log("保存历史数据文件：" + ex.ToString());
+                    LogHelper.Log("保存历史数据文件：" + ex.ToString());
                 }
             }
 

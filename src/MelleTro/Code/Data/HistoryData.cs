@@ -17,15 +17,15 @@ namespace SybeTec.Code.Data
         public HistorySynMarkItem GetHistorySynMarkItem(DateTime dm)
         {
             HistorySynMarkItem model = null;
-            if (CreateDbFile(_ConnectionString))
+            if (!CreateDbFile(_ConnectionString))
             {
-                LogHelper.WriteError("创建数据库文件失败");
+                LogHelper.Log("创建数据库文件失败");
                 return model;
             }
             try
             {
                 _ConnectionRew.EnterReadLock();
-                string sql = "select * from HistorySynMarkItem where dm = @dm";
+                string sql = "select *, dm as datamonth from HistorySynMarkItem where dm = @dm";
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {
                     using (SQLiteCommand comm = new SQLiteCommand())
@@ -50,14 +50,14 @@ namespace SybeTec.Code.Data
                         }
                         catch (Exception ex)
                         {
-                            LogHelper.WriteError("GetHistorySynMarkItem查询错误" + ex.ToString());
+                            LogHelper.Log("GetHistorySynMarkItem查询错误" + ex.ToString());
                         }
                         CloseConn(conn);
                     }
                 }
             }
             catch (Exception ex)
-            { LogHelper.WriteError("GetHistorySynMarkItem查询错误" + ex.ToString()); }
+            { LogHelper.Log("GetHistorySynMarkItem查询错误" + ex.ToString()); }
             finally
             { _ConnectionRew.ExitReadLock(); }
             return model;
@@ -66,9 +66,9 @@ namespace SybeTec.Code.Data
         public bool UpdateHistorySynMarkItem(DateTime dm,int num,int line,long ticks)
         {
             bool result = false;
-            if (CreateDbFile(_ConnectionString))
+            if (!CreateDbFile(_ConnectionString))
             {
-                LogHelper.WriteError("创建数据库文件失败");
+                LogHelper.Log("创建数据库文件失败");
                 return result;
             }
             try
@@ -89,25 +89,25 @@ namespace SybeTec.Code.Data
                         var helper = new SQLiteHelper(comm);
                         try
                         {
-                            sql = "select count(1) from HistorySynMarkItem where dm = @dm ";
+                            sql = "update HistorySynMarkItem set historynumber=@num,historyreadline=@line,historyticks=@ticks where dm = @dm";
                             int r = 0;
-                            if ((r = helper.Read(sql)) == 0)
+                            if ((r = helper.Read(sql, para)) == 0)
                             {
-                                sql = "then";
-                                r = helper.Read(sql);
+                                sql = "insert into HistorySynMarkItem(dm,historynumber,historyreadline,historyticks) values(@dm,@num,@line,@ticks)";
+                                r = helper.Read(sql, para);
                             }
                             result = r > 0;
                         }
                         catch (Exception ex)
                         {
-                            LogHelper.WriteError("UpdateHistorySynMarkItem查询错误" + ex.ToString());
+                            LogHelper.Log("UpdateHistorySynMarkItem查询错误" + ex.ToString());
                         }
                         CloseConn(conn);
                     }
                 }
             }
             catch (Exception ex)
-            { LogHelper.WriteError("UpdateHistorySynMarkItem查询错误" + ex.ToString()); }
+            { LogHelper.Log("UpdateHistorySynMarkItem查询错误" + ex.ToString()); }
             finally
             { _ConnectionRew.ExitWriteLock(); }
             return result;
@@ -116,9 +116,9 @@ namespace SybeTec.Code.Data
         public bool UpdateHistorySynMarkItem(HistorySynMarkItem mark)
         {
             bool result = false;
-            if (CreateDbFile(_ConnectionString))
+            if (!CreateDbFile(_ConnectionString))
             {
-                LogHelper.WriteError("创建数据库文件失败");
+                LogHelper.Log("创建数据库文件失败");
                 return result;
             }
             try
@@ -132,32 +132,32 @@ namespace SybeTec.Code.Data
                         OpenConn(conn);
                         NewCommand(comm, conn);
                         var para = new Dictionary<string, Object>();
-                        para.Add("dm", mark.dm);
-                        para.Add("num", mark.num);
-                        para.Add("line", mark.line);
-                        para.Add("ticks", mark.ticks);
+                        para.Add("dm", mark.datamonth);
+                        para.Add("num", mark.historynumber);
+                        para.Add("line", mark.historyreadline);
+                        para.Add("ticks", mark.historyticks);
                         var helper = new SQLiteHelper(comm);
                         try
                         {
-                            sql = "select count(1) from HistorySynMarkItem where dm = @dm ";
+                            sql = "update HistorySynMarkItem set historynumber=@num,historyreadline=@line,historyticks=@ticks where dm = @dm";
                             int r = 0;
-                            if ((r = helper.Read(sql)) == 0)
+                            if ((r = helper.Read(sql, para)) == 0)
                             {
-                                sql = "then";
-                                r = helper.Read(sql);
+                                sql = "insert into HistorySynMarkItem(dm,historynumber,historyreadline,historyticks) values(@dm,@num,@line,@ticks)";
+                                r = helper.Read(sql, para);
                             }
                             result = r > 0;
                         }
                         catch (Exception ex)
                         {
-                            LogHelper.WriteError("UpdateHistorySynMarkItem查询错误" + ex.ToString());
+                            LogHelper.Log("UpdateHistorySynMarkItem查询错误" + ex.ToString());
                         }
                         CloseConn(conn);
                     }
                 }
             }
             catch (Exception ex)
-            { LogHelper.WriteError("UpdateHistorySynMarkItem查询错误" + ex.ToString()); }
+            { LogHelper.Log("UpdateHistorySynMarkItem查询错误" + ex.ToString()); }
             finally
             { _ConnectionRew.ExitWriteLock(); }
             return result;
@@ -166,9 +166,9 @@ namespace SybeTec.Code.Data
         public bool UpdateEditLogSynMarkItem(DateTime dm,int line,long ticks)
         {
             bool result = false;
-            if (CreateDbFile(_ConnectionString))
+            if (!CreateDbFile(_ConnectionString))
             {
-                LogHelper.WriteError("创建数据库文件失败");
+                LogHelper.Log("创建数据库文件失败");
                 return result;
             }
             try
@@ -188,25 +188,25 @@ namespace SybeTec.Code.Data
                         var helper = new SQLiteHelper(comm);
                         try
                         {
-                            sql = "select count(1) from HistorySynMarkItem where dm = @dm ";
+                            sql = "update HistorySynMarkItem set editlogreadline=@line,editlogticks=@ticks where dm = @dm";
                             int r = 0;
-                            if ((r = helper.Read(sql)) == 0)
+                            if ((r = helper.Read(sql, para)) == 0)
                             {
-                                sql = "then";
-                                r = helper.Read(sql);
+                                sql = "insert into HistorySynMarkItem(dm,editlogreadline,editlogticks) values(@dm,@line,@ticks)";
+                                r = helper.Read(sql, para);
                             }
                             result = r > 0;
                         }
                         catch (Exception ex)
                         {
-                            LogHelper.WriteError("UpdateEditLogSynMarkItem查询错误" + ex.ToString());
+                            LogHelper.Log("UpdateEditLogSynMarkItem查询错误" + ex.ToString());
                         }
                         CloseConn(conn);
                     }
                 }
             }
             catch (Exception ex)
-            { LogHelper.WriteError("UpdateEditLogSynMarkItem查询错误" + ex.ToString()); }
+            { LogHelper.Log("UpdateEditLogSynMarkItem查询错误" + ex.ToString()); }
             finally
             { _ConnectionRew.ExitWriteLock(); }
             return result;
@@ -215,9 +215,9 @@ namespace SybeTec.Code.Data
         public bool UpdateOperatorLogSynMarkItem(DateTime dm, int line, long ticks)
         {
             bool result = false;
-            if (CreateDbFile(_ConnectionString))
+            if (!CreateDbFile(_ConnectionString))
             {
-                LogHelper.WriteError("创建数据库文件失败");
+                LogHelper.Log("创建数据库文件失败");
                 return result;
             }
             try
@@ -237,25 +237,25 @@ namespace SybeTec.Code.Data
                         var helper = new SQLiteHelper(comm);
                         try
                         {
-                            sql = "select count(1) from HistorySynMarkItem where dm = @dm ";
+                            sql = "update HistorySynMarkItem set operatorlogreadline=@line,operatorlogticks=@ticks where dm = @dm";
                             int r = 0;
-                            if ((r = helper.Read(sql)) == 0)
+                            if ((r = helper.Read(sql, para)) == 0)
                             {
-                                sql = "then";
-                                r = helper.Read(sql);
+                                sql = "insert into HistorySynMarkItem(dm,operatorlogreadline,operatorlogticks) values(@dm,@line,@ticks)";
+                                r = helper.Read(sql, para);
                             }
                             result = r > 0;
                         }
                         catch (Exception ex)
                         {
-                            LogHelper.WriteError("UpdateOperatorLogSynMarkItem查询错误" + ex.ToString());
+                            LogHelper.Log("UpdateOperatorLogSynMarkItem查询错误" + ex.ToString());
                         }
                         CloseConn(conn);
                     }
                 }
             }
             catch (Exception ex)
-            { LogHelper.WriteError("UpdateOperatorLogSynMarkItem查询错误" + ex.ToString()); }
+            { LogHelper.Log("UpdateOperatorLogSynMarkItem查询错误" + ex.ToString()); }
             finally
             { _ConnectionRew.ExitWriteLock(); }
             return result;
@@ -264,9 +264,9 @@ namespace SybeTec.Code.Data
         public bool UpdateRelpyLogSynMarkItem(DateTime dm, int line, long ticks)
         {
             bool result = false;
-            if (CreateDbFile(_ConnectionString))
+            if (!CreateDbFile(_ConnectionString))
             {
-                LogHelper.WriteError("创建数据库文件失败");
+                LogHelper.Log("创建数据库文件失败");
                 return result;
             }
             try
@@ -286,25 +286,25 @@ namespace SybeTec.Code.Data
                         var helper = new SQLiteHelper(comm);
                         try
                         {
-                            sql = "select count(1) from HistorySynMarkItem where dm = @dm ";
+                            sql = "update HistorySynMarkItem set replylogreadline=@line,replylogticks=@ticks where dm = @dm";
                             int r = 0;
-                            if ((r = helper.Read(sql)) == 0)
+                            if ((r = helper.Read(sql, para)) == 0)
                             {
-                                sql = "then";
-                                r = helper.Read(sql);
+                                sql = "insert into HistorySynMarkItem(dm,replylogreadline,replylogticks) values(@dm,@line,@ticks)";
+                                r = helper.Read(sql, para);
                             }
                             result = r > 0;
                         }
                         catch (Exception ex)
                         {
-                            LogHelper.WriteError("UpdateRelpyLogSynMarkItem查询错误" + ex.ToString());
+                            LogHelper.Log("UpdateRelpyLogSynMarkItem查询错误" + ex.ToString());
                         }
                         CloseConn(conn);
                     }
                 }
             }
             catch (Exception ex)
-            { LogHelper.WriteError("UpdateRelpyLogSynMarkItem查询错误" + ex.ToString()); }
+            { LogHelper.Log("UpdateRelpyLogSynMarkItem查询错误" + ex.ToString()); }
             finally
             { _ConnectionRew.ExitWriteLock(); }
             return result;

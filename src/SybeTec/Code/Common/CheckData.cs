@@ -201,5 +201,51 @@ namespace SybeTec.Code.Common
             table.Rows.Add(row);
             return row;
         }
+    
+
+        /// <summary>
+        /// 实体列表转为数据表（列名即字段名）
+        /// </summary>
+        public static DataTable ToDataTable<T>(this List<T> list)
+        {
+            DataTable table = new DataTable(typeof(T).Name);
+            foreach (MemberInfo member in Members(typeof(T)))
+            {
+                Type type = MemberType(member);
+                table.Columns.Add(member.Name, Nullable.GetUnderlyingType(type) ?? type);
+            }
+            if (list != null)
+            {
+                foreach (T item in list)
+                {
+                    DataRow row = table.NewRow();
+                    ModifyModel<T>(row, item);
+                    table.Rows.Add(row);
+                }
+            }
+            return table;
+        }
+
+        /// <summary>
+        /// 秒数格式化为时长文本（时:分:秒），不是数字的原样返回
+        /// </summary>
+        public static string TimeFormat(string seconds)
+        {
+            double value;
+            if (!double.TryParse(seconds, out value))
+            {
+                return seconds;
+            }
+            TimeSpan span = TimeSpan.FromSeconds(Math.Round(value));
+            return string.Format("{0:00}:{1:00}:{2:00}", (long)span.TotalHours, span.Minutes, span.Seconds);
+        }
+
+        /// <summary>
+        /// Base64文本解码为UTF-8字符串
+        /// </summary>
+        public static string Base64Decode(this string text)
+        {
+            return string.IsNullOrEmpty(text) ? string.Empty : System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(text));
+        }
     }
 }

@@ -91,5 +91,13 @@ namespace SybeTec.Code.Common
                 conn.ChangePassword(newPassword);
             }
         }
+
+        /// <summary>
+        /// 执行语句，返回受影响的行数
+        /// </summary>
+        public int Read(string sql, Dictionary<string, object> parameters = null)
+        {
+            return Execute(sql, parameters);
+        }
     }
 }

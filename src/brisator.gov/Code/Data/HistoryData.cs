@@ -182,6 +182,7 @@ namespace SybeTec.Code.Data
                         }
                         catch (Exception ex)
                         {
+                            result = false;
                             SybeTec.Code.Common.LogHelper.Log("修改归属开始日期错误：" + ex.ToString());
                         }
                         cn.Close();
@@ -233,7 +234,7 @@ namespace SybeTec.Code.Data
                                 items = new List<SybeTec.Code.Models.InboundItem>();
                                 string colums = string.Empty;//多条件查询所用词缀
                                 string strSql = string.Empty;//SQLite查询条件
-                                string sql = "SELECT [InOperatorID], [DistributeLastTime] FROM [T_Record] WHERE [ActualTime]>=@begin and [ActualTime]<=@end ";
+                                string sql = "SELECT [InOperatorID], [DistributeLastTime], [AcceptTime], [HandleTime] FROM [T_Record] WHERE [CallType]<>0 and [ActualTime]>=@begin and [ActualTime]<=@end ";
                                 parms.Add("@begin", begin);
                                 parms.Add("@end", end);
                                 if (operatorid > 0)
@@ -353,7 +354,7 @@ namespace SybeTec.Code.Data
                                 items = new List<SybeTec.Code.Models.CallOutItem>();
                                 string colums = string.Empty;//多条件查询所用词缀
                                 string strSql = string.Empty;//SQLite查询条件
-                                string sql = "SELECT [ActualTime], [CallType] FROM [T_Record] WHERE [ActualTime]>=@begin and [ActualTime]<=@end ";
+                                string sql = "SELECT [DistributeLastTime], [CallType], [InOperatorID], [HandleTime] FROM [T_Record] WHERE [CallType]=0 and [ActualTime]>=@begin and [ActualTime]<=@end ";
                                 parms.Add("@begin", begin);
                                 parms.Add("@end", end);
                                 if (operatorid > 0)
@@ -375,7 +376,7 @@ namespace SybeTec.Code.Data
                                     //总数
                                     item.calloutsum = dt.Select(colums).Count();
                                     //接通
-                                    strSql = " and [CallType]='3'";
+                                    strSql = " and [HandleTime]>0";
                                     item.callnum = dt.Select(colums + strSql).Count();
                                     //接通率
                                     item.callrate = "0.00";

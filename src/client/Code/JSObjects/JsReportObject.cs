@@ -1,5 +1,4 @@
 using System;
-using SybeTec.Code.BLL;
 using SybeTec.Code.Data;
 using SybeTec.Code.Common;
 using System.Windows.Forms;
@@ -53,10 +52,10 @@ namespace SybeTec.Code.JSObjects
                 begintime = new DateTime(begintime.Year, begintime.Month, begintime.Day,0,0,0);
 
                 var list = new HistoryData().GetCustomerWorkList(begintime, endtime, operatorname);
-                if (mainwin.IsHandleCreated&& !mainwin.IsDisposed)
-                    mainwin.BeginInvoke(new Action(() =>
+                if (fReport.IsHandleCreated&& !fReport.IsDisposed)
+                    fReport.BeginInvoke(new Action(() =>
                         {
-                            mainwin.Chromium.ExecuteJavascript("GetCustomerWorkList" + "(" + JsonConvert.ToString(JsonConvert.SerializeObject(list), '\'') + "," + 500 + ")");
+                            fReport.Chromium.ExecuteJavascript("GetCustomerWorkList" + "(" + JsonConvert.ToString(JsonConvert.SerializeObject(list), '\'') + "," + 500 + ")");
                         }));
             }
             catch (Exception ex)
@@ -108,10 +107,10 @@ namespace SybeTec.Code.JSObjects
                 begintime = new DateTime(begintime.Year, begintime.Month, begintime.Day, 0, 0, 0);
 
                 var list = new HistoryData().GetCustomerAttendanceList(begintime, endtime, operatorname);
-                if (mainwin.IsHandleCreated && !mainwin.IsDisposed)
-                    mainwin.BeginInvoke(new Action(() =>
+                if (fReport.IsHandleCreated && !fReport.IsDisposed)
+                    fReport.BeginInvoke(new Action(() =>
                     {
-                        mainwin.Chromium.ExecuteJavascript("GetCustomerAttendanceList" + "(" + JsonConvert.ToString(JsonConvert.SerializeObject(list), '\'') + "," + 500 + ")");
+                        fReport.Chromium.ExecuteJavascript("GetCustomerAttendanceList" + "(" + JsonConvert.ToString(JsonConvert.SerializeObject(list), '\'') + "," + 500 + ")");
                     }));
             }
             catch (Exception ex)

@@ -90,7 +90,7 @@ namespace SybeTec.Code
                     this.mutexHolder.Close();
                     this.mutexHolder = null;
                 }
-                this.mutexHolder = new Mutex(true, this.strMutex, out createdNew);
+                this.mutexHolder = new Mutex(false, this.strMutex, out createdNew);
                 if (!createdNew)
                 {
                     e.Result = new object[] { "1", "" };
@@ -102,13 +102,13 @@ namespace SybeTec.Code
                     this.m_DataMonth = this.EndTime;
                 }
                 this.m_DataMonth = new DateTime(this.m_DataMonth.Year, this.m_DataMonth.Month, 1);
-                this.DataMonthStr = string.Empty;
+                this.DataMonthStr = this.m_DataMonth.ToString("yyyy年MM月");
                 this.ServerMaxFileNumber = 0;
                 this.CurrentFileNumber = 0;
                 this.BeginFileNumber = 0;
                 this.BeginFileReadLine = 0;
                 string postzt = string.Empty;
-                postzt = "beginfile";
+                postzt = "beginfilehistory";
                 this.m_History = new HistoryData();
                 while (string.Compare(postzt, "end") != 0)
                 {
@@ -179,8 +179,7 @@ namespace SybeTec.Code
                     string md5 = string.Empty;
                     if (NetStream != null)
                     {
-                        byte[] buffer1 = new byte[0x100];
-                        NetStream.BaseStream.Read(buffer1, 0, 0x100);
+                        byte[] buffer1 = new BinaryReader(NetStream.BaseStream).ReadBytes(0x100);
                         string str3 = Encoding.UTF8.GetString(buffer1).Replace("\0", "");
                         if (string.IsNullOrEmpty(str3))
                         {
@@ -217,7 +216,7 @@ namespace SybeTec.Code
                             if (postzt.StartsWith("beginfilehistory"))
                             {
                                 this.CurrentFileNumber = CheckData.Check_Int(strArray[2]);
-                                if (string.Compare(postzt, "beginfile") == 0)
+                                if (this.ServerMaxFileNumber == 0)
                                 {
                                     this.ServerMaxFileNumber = CheckData.Check_Int(strArray[4]);
                                 }
@@ -247,7 +246,7 @@ namespace SybeTec.Code
                             if (postzt.StartsWith("beginfilehistory"))
                             {
                                 this.CurrentFileNumber = CheckData.Check_Int(strArray[3]);
-                                if (string.Compare(postzt, "beginfile") == 0)
+                                if (this.ServerMaxFileNumber == 0)
                                 {
                                     this.ServerMaxFileNumber = CheckData.Check_Int(strArray[4]);
                                 }

@@ -1,3 +1,4 @@
+using SybeTec.Code.Common;
 using SybeTec.Code.Models;
 using System;
 using System.Data;
@@ -22,7 +23,7 @@ namespace SybeTec.Code.Data
             bool result = false;
             if (string.IsNullOrEmpty(_ConnectionString))
             {
-                LogUtil.Log("历史数据-SaveEditLogData-result=false");
+                LogHelper.Log("历史数据-SaveEditLogData-result=false");
                 return result;
             }
             try
@@ -51,6 +52,7 @@ namespace SybeTec.Code.Data
                                 SQLiteParameter param_resultdata2 = new SQLiteParameter("@resultdata2", DbType.String);
                                 cmd_update.Parameters.Add(param_resultdata);
                                 cmd_update.Parameters.Add(param_resultdata2);
+                                cmd_update.Parameters.Add(param_id);
 
                                 cmd_update.CommandText = "update C_HistoryOperationLog set [OL_RESULTDATA]=@resultdata,[OL_RESULTDATAEX]=@resultdata2 where [OL_ID]=@id";
 
@@ -65,7 +67,7 @@ namespace SybeTec.Code.Data
                                     synmark_cmd.Parameters.Add(rowid_param);
 
                                     int row_add_num = 0;
-                                    int version = mark.Version;
+                                    int version = mark.editlogreadline;
                                     using (StreamReader reader = new StreamReader(ms, Encoding.UTF8))
                                     {
                                         string line = null;
@@ -81,8 +83,9 @@ namespace SybeTec.Code.Data
                                             {
                                                 if (string.Compare(items[0], "update") == 0 && items.Length >= 4)
                                                 {
-                                                    param_resultdata.Value = items[1];
-                                                    param_resultdata2.Value = items[2];
+                                                    param_id.Value = items[1];
+                                                    param_resultdata.Value = items[2];
+                                                    param_resultdata2.Value = items[3];
 
                                                     cmd_update.ExecuteNonQuery();
                                                 }
@@ -95,15 +98,15 @@ namespace SybeTec.Code.Data
                                         }
                                     }
 
-                                    mark.Version = mark.Version + row_add_num;
-                                    date_param.Value = mark.Date;
-                                    version_param.Value = mark.Version;
-                                    rowid_param.Value = mark.RowId;
+                                    mark.editlogreadline = mark.editlogreadline + row_add_num;
+                                    date_param.Value = mark.datamonth;
+                                    version_param.Value = mark.editlogreadline;
+                                    rowid_param.Value = mark.editlogticks;
 
-                                    synmark_cmd.CommandText = "update C_History_SynMark set [Date]=@date,[Version]=@version,[RowId]=@rowid";
+                                    synmark_cmd.CommandText = "update HistorySynMarkItem set editlogreadline=@version,editlogticks=@rowid where dm=@date";
                                     if (synmark_cmd.ExecuteNonQuery() < 1)
                                     {
-                                        synmark_cmd.CommandText = "insert into C_History_SynMark ([Date],[Version],[RowId]) values(@date,@version,@rowid)";
+                                        synmark_cmd.CommandText = "insert into HistorySynMarkItem(dm,editlogreadline,editlogticks) values(@date,@version,@rowid)";
                                         synmark_cmd.ExecuteNonQuery();
                                     }
                                     result = true;
@@ -116,7 +119,7 @@ namespace SybeTec.Code.Data
             }
             catch (Exception e)
             {
-                LogUtil.Log(string.Format("{0},{1}", "历史数据管理存储修改日志异常", e.ToString()));
+                LogHelper.Log(string.Format("{0},{1}", "历史数据管理存储修改日志异常", e.ToString()));
             }
             finally
             {
@@ -135,7 +138,7 @@ namespace SybeTec.Code.Data
             bool result = false;
             if (string.IsNullOrEmpty(_ConnectionString))
             {
-                LogUtil.Log(string.Format("{0}", "历史数据-SaveOperatorLogData-result=false"));
+                LogHelper.Log(string.Format("{0}", "历史数据-SaveOperatorLogData-result=false"));
                 return result;
             }
             try
@@ -189,7 +192,7 @@ namespace SybeTec.Code.Data
                                 synmark_cmd.Parameters.Add(rowid_param);
 
                                 int row_add_num = 0;
-                                int version = mark.Version;
+                                int version = mark.operatorlogreadline;
                                 using (StreamReader reader = new StreamReader(ms, Encoding.UTF8))
                                 {
                                     string line = null;
@@ -205,10 +208,10 @@ namespace SybeTec.Code.Data
                                         param_owner.Value = items[0];
                                         param_ownerguid.Value = items[1];
                                         param_type.Value = items[2];
-                                        param_actiontime.Value = SQLiteCommon.CheckDateInvaild(items[3]);
-                                        param_taskid.Value = SQLiteCommon.CheckIntInvaild(items[4]);
-                                        param_roundid.Value = SQLiteCommon.CheckIntInvaild(items[5]);
-                                        param_phaseid.Value = SQLiteCommon.CheckIntInvaild(items[6]);
+                                        param_actiontime.Value = CheckData.Check_DateTime(items[3]);
+                                        param_taskid.Value = CheckData.Check_Int(items[4]);
+                                        param_roundid.Value = CheckData.Check_Int(items[5]);
+                                        param_phaseid.Value = CheckData.Check_Int(items[6]);
                                         param_ip.Value = items[7];
                                         param_mac.Value = items[8];
                                         param_execstatus.Value = items[9];
@@ -216,15 +219,15 @@ namespace SybeTec.Code.Data
                                     }
                                 }
 
-                                mark.Version = mark.Version + row_add_num;
-                                date_param.Value = mark.Date;
-                                version_param.Value = mark.Version;
-                                rowid_param.Value = mark.RowId;
+                                mark.operatorlogreadline = mark.operatorlogreadline + row_add_num;
+                                date_param.Value = mark.datamonth;
+                                version_param.Value = mark.operatorlogreadline;
+                                rowid_param.Value = mark.operatorlogticks;
 
-                                synmark_cmd.CommandText = "update C_OperatorLog_SynMark set [Date]=@date,[Version]=@version,[RowId]=@rowid";
+                                synmark_cmd.CommandText = "update HistorySynMarkItem set operatorlogreadline=@version,operatorlogticks=@rowid where dm=@date";
                                 if (synmark_cmd.ExecuteNonQuery() < 1)
                                 {
-                                    synmark_cmd.CommandText = "insert into C_OperatorLog_SynMark ([Date],[Version],[RowId]) values(@date,@version,@rowid)";
+                                    synmark_cmd.CommandText = "insert into HistorySynMarkItem(dm,operatorlogreadline,operatorlogticks) values(@date,@version,@rowid)";
                                     synmark_cmd.ExecuteNonQuery();
                                 }
 
@@ -237,7 +240,7 @@ namespace SybeTec.Code.Data
             }
             catch (Exception e)
             {
-                LogUtil.Log(string.Format("{0},{1}", "历史数据管理存储历史操作登述异常", e.ToString()));
+                LogHelper.Log(string.Format("{0},{1}", "历史数据管理存储历史操作登述异常", e.ToString()));
             }
             finally
             {

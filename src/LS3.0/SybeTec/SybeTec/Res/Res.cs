@@ -13,5 +13,7 @@ namespace SybeTec.Res
         public const string MenuSelectAll = "全选";
         public const string MenuHandlerError = "--右键菜单命令异常:";
         public const string MenuHandlerOnBeforeError = "--右键菜单加载异常:";
+        //JSON日期格式
+        public const string YYYY_MM_DD = "yyyy-MM-dd";
     }
 }

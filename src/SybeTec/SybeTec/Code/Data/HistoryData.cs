@@ -48,7 +48,7 @@ namespace SybeTec.Code.Data
                             string s;
                             param.Add(KEY_STARTTIME, begin);
                             param.Add(KEY_ENDTIME, end);
-                            s = "select groupid,inboundnum,outnum,followupnum from report_group where starttime=@starttime and endtime=@endtime ";
+                            s = "select groupid,inboundnum,outnum,followupnum from report_group where starttime>=@starttime and endtime<=@endtime ";
                             if (operatorid > 0)
                             {
                                 s = s + " and operatorid=@operatorid ";
@@ -170,7 +170,7 @@ namespace SybeTec.Code.Data
                             string search = string.Empty;
                             string sql = string.Empty;
                             string s;
-                            s = "select groupid,operatorid from report_group where starttime=@starttime and endtime=@endtime ";
+                            s = "select distinct groupid,operatorid from report_group where starttime>=@starttime and endtime<=@endtime ";
                             param.Add(KEY_STARTTIME, begin);
                             param.Add(KEY_ENDTIME, end);
                             if (operatorid > 0)
@@ -183,10 +183,10 @@ namespace SybeTec.Code.Data
                             {
                                 CallInWork c = new CallInWork();
                                 c.operatorid = CheckData.Check_Long(row[KEY_OPERATORID]);
-                                sql = "select sum(inboundnum) from report_group where operatorid=" + c.operatorid;
+                                sql = "select sum(inboundnum) from report_group where operatorid=" + c.operatorid + " and starttime>=@starttime and endtime<=@endtime";
                                 c.inboundnum = CheckData.Check_Long(sh.ExecuteScalar(sql, param));
 
-                                sql = "select sum(inboundnum) from report_group where operatorid=" + c.operatorid + " and answer1>0";
+                                sql = "select sum(inboundnum) from report_group where operatorid=" + c.operatorid + " and answer1>0 and starttime>=@starttime and endtime<=@endtime";
                                 c.throughnum = CheckData.Check_Long(sh.ExecuteScalar(sql, param));
 
                                 c.throughrate = "-";
@@ -195,12 +195,12 @@ namespace SybeTec.Code.Data
                                     c.throughrate = string.Format("{0:F2}", (Convert.ToDouble(c.throughnum) / Convert.ToDouble(c.inboundnum)));
                                 }
 
-                                sql = "select count(*) from leavingwords where operatorid=" + c.operatorid + " and operatorid=" + c.operatorid;
+                                sql = "select count(*) from leavingwords where operatorid=" + c.operatorid + " and operatorid=" + c.operatorid + " and starttime>=@starttime and endtime<=@endtime";
                                 c.transfernum = CheckData.Check_Long(sh.ExecuteScalar(sql, param));
 
-                                sql = "select sum(waittimesec) from inboundcall where operatorid=" + c.operatorid;
+                                sql = "select sum(waittimesec) from inboundcall where operatorid=" + c.operatorid + " and starttime>=@starttime and endtime<=@endtime";
                                 int waittimesec = CheckData.Check_Int(sh.ExecuteScalar(sql, param));
-                                sql = "select sum(communicationsec) from inboundcall where operatorid=" + c.operatorid;
+                                sql = "select sum(communicationsec) from inboundcall where operatorid=" + c.operatorid + " and starttime>=@starttime and endtime<=@endtime";
                                 int communicationsec = CheckData.Check_Int(sh.ExecuteScalar(sql, param));
 
                                 if (c.throughnum > 0)
@@ -273,7 +273,7 @@ namespace SybeTec.Code.Data
                             string s;
                             param.Add(KEY_STARTTIME, begin);
                             param.Add(KEY_ENDTIME, end);
-                            s = "select groupid,operatorid from report_group where starttime=@starttime and endtime=@endtime ";
+                            s = "select distinct groupid,operatorid from report_group where starttime>=@starttime and endtime<=@endtime ";
                             if (operatorid > 0)
                             {
                                 s = s + " and operatorid=" + operatorid;
@@ -284,10 +284,10 @@ namespace SybeTec.Code.Data
                             {
                                 CallOutWork c = new CallOutWork();
                                 c.operatorid = CheckData.Check_Long(row[KEY_OPERATORID]);
-                                sql = "select sum(outnum) from report_group where operatorid=" + c.operatorid;
+                                sql = "select sum(outnum) from report_group where operatorid=" + c.operatorid + " and starttime>=@starttime and endtime<=@endtime";
                                 c.calloutnum = CheckData.Check_Long(sh.ExecuteScalar(sql, param));
 
-                                sql = "select sum(outnum) from report_group where operatorid=" + c.operatorid + " and answer1>0";
+                                sql = "select sum(outnum) from report_group where operatorid=" + c.operatorid + " and answer1>0 and starttime>=@starttime and endtime<=@endtime";
                                 c.callingnum = CheckData.Check_Long(sh.ExecuteScalar(sql, param));
 
                                 c.callingrate = "-";
@@ -296,10 +296,10 @@ namespace SybeTec.Code.Data
                                     c.callingrate = string.Format("{0:F2}", (Convert.ToDouble(c.callingnum) / Convert.ToDouble(c.calloutnum)));
                                 }
 
-                                sql = "select count(*) from leavingwords where outoperatorid=" + c.operatorid + " and operatorid=" + c.operatorid;
+                                sql = "select count(*) from leavingwords where outoperatorid=" + c.operatorid + " and starttime>=@starttime and endtime<=@endtime";
                                 c.transfernum = CheckData.Check_Long(sh.ExecuteScalar(sql, param));
 
-                                sql = "select sum(communicationsec) from inboundcall where outoperatorid=" + c.operatorid;
+                                sql = "select sum(communicationsec) from inboundcall where outoperatorid=" + c.operatorid + " and starttime>=@starttime and endtime<=@endtime";
                                 int communicationsec = CheckData.Check_Int(sh.ExecuteScalar(sql, param));
 
                                 if (c.callingnum > 0)
@@ -387,7 +387,7 @@ namespace SybeTec.Code.Data
                             {
                                 CustomerWork c = new CustomerWork();
                                 c.operatorname = CheckData.Check_String(row["operatorname"]);
-                                OperatorItem operatorItem = OperatorCacheManager.GetCacheModel<OperatorItem>("agentname='" + c.operatorname + "'", "");
+                                OperatorItem operatorItem = OperatorCacheManager.GetCacheModel<OperatorItem>("operatorname='" + c.operatorname.Replace("'", "''") + "'", "");
                                 if (operatorItem == null)
                                 {
                                     continue;
@@ -395,12 +395,12 @@ namespace SybeTec.Code.Data
 
                                 long operatorid = operatorItem.operatorid;
 
-                                s = "select sum(inboundnum) from report_group where status=0 and operatorid=" + operatorid;
+                                s = "select sum(communicationsec) from inboundcall where (operatorid=" + operatorid + " or outoperatorid=" + operatorid + ") and starttime>=@starttime and endtime<=@endtime";
                                 c.duration = CheckData.Check_Long(sh.ExecuteScalar(s, param));
 
 
-                                s = "select createtime,status from operatorstatuslog where status<>0 and operatorname='" + (c.operatorname ?? string.Empty).Replace("'", "''") + "'";
-                                s += string.IsNullOrEmpty(search) ? "" : " and createtime>'" + search + "'";
+                                s = "select createtime,status from operatorstatuslog where operatorname='" + (c.operatorname ?? string.Empty).Replace("'", "''") + "'";
+                                s += " and createtime>=@starttime and createtime<=@endtime";
                                 s += " order by createtime";
                                 dt = sh.Select(s, param);
                                 if (dt == null || dt.Rows.Count == 0)

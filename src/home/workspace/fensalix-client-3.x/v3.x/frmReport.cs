@@ -4,6 +4,7 @@ using Chromium.Remote.Event;
 using SybeTec.Code.Common;
 using SybeTec.Code;
 using SybeTec.Code.Models;
+using SybeTec.Code.JSObjects;
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -15,6 +16,14 @@ namespace SybeTec.Forms
 {
     public class frmReport : WinFormium
     {
+        //导出报表文件的目录
+        public string dlgFilePath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+
+        public frmReport()
+        {
+            InitializeComponent();
+        }
+
         private void frmReport_Load(object sender, EventArgs e)
         {
             if (Config.AccountID == 10000)
@@ -42,7 +51,7 @@ namespace SybeTec.Forms
             try
             {
                 JObject jsObject = new JObject();
-                jsObject.Add("AppTitle", (JToken)AppInfo.AppTitle);
+                jsObject.Add("AppTitle", (JToken)AppResource.AppTitle);
                 jsObject.Add("AccountID", (JToken)Config.AccountID);
                 jsObject.Add("OperatorID", (JToken)Config.OperatorID);
                 jsObject.Add("OperatorName", (JToken)Config.OperatorName);
@@ -53,7 +62,7 @@ namespace SybeTec.Forms
                 jsObject.Add("SMSHost", (JToken)Config.SMSHost);
                 jsObject.Add("Avatar", (JToken)Config.Avatar);
                 jsObject.Add("HistoryColumns", (JToken)Config.UserSetting.HistoryColumns);
-                RoleItem roleModel = OperatorCacheManager.GetCacheModel<RoleItem>("" + Config.RoleID, "");
+                RoleItem roleModel = OperatorCacheManager.GetCacheModel<RoleItem>("roleid=" + Config.RoleID, "");
                 jsObject.Add("DataPermissions", (JToken)(roleModel == null ? "" : (string)PermissionHelper.GetOperatorPermissionString(roleModel.permission)));
                 List<OperatorGroupItem> cacheList = OperatorCacheManager.GetCacheList<OperatorGroupItem>(null, "");
                 jsObject.Add("OperatorGroups", (JToken)(cacheList == null ? null : (JToken.FromObject(cacheList))));
@@ -86,6 +95,10 @@ namespace SybeTec.Forms
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
             this.Text = "报表";
             this.Load += new System.EventHandler(this.frmReport_Load);
+            this.Name = "frmReport";
+            this.LoadHandler.OnLoadEnd += Chromium_OnLoadEnd;
+            this.GlobalObject.Add("JsReportObject", new JsReportObject(this));
+            this.GlobalObject.AddFunction("ShowDevTools").Execute += frmReport_OnHandleShowDevTools;
         }
 
         private System.ComponentModel.IContainer components = null;

@@ -48,11 +48,11 @@ namespace SybeTec.Code.JSObjects
                     this.begintime = new DateTime(this.begintime.Year, this.begintime.Month, this.begintime.Day, 0, 0, 0);
                     this.endtime = new DateTime(this.endtime.Year, this.endtime.Month, this.endtime.Day, 23, 59, 59);
                     display.list = new HistoryData().GetAttendanceDetailList(this.begintime, this.endtime, this.operatorname);
-                    if (!this.abn.sXDUo0PyXf.IsHandleCreated || this.abn.sXDUo0PyXf.IsDisposed)
+                    if (!this.abn.fReport.IsHandleCreated || this.abn.fReport.IsDisposed)
                     {
                         return;
                     }
-                    this.abn.sXDUo0PyXf.BeginInvoke(new Action(display.ShowList));
+                    this.abn.fReport.BeginInvoke(new Action(display.ShowList));
                 }
                 catch (Exception exception)
                 {
@@ -68,7 +68,7 @@ namespace SybeTec.Code.JSObjects
 
             internal void ShowList()
             {
-                this.owner.abn.sXDUo0PyXf.Chromium.ExecuteJavascript(string.Concat(new string[] { "ShowAttendanceDetail(", JsonConvert.SerializeObject(this.list, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }), ", ", this.owner.operatorid, ");" }));
+                this.owner.abn.fReport.Chromium.ExecuteJavascript(string.Concat(new string[] { "ShowAttendanceDetail(", JsonConvert.SerializeObject(this.list, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }), ", ", this.owner.operatorid.ToString(), ");" }));
             }
         }
 
@@ -91,13 +91,13 @@ namespace SybeTec.Code.JSObjects
                     result.success = false;
                     result.dt = new DataTable();
                     sheettransfer = new Dictionary<string, string>();
-                    result.dt = this.abr.cW2U1de5kW(this.times, this.operatorid, this.datatype, this.operatorname, ref sheettransfer);
+                    result.dt = this.abr.GetReportTable(this.times, this.operatorid, this.datatype, this.operatorname, ref sheettransfer);
                     result.success = NPOIHelper.PageSaveToXls(this.filename, result.dt, sheettransfer);
-                    if (!this.abr.sXDUo0PyXf.IsHandleCreated || this.abr.sXDUo0PyXf.IsDisposed)
+                    if (!this.abr.fReport.IsHandleCreated || this.abr.fReport.IsDisposed)
                     {
                         return;
                     }
-                    this.abr.sXDUo0PyXf.BeginInvoke(new Action(result.Notify));
+                    this.abr.fReport.BeginInvoke(new Action(result.Notify));
                 }
                 catch (Exception exception)
                 {
@@ -114,7 +114,7 @@ namespace SybeTec.Code.JSObjects
 
             internal void Notify()
             {
-                BrowserCore browser = this.owner.abr.sXDUo0PyXf.Chromium;
+                BrowserCore browser = this.owner.abr.fReport.Chromium;
                 if (this.success)
                 {
                     if (this.dt == null || this.dt.Rows.Count == 0)
@@ -151,13 +151,13 @@ namespace SybeTec.Code.JSObjects
                     result.success = false;
                     result.dt = new DataTable();
                     sheettransfer = new Dictionary<string, string>();
-                    result.dt = this.abv.vwuUGiKMCM(this.times, this.operatorid, this.datatype, ref sheettransfer);
+                    result.dt = this.abv.GetReportData(this.times, this.operatorid, this.datatype, ref sheettransfer);
                     result.success = NPOIHelper.PageSaveToXls(this.filename, result.dt, sheettransfer);
-                    if (!this.abv.sXDUo0PyXf.IsHandleCreated || this.abv.sXDUo0PyXf.IsDisposed)
+                    if (!this.abv.fReport.IsHandleCreated || this.abv.fReport.IsDisposed)
                     {
                         return;
                     }
-                    this.abv.sXDUo0PyXf.BeginInvoke(new Action(result.aby));
+                    this.abv.fReport.BeginInvoke(new Action(result.aby));
                 }
                 catch (Exception exception)
                 {
