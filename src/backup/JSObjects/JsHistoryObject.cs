@@ -189,7 +189,7 @@ namespace SybeTec.Code.JSObjects
                 SaveFileDialog filedialog = new SaveFileDialog();
                 filedialog.Filter = PageLanguages.CommonLang.XlsFilter;
                 filedialog.FileName = PageLanguages.PageLang.HistoryData_XLSFile + ".xls";
-                if (filedialog.ShowDialog() != DialogResult.OK)
+                if (viewer.Chromium.ShowSaveFileDialog(filedialog) != DialogResult.OK)
                     return;
                 viewer.Chromium.ExecuteJavascript(string.Concat("setBegin('", PageLanguages.PageLang.HistoryData_Exporting, "')"));
                 string filename = filedialog.FileName;

@@ -81,7 +81,7 @@ namespace SybeTec.Code.JSObjects
                     Filter = "Excel | *.xls;*.xlsx"
                 };
                 sfd.FileName = Settings.TeamReportName + ".xlsx";
-                if (sfd.ShowDialog() != DialogResult.OK) return;
+                if (fReport.Chromium.ShowSaveFileDialog(sfd) != DialogResult.OK) return;
                 fReport.Chromium.ExecuteJavascript("showLoading('" + Settings.LoadingText + "')");
                 var filename = sfd.FileName;
                 var times = jo["datatype"].ToString();
@@ -108,7 +108,7 @@ namespace SybeTec.Code.JSObjects
                     Filter = "Excel | *.xls;*.xlsx"
                 };
                 sfd.FileName = Settings.HistoryReportName + ".xlsx";
-                if (sfd.ShowDialog() != DialogResult.OK) return;
+                if (fReport.Chromium.ShowSaveFileDialog(sfd) != DialogResult.OK) return;
                 fReport.Chromium.ExecuteJavascript("showLoading('" + Settings.LoadingText + "')");
                 var filename = sfd.FileName;
                 var times = jo["datatype"].ToString();
