@@ -162,8 +162,8 @@ namespace Net.HtmlUI
                 shownLines = windowLines.Count;
             }
             if (logBox.IsDisposed) return;
-            if (logBox.IsHandleCreated) logBox.AppendText(text);
-            else logBox.Text += text;
+            // Text, not AppendText: scrolling waits on the X server, which can hang under Mono
+            logBox.Text += text;
         }
 
         private void InputBox_KeyDown(object sender, KeyEventArgs e)

@@ -39,6 +39,7 @@ namespace SybeTecServer
             RegisterSmsRoutes();
             RegisterSettingsRoutes();
             RegisterSyncRoutes();
+            RegisterHistoryRoutes();
         }
 
         /// <summary>Serve every request to path (any action). A path ending in "/*" matches everything below it (req.PathArg = the rest).</summary>

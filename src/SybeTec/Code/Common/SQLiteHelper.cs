@@ -109,5 +109,13 @@ namespace SybeTec.Code.Common
         {
             cmd.Transaction.Rollback();
         }
+
+        /// <summary>
+        /// 执行语句，返回受影响的行数
+        /// </summary>
+        public int Read(string sql, Dictionary<string, object> parameters = null)
+        {
+            return Execute(sql, parameters);
+        }
     }
 }
