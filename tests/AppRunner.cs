@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Net.HtmlUI;
@@ -64,6 +65,20 @@ namespace SybeTec.Tests
         public static string WaitForScript(Formium form, string part)
         {
             return Wait(() => form.ScriptLog.FirstOrDefault(s => s.Contains(part)), "a script holding " + part);
+        }
+
+        /// <summary>
+        /// Answers the open or save file dialog the program shows (Mono's own dialog window) with a path and its OK button.
+        /// </summary>
+        public static void AnswerFileDialog(string path)
+        {
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            Form dialog = Wait(() => Application.OpenForms.Cast<Form>().ToList().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm"), "a file dialog");
+            FileDialog owner = (FileDialog)dialog.GetType().GetField("owner", flags).GetValue(dialog);
+            ComboBox name = (ComboBox)typeof(FileDialog).GetField("fileNameComboBox", flags).GetValue(owner);
+            Button ok = (Button)typeof(FileDialog).GetField("openSaveButton", flags).GetValue(owner);
+            Thread.Sleep(2000); // the dialog lists its folder on a thread of its own, which must end before the dialog closes
+            dialog.Invoke(new Action(() => { name.Text = path; ok.PerformClick(); }));
         }
 
         public void Dispose()

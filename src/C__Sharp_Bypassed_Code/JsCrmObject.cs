@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using SybeTec.Code.Common;
 using Newtonsoft.Json.Linq;
 using Chromium.WebBrowser;
-using SybeTec.Code.Model;
 using System.Web;
 using System.Management;
 using System.Windows.Forms;
@@ -24,8 +23,8 @@ namespace SybeTec.Code.JSObjects
             {
                 bool success = false;
                 JObject jData = null;
-                string s = X5X8EwDJyP.SybeTecHttpRequest("{}", "CrmGetVerifyCode", null, "");
-                bool a = string.Compare("NO_RESPONSE", s) != 0;
+                string s = frm.SybeTecHttpRequest("{}", "CrmGetVerifyCode", null, "");
+                bool a = string.Compare("连接服务器发生异常", s) != 0;
                 if (a)
                 {
                     jData = JsonConvert.DeserializeObject(s) as JObject;
@@ -36,9 +35,9 @@ namespace SybeTec.Code.JSObjects
                     }
                 }
 
-                if (X5X8EwDJyP.IsHandleCreated && !X5X8EwDJyP.IsDisposed)
+                if (frm.IsHandleCreated && !frm.IsDisposed)
                 {
-                    X5X8EwDJyP.BeginInvoke(new Action(() =>
+                    frm.BeginInvoke(new Action(() =>
                     {
                         if (onCompleted != null)
                         {
@@ -74,8 +73,8 @@ namespace SybeTec.Code.JSObjects
                 post["param5"] = h;
                 post["param6"] = k;
                 post["param7"] = m;
-                string s = X5X8EwDJyP.SybeTecHttpRequest("{}", "CrmVerifyCode", post, "");
-                bool a = string.Compare("NO_RESPONSE", s) != 0;
+                string s = frm.SybeTecHttpRequest("{}", "CrmVerifyCode", post, "");
+                bool a = string.Compare("连接服务器发生异常", s) != 0;
                 if (a)
                 {
                     jData = JsonConvert.DeserializeObject(s) as JObject;
@@ -86,22 +85,22 @@ namespace SybeTec.Code.JSObjects
                     }
                 }
 
-                if (X5X8EwDJyP.IsHandleCreated && !X5X8EwDJyP.IsDisposed)
+                if (frm.IsHandleCreated && !frm.IsDisposed)
                 {
-                    X5X8EwDJyP.BeginInvoke(new Action(() =>
+                    frm.BeginInvoke(new Action(() =>
                     {
                         if (success)
                         {
-                            X5X8EwDJyP.Chromium.ExecuteJavascript("showCrmMessage('" + "success" + "');");
-                            X5X8EwDJyP.Chromium.Browser.GetFrame("main").ExecuteJavaScript("crmLoginComplete();");
+                            frm.Chromium.ExecuteJavascript("showCrmMessage('" + "success" + "');");
+                            frm.Chromium.Browser.GetFrame("main").ExecuteJavaScript("crmLoginComplete();");
                         }
                         else if (jData != null && CheckData.Check_String(jData["Code"]) == "1")
                         {
-                            X5X8EwDJyP.Chromium.ExecuteJavascript("showCrmError('" + "retry" + "');");
+                            frm.Chromium.ExecuteJavascript("showCrmError('" + "retry" + "');");
                         }
                         else
                         {
-                            X5X8EwDJyP.Chromium.ExecuteJavascript("showCrmError('" + "failed" + "');");
+                            frm.Chromium.ExecuteJavascript("showCrmError('" + "failed" + "');");
                         }
                     }));
                 }

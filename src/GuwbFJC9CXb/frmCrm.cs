@@ -8,7 +8,7 @@ using SybeTec.Code.Models;
 
 namespace SybeTec.Forms
 {
-    public class frmCrm : WinFormium
+    public partial class frmCrm : WinFormium
     {
         private System.ComponentModel.IContainer components = null;
 
@@ -22,7 +22,7 @@ namespace SybeTec.Forms
             try
             {
                 var config = new Newtonsoft.Json.Linq.JObject();
-                config.Add("FriendHost", Properties.Resources.AppTitle);
+                config.Add("FriendHost", AppResource.AppTitle);
                 config.Add("AccountID", Config.AccountID);
                 config.Add("OperatorID", Config.OperatorID);
                 config.Add("OperatorName", Config.OperatorName);
@@ -33,7 +33,7 @@ namespace SybeTec.Forms
                 config.Add("Avatar", Config.Avatar);
                 config.Add("UserSetting", Newtonsoft.Json.Linq.JToken.FromObject(Config.UserSetting));
 
-                var model = OperatorCacheManager.GetCacheModel<RoleItem>("RoleID_" + Config.RoleID);
+                var model = OperatorCacheManager.GetCacheModel<RoleItem>("roleid=" + Config.RoleID);
 
                 config.Add("OperatorPermission", model == null ? "" : PermissionHelper.GetOperatorPermissionString(model.permission));
                 config.Add("AccountPermission", PermissionHelper.GetAccountPermissionString(Config.AccountPermission));

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using Chromium.Remote.Event;
-using SybeTec.Utilities.Logging;
 
 namespace SybeTec.Code.JSObjects
 {
@@ -9,17 +8,14 @@ namespace SybeTec.Code.JSObjects
     using System.Runtime.CompilerServices;
     using Chromium.WebBrowser;
     using SybeTec.Forms;
-    using SybeTec.Services;
-    using SybeTec.Services.General;
-    using SybeTec.Util;
     using SybeTec.Code;
+    using SybeTec.Code.Common;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
-    using Error = SybeTec.Util.Error;
     using SybeTec.Resources;
     using SybeTec.Properties;
 
-    public class JsCrmObject : JSObject
+    public partial class JsCrmObject : JSObject
     {
         private frmCrm frm;
 
@@ -38,6 +34,7 @@ namespace SybeTec.Code.JSObjects
             this.RegisterAsyncJsFunction("SetCustomerOwner", this.SetCustomerOwner);//修改负责人
             this.RegisterAsyncJsFunction("OpenBackDialog", this.OpenBackDialog);//打开导出任务窗口
             this.RegisterAsyncJsFunction("OutResult", OutResult);//调用
+            this.RegisterCrmRequests();
         }
 
         #endregion 构造函数
@@ -67,7 +64,7 @@ namespace SybeTec.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("OutResult error: " + ex.ToString());
+                LogHelper.Log("OutResult error: " + ex.ToString());
             }
         }
 
@@ -94,7 +91,7 @@ namespace SybeTec.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("SetCustomerOwner error: " + ex.ToString());
+                LogHelper.Log("SetCustomerOwner error: " + ex.ToString());
             }
         }
         /// <summary>
@@ -120,7 +117,7 @@ namespace SybeTec.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("ChangeOrderStatus error: " + ex.ToString());
+                LogHelper.Log("ChangeOrderStatus error: " + ex.ToString());
             }
         }
         /// <summary>
@@ -146,7 +143,7 @@ namespace SybeTec.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("OpenBackDialog error: " + ex.ToString());
+                LogHelper.Log("OpenBackDialog error: " + ex.ToString());
             }
         }
         /// <summary>
@@ -180,7 +177,7 @@ namespace SybeTec.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("GetUserByWhere error: " + ex.ToString());
+                LogHelper.Log("GetUserByWhere error: " + ex.ToString());
             }
         }
         /// <summary>
@@ -206,7 +203,7 @@ namespace SybeTec.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("GetCustomerByWhere error: " + ex.ToString());
+                LogHelper.Log("GetCustomerByWhere error: " + ex.ToString());
             }
         }
 
@@ -233,7 +230,7 @@ namespace SybeTec.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("AddCustomer error: " + ex.ToString());
+                LogHelper.Log("AddCustomer error: " + ex.ToString());
             }
         }
 
@@ -260,7 +257,7 @@ namespace SybeTec.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("GetCustomerInfoByID error: " + ex.ToString());
+                LogHelper.Log("GetCustomerInfoByID error: " + ex.ToString());
             }
         }
 
@@ -287,7 +284,7 @@ namespace SybeTec.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("GetCustomerServicesInfoByID error: " + ex.ToString());
+                LogHelper.Log("GetCustomerServicesInfoByID error: " + ex.ToString());
             }
         }
         /// <summary>
@@ -313,7 +310,7 @@ namespace SybeTec.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Logger.Error("AddCustomerServices error: " + ex.ToString());
+                LogHelper.Log("AddCustomerServices error: " + ex.ToString());
             }
         }
         #endregion JS方法体

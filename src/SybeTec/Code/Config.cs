@@ -144,5 +144,11 @@ namespace SybeTec.Code
             ChatHost = host;
             ChatPort = port;
         }
+
+        //上传、头像、微信公众平台和微博的站点地址（传给页面）
+        public static string UploadURL = string.Empty;
+        public static string AvatarURL = string.Empty;
+        public static string MPHost = string.Empty;
+        public static string WeiboHost = string.Empty;
     }
 }

@@ -34,7 +34,7 @@ namespace SybeTec.Forms
                     json.Add("AvatarURL", Config.AvatarURL);
                     json.Add("Avatar", Config.Avatar);
                     json.Add("operators", JToken.FromObject(Config.UserSetting));
-                    RoleItem roleitem = OperatorCacheManager.GetCacheModel<RoleItem>("oc_role" + Config.RoleID);
+                    RoleItem roleitem = OperatorCacheManager.GetCacheModel<RoleItem>("roleid=" + Config.RoleID);
                     json.Add("OperatorPermission", roleitem == null ? "" : PermissionHelper.GetOperatorPermissionString(roleitem.permission));
                     json.Add("AccountPermission", PermissionHelper.GetAccountPermissionString(Config.AccountPermission));
                     json.Add("MPHost", Config.MPHost);

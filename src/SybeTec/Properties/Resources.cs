@@ -42,5 +42,12 @@ namespace SybeTec.Properties
                 return new Icon(ms);
             }
         }
+
+        internal static string ExcelFileFilter { get { return "Excel文件(*.xls;*.xlsx)|*.xls;*.xlsx"; } }
+        internal static string LoadFailed { get { return "加载失败"; } }
+        internal static string SaveFailed { get { return "保存失败"; } }
+        internal static string ImportFileEmpty { get { return "导入的文件没有数据"; } }
+        internal static string ImportFileFormatError { get { return "导入的文件格式不正确"; } }
+        internal static string ImportFileFailed { get { return "导入文件失败"; } }
     }
 }

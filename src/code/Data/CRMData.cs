@@ -21,6 +21,18 @@ namespace SybeTec.Code.Data
         /// </summary>
         private static ReaderWriterLockSlim m_rwLock = new ReaderWriterLockSlim();
 
+        /// <summary>
+        /// 打开当前账号缓存目录下的CRM库（不存在时从模板复制）
+        /// </summary>
+        public CRMData()
+        {
+            string file = GetSqliteFile("CRMData.db", "crm.db");
+            if (file != null)
+            {
+                _ConnectionString = GetSQLiteConnectionString(file);
+            }
+        }
+
         #region 增量更新时间戳
 
         /// <summary>
@@ -260,6 +272,7 @@ namespace SybeTec.Code.Data
                                     dicParams.Add("@wxuin", item.wxuin);
                                     dicParams.Add("@name", item.name);
                                     dicParams.Add("@age", item.age);
+                                    dicParams.Add("@sex", item.sex);
                                     dicParams.Add("@tel", item.tel);
                                     dicParams.Add("@qq", item.qq);
                                     dicParams.Add("@weixin", item.weixin);
@@ -308,7 +321,6 @@ namespace SybeTec.Code.Data
                                     dicParams.Add("@isdel", item.isdel);
                                     cmd.Parameters.Clear();
                                     helper.Execute(strSql, dicParams);
-                                    helper.Execute(strSql);
                                 }
                             }
 
@@ -424,6 +436,7 @@ namespace SybeTec.Code.Data
                         }
                         catch (Exception ex)
                         {
+                            result = false;
                             LogHelper.Log("更新客户类型表失败：" + ex.ToString());
                         }
                         conn.Close();

@@ -3,16 +3,11 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using SybeTec.Code.Common;
-using SybeTec.Code.Frameworks;
-using SybeTec.Code.Factorys;
-using SybeTec.Code.UIForms;
-using SybeTec.Code.DataManager;
 
 using Chromium;
 using Chromium.Remote;
 using Chromium.WebBrowser;
 
-using ChromeUI;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -31,12 +26,12 @@ namespace SybeTec.Code.JSObjects
                 ps["guid"] = guid;
                 ps["json"] = JsonConvert.SerializeObject(data);
 
-                string result = this.ParentForm.SybeTecHttpRequest("Post", "Crm/SaveRecord", ps, "");
+                string result = this.frm.SybeTecHttpRequest("Post", "Crm/SaveRecord", ps, "");
 
                 bool success = false;
                 JObject jData = null;
 
-                if (String.Compare("Error", result) != 0)
+                if (String.Compare("连接服务器发生异常", result) != 0)
                 {
                     jData = JsonConvert.DeserializeObject(result) as JObject;
                     if (!CheckData.Check_Bool(jData["error"]))
@@ -45,22 +40,22 @@ namespace SybeTec.Code.JSObjects
                     }
                 }
 
-                if (this.ParentForm.IsHandleCreated && !this.ParentForm.IsDisposed)
+                if (this.frm.IsHandleCreated && !this.frm.IsDisposed)
                 {
-                    this.ParentForm.BeginInvoke(new Action(() =>
+                    this.frm.BeginInvoke(new Action(() =>
                     {
                         if (success)
                         {
-                            this.ParentForm.Chromium.ExecuteJavascript("showSuccess('" + Prompts.SucceededText() + "');");
-                            this.ParentForm.Chromium.Browser.GetFrame("master").ExecuteJavaScript("refresh();");
+                            this.frm.Chromium.ExecuteJavascript("showSuccess('" + Prompts.SucceededText() + "');");
+                            this.frm.Chromium.Browser.GetFrame("master").ExecuteJavaScript("refresh();");
                         }
                         else if (jData != null && CheckData.Check_String(jData["state"]) == "152")
                         {
-                            this.ParentForm.Chromium.ExecuteJavascript("showError('" + Prompts.RejectedText() + "');");
+                            this.frm.Chromium.ExecuteJavascript("showError('" + Prompts.RejectedText() + "');");
                         }
                         else
                         {
-                            this.ParentForm.Chromium.ExecuteJavascript("showError('" + Prompts.FailedText() + "');");
+                            this.frm.Chromium.ExecuteJavascript("showError('" + Prompts.FailedText() + "');");
                         }
                     }));
                 }
@@ -81,12 +76,12 @@ namespace SybeTec.Code.JSObjects
                 Dictionary<string, string> ps = new Dictionary<string, string>();
                 ps["guid"] = guid;
 
-                string result = this.ParentForm.SybeTecHttpRequest("Post", "Crm/LoadRecord", ps, "");
+                string result = this.frm.SybeTecHttpRequest("Post", "Crm/LoadRecord", ps, "");
 
                 bool success = false;
                 JObject jData = null;
 
-                if (String.Compare("Error", result) != 0)
+                if (String.Compare("连接服务器发生异常", result) != 0)
                 {
                     jData = JsonConvert.DeserializeObject(result) as JObject;
                     if (!CheckData.Check_Bool(jData["error"]))
@@ -95,21 +90,21 @@ namespace SybeTec.Code.JSObjects
                     }
                 }
 
-                if (this.ParentForm.IsHandleCreated && !this.ParentForm.IsDisposed)
+                if (this.frm.IsHandleCreated && !this.frm.IsDisposed)
                 {
-                    this.ParentForm.BeginInvoke(new Action(() =>
+                    this.frm.BeginInvoke(new Action(() =>
                     {
                         if (success)
                         {
-                            this.ParentForm.Chromium.Browser.GetFrame("master").ExecuteJavaScript("loadRecord(" + jData["data"] + ");");
+                            this.frm.Chromium.Browser.GetFrame("master").ExecuteJavaScript("loadRecord(" + jData["data"] + ");");
                         }
                         else if (jData != null && CheckData.Check_String(jData["state"]) == "152")
                         {
-                            this.ParentForm.Chromium.ExecuteJavascript("showError('" + Prompts.RejectedText() + "');");
+                            this.frm.Chromium.ExecuteJavascript("showError('" + Prompts.RejectedText() + "');");
                         }
                         else
                         {
-                            this.ParentForm.Chromium.ExecuteJavascript("showError('" + Prompts.FailedText() + "');");
+                            this.frm.Chromium.ExecuteJavascript("showError('" + Prompts.FailedText() + "');");
                         }
                     }));
                 }

@@ -7,6 +7,7 @@ using Chromium.Event;
 using Chromium.Remote.Event;
 using SybeTec.Code;
 using SybeTec.Code.Common;
+using SybeTec.Code.JSObjects;
 using Net.HtmlUI;
 using SybeTec.Code.Models;
 
@@ -20,6 +21,16 @@ namespace SybeTec.Forms
         private System.ComponentModel.IContainer components = null;
 
         public long outcallid { get; set; }
+
+        public string TaskInfo { get; set; }
+
+        public frmOutTask()
+        {
+            InitializeComponent();
+            this.GlobalObject.Add("JsOutTaskObject", new JsOutTaskObject(this));
+            this.GlobalObject.AddFunction("ShowDevTools").Execute += ShowDevTools_Execute;
+            this.LoadHandler.OnLoadEnd += Chormeium_LoadCompleted;
+        }
 
         private void frmOutTask_Load(object sender, EventArgs e)
         {
@@ -63,7 +74,7 @@ namespace SybeTec.Forms
                 if (isFiram) // 只执行顶层窗口
                 {
                     JObject dic = new JObject();                              // 公共信息
-                    dic.Add("sysName", Resources.Resources.AppTitle);         // 系统名称
+                    dic.Add("sysName", AppResource.AppTitle);                  // 系统名称
                     dic.Add("AccountID", Config.AccountID);                   // 账户ID
                     dic.Add("OperatorID", Config.OperatorID);                 // 操作员ID
                     dic.Add("OperatorName", Config.OperatorName);             // 操作员姓名
@@ -73,7 +84,7 @@ namespace SybeTec.Forms
                     dic.Add("baselink", Config.AvatarURL);                    // 头像根目录
                     dic.Add("AvatarUrl", Config.Avatar);                      // 头像上传API
                     dic.Add("UserSetting", JToken.FromObject(Config.UserSetting));
-                    RoleItem role = OperatorCacheManager.GetCacheModel<RoleItem>($"{Config.RoleID}");
+                    RoleItem role = OperatorCacheManager.GetCacheModel<RoleItem>("roleid=" + Config.RoleID);
                     dic.Add("Role", role == null ? "" : PermissionHelper.GetOperatorPermissionString(role.permission));// 角色权限
                     dic.Add("accpermission", PermissionHelper.GetAccountPermissionString(Config.AccountPermission));//账户权限
                     dic.Add("MPHost", Config.MPHost);                         // 微信公众平台站点地址
@@ -85,7 +96,8 @@ namespace SybeTec.Forms
                     dic.Add("OperatorList", operatorList == null ? null : JToken.FromObject(operatorList));
                     dic.Add("OperatorGenList", JToken.FromObject(OperatorCacheManager.GetCacheList<GeneralItem>()));
                     dic.Add("outcallid", outcallid);                          // 任务ID
-                    String strJson = "{" + JsonConvert.SerializeObject(dic, Formatting.None) + "}";
+                    dic.Add("TaskInfo", TaskInfo);                            // 任务信息
+                    String strJson = "InitParams(" + JsonConvert.SerializeObject(dic, Formatting.None) + ")";
                     this.ExecuteJavascript(strJson);
                 }
             }

@@ -143,7 +143,7 @@ namespace SybeTec.Code.Common
             }
         }
 
-        public static T RowToModel<T>(DataRow row) where T : new()
+        public static T RowToModel<T>(this DataRow row) where T : new()
         {
             T item = new T();
             foreach (MemberInfo member in Members(typeof(T)))
@@ -156,7 +156,7 @@ namespace SybeTec.Code.Common
             return item;
         }
 
-        public static List<T> RowsToList<T>(DataRow[] rows) where T : new()
+        public static List<T> RowsToList<T>(this DataRow[] rows) where T : new()
         {
             return rows == null ? new List<T>() : rows.Select(r => RowToModel<T>(r)).ToList();
         }
@@ -200,6 +200,14 @@ namespace SybeTec.Code.Common
             ModifyModel<T>(row, item);
             table.Rows.Add(row);
             return row;
+        }
+
+        /// <summary>
+        /// 数据表的全部行转为实体列表
+        /// </summary>
+        public static List<T> TableToList<T>(this DataTable table) where T : new()
+        {
+            return table == null ? new List<T>() : RowsToList<T>(table.Select());
         }
     }
 }

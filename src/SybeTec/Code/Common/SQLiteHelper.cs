@@ -91,5 +91,26 @@ namespace SybeTec.Code.Common
                 conn.ChangePassword(newPassword);
             }
         }
+
+        /// <summary>
+        /// 在命令的连接上开始事务（之后的语句都在事务中，直到Commit或Rollback）
+        /// </summary>
+        public void BeginTransaction()
+        {
+            cmd.Transaction = cmd.Connection.BeginTransaction();
+        }
+
+        public void Commit()
+        {
+            cmd.Transaction.Commit();
+            cmd.Transaction = null;
+        }
+
+        public void Rollback()
+        {
+            if (cmd.Transaction == null) return;
+            cmd.Transaction.Rollback();
+            cmd.Transaction = null;
+        }
     }
 }

@@ -30,7 +30,7 @@ namespace SybeTec.Code.JSObjects
                     string softType = CheckData.Check_String(data["softtype"]);
                     string version = CheckData.Check_String(data["version"]);
 
-                    string value = this.sz.X5X8EwDJyP.SybeTecHttpRequest("post", "GetExpendData", new Dictionary<string, string>
+                    string value = this.sz.frm.SybeTecHttpRequest("post", "GetExpendData", new Dictionary<string, string>
                     {
                         {
                             "calledid",
@@ -56,7 +56,7 @@ namespace SybeTec.Code.JSObjects
 
                     state.success = false;
                     state.jData = null;
-                    if (string.Compare("EMPTY", value) != 0)
+                    if (string.Compare("连接服务器发生异常", value) != 0)
                     {
                         state.jData = (JsonConvert.DeserializeObject(value) as JObject);
                         bool flag = !CheckData.Check_Bool(state.jData["Show"]);
@@ -66,11 +66,11 @@ namespace SybeTec.Code.JSObjects
                         }
                     }
 
-                    if (!this.sz.X5X8EwDJyP.IsHandleCreated || this.sz.X5X8EwDJyP.IsDisposed)
+                    if (!this.sz.frm.IsHandleCreated || this.sz.frm.IsDisposed)
                     {
                         return;
                     }
-                    this.sz.X5X8EwDJyP.BeginInvoke(new Action(state.tc));
+                    this.sz.frm.BeginInvoke(new Action(state.tc));
                 }
                 catch (Exception ex)
                 {

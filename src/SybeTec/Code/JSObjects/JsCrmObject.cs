@@ -4,9 +4,7 @@ using System.Windows.Forms;
 using Chromium.WebBrowser;
 using Net.HtmlUI;
 using System.Threading.Tasks;
-using SybeTec.Form;
 using SybeTec.Code.Common;
-using SybeTec.Code.BLL;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 
@@ -18,20 +16,20 @@ namespace SybeTec.Code.JSObjects
         {
             JObject jData = data as JObject;
             bool success = true;
-            this.X5X8EwDJyP.BeginInvoke(new Action(() =>
+            this.frm.BeginInvoke(new Action(() =>
             {
                 if (success)
                 {
                     JObject result = new JObject();
                     var p = jData["keyWhere"] == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(jData["keyWhere"]);
                     result.Add("keyWhere", p);
-                    this.X5X8EwDJyP.Chromium.Browser.GetFrame("main").ExecuteJavaScript(CheckData.Check_String(data["token"]) + "','" +
+                    this.frm.Chromium.Browser.GetFrame("main").ExecuteJavaScript("crm_ExecuteSQL_CallBack('" + CheckData.Check_String(data["token"]) + "','" +
                         Newtonsoft.Json.JsonConvert.SerializeObject(result, Formatting.None, Consts.DateTimeConverter)
                         + "')");
                 }
                 else
                 {
-                    this.X5X8EwDJyP.Chromium.ExecuteJavascript("crm_ExecuteSQL_CallBack({datajson:'" + syZ7LKBQ11IID0v6vc.W0yXIRlskPmVjqlpXB.suNIaKQme() + "',ok:false})");
+                    this.frm.Chromium.ExecuteJavascript("crm_ExecuteSQL_CallBack({datajson:'" + syZ7LKBQ11IID0v6vc.W0yXIRlskPmVjqlpXB.suNIaKQme() + "',ok:false})");
                 }
             }));
         }
@@ -45,10 +43,10 @@ namespace SybeTec.Code.JSObjects
                     string token = (string)CheckData.Check_String(data["token"]);
                     Dictionary<string, string> dic = new Dictionary<string, string>();
                     dic["token"] = token;
-                    string s = X5X8EwDJyP.SybeTecHttpRequest("v1/crm/post", "executeselect", dic, "");
+                    string s = frm.SybeTecHttpRequest("v1/crm/post", "executeselect", dic, "");
                     bool success = false;
                     JObject result = null;
-                    if (string.Compare("", s) != 0)
+                    if (string.Compare("连接服务器发生异常", s) != 0)
                     {
                         result = Newtonsoft.Json.JsonConvert.DeserializeObject(s) as JObject;
                         if (!CheckData.Check_Bool(result["error"]))
@@ -56,18 +54,18 @@ namespace SybeTec.Code.JSObjects
                             success = true;
                         }
                     }
-                    if (this.X5X8EwDJyP.IsHandleCreated && !this.X5X8EwDJyP.IsDisposed)
+                    if (this.frm.IsHandleCreated && !this.frm.IsDisposed)
                     {
-                        this.X5X8EwDJyP.BeginInvoke(new Action(() =>
+                        this.frm.BeginInvoke(new Action(() =>
                         {
                             if (success)
                             {
-                                this.X5X8EwDJyP.Chromium.ExecuteJavascript("crm_ExecuteSelect_CallBack('" + syZ7LKBQ11IID0v6vc.W0yXIRlskPmVjqlpXB.IKye4w7mo() + "')");
-                                this.X5X8EwDJyP.Chromium.Browser.GetFrame("main").ExecuteJavaScript("refresh()");
+                                this.frm.Chromium.ExecuteJavascript("crm_ExecuteSelect_CallBack('" + syZ7LKBQ11IID0v6vc.W0yXIRlskPmVjqlpXB.IKye4w7mo() + "')");
+                                this.frm.Chromium.Browser.GetFrame("main").ExecuteJavaScript("refresh()");
                             }
                             else
                             {
-                                this.X5X8EwDJyP.Chromium.ExecuteJavascript(@"crm_ExecuteSelect_CallBack({datajson:'" + syZ7LKBQ11IID0v6vc.W0yXIRlskPmVjqlpXB.b95x6tNEv() + "',ok:false})");
+                                this.frm.Chromium.ExecuteJavascript(@"crm_ExecuteSelect_CallBack({datajson:'" + syZ7LKBQ11IID0v6vc.W0yXIRlskPmVjqlpXB.b95x6tNEv() + "',ok:false})");
                             }
                         }));
                     }
@@ -86,21 +84,22 @@ namespace SybeTec.Code.JSObjects
             try
             {
                 string token = (string)CheckData.Check_String(data["token"]);
-                bool success = true;
+                bool success = false;
                 Dictionary<string, string> dic = new Dictionary<string, string>();
                 dic["token"] = token;
                 
-                string s = X5X8EwDJyP.SybeTecHttpRequest("v1/crm/post", "executescalar", dic, "");
-                this.X5X8EwDJyP.BeginInvoke(new Action(() =>
+                string s = frm.SybeTecHttpRequest("v1/crm/post", "executescalar", dic, "");
+                success = string.Compare("连接服务器发生异常", s) != 0 && !CheckData.Check_Bool((Newtonsoft.Json.JsonConvert.DeserializeObject(s) as JObject)["error"]);
+                this.frm.BeginInvoke(new Action(() =>
                 {
                     if (success)
                     {
-                        this.X5X8EwDJyP.Chromium.ExecuteJavascript("crm_ExecuteScalar_CallBack('" + syZ7LKBQ11IID0v6vc.W0yXIRlskPmVjqlpXB.IKye4w7mo() + "')");
-                        this.X5X8EwDJyP.Chromium.Browser.GetFrame("main").ExecuteJavaScript("refresh()");
+                        this.frm.Chromium.ExecuteJavascript("crm_ExecuteScalar_CallBack('" + syZ7LKBQ11IID0v6vc.W0yXIRlskPmVjqlpXB.IKye4w7mo() + "')");
+                        this.frm.Chromium.Browser.GetFrame("main").ExecuteJavaScript("refresh()");
                     }
                     else
                     {
-                        this.X5X8EwDJyP.Chromium.ExecuteJavascript("crm_ExecuteScalar_CallBack({datajson:'" + syZ7LKBQ11IID0v6vc.W0yXIRlskPmVjqlpXB.b95x6tNEv() + "',ok:false})");
+                        this.frm.Chromium.ExecuteJavascript("crm_ExecuteScalar_CallBack({datajson:'" + syZ7LKBQ11IID0v6vc.W0yXIRlskPmVjqlpXB.b95x6tNEv() + "',ok:false})");
                     }
                 }));
             }

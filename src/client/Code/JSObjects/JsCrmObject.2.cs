@@ -44,9 +44,9 @@ namespace SybeTec.Code.JSObjects
                     {"data", retData},
                 };
 
-                string response = X5X8EwDJyP.SybeTecHttpRequest("POST", "http://crm.example/DataRequestX", sendData, "");
+                string response = frm.SybeTecHttpRequest("POST", Config.ServerURL + "DataRequestX", sendData, "");
 
-                if (string.Compare("", response) != 0)
+                if (string.Compare("连接服务器发生异常", response) != 0)
                 {
                     jData = Newtonsoft.Json.JsonConvert.DeserializeObject(response) as JObject;
 
@@ -56,9 +56,9 @@ namespace SybeTec.Code.JSObjects
                     }
                 }
 
-                if (X5X8EwDJyP.IsHandleCreated && !X5X8EwDJyP.IsDisposed)
+                if (frm.IsHandleCreated && !frm.IsDisposed)
                 {
-                    X5X8EwDJyP.BeginInvoke(new Action(() =>
+                    frm.BeginInvoke(new Action(() =>
                     {
                         if (success)
                         {
@@ -70,11 +70,11 @@ namespace SybeTec.Code.JSObjects
                             ret.Add("totalPage", (int)(Math.Ceiling((double)(CheckData.Check_Double(jData["total"]) / pageSize))));
                             ret.Add("total", CheckData.Check_Int(jData["total"]));
 
-                            X5X8EwDJyP.Chromium.Browser.GetFrame("SybeTec").ExecuteJavaScript("try{dataRequestXCallback(" + Newtonsoft.Json.JsonConvert.SerializeObject(ret, Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter) + ")}catch(ex){}");
+                            frm.Chromium.Browser.GetFrame("SybeTec").ExecuteJavaScript("try{dataRequestXCallback(" + Newtonsoft.Json.JsonConvert.SerializeObject(ret, Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter) + ")}catch(ex){}");
                         }
                         else
                         {
-                            X5X8EwDJyP.Chromium.ExecuteJavascript("try{dataRequestXFailed();}catch(ex){}");
+                            frm.Chromium.ExecuteJavascript("try{dataRequestXFailed();}catch(ex){}");
                         }
                     }));
                 }

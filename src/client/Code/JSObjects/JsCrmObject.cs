@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Chromium.WebBrowser;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SybeTec.Code.UIControl;
 using SybeTec.Code.Common;
 
 namespace SybeTec.Code.JSObjects
@@ -29,10 +28,10 @@ namespace SybeTec.Code.JSObjects
                     Dictionary<string, string> header = new Dictionary<string, string>();
                     header["params"] = param;
 
-                    string result = this.MainForm.SybeTecHttpRequest("post", "/api/crm/request", header, "");
+                    string result = this.frm.SybeTecHttpRequest("post", "/api/crm/request", header, "");
                     bool success = false;
                     JObject reqData = null;
-                    if (string.Compare("success", result) != 0)
+                    if (string.Compare("连接服务器发生异常", result) != 0)
                     {
                         reqData = JsonConvert.DeserializeObject(result) as JObject;
                         if (!CheckData.Check_Bool(reqData["hasSelect"]))
@@ -41,22 +40,22 @@ namespace SybeTec.Code.JSObjects
                         }
                     }
 
-                    if (this.MainForm.IsHandleCreated && !this.MainForm.IsDisposed)
+                    if (this.frm.IsHandleCreated && !this.frm.IsDisposed)
                     {
-                        this.MainForm.BeginInvoke(new Action(delegate ()
+                        this.frm.BeginInvoke(new Action(delegate ()
                         {
                             if (success)
                             {
-                                this.MainForm.Chromium.ExecuteJavascript("showSuccess('" + CrmMessages.GetSuccessMessage() + "')");
-                                this.MainForm.Chromium.Browser.GetFrame("mainFrame").ExecuteJavaScript("refresh();");
+                                this.frm.Chromium.ExecuteJavascript("showSuccess('" + CrmMessages.GetSuccessMessage() + "')");
+                                this.frm.Chromium.Browser.GetFrame("mainFrame").ExecuteJavaScript("refresh();");
                             }
-                            else if ((string)CheckData.Check_String(reqData["content"]) == "exists")
+                            else if (reqData != null && (string)CheckData.Check_String(reqData["content"]) == "exists")
                             {
-                                this.MainForm.Chromium.ExecuteJavascript("showError('" + CrmMessages.GetContentMatchedMessage() + "')");
+                                this.frm.Chromium.ExecuteJavascript("showError('" + CrmMessages.GetContentMatchedMessage() + "')");
                             }
                             else
                             {
-                                this.MainForm.Chromium.ExecuteJavascript("showError('" + CrmMessages.GetFailMessage() + "')");
+                                this.frm.Chromium.ExecuteJavascript("showError('" + CrmMessages.GetFailMessage() + "')");
                             }
                         }));
                     }
@@ -84,10 +83,10 @@ namespace SybeTec.Code.JSObjects
                     header["params"] = param;
                     header["data"] = paramData;
 
-                    string result = this.MainForm.SybeTecHttpRequest("post", "/api/crm/request_post", header, "");
+                    string result = this.frm.SybeTecHttpRequest("post", "/api/crm/request_post", header, "");
                     bool success = false;
                     JObject reqData = null;
-                    if (string.Compare("success", result) != 0)
+                    if (string.Compare("连接服务器发生异常", result) != 0)
                     {
                         reqData = JsonConvert.DeserializeObject(result) as JObject;
                         if (!CheckData.Check_Bool(reqData["hasSelect"]))
@@ -96,9 +95,9 @@ namespace SybeTec.Code.JSObjects
                         }
                     }
 
-                    if (this.MainForm.IsHandleCreated && !this.MainForm.IsDisposed)
+                    if (this.frm.IsHandleCreated && !this.frm.IsDisposed)
                     {
-                        this.MainForm.BeginInvoke(new Action(delegate () { CallBackResult_Fail((string)data["callBackFail"], success); }));
+                        this.frm.BeginInvoke(new Action(delegate () { CallBackResult_Fail((string)data["callBackFail"], success); }));
                     }
                 }
                 catch (Exception ex)

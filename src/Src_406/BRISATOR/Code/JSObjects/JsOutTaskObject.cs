@@ -61,10 +61,10 @@ namespace SybeTec.Code.JSObjects
                 var dic = new Dictionary<string, string>();
                 dic["outcallid"] = frm.outcallid.Check_String();
                 var str = frm.SybeTecHttpRequest("900003", "GetViewExamResultAgendaData", dic, "");
-                if (string.Compare("", str) != 0)
+                if (string.Compare("连接服务器发生异常", str) != 0)
                 {
                     jData = JsonConvert.DeserializeObject(str) as JObject;
-                    if (!jData["success"].Check_Bool())
+                    if (jData["success"].Check_Bool())
                     {
                         success = true;
                     }
@@ -107,13 +107,13 @@ namespace SybeTec.Code.JSObjects
                             var dic = new Dictionary<string, string>();
                             dic["outcallid"] = data["outcallid"].Check_String();
                             dic["testingPlanExamInput"] = data["testingPlanExamInput"].Check_String();
-                            dic["examResult"] = data["SaveViewExamResult"].Check_String();
+                            dic["examResult"] = data["examResult"].Check_String();
                             dic["remark"] = data["examRemark"].Check_String();
                             var str = frm.SybeTecHttpRequest("900003", "GetViewExamResult", dic, "");
-                            if (string.Compare("", str) != 0)
+                            if (string.Compare("连接服务器发生异常", str) != 0)
                             {
                                 jData = JsonConvert.DeserializeObject(str) as JObject;
-                                if (!jData["success"].Check_Bool())
+                                if (jData["success"].Check_Bool())
                                 {
                                     success = true;
                                 }
@@ -184,10 +184,10 @@ namespace SybeTec.Code.JSObjects
                             }
 
                             var str = frm.SybeTecHttpRequest("900003", "SaveViewExamResult", dic, "");
-                            if (string.Compare("", str) != 0)
+                            if (string.Compare("连接服务器发生异常", str) != 0)
                             {
                                 jData = JsonConvert.DeserializeObject(str) as JObject;
-                                if (!jData["success"].Check_Bool())
+                                if (jData["success"].Check_Bool())
                                 {
                                     success = true;
                                 }
@@ -246,10 +246,10 @@ namespace SybeTec.Code.JSObjects
                             dic["currPage"] = currPage.Check_String();
                             dic["pageSize"] = pageSize.Check_String();
                             var str = frm.SybeTecHttpRequest("000001", "GetStudentPageList", dic, "");
-                            if (string.Compare("", str) != 0)
+                            if (string.Compare("连接服务器发生异常", str) != 0)
                             {
                                 jData = JsonConvert.DeserializeObject(str) as JObject;
-                                if (!jData["success"].Check_Bool())
+                                if (jData["success"].Check_Bool())
                                 {
                                     success = true;
                                 }
@@ -301,10 +301,10 @@ namespace SybeTec.Code.JSObjects
                             bool success = false;
                             JObject jData = null;
                             var str = frm.SybeTecHttpRequest("000001", "GetPageList", null, "");
-                            if (string.Compare("", str) != 0)
+                            if (string.Compare("连接服务器发生异常", str) != 0)
                             {
                                 jData = JsonConvert.DeserializeObject(str) as JObject;
-                                if (!jData["success"].Check_Bool())
+                                if (jData["success"].Check_Bool())
                                 {
                                     success = true;
                                 }

@@ -3,16 +3,13 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Chromium;
 using Chromium.WebBrowser;
-using SybeTec.Code.CLibrary;
 using System.Data;
 using Newtonsoft.Json.Linq;
-using SybeTec.Code.IModel;
 using SybeTec.Code.Models;
 using Net.HtmlUI;
 using SybeTec.Forms;
 using SybeTec.Code.Common;
 using Newtonsoft.Json;
-using SybeTec.Code.DataAccess;
 
 namespace SybeTec.Code.JSObjects
 {
@@ -27,8 +24,8 @@ namespace SybeTec.Code.JSObjects
         public void saveExcelFile(BrowserControl sz, Dictionary<string, object> args, Int32 opArg1, int opArg2, JObject jData)
         {
             SaveFileDialog sfd = new SaveFileDialog();
-            sfd.DefaultExt = "csv";
-            sfd.Filter = "Excel文件(*.csv)|*.csv|所有文件(*.*)|*.*";
+            sfd.DefaultExt = "xls";
+            sfd.Filter = "Excel文件(*.xls)|*.xls|Excel文件(*.xlsx)|*.xlsx";
             string defaultName = "新留资案件处理详情_" + DateTime.Now.ToString("yyyy-MM-dd");
             sfd.FileName = defaultName;
             if (sz.Chromium.ShowSaveFileDialog(sfd) == DialogResult.OK)
@@ -140,9 +137,9 @@ namespace SybeTec.Code.JSObjects
                     foreach (var one in operatorItems)
                     {
                         long CReportedID = Convert.ToInt64(dataTable.Rows[i]["OperatorID"]);
-                        if (CReportedID == one.ID)
+                        if (CReportedID == one.operatorid)
                         {
-                            dataTable.Rows[i]["Operator"] = one.Name;
+                            dataTable.Rows[i]["Operator"] = one.operatorname;
                             break;
                         }
                     }
