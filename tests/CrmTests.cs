@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NPOI.SS.UserModel;
@@ -195,7 +194,7 @@ namespace SybeTec.Tests
             {
                 frmCrm crm = OpenCrm(app);
                 SyncCrm();
-                Task.Run(() => crm.CallFunction("JsCrmObject.OutResult", "[{\"keyword\":\"上海\"}]"));
+                crm.BeginInvoke(new Action(() => crm.CallFunction("JsCrmObject.OutResult", "[{\"keyword\":\"上海\"}]")));
                 AppRunner.AnswerFileDialog(xls);
                 AppRunner.WaitForScript(crm, "showSuccess('导出成功')");
                 using (IWorkbook book = WorkbookFactory.Create(xls))
@@ -204,7 +203,7 @@ namespace SybeTec.Tests
                     Assert.Equal(2, book.GetSheetAt(0).LastRowNum);
                 }
                 string rows = "[{\"CaseNum\":\"A1\",\"Phone\":\"13900000001\",\"StudentName\":\"张三\",\"Channel\":\"官网\",\"Status\":1,\"Consultant\":\"陈\",\"SRConsultant\":\"老师\",\"StudentContent\":\"已回访\",\"OperatorID\":1,\"VisitDate\":\"2024-02-01\",\"DealTime\":\"\",\"CreateTime\":\"2024-01-01\",\"UpdateTime\":\"2024-01-02\"}]";
-                Task.Run(() => crm.CallFunction("JsCrmObject.saveExcelFile", JsonConvert.SerializeObject(new[] { new { excelString = rows } })));
+                crm.CallFunction("JsCrmObject.saveExcelFile", JsonConvert.SerializeObject(new[] { new { excelString = rows } }));
                 AppRunner.AnswerFileDialog(xlsx);
                 AppRunner.WaitForScript(crm, "alert('文件保存成功')");
                 using (IWorkbook book = WorkbookFactory.Create(xlsx))

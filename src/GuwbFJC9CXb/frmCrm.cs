@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Web;
 using Net.HtmlUI;
 using SybeTec.Code;
+using SybeTec.Code.Common;
 using SybeTec.Code.Models;
 
 namespace SybeTec.Forms
@@ -65,7 +66,7 @@ namespace SybeTec.Forms
                 return;
             }
 
-            SystemMenuHelper.AppendDevToolsMenu(this);
+            WinAPI.ApplyWindowSetting(this);
         }
 
         private void ShowDevToolsFunction_Execute(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
@@ -76,7 +77,7 @@ namespace SybeTec.Forms
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
-            if (m.Msg == SystemMenuHelper.WM_SYSCOMMAND && (int)m.WParam == SystemMenuHelper.IDM_DEVTOOLS)
+            if (m.Msg == WinAPI.WM_SYSCOMMAND && (int)m.WParam == WinAPI.IDM_DEVTOOLS)
             {
                 Chromium.ShowDevTools();
                 return;

@@ -36,6 +36,9 @@ namespace SybeTecServer
             listener.Prefixes.Add(BaseUrl);
             RegisterLoginRoutes();
             RegisterCrmRoutes();
+            RegisterOutboundRoutes();
+            RegisterBatchRoutes();
+            RegisterSmsRoutes();
         }
 
         /// <summary>Serve every request to path (any action). A path ending in "/*" matches everything below it (req.PathArg = the rest).</summary>

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using SybeTec.Code.JSObjects;
 
 namespace SybeTec.Forms
 {
@@ -9,6 +10,7 @@ namespace SybeTec.Forms
         public frmOutbound()
         {
             InitializeComponent();
+            this.GlobalObject.Add("JsOutCallObject", new JsOutCallObject(this));
             this.GlobalObject.AddFunction("ShowDevTools").Execute += Global_V8HandlerExec;
             this.LoadHandler.OnLoadEnd += CfxOnLoadEnd;
         }

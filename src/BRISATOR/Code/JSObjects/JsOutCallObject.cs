@@ -44,7 +44,7 @@ namespace SybeTec.Code.JSObjects
                                     postdata["state"] = CheckData.Check_String(data["state"]);
                                     string resMsg = frmOutbound.SybeTecHttpRequest("POST", "SaveOutTask", postdata, "");
                                     bool flag = false;
-                                    if (!String.IsNullOrEmpty(resMsg))
+                                    if (String.Compare("连接服务器发生异常", resMsg) != 0)
                                     {
                                         JObject resMsgObj = JsonConvert.DeserializeObject(resMsg) as JObject;
                                         if (!CheckData.Check_Bool(resMsgObj["error"]))
@@ -103,7 +103,7 @@ namespace SybeTec.Code.JSObjects
                                     string resMsg = frmOutbound.SybeTecHttpRequest("POST", "GetOutTask", postdata, "");
                                     bool success = false;
                                     JObject jData = null;
-                                    if (!String.IsNullOrEmpty(resMsg))
+                                    if (String.Compare("连接服务器发生异常", resMsg) != 0)
                                     {
                                         jData = JsonConvert.DeserializeObject(resMsg) as JObject;
                                         if (!CheckData.Check_Bool(jData["error"]))
@@ -163,7 +163,7 @@ namespace SybeTec.Code.JSObjects
                                     postdata["outcallid"] = CheckData.Check_String(data["outcallid"]);
                                     string resMsg = frmOutbound.SybeTecHttpRequest("POST", "SubmitOutTask", postdata, "");
                                     bool success = false;
-                                    if (!String.IsNullOrEmpty(resMsg))
+                                    if (String.Compare("连接服务器发生异常", resMsg) != 0)
                                     {
                                         JObject resMsgObj = JsonConvert.DeserializeObject(resMsg) as JObject;
                                         if (!CheckData.Check_Bool(resMsgObj["error"]))
@@ -228,7 +228,7 @@ namespace SybeTec.Code.JSObjects
                                     var resMsg = frmOutbound.SybeTecHttpRequest("POST", "LoadOutTaskList", postdata, "");
                                     bool success = false;
                                     JObject jData = null;
-                                    if (!String.IsNullOrEmpty(resMsg))
+                                    if (String.Compare("连接服务器发生异常", resMsg) != 0)
                                     {
                                         jData = JsonConvert.DeserializeObject(resMsg) as JObject;
                                         if (!CheckData.Check_Bool(jData["error"]))
@@ -361,7 +361,7 @@ namespace SybeTec.Code.JSObjects
                                 var resMsg = frmOutbound.SybeTecHttpRequest("POST", "GetOutRecordById", postdata, "");
                                 bool success = false;
                                 JObject jData = null;
-                                if (!String.IsNullOrEmpty(resMsg))
+                                if (String.Compare("连接服务器发生异常", resMsg) != 0)
                                 {
                                     jData = JsonConvert.DeserializeObject(resMsg) as JObject;
                                     if (!CheckData.Check_Bool(jData["error"]))
