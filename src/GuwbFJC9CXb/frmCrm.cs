@@ -4,11 +4,12 @@ using System.Windows.Forms;
 using System.Web;
 using Net.HtmlUI;
 using SybeTec.Code;
+using SybeTec.Code.Common;
 using SybeTec.Code.Models;
 
 namespace SybeTec.Forms
 {
-    public class frmCrm : WinFormium
+    public partial class frmCrm : WinFormium
     {
         private System.ComponentModel.IContainer components = null;
 
@@ -22,7 +23,7 @@ namespace SybeTec.Forms
             try
             {
                 var config = new Newtonsoft.Json.Linq.JObject();
-                config.Add("FriendHost", Properties.Resources.AppTitle);
+                config.Add("FriendHost", AppResource.AppTitle);
                 config.Add("AccountID", Config.AccountID);
                 config.Add("OperatorID", Config.OperatorID);
                 config.Add("OperatorName", Config.OperatorName);
@@ -33,7 +34,7 @@ namespace SybeTec.Forms
                 config.Add("Avatar", Config.Avatar);
                 config.Add("UserSetting", Newtonsoft.Json.Linq.JToken.FromObject(Config.UserSetting));
 
-                var model = OperatorCacheManager.GetCacheModel<RoleItem>("RoleID_" + Config.RoleID);
+                var model = OperatorCacheManager.GetCacheModel<RoleItem>("roleid=" + Config.RoleID);
 
                 config.Add("OperatorPermission", model == null ? "" : PermissionHelper.GetOperatorPermissionString(model.permission));
                 config.Add("AccountPermission", PermissionHelper.GetAccountPermissionString(Config.AccountPermission));
@@ -65,7 +66,7 @@ namespace SybeTec.Forms
                 return;
             }
 
-            SystemMenuHelper.AppendDevToolsMenu(this);
+            WinAPI.ApplyWindowSetting(this);
         }
 
         private void ShowDevToolsFunction_Execute(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
@@ -76,7 +77,7 @@ namespace SybeTec.Forms
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
-            if (m.Msg == SystemMenuHelper.WM_SYSCOMMAND && (int)m.WParam == SystemMenuHelper.IDM_DEVTOOLS)
+            if (m.Msg == WinAPI.WM_SYSCOMMAND && (int)m.WParam == WinAPI.IDM_DEVTOOLS)
             {
                 Chromium.ShowDevTools();
                 return;

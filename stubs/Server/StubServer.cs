@@ -35,6 +35,8 @@ namespace SybeTecServer
             Store = DataStore.Load(seedFile);
             listener.Prefixes.Add(BaseUrl);
             RegisterLoginRoutes();
+            RegisterCrmRoutes();
+            RegisterOutboundRoutes();
             RegisterBatchRoutes();
             RegisterSmsRoutes();
             RegisterSettingsRoutes();

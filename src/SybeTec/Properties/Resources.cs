@@ -53,5 +53,11 @@ namespace SybeTec.Properties
         internal static string SaveSuccess { get { return "保存成功！"; } }
         internal static string SoundFileFilter { get { return "声音文件(*.wav)|*.wav"; } }
         internal static string SoundFileTooLarge { get { return "声音文件不能超过1M！"; } }
+        internal static string ExcelFileFilter { get { return "Excel文件(*.xls;*.xlsx)|*.xls;*.xlsx"; } }
+        internal static string LoadFailed { get { return "加载失败"; } }
+        internal static string SaveFailed { get { return "保存失败"; } }
+        internal static string ImportFileEmpty { get { return "导入的文件没有数据"; } }
+        internal static string ImportFileFormatError { get { return "导入的文件格式不正确"; } }
+        internal static string ImportFileFailed { get { return "导入文件失败"; } }
     }
 }

@@ -143,7 +143,7 @@ namespace SybeTec.Code.Common
             }
         }
 
-        public static T RowToModel<T>(DataRow row) where T : new()
+        public static T RowToModel<T>(this DataRow row) where T : new()
         {
             T item = new T();
             foreach (MemberInfo member in Members(typeof(T)))
@@ -156,7 +156,7 @@ namespace SybeTec.Code.Common
             return item;
         }
 
-        public static List<T> RowsToList<T>(DataRow[] rows) where T : new()
+        public static List<T> RowsToList<T>(this DataRow[] rows) where T : new()
         {
             return rows == null ? new List<T>() : rows.Select(r => RowToModel<T>(r)).ToList();
         }
@@ -239,7 +239,7 @@ namespace SybeTec.Code.Common
         /// <summary>
         /// 数据表转为实体列表
         /// </summary>
-        public static List<T> TableToList<T>(DataTable table) where T : new()
+        public static List<T> TableToList<T>(this DataTable table) where T : new()
         {
             return table == null ? new List<T>() : RowsToList<T>(table.Select());
         }

@@ -93,7 +93,7 @@ namespace SybeTec.Code.Common
         }
 
         /// <summary>
-        /// 在命令的连接上开启事务，之后的语句都在其中执行
+        /// 在命令的连接上开始事务（之后的语句都在事务中，直到Commit或Rollback）
         /// </summary>
         public void BeginTransaction()
         {
@@ -103,11 +103,14 @@ namespace SybeTec.Code.Common
         public void Commit()
         {
             cmd.Transaction.Commit();
+            cmd.Transaction = null;
         }
 
         public void Rollback()
         {
+            if (cmd.Transaction == null) return;
             cmd.Transaction.Rollback();
+            cmd.Transaction = null;
         }
 
         /// <summary>

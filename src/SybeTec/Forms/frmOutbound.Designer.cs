@@ -1,0 +1,18 @@
+using System.ComponentModel;
+using SybeTec.Code.JSObjects;
+
+namespace SybeTec.Forms
+{
+    public partial class frmOutbound
+    {
+        private IContainer components = null;
+
+        public frmOutbound()
+        {
+            InitializeComponent();
+            this.GlobalObject.Add("JsOutCallObject", new JsOutCallObject(this));
+            this.GlobalObject.AddFunction("ShowDevTools").Execute += Global_V8HandlerExec;
+            this.LoadHandler.OnLoadEnd += CfxOnLoadEnd;
+        }
+    }
+}
