@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using SybeTec.Code;
 using SybeTec.Code.Models;
+using SybeTecServer;
 using Xunit;
 
 namespace SybeTec.Tests
@@ -28,6 +30,35 @@ namespace SybeTec.Tests
 
             Assert.True(SessionCacheManager.RemoveCacheModel<DummySessionItem>("sessionid='9001'"));
             Assert.Null(SessionCacheManager.GetCacheModel<SessionItem>("sessionid='9001'"));
+        }
+
+        [Fact]
+        public void StatusChangeReachesServerAndPage()
+        {
+            using (TestServer server = new TestServer())
+            using (AppRunner app = AppRunner.StartLoggedIn())
+            {
+                app.Main.Invoke(new Action(() => app.Main.ChangeStatus(EnumOperatorStatus.busy)));
+                AppRunner.WaitForScript(app.Main, "cetstatus(2,10000);");
+                AppRunner.WaitForScript(app.Main, "ChangeRadio(2,1);");
+                Assert.Equal(2, server.Server.Store.FindAccount(10000).FindOperator(1).status);
+                Assert.Equal(2, Config.LoginStatus);
+            }
+        }
+
+        [Fact]
+        public void SyncBringsSessionsFromServer()
+        {
+            using (TestServer server = new TestServer())
+            using (AppRunner app = AppRunner.StartLoggedIn())
+            {
+                AppRunner.WaitForScript(app.Main, "\"sessionid\":\"20240001\"");
+                lock (server.Server.Store.Sync)
+                {
+                    server.Server.Store.FindAccount(10000).PutSession(new CallSession { sessionid = "20240003", telphone = "13900000003", callstatus = 1, dir = 1 });
+                }
+                AppRunner.WaitForScript(app.Main, "\"sessionid\":\"20240003\"");
+            }
         }
     }
 }

@@ -1,10 +1,6 @@
 using SybeTec.Code;
-using SybeTec.Code.RequestCode;
 using SybeTec.Code.Common;
-using SybeTec.Code.Controls;
-using SybeTec.Code.Code_Control;
 using SybeTec.Code.Models;
-using SybeTec.UserControls;
 using Chromium;
 using Chromium.Event;
 using Newtonsoft.Json;
@@ -13,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using ClientStatus = SybeTec.Code.EnumOperatorStatus;
 
 namespace SybeTec.Forms
 {

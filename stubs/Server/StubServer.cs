@@ -35,6 +35,7 @@ namespace SybeTecServer
             Store = DataStore.Load(seedFile);
             listener.Prefixes.Add(BaseUrl);
             RegisterLoginRoutes();
+            RegisterMainWindowRoutes();
         }
 
         /// <summary>Serve every request to path (any action). A path ending in "/*" matches everything below it (req.PathArg = the rest).</summary>

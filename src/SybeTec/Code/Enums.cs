@@ -80,4 +80,41 @@ namespace SybeTec.Code
     public delegate void UntreatedNotifyHandler(int count1, int count2);
     public delegate void OnSynchDataSuccessHandler(object sender, SynchDataSuccessEventArgs e);
     public delegate void OnSynchDataErrorHandler(object sender, SynchDataErrorEventArgs e);
+
+    /// <summary>
+    /// 同步消息的类型（0为普通会话消息，其它取100以后的值，不与消息内容类型重叠）
+    /// </summary>
+    public enum EnumMsgType
+    {
+        unknown = 0,
+        clearsession = 101,
+        updbaseinfo = 102,
+        updsessioninfo = 103,
+        startcall = 104,
+        callstatuschange = 105,
+        operatorgeneralid = 106,
+        operatorstatuschange = 107,
+        operatorsessionchange = 108,
+        systemmsg = 109
+    }
+
+    /// <summary>
+    /// 缓存实体类型
+    /// </summary>
+    public enum EnumModelType
+    {
+        Session,
+        Operator
+    }
+
+    public static class EnumModelTypeExtensions
+    {
+        /// <summary>
+        /// 按实体类型查询缓存的条件前缀（后接编号）
+        /// </summary>
+        public static string ToFieldString(this EnumModelType type)
+        {
+            return type == EnumModelType.Session ? "sessionid=" : "operatorid=";
+        }
+    }
 }

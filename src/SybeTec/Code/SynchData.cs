@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using SybeTec.Code.Common;
+using SybeTec.Code.Models;
 
 namespace SybeTec.Code
 {
@@ -21,6 +23,8 @@ namespace SybeTec.Code
         event OnSynchDataErrorHandler Failed;
         Timer timer;
         int running;
+        bool completed;
+        const int MaxCount = 1000;
 
         public SynchData()
         {
@@ -46,6 +50,8 @@ namespace SybeTec.Code
         public void Start(int interval = 5000)
         {
             Stop();
+            completed = false;
+            STicks = MTicks = 0;
             timer = new Timer(Synch, null, 0, interval);
         }
 
@@ -68,20 +74,28 @@ namespace SybeTec.Code
 
         void Synch(object state)
         {
+            if (Instance != this)
+            {
+                Stop();
+                return;
+            }
             if (Interlocked.Exchange(ref running, 1) == 1) return;
             try
             {
-                string url = Config.ServerURL + "WebApi/Client/SessionData/" + Config.AccountID + "?v=" + DateTime.Now.Ticks;
-                string ret = RequestCommon.HttpGetData(url, "synch", new Dictionary<string, string> { { "sticks", STicks.ToString() }, { "mticks", MTicks.ToString() } });
-                JObject result = JObject.Parse(GZipUtil.DecompressString(ret));
-                if (result["success"].Check_Bool())
+                DummySynchData data = new DummySynchData();
+                data.sessions = Download<DummySessionItem>("sessions", STicks);
+                data.msgs = Download<MessageItem>("msgs", MTicks);
+                if (data.sessions.Count > 0) STicks = data.sessions.Max(s => s.ticks);
+                if (data.msgs.Count > 0) MTicks = data.msgs.Max(m => m.ticks);
+                if (data.sessions.Count > 0 || data.msgs.Count > 0)
                 {
-                    Failed?.Invoke(this, new SynchDataErrorEventArgs { Error = result["message"].Check_String() });
-                    return;
+                    Success?.Invoke(this, new SynchDataSuccessEventArgs { data = data });
                 }
-                ServerTicks = result["ticks"].Check_Long();
-                Success?.Invoke(this, new SynchDataSuccessEventArgs { data = result["custom"] });
-                Completed?.Invoke();
+                if (!completed)
+                {
+                    completed = true;
+                    Completed?.Invoke();
+                }
             }
             catch (Exception ex)
             {
@@ -91,6 +105,27 @@ namespace SybeTec.Code
             {
                 Interlocked.Exchange(ref running, 0);
             }
+        }
+
+        /// <summary>
+        /// 取时间戳之后的会话(sessions)或消息(msgs)，应答为压缩的{success(出错标志), message, custom, ticks}
+        /// </summary>
+        List<T> Download<T>(string action, long beginticks)
+        {
+            Dictionary<string, string> dic = new Dictionary<string, string>();
+            dic.Add("beginticks", beginticks.ToString());
+            dic.Add("endticks", "0");
+            dic.Add("maxcount", MaxCount.ToString());
+            dic.Add("operatorid", Config.OperatorID.ToString());
+            string url = Config.ServerURL + "/WebApi/Client/SessionData/" + Config.AccountID + "?v=" + DateTime.Now.Ticks;
+            string ret = RequestCommon.HttpGetData(url, action, dic);
+            JObject result = JObject.Parse(GZipUtil.DecompressString(ret));
+            if (result["success"].Check_Bool())
+            {
+                throw new Exception(result["message"].Check_String());
+            }
+            ServerTicks = result["ticks"].Check_Long();
+            return result["custom"].ToObject<List<T>>();
         }
     }
 

@@ -92,6 +92,7 @@ namespace SybeTec.Forms
                 _synch_data.Stop();
             }
             OperatorCacheManager.Clear();
+            SessionCacheManager.Clear();
             if (GetLogin())
             {
                 notifyIcon.Visible = true;

@@ -348,6 +348,7 @@ namespace SybeTec.Forms
                         return;
                 }
 
+                Set_ClientStatus(status);
 
                 String result = this.JSCall("cetstatus", new object[] { (int)status, Config.AccountID });
                 Console.WriteLine("frmMain.ChangeStatus-result:" + result);
