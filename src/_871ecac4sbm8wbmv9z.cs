@@ -9,7 +9,6 @@ using SybeTec.Code.Models;
 using SybeTec.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Consts = SybeTec.Code.Common.Consts;
 
 namespace SybeTec.Code.JSObjects
 {

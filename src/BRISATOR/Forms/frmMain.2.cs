@@ -7,7 +7,6 @@ using SybeTec.Code.Common;
 using SybeTec.Code.Models;
 using Chromium.Event;
 using LogHelper = SybeTec.Code.Common.LogHelper;
-using Language = SybeTec.Code.Language;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Net.HtmlUI;
@@ -46,13 +45,13 @@ namespace SybeTec.Forms
                     sessiondata.Add("sessionid", JToken.FromObject(scacheModel));
 
                     // 客服信息
-                    var operatorModel = OperatorCacheManager.GetCacheModel<OperatorItem>(OperatorCacheManager.operatorItemDbPrefix + Config.OperatorID, "");
+                    var operatorModel = OperatorCacheManager.GetCacheModel<OperatorItem>(KeyConst.OperatorModelKey + Config.OperatorID, "");
                     sessiondata.Add("operatorid", JToken.FromObject(operatorModel));
 
                     // 加载历史会话
                     DateTime starttime = DateTime.Now.AddDays(-7);
                     DateTime endtime = DateTime.Now;
-                    string telphone = session.telphone;
+                    string telphone = scacheModel.telphone;
                     var historyData = new HistoryData().GetHistoryData(starttime,
                                        endtime, telphone, "", 60000, 0);
                     sessiondata.Add("historylist", (historyData != null) ? JToken.FromObject(historyData) : null);
@@ -60,7 +59,7 @@ namespace SybeTec.Forms
                 }
             }
 
-            SyncChatRemind(chatremind, waitremind);
+            HandlSesssionLog(chatremind, waitremind);
         }
 
         /// <summary>
@@ -92,7 +91,7 @@ namespace SybeTec.Forms
                 memberdata.Add("sessionid", JToken.FromObject(scacheModel));
 
                 // 客服信息
-                var operatorModel = OperatorCacheManager.GetCacheModel<OperatorItem>(OperatorCacheManager.operatorItemDbPrefix + Config.OperatorID, "");
+                var operatorModel = OperatorCacheManager.GetCacheModel<OperatorItem>(KeyConst.OperatorModelKey + Config.OperatorID, "");
                 memberdata.Add("operatorid", JToken.FromObject(operatorModel));
                 this.Chromium.Browser.GetFrame("chatmain").ExecuteJavaScript("OnLoadSessionMemberJSON(" + JsonConvert.SerializeObject(memberdata, Formatting.None, Consts.DateTimeConverter) + ")");
             }

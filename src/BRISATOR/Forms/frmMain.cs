@@ -58,12 +58,12 @@ namespace SybeTec.Forms
                 }
               case EnumMsgType.startcall: {
                   if (session == null) continue;
-                  DoStartCall(row);
+                  UpdateSessionInfo(row);
                   continue;
                 }
               case EnumMsgType.callstatuschange: {
                   if (session == null) continue;
-                  sessionid = DoUpdateSessionCallStatus(row);
+                  sessionid = UpdateSessionWaitTime(row);
 
                   if (!string.IsNullOrEmpty(sessionid) && !modifysessions.Contains(sessionid)) {
                     modifysessions.Add(sessionid);
@@ -71,11 +71,11 @@ namespace SybeTec.Forms
                   break;
                 }
               case EnumMsgType.operatorgeneralid: {
-                  DoGeneralOperator(row);
+                  UpdateOperatorItem(row);
                   continue;
                 }
               case EnumMsgType.operatorstatuschange: {
-                  operatorid = DoUpdateOperatorStatus(row);
+                  operatorid = UpdateOperatorStatus(row);
                   if (operatorid > 0 && !operators.Contains(operatorid)) {
                     operators.Add(operatorid);
                   }
@@ -84,7 +84,7 @@ namespace SybeTec.Forms
               case EnumMsgType.operatorsessionchange: {
                   if (session == null) continue;
 
-                  var list = DoUpdateOperatorSessionCount(row);
+                  var list = ParseBalanceMessage(row);
                   if (list != null) {
                     if (!modifysessions.Contains(list.Item1)) {
                       modifysessions.Add(list.Item1);
@@ -136,6 +136,7 @@ namespace SybeTec.Forms
           }
         }
 
+        HandlSesssionLog(chatremind, waitremind);
         if (!IsHandleCreated || IsDisposed) return;
         BeginInvoke(new Action(() => {
           Chromium.Browser.MainFrame.ExecuteJavaScript("parent.sysmsg(" + JsonConvert.SerializeObject(new {

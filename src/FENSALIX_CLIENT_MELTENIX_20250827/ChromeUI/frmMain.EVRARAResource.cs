@@ -27,8 +27,8 @@ namespace SybeTec.Forms
                 try
                 {
                     var data = new JObject();
-                    var session = SessionCacheManager.GetCacheModel<SessionItem>(sessionid + "", "");
-                    var op = OperatorCacheManager.GetCacheModel<OperatorItem>(Config.OperatorID + "", "");
+                    var session = SessionCacheManager.GetCacheModel<SessionItem>(KeyConst.SessionModelKey + sessionid + "'", "");
+                    var op = OperatorCacheManager.GetCacheModel<OperatorItem>(KeyConst.OperatorModelKey + Config.OperatorID, "");
                     var now = DateTime.Now;
                     var before = now.AddDays(-7);
                     var end = DateTime.Now;

@@ -144,5 +144,35 @@ namespace SybeTec.Code
             ChatHost = host;
             ChatPort = port;
         }
+
+        public static string SoundDir
+        {
+            get { return AppStartPath + "Sound" + Path.DirectorySeparatorChar; }
+        }
+
+        public static string UploadURL
+        {
+            get { return ServerURL + "upload/"; }
+        }
+
+        public static string AvatarURL
+        {
+            get { return ServerURL + "avatar/"; }
+        }
+
+        public static string AppVersion
+        {
+            get { return System.Windows.Forms.Application.ProductVersion; }
+        }
+
+        /// <summary>
+        /// 保存一项设置，并刷新内存中的设置
+        /// </summary>
+        public static bool UpdateSetting(string name, object value)
+        {
+            if (SettingManage == null || !SettingManage.UpdateSetting(name, value)) return false;
+            UserSetting = SettingManage.GetSettingItem();
+            return true;
+        }
     }
 }

@@ -119,6 +119,10 @@ namespace SybeTec.Code
             dic.Add("operatorid", Config.OperatorID.ToString());
             string url = Config.ServerURL + "/WebApi/Client/SessionData/" + Config.AccountID + "?v=" + DateTime.Now.Ticks;
             string ret = RequestCommon.HttpGetData(url, action, dic);
+            if (ret == "连接服务器发生异常")
+            {
+                throw new Exception(ret);
+            }
             JObject result = JObject.Parse(GZipUtil.DecompressString(ret));
             if (result["success"].Check_Bool())
             {

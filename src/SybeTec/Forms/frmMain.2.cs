@@ -5,15 +5,10 @@ using SybeTec.Code.Common;
 using System.Data.SQLite;
 using SybeTec.Code.Models;
 using Newtonsoft.Json;
-using NetDimension.NanUI.Chromium;
 using Newtonsoft.Json.Linq;
-using CommonModel.Code;
 using Chromium.Event;
-using WebProj;
 using Chromium;
 using Chromium.WebBrowser;
-using CommonModel.Models;
-using NetDimension.NanUI;
 using System.Web;
 using NetDimension.WinForm;
 using Net.HtmlUI;
@@ -36,9 +31,9 @@ namespace SybeTec.Forms
                     {
                         o = new JObject();
                         o.Add(JVal(5810), c.Key);
-                        o.Add(JVal(10484), Encode(c.Value.nickName));
-                        o.Add(JVal(9406), c.Value.headImageUrl);
-                        o.Add(JVal(9510), Encode(c.Value.userOrPhone));
+                        o.Add(JVal(10484), Encode(c.Value.operatorname));
+                        o.Add(JVal(9406), c.Value.status);
+                        o.Add(JVal(9510), Encode(c.Value.sessionid));
                         j_items.Add(o);
                     }
                     data.Add(JVal(10536), j_items);
@@ -52,7 +47,7 @@ namespace SybeTec.Forms
                 var messaagelist = SessionCacheManager.GetCacheList<SessionItem>(session_id, JVal(10614));
                 data.Add(JVal(10642), messaagelist == null ? null : Encode(messaagelist));
 
-                this.SafeInvoke(() =>
+                this.Asynch(() =>
                 {
                     //同步群组数据
                     this.ExecuteJavascript(string.Format(JVal(10610), JObject.FromObject(data).ToString(Formatting.None)));
@@ -117,7 +112,7 @@ namespace SybeTec.Forms
                 var allsessions = SessionCacheManager.GetCacheList<SessionItem>(null, "");
                 if (inited && !this.IsDisposed)
                 {
-                    this.SafeInvoke(() =>
+                    this.Asynch(() =>
                     {
                         var sdata = new JObject();
                         if (allsessions != null && allsessions.Count > 0)
@@ -162,7 +157,7 @@ namespace SybeTec.Forms
                 var min = current.AddMinutes(-value);
                 var vids = SessionCacheManager.ClearTimeoutSessions(min);
                 if (vids.Count == 0) return;
-                this.SafeInvoke(() =>
+                this.Asynch(() =>
                 {
                     this.ExecuteJavascript(String.Format(JVal(10766), JArray.FromObject(vids).ToString()));
                 });

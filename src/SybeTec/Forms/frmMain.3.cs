@@ -17,7 +17,7 @@ using System.Windows.Forms;
 
 namespace SybeTec.Forms
 {
-	public class frmMain : Formium
+	public partial class frmMain : Formium
 	{
 		internal static void SetToolStripItemEnabled(object obj, bool value)
 		{
@@ -394,7 +394,7 @@ namespace SybeTec.Forms
 
 		internal static object GetMenuImageA()
 		{
-			return Resources.GetMenuImageA();
+			return Properties.Resources.GetMenuImageA();
 		}
 
 		internal static void SetItemImage(object a, object b)
@@ -424,17 +424,17 @@ namespace SybeTec.Forms
 
 		internal static object GetMenuImageB()
 		{
-			return Resources.GetMenuImageB();
+			return Properties.Resources.GetMenuImageB();
 		}
 
 		internal static object GetMenuImageC()
 		{
-			return Resources.GetMenuImageC();
+			return Properties.Resources.GetMenuImageC();
 		}
 
 		internal static object GetMenuImageD()
 		{
-			return Resources.GetMenuImageD();
+			return Properties.Resources.GetMenuImageD();
 		}
 
 		internal static void AddTimerTick(object a, object b)

@@ -1,8 +1,6 @@
 using SybeTec.Code;
 using SybeTec.Code.Common;
 using SybeTec.Code.Models;
-using SybeTec.Forms.Control;
-using SybeTec.Helper;
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -14,7 +12,7 @@ using System.Linq;
 using System.Runtime.Remoting;
 using System.Text;
 using System.Windows.Forms;
-using UserSetting = SybeTec.Code.Config.UserSetting;
+using static SybeTec.Code.Config;
 
 namespace SybeTec.Forms
 {
@@ -39,16 +37,16 @@ namespace SybeTec.Forms
                 SessionItem chatsession = null;
                 for (var i = 0; i < resultList.Length; i++)
                 {
-                    var sessionInfo = SessionCacheManager.GetCacheModel<SessionItem>(KeyConst.SessionModelKey + resultList[i] + "_", "");
-                    if (sessionInfo == null || sessionInfo.WaitTime == 0)
+                    var sessionInfo = SessionCacheManager.GetCacheModel<SessionItem>(KeyConst.SessionModelKey + resultList[i] + "'", "");
+                    if (sessionInfo == null || sessionInfo.totalwaittime == 0)
                     {
                         continue;
                     }
-                    sessionInfo.WaitTime = 0;
-                    cacheItems["totalwaittime"] = sessionInfo.WaitTime;
-                    SessionCacheManager.UpdateCacheModel<SessionItem>(cacheItems, KeyConst.SessionModelKey + sessionInfo.SessionID + "_");
+                    sessionInfo.totalwaittime = 0;
+                    cacheItems["totalwaittime"] = sessionInfo.totalwaittime;
+                    SessionCacheManager.UpdateCacheModel<SessionItem>(cacheItems, KeyConst.SessionModelKey + sessionInfo.sessionid + "'");
                     allsessions.Add(sessionInfo);
-                    var isOpenCurrentSession = string.Compare(sessionInfo.SessionID, AppGlobal.SelectedSessionid.ToString()) == 0;
+                    var isOpenCurrentSession = string.Compare(sessionInfo.sessionid, AppGlobal.SelectedSessionid.ToString()) == 0;
                     if (isOpenCurrentSession)
                     {
                         chatsession = sessionInfo;
@@ -83,7 +81,7 @@ namespace SybeTec.Forms
                 }
                 if (sb.Length > 0)
                 {
-                    notifyIcon.ShowBalloonTip(1000, AppConst.AppTitle, sb.ToString(), ToolTipIcon.Info);
+                    notifyIcon.ShowBalloonTip(1000, AppResource.AppTitle, sb.ToString(), ToolTipIcon.Info);
                 }
 
                 var path = string.Empty;
@@ -149,7 +147,7 @@ namespace SybeTec.Forms
             var index = -1;
             for (int i = 0; i < Application.OpenForms.Count; i++)
             {
-                if (Application.OpenForms[i].Name == "FORM_NAME_1" || Application.OpenForms[i].Name == "FORM_NAME_2")
+                if (Application.OpenForms[i].Name == "frmMain" || Application.OpenForms[i].Name == "FORM_NAME_2")
                 {
                     index = i;
                     break;
@@ -214,7 +212,7 @@ namespace SybeTec.Forms
 
                 try
                 {
-                    var hwnd = WinAPI.FindWindow(null, string.Format("{0}|{1}|{2}", AppConst.AppName, Config.AccountID, Config.OperatorName));
+                    var hwnd = WinAPI.FindWindow(null, string.Format("{0}|{1}|{2}", AppResource.AppTitle, Config.AccountID, Config.OperatorName));
                     if (hwnd != 0)
                     {
                         WinAPI.SetForegroundWindow(hwnd);
@@ -235,15 +233,15 @@ namespace SybeTec.Forms
             string sessionId;
             try
             {
-                var content = JsonConvert.DeserializeObject<JObject>(msg.Content.ToString());
+                var content = JsonConvert.DeserializeObject<JObject>(msg.content);
                 if (content != null)
                 {
                     SessionCacheManager.UpdateCacheModel<SessionItem>(new Dictionary<string, object>
                     {
                         { "totalwaittime", (int)content["totalwaittime"] },
                         { "waitstarttime", (long)content["waitstarttime"] }
-                    }, KeyConst.SessionModelKey + msg.SessionID + "_");
-                    sessionId = msg.SessionID;
+                    }, KeyConst.SessionModelKey + msg.sessionid + "'");
+                    sessionId = msg.sessionid;
                 }
                 else
                 {
@@ -262,7 +260,7 @@ namespace SybeTec.Forms
         {
             try
             {
-                var content = JsonConvert.DeserializeObject<JObject>(msg.Content.ToString());
+                var content = JsonConvert.DeserializeObject<JObject>(msg.content);
                 if (content != null)
                 {
                     content = JsonConvert.DeserializeObject<JObject>(content["session"].ToString());
@@ -275,7 +273,7 @@ namespace SybeTec.Forms
                     {
                         cacheItems[item.Key] = item.Value;
                     }
-                    SessionCacheManager.UpdateCacheModel<SessionItem>(cacheItems, KeyConst.SessionModelKey + msg.SessionID + "_");
+                    SessionCacheManager.UpdateCacheModel<SessionItem>(cacheItems, KeyConst.SessionModelKey + msg.sessionid + "'");
                     if (!IsHandleCreated || IsDisposed)
                     {
                         return;
@@ -295,8 +293,8 @@ namespace SybeTec.Forms
             try
             {
                 var cacheItems = new Dictionary<string, object>();
-                cacheItems.Add("status", (int)msg.Content);
-                operatorId = Convert.ToInt64(msg.FromID);
+                cacheItems.Add("status", CheckData.Check_Int(msg.content));
+                operatorId = Convert.ToInt64(msg.sender);
                 OperatorCacheManager.UpdateCacheModel<OperatorItem>(cacheItems, KeyConst.OperatorModelKey + operatorId);
             }
             catch (Exception ex)

@@ -42,5 +42,10 @@ namespace SybeTec.Properties
                 return new Icon(ms);
             }
         }
+
+        internal static Image GetMenuImageA() { return new Bitmap(16, 16); }
+        internal static Image GetMenuImageB() { return new Bitmap(16, 16); }
+        internal static Image GetMenuImageC() { return new Bitmap(16, 16); }
+        internal static Image GetMenuImageD() { return new Bitmap(16, 16); }
     }
 }

@@ -31,5 +31,17 @@ namespace SybeTec.Properties
 
         [UserScopedSetting, DefaultSettingValue("")]
         public string ProxyPassword { get { return (string)this["ProxyPassword"]; } set { this["ProxyPassword"] = value; } }
+
+        [UserScopedSetting, DefaultSettingValue("30")]
+        public int SessionTimeoutMinutes { get { return (int)this["SessionTimeoutMinutes"]; } set { this["SessionTimeoutMinutes"] = value; } }
+
+        [UserScopedSetting, DefaultSettingValue("0")]
+        public int ClearTimeoutSessions { get { return (int)this["ClearTimeoutSessions"]; } set { this["ClearTimeoutSessions"] = value; } }
+
+        [UserScopedSetting, DefaultSettingValue("30")]
+        public int ChatListTimeout { get { return (int)this["ChatListTimeout"]; } set { this["ChatListTimeout"] = value; } }
+
+        [UserScopedSetting, DefaultSettingValue("0")]
+        public int ChatListAutoClear { get { return (int)this["ChatListAutoClear"]; } set { this["ChatListAutoClear"] = value; } }
     }
 }

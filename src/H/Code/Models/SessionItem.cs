@@ -60,5 +60,7 @@ namespace SybeTec.Code.Models
         public string description { get; set; }
         public int intention { get; set; }
         public string area { get; set; }
+        public int totalwaittime { get; set; }
+        public long waitstarttime { get; set; }
     }
 }

@@ -14,5 +14,37 @@ namespace SybeTec.Code.Common
             Form form = Application.OpenForms.Cast<Form>().ToList().FirstOrDefault(f => !f.IsDisposed && f.IsHandleCreated && f.Text == title);
             return form == null ? 0 : form.Handle.ToInt32();
         }
+
+        [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "FlashWindow")]
+        static extern bool User32FlashWindow(IntPtr hwnd, bool invert);
+
+        /// <summary>
+        /// 闪烁窗口标题提醒（没有user32时不闪烁）
+        /// </summary>
+        public static bool FlashWindow(IntPtr hwnd, bool invert)
+        {
+            try
+            {
+                return User32FlashWindow(hwnd, invert);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        public static IntPtr GetActiveWindow()
+        {
+            Form form = Form.ActiveForm;
+            return form == null ? IntPtr.Zero : form.Handle;
+        }
+
+        public static bool SetForegroundWindow(int hwnd)
+        {
+            Form form = Control.FromHandle(new IntPtr(hwnd)) as Form;
+            if (form == null) return false;
+            form.Activate();
+            return true;
+        }
     }
 }

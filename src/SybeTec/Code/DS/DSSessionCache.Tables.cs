@@ -104,6 +104,8 @@ namespace SybeTec.Code.DS
                 InitClass();
                 EndInit();
                 InitVars();
+                Columns.Add("totalwaittime", typeof(int));
+                Columns.Add("waitstarttime", typeof(long));
             }
 
             static string Cl3I8GFq0(string key)

@@ -7,7 +7,6 @@ using SybeTec.Code.Models;
 using Chromium.WebBrowser;
 using Chromium.Remote.Event;
 using Chromium.Remote;
-using SybeTec.Code.Services;
 using SybeTec.Forms;
 using System.Windows.Forms;
 namespace SybeTec.Code.JSObjects
@@ -93,7 +92,7 @@ namespace SybeTec.Code.JSObjects
             param["generalnum"] = generalnum;
             param["operatorid"] = CheckData.Check_String(Config.OperatorID);
             string response = this.frmMain.SybeTecHttpRequest("operator", "setgeneralnum", param);
-            if (string.Compare("", response) != 0)
+            if (response.StartsWith("{"))
             {
                 JObject result = JsonConvert.DeserializeObject(response) as JObject;
                 if (!CheckData.Check_Bool(result["iserror"]))
@@ -108,7 +107,7 @@ namespace SybeTec.Code.JSObjects
                     Dictionary<string, object> model = new Dictionary<string, object>();
                     model["generalnum"] = generalnum;
                     model["generalid"] = generalid;
-                    OperatorCacheManager.UpdateCacheModel<OperatorItem>(model, "Operator" + Config.OperatorID + "Info");
+                    OperatorCacheManager.UpdateCacheModel<OperatorItem>(model, KeyConst.OperatorModelKey + Config.OperatorID);
                     this.frmMain.Chromium.ExecuteJavascript(string.Format("LibraryCommon.callBack.onBaseSetting({0});", JsonConvert.ToString(JsonConvert.SerializeObject(data, Formatting.None), '\'')));
                 }
                 else
@@ -132,8 +131,8 @@ namespace SybeTec.Code.JSObjects
                     if(string.Compare(Config.UserSetting.FriendlyObjects, userName)!=0)
                     {
                         Config.UpdateSetting("FriendlyObjects", userName);
-                        new Action(this.GetClientCacheData).BeginInvoke(null, null);
                     }
+                    new Action(this.GetClientCacheData).BeginInvoke(null, null);
                 }
             }
             catch(Exception ex)
@@ -168,7 +167,7 @@ namespace SybeTec.Code.JSObjects
                 }
                 //会话记录
                 string unreadChannels = "";
-                List<SessionItem> sessions = SessionCacheManager.GetCacheList<SessionItem>(unreadChannels, "session");
+                List<SessionItem> sessions = SessionCacheManager.GetCacheList<SessionItem>(unreadChannels, "ticks DESC");
                 data.Add("sessiondatas", sessions == null ? null : JToken.FromObject(sessions));
                 this.frmMain.BeginInvoke(new Action(delegate {
                     this.frmMain.Chromium.Browser.GetFrame("main").ExecuteJavaScript(string.Format("LibraryCommon.assembleData.onCallBack({0});", JsonConvert.ToString(JsonConvert.SerializeObject(data, Formatting.None), '\'')));

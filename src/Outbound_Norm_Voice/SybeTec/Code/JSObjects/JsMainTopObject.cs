@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using SybeTec.Forms;
 using SybeTec.Code.Common;
 using Chromium.Remote.Event;
-using SybeTec.Code.JSObjects.Models;
 
 namespace SybeTec.Code.JSObjects
 {

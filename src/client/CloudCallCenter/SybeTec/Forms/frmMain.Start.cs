@@ -78,6 +78,11 @@ namespace SybeTec.Forms
         /// </summary>
         private void ShowFlash()
         {
+            if (InvokeRequired)
+            {
+                Invoke(new Action(ShowFlash));
+                return;
+            }
             this.Hide();
             notifyIcon.Visible = false;
         }

@@ -55,6 +55,7 @@ namespace SybeTec.Code
                 string name = typeof(T).Name;
                 switch (name)
                 {
+                    case "OperatorItem":
                     case "OperatorBaseInfo":
                         DataColumnCollection cols = ds.Operators.Columns;
                         DataRow[] result = ds.Operators.Select(where);

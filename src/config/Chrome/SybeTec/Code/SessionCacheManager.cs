@@ -680,7 +680,7 @@ namespace SybeTec.Code
                     string sid1 = string.Empty;
                     for (int i = 0; i < rows.Length; i++)
                     {
-                        sid1 =rows[i]["sid"].ToString();
+                        sid1 =rows[i]["sessionid"].ToString();
                         if(!list.Contains(sid1))
                          list.Add(sid1);
                         rows[i].Delete();
@@ -715,5 +715,10 @@ namespace SybeTec.Code
                 alock.ExitWriteLock();
             }
         }
+
+        /// <summary>
+        /// 按会话编号查询的条件前缀
+        /// </summary>
+        public static string sessionItemPrefix = "sessionid=";
     }
 }

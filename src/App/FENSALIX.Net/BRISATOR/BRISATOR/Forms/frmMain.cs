@@ -1,7 +1,6 @@
 using SybeTec.Code;
 using SybeTec.Code.Common;
 using SybeTec.Code.Models;
-using ChromeUI;
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -58,7 +57,7 @@ namespace SybeTec.Forms
                         {
                             operatorids.Add(operatorid);
                         }
-                        OperatorCacheManager.UpdateCacheModel<OperatorItem>(dic,operatorid.ToString());
+                        OperatorCacheManager.UpdateCacheModel<OperatorItem>(dic,KeyConst.OperatorModelKey + operatorid);
                     }
                 }
                 rev = JsonConvert.DeserializeObject<JObject>(CheckData.Check_String(rev[Strings.History]));
@@ -125,7 +124,7 @@ namespace SybeTec.Forms
         {
             try
             {
-                new Action(() => HandleSessionChanged(sessionid)).BeginInvoke(null, null);
+                new Action(() => SendJson2NY()).BeginInvoke(null, null);
             }
             catch (Exception ex)
             {
@@ -158,18 +157,18 @@ namespace SybeTec.Forms
                 }
                 dic1[item.Key] = item.Value;
             }
-            SessionItem session = SessionCacheManager.GetCacheModel<SessionItem>("" + sessionid + "", "");
+            SessionItem session = SessionCacheManager.GetCacheModel<SessionItem>(KeyConst.SessionModelKey + sessionid + "'", "");
             if ((object)session == null)
             {
                 return;
             }
             if (dic.Count > 0)
             {
-                SessionCacheManager.UpdateCacheModel<SessionItem>(dic, "" + sessionid + "");
+                SessionCacheManager.UpdateCacheModel<SessionItem>(dic, KeyConst.SessionModelKey + sessionid + "'");
             }
             if (dic1.Count > 0)
             {
-                SessionCacheManager.UpdateCacheModel<SessionItem>(dic1, "" + session.sessionid + "");
+                SessionCacheManager.UpdateCacheModel<SessionItem>(dic1, KeyConst.SessionModelKey + session.sessionid + "'");
             }
         }
 
@@ -189,14 +188,14 @@ namespace SybeTec.Forms
                 if (string.Compare(item.Key, "SessionId") != 0)
                     dic[item.Key] = item.Value;
             }
-            SessionItem session = SessionCacheManager.GetCacheModel<SessionItem>("" + msg.sessionid + "", "");
+            SessionItem session = SessionCacheManager.GetCacheModel<SessionItem>(KeyConst.SessionModelKey + msg.sessionid + "'", "");
             if ((object)session == null)
             {
                 return;
             }
             if (dic.Count > 0)
             {
-                SessionCacheManager.UpdateCacheModel<SessionItem>(dic, "" + session.sessionid + "");
+                SessionCacheManager.UpdateCacheModel<SessionItem>(dic, KeyConst.SessionModelKey + session.sessionid + "'");
             }
         }
 
