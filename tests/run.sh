@@ -5,7 +5,7 @@ cd "$(dirname "$0")/.."
 dotnet build tests/SybeTec.Tests.csproj || exit 1
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 total=0; failed=0; skipped=0
-for class in $(grep -ho 'public class [A-Za-z]*Tests' tests/*.cs | awk '{print $3}' | sort -u); do
+for class in $(grep -ho 'public \(partial \)\?class [A-Za-z]*Tests' tests/*.cs | awk '{print $NF}' | sort -u); do
     out=$(timeout 900 xvfb-run -a mono "$runner" tests/bin/Debug/net48/SybeTec.Tests.dll -class "SybeTec.Tests.$class" 2>&1)
     echo "$out" | grep -v '^=== TEST EXECUTION SUMMARY'
     summary=$(echo "$out" | grep -E 'Total: [0-9]+' | tail -1)
@@ -13,7 +13,7 @@ for class in $(grep -ho 'public class [A-Za-z]*Tests' tests/*.cs | awk '{print $
         echo "   $class: no result (crashed or timed out)"
         failed=$((failed + 1)); continue
     fi
-    n() { echo "$summary" | sed -E "s/.*$1: ([0-9]+).*/\1/"; }
+    n() { echo "$summary" | grep -oE "$1: [0-9]+" | grep -oE '[0-9]+' || echo 0; }
     total=$((total + $(n Total))); failed=$((failed + $(n Failed) + $(n Errors))); skipped=$((skipped + $(n Skipped)))
 done
 echo "=== TEST EXECUTION SUMMARY ==="

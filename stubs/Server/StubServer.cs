@@ -42,6 +42,7 @@ namespace SybeTecServer
             RegisterSettingsRoutes();
             RegisterSyncRoutes();
             RegisterHistoryRoutes();
+            RegisterMainWindowRoutes();
         }
 
         /// <summary>Serve every request to path (any action). A path ending in "/*" matches everything below it (req.PathArg = the rest).</summary>

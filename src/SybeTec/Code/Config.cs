@@ -153,6 +153,11 @@ namespace SybeTec.Code
         }
 
         //页面上传文件的地址
+        public static string SoundDir
+        {
+            get { return AppStartPath + "Sound" + Path.DirectorySeparatorChar; }
+        }
+
         public static string UploadURL
         {
             get { return ServerURL + "upload/"; }
@@ -225,6 +230,11 @@ namespace SybeTec.Code
                 }
             }
             return result;
+        }
+
+        public static string AppVersion
+        {
+            get { return System.Windows.Forms.Application.ProductVersion; }
         }
     }
 }

@@ -59,5 +59,9 @@ namespace SybeTec.Properties
         internal static string ImportFileEmpty { get { return "导入的文件没有数据"; } }
         internal static string ImportFileFormatError { get { return "导入的文件格式不正确"; } }
         internal static string ImportFileFailed { get { return "导入文件失败"; } }
+        internal static Image GetMenuImageA() { return new Bitmap(16, 16); }
+        internal static Image GetMenuImageB() { return new Bitmap(16, 16); }
+        internal static Image GetMenuImageC() { return new Bitmap(16, 16); }
+        internal static Image GetMenuImageD() { return new Bitmap(16, 16); }
     }
 }

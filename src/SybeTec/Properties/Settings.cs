@@ -64,5 +64,11 @@ namespace SybeTec.Properties
         public static string TeamReportName = "坐席报表";
         public static string HistoryReportName = "通话统计报表";
         public static string LoadingText = "正在导出，请稍候...";
+
+        [UserScopedSetting, DefaultSettingValue("30")]
+        public int SessionTimeoutMinutes { get { return (int)this["SessionTimeoutMinutes"]; } set { this["SessionTimeoutMinutes"] = value; } }
+
+        [UserScopedSetting, DefaultSettingValue("0")]
+        public int ClearTimeoutSessions { get { return (int)this["ClearTimeoutSessions"]; } set { this["ClearTimeoutSessions"] = value; } }
     }
 }

@@ -78,6 +78,11 @@ namespace SybeTec.Forms
         /// </summary>
         private void ShowFlash()
         {
+            if (InvokeRequired)
+            {
+                Invoke(new Action(ShowFlash));
+                return;
+            }
             this.Hide();
             notifyIcon.Visible = false;
         }
@@ -93,6 +98,7 @@ namespace SybeTec.Forms
             }
             OperatorCacheManager.Clear();
             SettingCacheManager.ResetSMSAccessToken();
+            SessionCacheManager.Clear();
             if (GetLogin())
             {
                 notifyIcon.Visible = true;
