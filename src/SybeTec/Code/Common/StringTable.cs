@@ -16,6 +16,7 @@ namespace SybeTec.Code.Common
             { 8354, "operatorid=" },
             { 10484, "friendlyname" },
             { 12054, "paramname" },
+            { 14684, "开发者工具" },
             { 12076, "paramvalue" },
             { 31352, "times" },
             { 31634, "inboundnum" },

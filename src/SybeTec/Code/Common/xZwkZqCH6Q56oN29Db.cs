@@ -13,3 +13,16 @@ namespace GVPNbjM0iF93SXaTkb
         }
     }
 }
+
+namespace tYFK7Nxr8nlOuVkwax
+{
+    /// <summary>
+    /// 混淆工具的运行时初始化入口：字符串表是普通的静态表，无需初始化
+    /// </summary>
+    public static class iFQx7DL6IvrOvl8ABg
+    {
+        public static void sYXKZLjzafCnn()
+        {
+        }
+    }
+}
