@@ -22,7 +22,7 @@ namespace SybeTec.Tests
         /// <summary>Opens the batch outbound window as frmMain.ShowBatchOutbound does.</summary>
         static frmBatchOutbound Open(AppRunner app)
         {
-            app.Main.Invoke(new Action(() => FormHelper.OpenOwnedForm<frmBatchOutbound>(app.Main)));
+            app.Main.CallFunction("JsMainTopObject.ShowBatchOutbound", "[]");
             frmBatchOutbound form = app.WaitForForm<frmBatchOutbound>();
             AppRunner.WaitForScript(form, "CC_PC.init(");
             return form;

@@ -22,23 +22,15 @@ namespace SybeTec.Tests
         static frmCrm OpenCrm(AppRunner app)
         {
             File.Delete(Config.GetAccountCacheDir(10000) + "crm.db");
-            app.Main.Invoke(new Action(() => FormHelper.OpenForm<frmCrm>()));
+            app.Main.CallFunction("JsMainTopObject.ShowCrm", "[]");
             return app.WaitForForm<frmCrm>();
         }
 
-        /// <summary>What SynchCommonData.SynchCRMThread does: download the CRM data as DownLoadCrmData asks for it, into CRMData.</summary>
+        /// <summary>What SynchCommonData.SynchCRMThread does: the CRM data downloaded into CRMData.</summary>
         static CRMContent SyncCrm()
         {
-            CRMData data = new CRMData();
-            Dictionary<string, string> dic = new Dictionary<string, string>
-            {
-                { "tagticks", data.GetTagMaxTicks().ToString() }, { "ticks", data.GetMaxTicks().ToString() }, { "maxcount", "2000" }, { "operatorid", Config.OperatorID.ToString() },
-            };
-            string reply = RequestCommon.HttpGetData(Config.ServerURL + "/WebApi/Client/DownLoadCrmData/" + Config.AccountID + "?v=" + DateTime.Now.Ticks, "searchkey", dic);
-            JObject obj = JObject.Parse(GZipUtil.DecompressString(reply));
-            Assert.True((bool)obj["success"]);
-            CRMContent content = JsonConvert.DeserializeObject<CRMContent>(obj["custom"].ToString());
-            Assert.True(data.UpdateLocalData(content.CustomTagList, content.CustomList));
+            CRMContent content = SynchCommonData.DownLoadCrmData(2000);
+            Assert.True(new CRMData().UpdateLocalData(content.CustomTagList, content.CustomList));
             return content;
         }
 

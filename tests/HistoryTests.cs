@@ -56,7 +56,7 @@ namespace SybeTec.Tests
 
         internal static T Open<T>(AppRunner app) where T : Form, new()
         {
-            app.Main.Invoke(new Action(() => FormHelper.OpenForm<T>()));
+            app.Main.CallFunction("JsMainTopObject.Show" + typeof(T).Name.Substring(3), "[]");
             return app.WaitForForm<T>();
         }
 

@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
 using SybeTec.Code;
 using SybeTec.Code.Models;
-using SybeTecServer;
 using Xunit;
 
 namespace SybeTec.Tests
@@ -33,31 +34,18 @@ namespace SybeTec.Tests
         }
 
         [Fact]
-        public void StatusChangeReachesServerAndPage()
+        public void TopBarOpensEachWindowOnce()
         {
-            using (TestServer server = new TestServer())
+            using (new TestServer())
             using (AppRunner app = AppRunner.StartLoggedIn())
             {
-                app.Main.Invoke(new Action(() => app.Main.ChangeStatus(EnumOperatorStatus.busy)));
-                AppRunner.WaitForScript(app.Main, "cetstatus(2,10000);");
-                AppRunner.WaitForScript(app.Main, "ChangeRadio(2,1);");
-                Assert.Equal(2, server.Server.Store.FindAccount(10000).FindOperator(1).status);
-                Assert.Equal(2, Config.LoginStatus);
-            }
-        }
-
-        [Fact]
-        public void SyncBringsSessionsFromServer()
-        {
-            using (TestServer server = new TestServer())
-            using (AppRunner app = AppRunner.StartLoggedIn())
-            {
-                AppRunner.WaitForScript(app.Main, "\"sessionid\":\"20240001\"");
-                lock (server.Server.Store.Sync)
+                string[] names = { "Outbound", "BatchOutbound", "Crm", "Sms", "Report", "History", "Setting" };
+                foreach (string name in names.Concat(names))
                 {
-                    server.Server.Store.FindAccount(10000).PutSession(new CallSession { sessionid = "20240003", telphone = "13900000003", callstatus = 1, dir = 1 });
+                    app.Main.CallFunction("JsMainTopObject.Show" + name, "[]");
                 }
-                AppRunner.WaitForScript(app.Main, "\"sessionid\":\"20240003\"");
+                List<Form> open = Application.OpenForms.Cast<Form>().ToList();
+                Assert.All(names, name => Assert.Single(open, f => f.Name == "frm" + name));
             }
         }
     }

@@ -22,7 +22,7 @@ namespace SybeTec.Tests
         /// <summary>The window opened as frmMain.ShowOutbound does.</summary>
         static frmOutbound OpenOutbound(AppRunner app)
         {
-            app.Main.Invoke(new Action(() => FormHelper.OpenForm<frmOutbound>()));
+            app.Main.CallFunction("JsMainTopObject.ShowOutbound", "[]");
             return app.WaitForForm<frmOutbound>();
         }
 

@@ -22,7 +22,7 @@ namespace SybeTec.Tests
         /// <summary>Opens the settings window as frmMain.ShowSetting does.</summary>
         static frmSetting OpenSetting(AppRunner app)
         {
-            app.Main.Invoke(new Action(() => FormHelper.OpenForm<frmSetting>()));
+            app.Main.CallFunction("JsMainTopObject.ShowSetting", "[]");
             frmSetting form = app.WaitForForm<frmSetting>();
             AppRunner.WaitForScript(form, "ExecuteParms(");
             return form;
@@ -247,7 +247,7 @@ namespace SybeTec.Tests
             using (new TestServer())
             using (AppRunner app = AppRunner.StartLoggedIn())
             {
-                app.Main.Invoke(new Action(() => FormHelper.OpenOwnedForm<frmPersonalSetting>(app.Main)));
+                app.Main.CallFunction("JsMainObject.showPersonalSetting", "[]");
                 frmPersonalSetting form = app.WaitForForm<frmPersonalSetting>();
                 AppRunner.WaitForScript(form, "InitializeItems(");
                 form.CallFunction("SetSetting", "[{\"paramname\":\"NewWaitTip\",\"paramvalue\":\"0\"}]");
@@ -270,7 +270,7 @@ namespace SybeTec.Tests
                 Assert.Contains("[devtools]", form.ScriptLog);
                 form.Invoke(new Action(form.Close));
 
-                app.Main.Invoke(new Action(() => FormHelper.OpenOwnedForm<frmPersonalSetting>(app.Main)));
+                app.Main.CallFunction("JsMainObject.showPersonalSetting", "[]");
                 form = AppRunner.Wait(() => app.Main.OwnedForms.OfType<frmPersonalSetting>().FirstOrDefault(f => f.IsHandleCreated && !f.IsDisposed), "the personal settings again");
                 string items = AppRunner.WaitForScript(form, "InitializeItems(");
                 UserSettings["AutoSynchHistory"] = 1;

@@ -18,7 +18,7 @@ namespace SybeTec.Tests
         /// <summary>Opens the SMS window as frmMain.ShowSms does.</summary>
         static frmSms OpenSms(AppRunner app)
         {
-            app.Main.Invoke(new Action(() => FormHelper.OpenOwnedForm<frmSms>(app.Main)));
+            app.Main.CallFunction("JsMainTopObject.ShowSms", "[]");
             return app.WaitForForm<frmSms>();
         }
 

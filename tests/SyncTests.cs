@@ -15,86 +15,73 @@ namespace SybeTec.Tests
     [Collection("app")]
     public class SyncTests
     {
-        /// <summary>A sync request as SynchCommonData builds it (RequestCommon, action searchkey), its reply read as it reads it.</summary>
-        static JObject Download(string url, Dictionary<string, string> fields, bool packed)
-        {
-            string reply = RequestCommon.HttpGetData(url + "/" + Config.AccountID + "?v=" + DateTime.Now.Ticks, "searchkey", fields);
-            return JsonConvert.DeserializeObject(packed ? GZipUtil.DecompressString(reply) : reply) as JObject;
-        }
-
         static void DeleteLocal(string file)
         {
-            if (File.Exists(Config.AccountCacheDir + file)) File.Delete(Config.AccountCacheDir + file);
+            if (File.Exists(Config.GetAccountCacheDir(10000) + file)) File.Delete(Config.GetAccountCacheDir(10000) + file);
         }
 
         [Fact]
-        public void DictionarySyncReachesTheSettingCache()
+        public void DictionarySyncStartedWithTheMainWindowReachesTheSettingCache()
         {
-            using (new TestServer())
-            using (AppRunner.StartLoggedIn())
+            DeleteLocal("dictionary.db");
+            bool done = false;
+            SynchCompletedHandler completed = () => done = true;
+            AppGlobal.OnDictionarySynchCompleted += completed;
+            try
             {
-                DeleteLocal("dictionary.db");
-                SettingCacheManager.GetCacheList<DictionaryItem>();
-                DictionaryData data = new DictionaryData();
-                int rounds = 0;
-                List<DictionaryItem> items;
-                do
+                using (new TestServer())
+                using (AppRunner.StartLoggedIn())
                 {
-                    JObject obj = Download(Config.ServerURL + "/WebApi/Client/DownLoadDictionaryData",
-                        new Dictionary<string, string> { { "ticks", data.GetMaxTicks().ToString() }, { "maxcount", "4" } }, false);
-                    Assert.True(obj["success"].Check_Bool());
-                    items = JsonConvert.DeserializeObject<List<DictionaryItem>>(obj["custom"].ToString());
-                    Assert.True(data.UpdateLocalDictionary(items));
-                    rounds++;
-                } while (items.Count >= 4);
-                Assert.Equal(2, rounds);
-                SettingCacheManager.ReloadCahce<DictionaryItem>();
-                Assert.Equal(new[] { "已接通", "无人接听", "空号" }, SettingCacheManager.GetCacheList<DictionaryItem>("kind=4", "seq").Select(d => d.name));
-                Assert.Equal("VIP客户组", SettingCacheManager.GetCacheModel<DictionaryItem>("dictid=21").name);
-            }
-        }
-
-        [Fact]
-        public void WorkOrderSyncCountsTheUntreated()
-        {
-            using (new TestServer())
-            using (AppRunner.StartLoggedIn())
-            {
-                DeleteLocal("workorder.db");
-                WorkOrderData data = new WorkOrderData();
-                for (int round = 0; round < 2; round++)
-                {
-                    JObject obj = Download(Config.ServerURL + "/WebApi/Client/DownLoadWorkOrders",
-                        new Dictionary<string, string> { { "ticks", data.GetMaxTicks().ToString() }, { "maxcount", "1000" }, { "operatorid", Config.OperatorID.ToString() } }, true);
-                    Assert.True(obj["success"].Check_Bool());
-                    List<WorkOrderItem> items = JsonConvert.DeserializeObject<List<WorkOrderItem>>(obj["custom"].ToString());
-                    Assert.Equal(round == 0 ? 5 : 0, items.Count);
-                    Assert.True(data.UpdateLocalData(items));
+                    AppRunner.Wait(() => done ? "" : null, "the dictionary sync");
+                    Assert.Equal(new[] { "已接通", "无人接听", "空号" }, SettingCacheManager.GetCacheList<DictionaryItem>("kind=4", "seq").Select(d => d.name));
+                    Assert.Equal("VIP客户组", SettingCacheManager.GetCacheModel<DictionaryItem>("dictid=21").name);
                 }
-                // admin handles 101 (untreated) and 103 (handled); agent1 handles 102 (untreated)
-                Assert.Equal(1, data.GetUntreatedCount(Config.OperatorID));
-                Assert.Equal(2, data.GetUntreatedCount(0));
+            }
+            finally
+            {
+                AppGlobal.OnDictionarySynchCompleted -= completed;
             }
         }
 
         [Fact]
-        public void StateCheckAndCloudTasksArePolled()
+        public void WorkOrderSyncRaisesTheUntreatedCounts()
         {
-            using (TestServer server = new TestServer())
+            int[] counts = null;
+            UntreatedNotifyHandler notify = (mine, all) => counts = new[] { mine, all };
+            AppGlobal.OnUntreatedWONotify += notify;
+            try
+            {
+                using (new TestServer())
+                using (AppRunner.StartLoggedIn())
+                {
+                    DeleteLocal("workorder.db");
+                    SynchCommonData.SynchWorkOrder();
+                    // admin handles 101 (untreated) and 103 (handled); agent1 handles 102 (untreated)
+                    Assert.Equal(new[] { 1, 2 }, AppRunner.Wait(() => counts, "the untreated counts"));
+                    Assert.Empty(SynchCommonData.DownLoadWorkOrders());
+                }
+            }
+            finally
+            {
+                AppGlobal.OnUntreatedWONotify -= notify;
+            }
+        }
+
+        [Fact]
+        public void StateCheckAndCloudTasks()
+        {
+            using (new TestServer())
             using (AppRunner.StartLoggedIn())
             {
-                JObject state = Download(Config.ServerURL + "/WebApi/Client/ChecHandleState", null, false);
-                Assert.True(state["success"].Check_Bool());
-                Assert.Equal(new[] { 2, 1, 2 }, new[] { "untreatedlm", "untreatedwo", "untreatedawo" }.Select(k => state["custom"][k].Check_Int()));
+                StateSynchItem state = SynchCommonData.CheckAllState();
+                Assert.Equal(new[] { 2, 1, 2 }, new[] { state.untreatedlm, state.untreatedwo, state.untreatedawo });
 
-                string mp = "http://127.0.0.1:" + server.Server.Port + "/WebApi/Mobile/GetCloudTask";
-                Dictionary<string, string> ask = new Dictionary<string, string> { { "token", "" }, { "appid", "app10000" }, { "openid", "o-fans-1" }, { "apptype", "1" }, { "kind", "2" } };
-                JObject tasks = Download(mp, ask, false);
-                Assert.True(tasks["success"].Check_Bool());
-                Assert.Equal(new[] { "ct-2" }, tasks["custom"].Select(t => t["id"].Check_String()));
-                ask["appid"] = "app-other";
-                JObject refused = Download(mp, ask, false);
-                Assert.False(refused["success"].Check_Bool());
+                bool success = false;
+                List<DummyCloudTaskItem> tasks = SynchCommonData.GetCloudTask("", "app10000", "o-fans-1", 1, 2, ref success);
+                Assert.True(success);
+                Assert.Equal(new[] { "ct-2" }, tasks.Select(t => t.id));
+                Assert.Null(SynchCommonData.GetCloudTask("", "app-other", "o-fans-1", 1, 2, ref success));
+                Assert.False(success);
             }
         }
 

@@ -117,6 +117,7 @@ namespace SybeTecServer
         public string robotname = "";
         public string robotsignature = "";
         public string smshost = "";
+        public string mphost = "";
         public string appid = "";
         public string appsecret = "";
         public string customurl = "";

@@ -96,6 +96,7 @@ namespace SybeTecServer
                     { "robotsignature", acc.robotsignature },
                     { "robot_signature", acc.robotsignature },
                     { "smshost", Expand(acc.smshost, req) },
+                    { "mphost", Expand(acc.mphost, req) },
                     { "appid", acc.appid },
                     { "appsecret", acc.appsecret },
                     { "customurl", Expand(acc.customurl, req) },

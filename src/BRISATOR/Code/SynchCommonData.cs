@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using SybeTec.Code.Data;
 using System.Windows.Forms;
 using System.Threading;
-using SybeTec.Code.MobileData;
 
 namespace SybeTec.Code
 {
@@ -36,6 +35,18 @@ namespace SybeTec.Code
                 if (dtDictionary < dtNow)
                 {
                     SynchDictionary();
+                }
+
+                //待办数据：5分钟
+                if (m_startSynchWOTime.AddMinutes(5) < dtNow)
+                {
+                    SynchWorkOrder();
+                }
+
+                //CRM数据：5分钟
+                if (m_startSynchCRMTime.AddMinutes(5) < dtNow)
+                {
+                    SynchCRM();
                 }
 
                 //历史数据：5分钟
@@ -132,7 +143,7 @@ namespace SybeTec.Code
             if (string.Compare("error", postResult) != 0)
             {
                 JObject obj = JsonConvert.DeserializeObject(postResult) as JObject;
-                bool haserror = CheckData.Check_Bool(obj["success"]);
+                bool haserror = !CheckData.Check_Bool(obj["success"]);
                 if (haserror)
                 {
                     LogHelper.Log("获取字典数据失败:" + CheckData.Check_String(obj["message"]));
@@ -205,12 +216,12 @@ namespace SybeTec.Code
             dic.Add("tagticks", tagticks.ToString());
             dic.Add("ticks", ticks.ToString());
             dic.Add("maxcount", maxcount.ToString());
-            dic.Add("operatorid", "OPERATOR_ID");
+            dic.Add("operatorid", Config.OperatorID.ToString());
             string postResult = RequestCommon.HttpGetData(url, "searchkey", dic);
             if (string.Compare("error", postResult) != 0)
             {
                 JObject obj = JsonConvert.DeserializeObject(SybeTec.Code.Common.GZipUtil.DecompressString(postResult)) as JObject;
-                bool haserror = CheckData.Check_Bool(obj["success"]);
+                bool haserror = !CheckData.Check_Bool(obj["success"]);
                 if (haserror)
                 {
                     LogHelper.Log("获取张贴标签和顾客信息失败:" + CheckData.Check_String(obj["message"]));
@@ -233,13 +244,13 @@ namespace SybeTec.Code
             dic.Add("beginticks", beginticks.ToString());
             dic.Add("endticks", endticks.ToString());
             dic.Add("maxcount", maxcount.ToString());
-            dic.Add("operatorid", "OPERATOR_ID");
+            dic.Add("operatorid", Config.OperatorID.ToString());
             string url = Config.ServerURL + "/WebApi/Client/SessionData/" + Config.AccountID + "?v=" + DateTime.Now.Ticks;
             string postResult = RequestCommon.HttpGetData(url, "sessions", dic);
             if (string.Compare("error", postResult) != 0)
             {
                 JObject obj = JsonConvert.DeserializeObject(SybeTec.Code.Common.GZipUtil.DecompressString(postResult)) as JObject;
-                bool haserror = CheckData.Check_Bool(obj["success"]);
+                bool haserror = !CheckData.Check_Bool(obj["success"]);
                 if (haserror)
                 {
                     LogHelper.Log("同步会话数据失败:" + CheckData.Check_String(obj["message"]));
@@ -262,13 +273,13 @@ namespace SybeTec.Code
             dic.Add("beginticks", beginticks.ToString());
             dic.Add("endticks", endticks.ToString());
             dic.Add("maxcount", maxcount.ToString());
-            dic.Add("operatorid", "OPERATOR_ID");
+            dic.Add("operatorid", Config.OperatorID.ToString());
             string url = Config.ServerURL + "/WebApi/Client/SessionData/" + Config.AccountID + "?v=" + DateTime.Now.Ticks;
             string postResult = RequestCommon.HttpGetData(url, "msgs", dic);
             if (string.Compare("error", postResult) != 0)
             {
                 JObject obj = JsonConvert.DeserializeObject(SybeTec.Code.Common.GZipUtil.DecompressString(postResult)) as JObject;
-                bool haserror = CheckData.Check_Bool(obj["success"]);
+                bool haserror = !CheckData.Check_Bool(obj["success"]);
                 if (haserror)
                 {
                     LogHelper.Log("同步消息数据失败:" + CheckData.Check_String(obj["message"]));
@@ -289,13 +300,13 @@ namespace SybeTec.Code
             DummySessionItem result = null;
             Dictionary<string, string> dic = new Dictionary<string, string>();
             dic.Add("sessionid", sessionid.ToString());
-            dic.Add("operatorid", "OPERATOR_ID");
+            dic.Add("operatorid", Config.OperatorID.ToString());
             string url = Config.ServerURL + "/WebApi/Client/SessionData/" + Config.AccountID + "?v=" + DateTime.Now.Ticks;
             string postResult = RequestCommon.HttpGetData(url, "session", dic);
             if (string.Compare("error", postResult) != 0)
             {
                 JObject obj = JsonConvert.DeserializeObject(SybeTec.Code.Common.GZipUtil.DecompressString(postResult)) as JObject;
-                bool haserror = CheckData.Check_Bool(obj["success"]);
+                bool haserror = !CheckData.Check_Bool(obj["success"]);
                 if (haserror)
                 {
                     LogHelper.Log("获取会话数据失败:" + CheckData.Check_String(obj["message"]));
@@ -365,12 +376,12 @@ namespace SybeTec.Code
             long ticks = data.GetMaxTicks();
             dic.Add("ticks", ticks.ToString());
             dic.Add("maxcount", maxcount.ToString());
-            dic.Add("operatorid", "OPERATOR_ID");
+            dic.Add("operatorid", Config.OperatorID.ToString());
             string postResult = RequestCommon.HttpGetData(url, "searchkey", dic);
             if (string.Compare("error", postResult) != 0)
             {
                 JObject obj = JsonConvert.DeserializeObject(SybeTec.Code.Common.GZipUtil.DecompressString(postResult)) as JObject;
-                bool haserror = CheckData.Check_Bool(obj["success"]);
+                bool haserror = !CheckData.Check_Bool(obj["success"]);
                 if (haserror)
                 {
                     LogHelper.Log("下载待办数据出现错误:" + CheckData.Check_String(obj["message"]));
@@ -426,7 +437,7 @@ namespace SybeTec.Code
                 if (string.Compare("error", postResult) != 0)
                 {
                     JObject obj = JsonConvert.DeserializeObject(postResult) as JObject;
-                    bool haserror = CheckData.Check_Bool(obj["success"]);
+                    bool haserror = !CheckData.Check_Bool(obj["success"]);
                     if (!haserror)
                     {
                         result = JsonConvert.DeserializeObject<List<DummyCloudTaskItem>>(obj["custom"].ToString());//如果没有找到就返回为空
@@ -456,7 +467,7 @@ namespace SybeTec.Code
                 if (string.Compare("error", postResult) != 0)
                 {
                     JObject obj = JsonConvert.DeserializeObject(postResult) as JObject;
-                    bool haserror = CheckData.Check_Bool(obj["success"]);
+                    bool haserror = !CheckData.Check_Bool(obj["success"]);
                     if (haserror)
                     {
                         LogHelper.Log("检查待办处理状态出现异常:" + CheckData.Check_String(obj["message"]));

@@ -51,7 +51,6 @@ namespace SybeTec.Code
         {
             Stop();
             completed = false;
-            STicks = MTicks = 0;
             timer = new Timer(Synch, null, 0, interval);
         }
 

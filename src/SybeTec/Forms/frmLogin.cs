@@ -336,6 +336,7 @@ namespace SybeTec.Forms
                             {
                                 Config.SMSHost = "http://" + jObject["Data"]["smshost"].Check_String() + "/";
                             }
+                            Config.MPHost = jObject["Data"]["mphost"].Check_String();
                             Config.DataAccessAppID = jObject["Data"]["appid"].Check_String();
                             Config.DataAccessAppSecret = jObject["Data"]["appsecret"].Check_String();
                             Config.DataAccessCustomURL = jObject["Data"]["customurl"].Check_String();

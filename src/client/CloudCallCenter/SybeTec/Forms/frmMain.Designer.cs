@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using SybeTec.Code;
+using SybeTec.Code.JSObjects;
 
 namespace SybeTec.Forms
 {
@@ -15,6 +16,9 @@ namespace SybeTec.Forms
         private ToolStripMenuItem menuItemBusy;
         private ToolStripMenuItem menuItemLeave;
         private ToolStripMenuItem menuItemHide;
+        private ToolStripMenuItem menuItemSuspend;
+        private ToolStripMenuItem menuItemLogout;
+        private ToolStripMenuItem menuItemQuit;
         private Timer timerPatchVersion;
         private Timer timer4;
 
@@ -33,16 +37,29 @@ namespace SybeTec.Forms
             this.menuItemBusy = new ToolStripMenuItem();
             this.menuItemLeave = new ToolStripMenuItem();
             this.menuItemHide = new ToolStripMenuItem();
+            this.menuItemSuspend = new ToolStripMenuItem();
+            this.menuItemLogout = new ToolStripMenuItem();
+            this.menuItemQuit = new ToolStripMenuItem();
             this.timerPatchVersion = new Timer(this.components);
             this.timer4 = new Timer(this.components);
             this.SuspendLayout();
             this.menuItemShow.Text = Properties.Resources.HideWindow;
             this.menuItemShow.Click += (s, e) => ShowWindow(true);
             this.menuItemOnline.Text = "上线";
+            this.menuItemOnline.Click += new EventHandler(this.tsmiOnline_Click);
             this.menuItemBusy.Text = "忙碌";
+            this.menuItemBusy.Click += new EventHandler(this.tsmiBusy_Click);
             this.menuItemLeave.Text = "离开";
+            this.menuItemLeave.Click += new EventHandler(this.tsmiOffline_Click);
             this.menuItemHide.Text = "隐身";
-            this.contextMenuStrip.Items.AddRange(new ToolStripItem[] { this.menuItemShow, this.menuItemOnline, this.menuItemBusy, this.menuItemLeave, this.menuItemHide });
+            this.menuItemHide.Click += new EventHandler(this.tsmiInvisible_Click);
+            this.menuItemSuspend.Text = "挂起";
+            this.menuItemSuspend.Click += new EventHandler(this.tsmiSuspend_Click);
+            this.menuItemLogout.Text = "退出登录";
+            this.menuItemLogout.Click += new EventHandler(this.btnLogout_Click);
+            this.menuItemQuit.Text = "退出";
+            this.menuItemQuit.Click += new EventHandler(this.btnQuit_Click);
+            this.contextMenuStrip.Items.AddRange(new ToolStripItem[] { this.menuItemShow, this.menuItemOnline, this.menuItemBusy, this.menuItemLeave, this.menuItemHide, this.menuItemSuspend, this.menuItemLogout, this.menuItemQuit });
             this.contextMenuStrip.Opening += new CancelEventHandler(this.contextMenuStrip_Opening);
             this.notifyIcon.ContextMenuStrip = this.contextMenuStrip;
             this.notifyIcon.Icon = Properties.Resources.Online;
@@ -59,6 +76,10 @@ namespace SybeTec.Forms
             this.Load += new EventHandler(this.frmMain_Load);
             this.FormClosing += new FormClosingEventHandler(this.frmMain_Closing);
             this.LoadHandler.OnLoadEnd += this.LoadEvent;
+            this.GlobalObject.Add("JsMainObject", new JsMainObject(this));
+            this.GlobalObject.Add("JsMainTopObject", new JsMainTopObject(this));
+            this.GlobalObject.Add("JsMainLeftObject", new JsMainLeftObject(this));
+            this.GlobalObject.Add("JsMainContentObject", new JsMainContentObject(this));
             this.ResumeLayout(false);
         }
     }

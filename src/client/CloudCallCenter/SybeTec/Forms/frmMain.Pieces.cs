@@ -14,15 +14,6 @@ using SybeTec.Code.Models;
 
 namespace SybeTec.Forms
 {
-    // Comes into the build with frmMain's pieces A..J, JsMain*Object and JsMainContentObject (and tests/MainWindowTests.Page.cs);
-    // then, in the files already in the build:
-    //  - frmMain.Designer.cs: register JsMainObject, JsMainTopObject, JsMainLeftObject, JsMainContentObject on GlobalObject (class
-    //    names); tray menu: Online/Busy/Leave/Hide -> tsmiOnline/tsmiBusy/tsmiOffline/tsmiInvisible_Click, new items
-    //    挂起 -> tsmiSuspend_Click, 退出登录 -> btnLogout_Click, 退出 -> btnQuit_Click;
-    //  - frmMain.cs (G): LoadEvent's main frame -> InitConfig(); inited = true; RefreshChatList(); SyncClientCache registers
-    //    OnSynchDataSuccess/OnSynchDataError (H) in place of SynchSuccess/SynchError; Exit() calls SysShutDown_Handler();
-    //  - frmMain.Start.cs: drop the SynchSuccess/SynchError stand-ins; InitializeData ends with SessionCacheManager.Clear(); Synch_Data();
-    //  - SynchData.Start: no longer resets STicks/MTicks (Synch_Data sets them after the initial load).
     /// <summary>
     /// 主窗口各部分调用、而各部分中没有的成员
     /// </summary>

@@ -29,6 +29,8 @@ namespace SybeTec.Forms
             {
                 Config.UserSetting = Config.SettingManage.GetSettingItem();
             }
+            SessionCacheManager.Clear();
+            Synch_Data();
         }
 
         private void InitializeEvents()
@@ -45,16 +47,6 @@ namespace SybeTec.Forms
         private void NetworkError(int count, string msg)
         {
             LogHelper.Log("--网络异常(" + count + "):" + msg);
-        }
-
-        private void SynchSuccess(object sender, SynchDataSuccessEventArgs e)
-        {
-            Asynch(() => JSCall("synchdata", e.data));
-        }
-
-        private void SynchError(object sender, SynchDataErrorEventArgs e)
-        {
-            LogHelper.Log("--同步数据失败:" + e.Error);
         }
 
         private void OnSynchCompleted()

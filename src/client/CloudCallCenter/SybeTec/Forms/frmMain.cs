@@ -38,6 +38,9 @@ namespace SybeTec.Forms
             {
                 if (e.Frame.IsMain)
                 {
+                    InitConfig();
+                    inited = true;
+                    RefreshChatList();
                 }
             }
             catch (Exception ex)
@@ -161,13 +164,14 @@ namespace SybeTec.Forms
                 if (_synch_data == null)
                 {
                     _synch_data = new SynchData();
-                    _synch_data.RegistEvent(new OnSynchDataSuccessHandler(SynchSuccess));
-                    _synch_data.RegistErrorEvent(new OnSynchDataErrorHandler(SynchError));
+                    _synch_data.RegistEvent(new OnSynchDataSuccessHandler(OnSynchDataSuccess));
+                    _synch_data.RegistErrorEvent(new OnSynchDataErrorHandler(OnSynchDataError));
                 }
                 InitializeData();
                 InitializeEvents();
                 InitializeServices();
                 Signalr_Temp.Start();
+                SynchCommonData.StartSyn();
                 SysShutDown = false;
                 SynchData.RegistCompletedEvent(new SynchCompletedHandler(SynchCompleted));
                 timerPatchVersion.Interval = 120000;
@@ -308,7 +312,7 @@ namespace SybeTec.Forms
         {
             try
             {
-                SysShutDown = true;
+                SysShutDown_Handler();
                 Application.Exit();
             }
             catch (Exception ex)
