@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -103,15 +104,31 @@ namespace SybeTec.Tests
             dialog.Invoke(new Action(() => { name.Text = path; ok.PerformClick(); }));
         }
 
+        /// <summary>
+        /// Runs an action on a form's thread; a form whose thread has ended (such as a tray balloon left by an earlier run)
+        /// never runs it, and is left after a while.
+        /// </summary>
+        static void OnFormThread(Form form, Action action)
+        {
+            if (leftBehind.Contains(form)) return;
+            try
+            {
+                if (!form.BeginInvoke(action).AsyncWaitHandle.WaitOne(5000)) leftBehind.Add(form);
+            }
+            catch (InvalidOperationException) { }
+        }
+
+        static readonly HashSet<Form> leftBehind = new HashSet<Form>();
+
         public void Dispose()
         {
             foreach (frmMain main in Application.OpenForms.Cast<Form>().ToList().OfType<frmMain>())
             {
-                main.Invoke(new Action(main.Exit));
+                OnFormThread(main, main.Exit);
             }
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {
-                try { form.Invoke(new Action(form.Close)); } catch (InvalidOperationException) { }
+                OnFormThread(form, form.Close);
             }
             if (!thread.Join(5000) && anchor != null)
             {
