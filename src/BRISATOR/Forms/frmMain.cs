@@ -100,6 +100,7 @@ namespace SybeTec.Forms
               case EnumMsgType.systemmsg:
               default: {
                   if (session == null) continue;
+                  new SybeTec.Code.Data.HistoryData().AddMessageItem(row);
                   break;
                 }
             }

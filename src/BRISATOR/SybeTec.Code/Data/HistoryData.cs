@@ -82,14 +82,14 @@ namespace SybeTec.Code.Data
                                 {
                                     MaxMsgID = (long)maxmid;
                                 }
-                                if (MaxMsgID == 0)
+                                if ((long)pSessionId.Value == 0)
                                 {
                                     return isSuccess;
                                 }
-                                pmsgID.Value = MaxMsgID;
+                                pmsgID.Value = MaxMsgID + 1;
                                 HMsgID.Value = CheckData.GetHposendMsgMID(msg);
                                 AdminCode.Value = CheckData.GetHMsgAMAdminCode(msg);
-                                Type.Value = msg.Type;
+                                Type.Value = msg.msgtype;
                                 VisitStatus.Value = CheckData.GetStatusMsgExtendInfo(msg);
                                 CreateTimeN.Value = CheckData.GetMsgBodyMsgItemMessageBodyTime(msg);
                                 psessionId.Value = CheckData.GetIsSessionIdMsgExtendInfo(msg);
@@ -141,7 +141,7 @@ namespace SybeTec.Code.Data
                     {
                         conn.Open();
                         cmd.Connection = conn;
-                        System.Data.SQLite.SQLiteHelper helper = new System.Data.SQLite.SQLiteHelper(cmd);
+                        SQLiteHelper helper = new SQLiteHelper(cmd);
                         try
                         {
                             string sql = @"select SessionId,AdminCode,AdminName,VisitorCode,VisitorName,AddTime,MaxMsgID,IsRead,Visitor from HSession 
@@ -204,7 +204,7 @@ namespace SybeTec.Code.Data
                     {
                         conn.Open();
                         cmd.Connection = conn;
-                        System.Data.SQLite.SQLiteHelper helper = new System.Data.SQLite.SQLiteHelper(cmd);
+                        SQLiteHelper helper = new SQLiteHelper(cmd);
                         try
                         {
                             //取数据
@@ -282,7 +282,7 @@ namespace SybeTec.Code.Data
                     {
                         conn.Open();
                         cmd.Connection = conn;
-                        System.Data.SQLite.SQLiteHelper helper = new System.Data.SQLite.SQLiteHelper(cmd);
+                        SQLiteHelper helper = new SQLiteHelper(cmd);
                         try
                         {
                             //取数据

@@ -288,5 +288,90 @@ namespace SybeTec.Code.Common
         {
             return string.IsNullOrEmpty(text) ? string.Empty : System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(text));
         }
+
+        /// <summary>
+        /// 消息的扩展信息（other，JSON对象）中的值，没有时取消息本身的值
+        /// </summary>
+        static string MsgExtendInfo(SybeTec.Code.Models.MessageItem msg, string key, string value)
+        {
+            if (!string.IsNullOrEmpty(msg.other) && msg.other.TrimStart().StartsWith("{"))
+            {
+                JToken token = JObject.Parse(msg.other)[key];
+                if (token != null) return Check_String(token);
+            }
+            return value;
+        }
+
+        /// <summary>
+        /// 消息所属的会话编号
+        /// </summary>
+        public static long GetIsSessionIdMsgExtendInfo(SybeTec.Code.Models.MessageItem msg)
+        {
+            return Check_Long(MsgExtendInfo(msg, "sessionid", msg.sessionid));
+        }
+
+        /// <summary>
+        /// 消息发出时访客的状态
+        /// </summary>
+        public static int GetStatusMsgExtendInfo(SybeTec.Code.Models.MessageItem msg)
+        {
+            return Check_Int(MsgExtendInfo(msg, "status", null));
+        }
+
+        /// <summary>
+        /// 访客编号（收到的消息由访客发出）
+        /// </summary>
+        public static string GetVCodeMsgExtendInfo(SybeTec.Code.Models.MessageItem msg)
+        {
+            return MsgExtendInfo(msg, "visitorid", msg.sender);
+        }
+
+        /// <summary>
+        /// 访客名称
+        /// </summary>
+        public static string GetVNameMsgExtendInfo(SybeTec.Code.Models.MessageItem msg)
+        {
+            return MsgExtendInfo(msg, "visitorname", msg.sendername);
+        }
+
+        /// <summary>
+        /// 消息编号
+        /// </summary>
+        public static string GetHposendMsgMID(SybeTec.Code.Models.MessageItem msg)
+        {
+            return msg.msgid;
+        }
+
+        /// <summary>
+        /// 客服编号（收到的消息的接收者）
+        /// </summary>
+        public static string GetHMsgAMAdminCode(SybeTec.Code.Models.MessageItem msg)
+        {
+            return msg.receiver;
+        }
+
+        /// <summary>
+        /// 客服名称
+        /// </summary>
+        public static string GetHMsgAMAdminName(SybeTec.Code.Models.MessageItem msg)
+        {
+            return msg.receivername;
+        }
+
+        /// <summary>
+        /// 消息时间
+        /// </summary>
+        public static DateTime GetMsgBodyMsgItemMessageBodyTime(SybeTec.Code.Models.MessageItem msg)
+        {
+            return msg.createtime;
+        }
+
+        /// <summary>
+        /// 消息正文
+        /// </summary>
+        public static string GetMsgBodyMsgItemMessageBodyMessage(SybeTec.Code.Models.MessageItem msg)
+        {
+            return msg.content;
+        }
     }
 }

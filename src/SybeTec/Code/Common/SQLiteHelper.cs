@@ -25,7 +25,7 @@ namespace SybeTec.Code.Common
             if (parameters == null) return;
             foreach (KeyValuePair<string, object> pair in parameters)
             {
-                string name = pair.Key.StartsWith("@") ? pair.Key : "@" + pair.Key;
+                string name = pair.Key.StartsWith("@") || pair.Key.StartsWith(":") ? pair.Key : "@" + pair.Key;
                 cmd.Parameters.AddWithValue(name, pair.Value ?? DBNull.Value);
             }
         }

@@ -24,3 +24,8 @@ create view leavingwords as select case when CallType<>0 then InOperatorID end a
 create view operators as select distinct OL_OWNERGUID as operatorid, OL_OWNER as operatorname, 0 as status from C_HistoryOperationLog where OL_OWNER is not null;
 create view operatorstatuslog as select OL_OWNER as operatorname, OL_TYPE as status, OL_ACTIONTIME as createtime from C_HistoryOperationLog where OL_OWNER is not null;
 create view attendance as select OL_OWNER as operator, OL_TYPE as status, OL_ACTIONTIME as acttime, OL_IP as actip, OL_MAC as actlocation from C_HistoryOperationLog where OL_OWNER is not null;
+-- 聊天记录：主窗口收到的会话消息（MsgID 会话内的序号）；会话即消息按会话汇总
+create table HistoryMsg(MsgID integer, HMsgID text, SessionId integer, Type integer, CreateTime datetime, AdminCode text, AdminName text,
+  VisitorCode text, VisitorName text, Content text, PravateToCode text, VisitStatus integer, IsRevoke integer);
+create view HSession as select SessionId, AdminCode, AdminName, VisitorCode, VisitorName, min(CreateTime) as AddTime, max(MsgID) as MaxMsgID,
+  0 as IsRead, VisitorName as Visitor from HistoryMsg group by SessionId;
