@@ -27,6 +27,8 @@ namespace BRISATOR
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void AddSystemMenuItem(object a)
 		{
+			//只有Windows窗口有系统菜单（user32）
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT) return;
 			IntPtr intPtr = SystemMenuHelper.GetSystemMenu(SystemMenuHelper.GetHandle(a), false);
 			AppendMenu(intPtr, SystemMenuHelper.MfSeparator, 0, string.Empty);
 			AppendMenu(intPtr, SystemMenuHelper.MfString, SystemMenuHelper.MenuItemId, (string)SystemMenuHelper.GetString(14684));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using BRISATOR;
 using Net.HtmlUI;
 using SybeTec.Code;
 using SybeTec.Code.Common;
@@ -101,7 +102,7 @@ namespace SybeTec.Forms
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
-            if (m.Msg == WinAPI.WM_SYSCOMMAND && (int)m.WParam == WinAPI.WINDOW_MINSIZE)
+            if (m.Msg == SystemMenuHelper.WmSysCommand && (int)m.WParam == WinAPI.WINDOW_MINSIZE)
             {
                 this.Chromium.ShowDevTools();
             }

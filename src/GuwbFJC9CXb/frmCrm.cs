@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Web;
+using BRISATOR;
 using Net.HtmlUI;
 using SybeTec.Code;
 using SybeTec.Code.Common;
@@ -66,7 +67,7 @@ namespace SybeTec.Forms
                 return;
             }
 
-            WinAPI.ApplyWindowSetting(this);
+            SystemMenuHelper.AddSystemMenuItem(this);
         }
 
         private void ShowDevToolsFunction_Execute(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
@@ -77,7 +78,7 @@ namespace SybeTec.Forms
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
-            if (m.Msg == WinAPI.WM_SYSCOMMAND && (int)m.WParam == WinAPI.IDM_DEVTOOLS)
+            if (m.Msg == SystemMenuHelper.WmSysCommand && (int)m.WParam == SystemMenuHelper.MenuItemId)
             {
                 Chromium.ShowDevTools();
                 return;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Windows.Forms;
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
 using Newtonsoft.Json;
@@ -24,6 +25,14 @@ namespace SybeTec.Code.JSObjects
         private static string GetString(int id)
         {
             return StringTable.Get(id);
+        }
+
+        /// <summary>
+        /// 提示框：type 为1是成功的提示，其余为警告
+        /// </summary>
+        private void ShowMessageBox(int type, string message)
+        {
+            fReport.BeginInvoke(new Action(() => MessageBox.Show(fReport, message, fReport.Text, MessageBoxButtons.OK, type == 1 ? MessageBoxIcon.Information : MessageBoxIcon.Warning)));
         }
 
         private JObject ReportArgs(CfrV8HandlerExecuteEventArgs e)

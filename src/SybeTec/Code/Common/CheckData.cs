@@ -288,5 +288,13 @@ namespace SybeTec.Code.Common
         {
             return string.IsNullOrEmpty(text) ? string.Empty : System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(text));
         }
+
+        /// <summary>
+        /// 数据表转为JSON数组文本（每行一个对象）
+        /// </summary>
+        public static string DataTableToJsondata(this DataTable dt)
+        {
+            return Newtonsoft.Json.JsonConvert.SerializeObject(dt);
+        }
     }
 }

@@ -17,7 +17,6 @@ namespace SybeTec.Code.Common
         }
 
         public const int WM_KEYDOWN = 0x0100;
-        public const int WM_SYSCOMMAND = 0x0112;
         //SC_MINIMIZE
         public const int WINDOW_MINSIZE = 0xF020;
         //打开开发者工具的按键(F12)
@@ -37,28 +36,6 @@ namespace SybeTec.Code.Common
         public static void SetFormIcon(Form form)
         {
             form.Icon = AppResource.Logo();
-        }
-
-        //系统菜单中"开发者工具"的命令ID
-        public const int IDM_DEVTOOLS = 1;
-        private const int MF_STRING = 0;
-        private const int MF_SEPARATOR = 0x0800;
-
-        [DllImport("user32.dll", CharSet = CharSet.Auto)]
-        private static extern IntPtr GetSystemMenu(IntPtr hWnd, bool bRevert);
-
-        [DllImport("user32.dll", CharSet = CharSet.Auto)]
-        private static extern bool AppendMenu(IntPtr hMenu, int uFlags, int uIDNewItem, string lpNewItem);
-
-        /// <summary>
-        /// 开发账号的窗口设置：系统菜单加入"开发者工具"（只有Windows有系统菜单）
-        /// </summary>
-        public static void ApplyWindowSetting(Form form)
-        {
-            if (Environment.OSVersion.Platform != PlatformID.Win32NT) return;
-            IntPtr menu = GetSystemMenu(form.Handle, false);
-            AppendMenu(menu, MF_SEPARATOR, 0, string.Empty);
-            AppendMenu(menu, MF_STRING, IDM_DEVTOOLS, "开发者工具");
         }
 
         [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "FlashWindow")]

@@ -1,7 +1,6 @@
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
 using SybeTec.Code.Common;
-using SybeTec.Code.Interface;
 using SybeTec.Code.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -263,7 +262,7 @@ namespace SybeTec.Code.JSObjects
         #region 开发者工具
         private void ShowDevTools(object sender, CfrV8HandlerExecuteEventArgs e)
         {
-            browser.ShowDevTools(null);
+            fReport.Chromium.ShowDevTools(null);
         }
         #endregion
     }

@@ -14,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using BRISATOR;
 
 namespace SybeTec.Forms
 {
@@ -73,7 +74,7 @@ namespace SybeTec.Forms
         {
             if (Config.AccountID == 10000 || Config.AccountID == 10001)
             {
-                WinAPI.ApplyWindowSetting(this);
+                SystemMenuHelper.AddSystemMenuItem(this);
             }
         }
 
@@ -95,7 +96,7 @@ namespace SybeTec.Forms
         {
             base.WndProc(ref m);
 
-            if (m.Msg == WinAPI.WM_SYSCOMMAND && ((int)m.WParam) == WinAPI.IDM_DEVTOOLS)
+            if (m.Msg == SystemMenuHelper.WmSysCommand && ((int)m.WParam) == SystemMenuHelper.MenuItemId)
             {
                 this.Chromium.ShowDevTools();
             }

@@ -11,6 +11,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using BRISATOR;
 
 namespace SybeTec.Forms
 {
@@ -28,14 +29,14 @@ namespace SybeTec.Forms
         {
             if (Config.AccountID == 10000)
             {
-                DevToolsMenu.Attach(this);
+                SystemMenuHelper.AddSystemMenuItem(this);
             }
         }
 
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
-            if (m.Msg == DevToolsMenu.MessageId && (int)m.WParam == DevToolsMenu.CommandId)
+            if (m.Msg == SystemMenuHelper.WmSysCommand && (int)m.WParam == SystemMenuHelper.MenuItemId)
             {
                 this.Chromium.ShowDevTools();
             }
