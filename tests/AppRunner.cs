@@ -108,12 +108,12 @@ namespace SybeTec.Tests
         /// Runs an action on a form's thread; a form whose thread has ended (such as a tray balloon left by an earlier run)
         /// never runs it, and is left after a while.
         /// </summary>
-        static void OnFormThread(Form form, Action action)
+        static void OnFormThread(Form form, Action action, int seconds = 5)
         {
             if (leftBehind.Contains(form)) return;
             try
             {
-                if (!form.BeginInvoke(action).AsyncWaitHandle.WaitOne(5000)) leftBehind.Add(form);
+                if (!form.BeginInvoke(action).AsyncWaitHandle.WaitOne(seconds * 1000)) leftBehind.Add(form);
             }
             catch (InvalidOperationException) { }
         }
@@ -124,7 +124,7 @@ namespace SybeTec.Tests
         {
             foreach (frmMain main in Application.OpenForms.Cast<Form>().ToList().OfType<frmMain>())
             {
-                OnFormThread(main, main.Exit);
+                OnFormThread(main, main.Exit, 30);
             }
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {

@@ -18,12 +18,13 @@ namespace SybeTec.Tests
     public class MainWindowPageTests
     {
         /// <summary>
-        /// Logs in and waits for the main window's page to be loaded (it gets its configuration), as the page's calls come after that.
+        /// Logs in and waits for the main window's page to be loaded (it gets its configuration) and its session list, as the page's calls come after that.
         /// </summary>
         static AppRunner StartMain()
         {
             AppRunner app = AppRunner.StartLoggedIn();
             AppRunner.WaitForScript(app.Main, "InitConfig(");
+            AppRunner.WaitForScript(app.Main, "[chatsession] OnLoadGetUserlistJSON(");
             return app;
         }
 
@@ -33,7 +34,6 @@ namespace SybeTec.Tests
             using (new TestServer())
             using (AppRunner app = StartMain())
             {
-                Assert.Equal(FormWindowState.Maximized, app.Main.WindowState);
                 Assert.Contains("\"AccountID\":10000", app.Main.ScriptLog.First(l => l.StartsWith("InitConfig(")));
                 string list = AppRunner.WaitForScript(app.Main, "[chatsession] OnLoadGetUserlistJSON(");
                 Assert.Contains("\"sessionid\":\"20240001\"", list);

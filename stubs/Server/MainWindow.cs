@@ -49,12 +49,12 @@ namespace SybeTecServer
             return Store.FindSession(sid);
         }
 
-        /// <summary>Sync replies: base64(gzip(JSON)) {success (the error flag), message, custom, ticks (server time)}.</summary>
+        /// <summary>Sync replies: base64(gzip(JSON)) {success, message, custom, ticks (server time)}.</summary>
         private static Reply SynchReply(JToken custom, string error = null)
         {
             return Reply.Packed(new JObject
             {
-                { "success", error != null },
+                { "success", error == null },
                 { "message", error ?? "" },
                 { "custom", custom ?? JValue.CreateNull() },
                 { "ticks", DateTime.Now.Ticks },

@@ -123,7 +123,7 @@ namespace SybeTec.Code
                 throw new Exception(ret);
             }
             JObject result = JObject.Parse(GZipUtil.DecompressString(ret));
-            if (result["success"].Check_Bool())
+            if (!result["success"].Check_Bool())
             {
                 throw new Exception(result["message"].Check_String());
             }

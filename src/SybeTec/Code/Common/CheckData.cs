@@ -373,5 +373,13 @@ namespace SybeTec.Code.Common
         {
             return msg.content;
         }
+
+        /// <summary>
+        /// 数据表转为JSON数组文本（每行一个对象）
+        /// </summary>
+        public static string DataTableToJsondata(this DataTable dt)
+        {
+            return Newtonsoft.Json.JsonConvert.SerializeObject(dt);
+        }
     }
 }
