@@ -35,6 +35,7 @@ namespace SybeTec.Forms
         string sessionid = string.Empty;
         OperatorItem operateritem = null;
         SessionItem session = null;
+        SybeTec.Code.Data.HistoryData history = null;
         if (data.msgs != null && data.msgs.Count > 0) {
           var msgtype = EnumMsgType.unknown;
           foreach (var row in data.msgs) {
@@ -100,7 +101,7 @@ namespace SybeTec.Forms
               case EnumMsgType.systemmsg:
               default: {
                   if (session == null) continue;
-                  new SybeTec.Code.Data.HistoryData().AddMessageItem(row);
+                  (history ?? (history = new SybeTec.Code.Data.HistoryData())).AddMessageItem(row);
                   break;
                 }
             }
