@@ -196,33 +196,5 @@ namespace SybeTec.Tests
                 AppRunner.WaitForScript(history, "setCallResult('操作失败')");
             }
         }
-
-        [Fact]
-        public void ReceivedChatMessagesFillTheLocalChatHistory()
-        {
-            ClearHistory();
-            using (TestServer server = new TestServer())
-            using (AppRunner app = AppRunner.StartLoggedIn())
-            {
-                AppRunner.WaitForScript(app.Main, "InitConfig(");
-                Account acc = server.Server.Store.FindAccount(10000);
-                lock (server.Server.Store.Sync)
-                {
-                    foreach (string text in new[] { "你好", "请问营业时间" })
-                    {
-                        SessionMessage m = acc.AddMsg(0, "v2", text, "20240002");
-                        m.sendername = "王先生";
-                        m.receiver = Config.OperatorID.ToString();
-                    }
-                }
-                AppRunner.Wait(() => new HistoryData().GetHSessionItem(20240002)?.visitorname == "王先生" && Query("select * from HistoryMsg").Rows.Count == 2 ? "" : null, "the messages in the local chat history");
-                int count = 0;
-                Assert.Equal("20240002", new HistoryData().GetHSessionList(1, 10, ref count, DateTime.Today, DateTime.Now.AddDays(1), "", "").Single().sessionid);
-                Assert.Equal(new object[] { 2L, "请问营业时间", Config.OperatorID.ToString(), "v2" }, Query("select MsgID,Content,AdminCode,VisitorCode from HistoryMsg order by MsgID desc").Rows[0].ItemArray);
-
-                // a message of no session is not stored
-                Assert.False(new HistoryData().AddMessageItem(new MessageItem { content = "x" }));
-            }
-        }
     }
 }

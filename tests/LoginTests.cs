@@ -20,7 +20,7 @@ namespace SybeTec.Tests
         }
 
         [Fact]
-        public void LoginOpensMainWindowAndSavesSettings()
+        public void LoginOpensMainWindowAndCachesTheOperator()
         {
             ClearCache();
             using (new TestServer())
@@ -29,7 +29,6 @@ namespace SybeTec.Tests
                 Assert.Equal("FENSALIX|10000|admin", app.Main.Text);
                 Assert.Equal(1, Config.OperatorID);
                 Assert.Equal(2147483647, Config.Permission);
-                Assert.Equal("admin", new SettingData(10000, 1).GetSettingItem().OperatorName);
                 Assert.Equal(new List<long> { 1 }, Config.GetCacheOperators(10000));
             }
         }

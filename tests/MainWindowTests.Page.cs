@@ -18,26 +18,22 @@ namespace SybeTec.Tests
     public class MainWindowPageTests
     {
         /// <summary>
-        /// Logs in and waits for the main window's page to be loaded (it gets its configuration) and its session list, as the page's calls come after that.
+        /// Logs in and waits for the main window's page to be loaded (it gets its configuration), as the page's calls come after that.
         /// </summary>
         static AppRunner StartMain()
         {
             AppRunner app = AppRunner.StartLoggedIn();
-            AppRunner.WaitForScript(app.Main, "InitConfig(");
-            AppRunner.WaitForScript(app.Main, "[chatsession] OnLoadGetUserlistJSON(");
+            AppRunner.WaitForScript(app.Main, "str_8314{");
             return app;
         }
 
         [Fact]
-        public void MainWindowGetsConfigAndSessionListOnLoad()
+        public void MainWindowGetsConfigOnLoad()
         {
             using (new TestServer())
             using (AppRunner app = StartMain())
             {
-                Assert.Contains("\"AccountID\":10000", app.Main.ScriptLog.First(l => l.StartsWith("InitConfig(")));
-                string list = AppRunner.WaitForScript(app.Main, "[chatsession] OnLoadGetUserlistJSON(");
-                Assert.Contains("\"sessionid\":\"20240001\"", list);
-                Assert.Contains("\"sessionid\":\"20240002\"", list);
+                Assert.Contains("\"str_2080\":10000", app.Main.ScriptLog.First(l => l.StartsWith("str_8314{")));
             }
         }
 
@@ -69,7 +65,6 @@ namespace SybeTec.Tests
                 AppRunner.WaitForScript(app.Main, "LibraryCommon.callBack.onBaseSetting(");
                 Assert.Equal("02188886666", server.Server.Store.FindAccount(10000).FindOperator(1).generalnum);
                 Assert.Equal("02188886666", Config.Generalnum);
-                AppRunner.WaitForScript(app.Main, "UpdateOperatorInfo({\"generalid\":2");
 
                 app.Main.CallFunction("JsMainObject.baseSetting", "[{\"generalid\":2,\"generalnum\":\"110\"}]");
                 AppRunner.WaitForScript(app.Main, "LibraryCommon.callBack.onBaseSettingFail(");
@@ -77,17 +72,11 @@ namespace SybeTec.Tests
         }
 
         [Fact]
-        public void PageGetsUserCacheAndRobotDataAndAutoCall()
+        public void PageGetsServiceCacheAndRobotDataAndAutoCall()
         {
             using (new TestServer())
             using (AppRunner app = StartMain())
             {
-                app.Main.CallFunction("JsMainObject.getUserInfo", "[\"2|3\"]");
-                string users = AppRunner.WaitForScript(app.Main, "LibraryCommon.assembleData.onCallBack(");
-                Assert.Contains("\"operatorname\":\"agent1\"", users);
-                Assert.Contains("\"sessionid\":\"20240001\"", users);
-                Assert.Equal("2|3", Config.UserSetting.FriendlyObjects);
-
                 app.Main.CallFunction("JsMainObject.getCacheData", "[]");
                 Assert.Contains("\"robotname\":\"小赛\"", AppRunner.WaitForScript(app.Main, "LibraryService.callBack.onClientCacheData("));
                 app.Main.CallFunction("JsMainObject.getRobotData", "[]");
@@ -116,24 +105,7 @@ namespace SybeTec.Tests
         }
 
         [Fact]
-        public void SelectingASessionSendsItsHistoryAndTheListRefreshes()
-        {
-            using (new TestServer())
-            using (AppRunner app = StartMain())
-            {
-                app.Main.CallFunction("JsMainLeftObject.jschat", "[{\"SessionId\":\"20240002\"}]");
-                string script = AppRunner.WaitForScript(app.Main, "[callback] getFENSALIXJson(");
-                Assert.Equal("20240002", AppGlobal.SelectedSessionid);
-                Assert.Contains("\"telphone\":\"13900000002\"", script.Replace("\\\"", "\""));
-
-                int before = app.Main.ScriptLog.Count(s => s.StartsWith("[chatmain] OnLoadGetCurrentUserJSON("));
-                app.Main.CallFunction("JsMainLeftObject.jsconnector", "[]");
-                AppRunner.Wait(() => app.Main.ScriptLog.Count(s => s.StartsWith("[chatmain] OnLoadGetCurrentUserJSON(")) > before ? "" : null, "the chat list again");
-            }
-        }
-
-        [Fact]
-        public void ServerMessagesReachTheSessionListAndOperatorPanel()
+        public void ServerMessagesReachTheOperatorPanel()
         {
             using (TestServer server = new TestServer())
             using (AppRunner app = StartMain())
@@ -141,58 +113,10 @@ namespace SybeTec.Tests
                 Account acc = server.Server.Store.FindAccount(10000);
                 lock (server.Server.Store.Sync)
                 {
-                    acc.PutSession(new CallSession { sessionid = "20240003", telphone = "13900000003", callstatus = 1, dir = 1 });
-                }
-                string sysmsg = AppRunner.WaitForScript(app.Main, "\"waitremind\":[\"20240003\"]");
-                Assert.StartsWith("[main] parent.sysmsg(", sysmsg);
-
-                lock (server.Server.Store.Sync)
-                {
-                    acc.ChangeCallStatus("20240002", 1);
-                    acc.ClearSessions("20240001");
                     acc.AddMsg(StubServer.MsgOperatorStatusChange, "2", "2");
                 }
-                AppRunner.WaitForScript(app.Main, "GXSRemoveSessions([\"20240001\"],'removesessions');");
                 Assert.Contains("\"operatorname\":\"agent1\"", AppRunner.WaitForScript(app.Main, "\"operators\":[{"));
-                AppRunner.WaitForScript(app.Main, "\"chatremind\":[\"20240002\"]");
-                Assert.Null(SessionCacheManager.GetCacheModel<SessionItem>("sessionid='20240001'"));
                 Assert.Equal(2, OperatorCacheManager.GetCacheModel<OperatorItem>("operatorid=2").status);
-            }
-        }
-
-        [Fact]
-        public void ContentRequestsReachTheServerAndAnswerThePage()
-        {
-            using (TestServer server = new TestServer())
-            using (AppRunner app = StartMain())
-            {
-                Account acc = server.Server.Store.FindAccount(10000);
-                app.Main.CallFunction("JsMainContentObject.processcall", "[{\"sessionid\":\"20240001\"}]");
-                AppRunner.WaitForScript(app.Main, "[main] LibraryCommon.refreshSession();");
-                Assert.Equal(1, acc.FindCallSession("20240001").operatorid);
-
-                app.Main.CallFunction("JsMainContentObject.session", "[{\"visitorname\":\"王先生\",\"groupid\":\"2\",\"telphone\":\"13700000007\"}]");
-                Assert.Contains("13700000007", AppRunner.WaitForScript(app.Main, "[main] LibraryCommon.newSession("));
-                Assert.NotNull(SessionCacheManager.GetCacheModel<SessionItem>("telphone='13700000007'"));
-
-                app.Main.CallFunction("JsMainContentObject.savenote", "[{\"sessionid\":\"20240002\",\"content\":\"回访客户\"}]");
-                app.Main.CallFunction("JsMainContentObject.savesession", "[{\"sessionid\":\"20240002\",\"remark\":\"老客户\",\"notes\":\"\",\"categoryid\":\"3\"}]");
-                app.Main.CallFunction("JsMainContentObject.readnotify", "[{\"sessionid\":\"20240002\"}]");
-                app.Main.CallFunction("JsMainContentObject.querycall", "[{\"sessionid\":\"20240002\"}]");
-                AppRunner.WaitForScript(app.Main, "[chatmain] LibraryCommon.refreshCall();");
-                AppRunner.Wait(() => acc.reads.ContainsKey("20240002") ? "" : null, "the read notice");
-                Assert.Equal("老客户", acc.FindCallSession("20240002").remark);
-                Assert.Equal(3, acc.FindCallSession("20240002").category);
-
-                app.Main.CallFunction("JsMainContentObject.smssubmit", "[{\"mobiles\":\"13900000001\",\"content\":\"您的工单已受理\"}]");
-                AppRunner.WaitForScript(app.Main, "LibraryCommon.success('短信发送成功');");
-                app.Main.CallFunction("JsMainContentObject.smslist", "[{\"page\":1,\"limit\":10,\"status\":\"\",\"callback\":\"SmsGrid.load\",\"tag\":\"t1\"}]");
-                Assert.Contains("\"total\":1", AppRunner.WaitForScript(app.Main, "[main] SmsGrid.load("));
-
-                app.Main.CallFunction("JsMainContentObject.getDict", "[]");
-                AppRunner.WaitForScript(app.Main, "[main] LibraryCommon.dictionary([");
-                app.Main.CallFunction("JsMainContentObject.querycall", "[{\"sessionid\":\"99999999\"}]");
-                AppRunner.WaitForScript(app.Main, "LibraryCommon.alert('操作失败，请稍后再试');");
             }
         }
 

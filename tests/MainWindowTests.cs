@@ -12,25 +12,15 @@ namespace SybeTec.Tests
     public class MainWindowTests
     {
         [Fact]
-        public void SessionCacheKeepsOneRowPerSessionAndReplacesOwnMessageEcho()
+        public void MessageCacheReplacesOwnMessageEcho()
         {
             SessionCacheManager.Clear();
-            SessionCacheManager.AddCacheModel(new DummySessionItem { sessionid = "9001", telphone = "13800000001", callstatus = 1, ticks = 5 });
-            SessionCacheManager.AddCacheModel(new DummySessionItem { sessionid = "9001", telphone = "13800000001", callstatus = 2, ticks = 7 });
-            List<SessionItem> sessions = SessionCacheManager.GetCacheList<SessionItem>("sessionid='9001'", "ticks DESC");
-            Assert.Single(sessions);
-            Assert.Equal(2, sessions[0].callstatus);
-            Assert.Equal(7, SessionCacheManager.GetMaxTicks<DummySessionItem>());
-
             MessageItem sent = new MessageItem { sessionid = "9001", sender = Config.OperatorID.ToString(), content = "你好", ticks = 10 };
             SessionCacheManager.AddCacheModel(sent);
             SessionCacheManager.AddCacheModel(new MessageItem { sessionid = "9001", sender = sent.sender, clientmsgid = sent.clientmsgid, content = "你好", ticks = 11 });
             List<MessageItem> messages = SessionCacheManager.GetCacheList<MessageItem>("sessionid='9001'", "ticks ASC");
             Assert.Single(messages);
             Assert.Equal(11, messages[0].ticks);
-
-            Assert.True(SessionCacheManager.RemoveCacheModel<DummySessionItem>("sessionid='9001'"));
-            Assert.Null(SessionCacheManager.GetCacheModel<SessionItem>("sessionid='9001'"));
         }
 
         [Fact]

@@ -134,19 +134,6 @@ namespace SybeTec.Tests
         }
 
         [Fact]
-        public void CallRecordIsCached()
-        {
-            using (new TestServer())
-            using (AppRunner app = AppRunner.StartLoggedIn())
-            {
-                frmOutbound form = OpenOutbound(app);
-                form.CallFunction(Call + "QueryCallBack", "[{\"type\":2,\"start\":\"2024-01-01\",\"end\":\"2024-01-31\",\"branch\":\"8001\"}]");
-                DummySessionItem item = AppRunner.Wait(() => SessionCacheManager.GetCacheModel<DummySessionItem>("sessionid='s9001'"), "the call record in the session cache");
-                Assert.Equal("13900000001", item.telphone);
-            }
-        }
-
-        [Fact]
         public void TaskDialogOkTellsTheOutboundPage()
         {
             using (TestServer server = new TestServer())

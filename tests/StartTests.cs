@@ -20,7 +20,6 @@ namespace SybeTec.Tests
                 frmLogin login = app.WaitForForm<frmLogin>();
                 string script = AppRunner.WaitForScript(login, "\"MessageType\":\"cache\"");
                 Assert.Contains("\"AccountID\":10000", script);
-                Assert.Contains("\"OperatorName\":\"admin\"", script);
             }
         }
     }

@@ -29,16 +29,6 @@ namespace SybeTecServer
             Route("/Client/UpdateStatus", HandleUpdateStatus);
             // JsMainObject.baseSetting: frmMain.SybeTecHttpRequest("operator", "setgeneralnum", {generalid, generalnum, operatorid})
             Route("/operator", "setgeneralnum", HandleSetGeneralNum);
-            // JsMainContentObject: frmMain.SybeTecHttpRequest("session", act, ...) - the page's requests on a session
-            Route("/session", "querycall", HandleQueryCall);
-            Route("/session", "processcall", HandleProcessCall);
-            Route("/session", "savenote", HandleSaveNote);
-            Route("/session", "readnotify", HandleReadNotify);
-            Route("/session", "newsession", HandleNewSession);
-            Route("/session", "savesession", HandleSaveSession);
-            // JsMainContentObject's SMS requests: frmMain.SybeTecSmsHttpRequest (SMS host, ?__accountid=&token=) after SettingCacheManager.GetSMSAccessToken
-            Route("/sms", "querysmsrecords", HandleQuerySmsRecords);
-            Route("/smsmanage", "sendmessages", HandleSendMessages);
         }
 
         /// <summary>The signed-in operator's session: by the multipart SID (RequestCommon.HttpGetData) or the query's __sid (SybeTecHttpRequest).</summary>
@@ -147,175 +137,6 @@ namespace SybeTecServer
             }
         }
 
-        /// <summary>Replies of the page's session requests: plain JSON {iserror, message, data}.</summary>
-        private static Reply ApiReply(object data, string error = null)
-        {
-            return Reply.Json(new JObject { { "iserror", error != null }, { "message", error ?? "" }, { "data", data == null ? JValue.CreateNull() : JToken.FromObject(data, Newtonsoft.Json.JsonSerializer.Create(Wire.Settings)) } });
-        }
-
-        /// <summary>The caller's account and the session named by the field sessionid; null with the error reply when either is missing.</summary>
-        private Reply FindCallerSession(Request req, out Session s, out Account acc, out CallSession row)
-        {
-            s = Caller(req);
-            acc = s == null ? null : Store.FindAccount(s.accountid);
-            row = acc == null ? null : acc.FindCallSession(req.Field("sessionid"));
-            if (acc == null) return Reply.Text("not_logged");
-            if (row == null) return ApiReply(null, "会话不存在");
-            return null;
-        }
-
-        public Reply HandleQueryCall(Request req)
-        {
-            lock (Store.Sync)
-            {
-                Session s; Account acc; CallSession row;
-                return FindCallerSession(req, out s, out acc, out row) ?? ApiReply(row);
-            }
-        }
-
-        /// <summary>Takes a waiting call: the caller becomes its operator and it is talking; every client hears of it.</summary>
-        public Reply HandleProcessCall(Request req)
-        {
-            lock (Store.Sync)
-            {
-                Session s; Account acc; CallSession row;
-                Reply failed = FindCallerSession(req, out s, out acc, out row);
-                if (failed != null) return failed;
-                if (row.operatorid != 0 && row.operatorid != s.operatorid) return ApiReply(null, "会话已被其他坐席接听");
-                row.operatorid = row.lastoperatorid = s.operatorid;
-                row.operatorids = string.IsNullOrEmpty(row.operatorids) ? s.operatorid.ToString() : row.operatorids + "," + s.operatorid;
-                row.callstatus = 2;
-                row.starttime = DateTime.Now;
-                acc.PutSession(row);
-                JObject content = new JObject
-                {
-                    { "operators", new JArray(new JObject { { "operatorid", s.operatorid }, { "status", 5 } }).ToString(Newtonsoft.Json.Formatting.None) },
-                    { "history", new JObject { { "operatorid", row.operatorid }, { "callstatus", row.callstatus } }.ToString(Newtonsoft.Json.Formatting.None) },
-                };
-                acc.AddMsg(MsgOperatorSessionChange, s.operatorid.ToString(), Uri.EscapeDataString(content.ToString(Newtonsoft.Json.Formatting.None)), row.sessionid);
-                return ApiReply(row);
-            }
-        }
-
-        /// <summary>Adds a line to the session's notes.</summary>
-        public Reply HandleSaveNote(Request req)
-        {
-            lock (Store.Sync)
-            {
-                Session s; Account acc; CallSession row;
-                Reply failed = FindCallerSession(req, out s, out acc, out row);
-                if (failed != null) return failed;
-                string note = req.Field("content");
-                if (string.IsNullOrEmpty(note)) return Reply.Text("error_params");
-                row.notes = string.IsNullOrEmpty(row.notes) ? note : row.notes + "\n" + note;
-                acc.PutSession(row);
-                return ApiReply(null);
-            }
-        }
-
-        /// <summary>Records that the caller has read the session.</summary>
-        public Reply HandleReadNotify(Request req)
-        {
-            lock (Store.Sync)
-            {
-                Session s; Account acc; CallSession row;
-                Reply failed = FindCallerSession(req, out s, out acc, out row);
-                if (failed != null) return failed;
-                acc.reads[row.sessionid] = s.operatorid;
-                return ApiReply(null);
-            }
-        }
-
-        /// <summary>A new outbound session of the caller to a phone number.</summary>
-        public Reply HandleNewSession(Request req)
-        {
-            lock (Store.Sync)
-            {
-                Session s = Caller(req);
-                Account acc = s == null ? null : Store.FindAccount(s.accountid);
-                if (acc == null) return Reply.Text("not_logged");
-                string tel = req.Field("telphone");
-                if (string.IsNullOrEmpty(tel)) return ApiReply(null, "电话号码为空");
-                CallSession row = acc.PutSession(new CallSession
-                {
-                    sessionid = acc.NextSessionId(),
-                    visitorid = "v" + tel,
-                    visitorname = req.Field("visitorname") ?? "",
-                    telphone = tel,
-                    groupid = (int)req.ParamLong("groupid"),
-                    operatorid = s.operatorid,
-                    lastoperatorid = s.operatorid,
-                    operatorids = s.operatorid.ToString(),
-                    callstatus = 1,
-                    dir = 2,
-                    createtime = DateTime.Now,
-                    starttime = DateTime.Now,
-                });
-                return ApiReply(row);
-            }
-        }
-
-        /// <summary>Saves the session's remark, notes and category.</summary>
-        public Reply HandleSaveSession(Request req)
-        {
-            lock (Store.Sync)
-            {
-                Session s; Account acc; CallSession row;
-                Reply failed = FindCallerSession(req, out s, out acc, out row);
-                if (failed != null) return failed;
-                row.remark = req.Field("remark") ?? row.remark;
-                row.notes = req.Field("notes") ?? row.notes;
-                row.category = (int)req.ParamLong("categoryid", row.category);
-                acc.PutSession(row);
-                return ApiReply(null);
-            }
-        }
-
-        /// <summary>The account of an SMS-host request (__accountid with a token it was given), or null.</summary>
-        private Account SmsCaller(Request req)
-        {
-            Account acc = Store.FindAccount(req.ParamLong("__accountid"));
-            return acc != null && acc.smstokens.Any(t => t.token == req.Q("token") && t.expires > DateTime.Now) ? acc : null;
-        }
-
-        /// <summary>The sent messages, newest first, one page: {iserror, data (rows), count}; status filters when given.</summary>
-        public Reply HandleQuerySmsRecords(Request req)
-        {
-            lock (Store.Sync)
-            {
-                Account acc = SmsCaller(req);
-                if (acc == null) return Reply.Text("not_logged");
-                int page = Math.Max(1, (int)req.ParamLong("page", 1)), limit = Math.Max(1, (int)req.ParamLong("limit", 10));
-                long status = req.ParamLong("status", -1);
-                List<SessionSmsRecord> rows = acc.smsrecords.Where(r => string.IsNullOrEmpty(req.Field("status")) || r.status == status).OrderByDescending(r => r.id).ToList();
-                return Reply.Json(new JObject
-                {
-                    { "iserror", false },
-                    { "data", JArray.FromObject(rows.Skip((page - 1) * limit).Take(limit), Newtonsoft.Json.JsonSerializer.Create(Wire.Settings)) },
-                    { "count", rows.Count },
-                });
-            }
-        }
-
-        /// <summary>Sends a text to each number (data = the page's object, URL-encoded JSON {mobiles, content}); the delivery is recorded as done.</summary>
-        public Reply HandleSendMessages(Request req)
-        {
-            lock (Store.Sync)
-            {
-                Account acc = SmsCaller(req);
-                if (acc == null) return Reply.Text("not_logged");
-                JObject data = JObject.Parse(Uri.UnescapeDataString((req.Field("data") ?? "{}").Replace('+', ' ')));
-                string content = (string)data["content"] ?? "";
-                string[] mobiles = ((string)data["mobiles"] ?? "").Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                if (content.Length == 0 || mobiles.Length == 0) return Reply.Json(new { iserror = true, message = "号码或内容为空" });
-                foreach (string mobile in mobiles)
-                {
-                    acc.smsrecords.Add(new SessionSmsRecord { id = acc.smsrecords.Count + 1, mobile = mobile, content = content, status = 1, sendtime = DateTime.Now });
-                }
-                return Reply.Json(new { iserror = false, message = "" });
-            }
-        }
-
         private static long ParseLong(string text)
         {
             long v;
@@ -329,13 +150,6 @@ namespace SybeTecServer
         public List<CallSession> sessions = new List<CallSession>();
         /// <summary>Messages for the clients' sync (= the client's MessageItem); receiver "" = every operator.</summary>
         public List<SessionMessage> msgs = new List<SessionMessage>();
-        /// <summary>Texts sent from the main page's SMS requests.</summary>
-        public List<SessionSmsRecord> smsrecords = new List<SessionSmsRecord>();
-        /// <summary>SMS-host access tokens given out.</summary>
-        [Newtonsoft.Json.JsonIgnore]
-        public List<string> tokens = new List<string>();
-        /// <summary>Sessions read, by sessionid: the operator who read it last.</summary>
-        public Dictionary<string, long> reads = new Dictionary<string, long>();
 
         private static long lastTicks;
 
@@ -358,14 +172,6 @@ namespace SybeTecServer
             row.ticks = NextTicks();
             sessions.Add(row);
             return row;
-        }
-
-        /// <summary>A new session id: one more than the largest numeric one.</summary>
-        public string NextSessionId()
-        {
-            long max = 0, v;
-            foreach (CallSession x in sessions) if (long.TryParse(x.sessionid, out v) && v > max) max = v;
-            return (max + 1).ToString();
         }
 
         /// <summary>A call's status changes (e.g. it starts waiting or is answered): the session is synced again and its wait time sent.</summary>
@@ -437,17 +243,6 @@ namespace SybeTecServer
         public DateTime endtime;
         public long sessionticks;
         public long ticks;
-    }
-
-    /// <summary>A text sent from the main page.</summary>
-    public class SessionSmsRecord
-    {
-        public long id;
-        public string mobile = "";
-        public string content = "";
-        /// <summary>1 = sent.</summary>
-        public int status;
-        public DateTime sendtime;
     }
 
     /// <summary>= the client's MessageItem.</summary>

@@ -35,7 +35,6 @@ namespace SybeTecServer
             Route(Handle + "POST.ashx", "/user/getUserInfo", req => WithCaller(req, (acc, op) => Reply.Json(new JObject { { "success", false }, { "data", op.ToWire() } })));
             Route(Handle + "POST.ashx", "/user/updateName", req => WithCaller(req, (acc, op) => UpdateName(acc, op, req)));
             Route(Handle + "POST.ashx", "/user/updateInfo", req => WithCaller(req, (acc, op) => UpdateProfile(op, req)));
-            Route(Handle + "POST.ashx", "/user/field", req => WithCaller(req, (acc, op) => UpdateProfile(op, req)));
             Route(Handle + "POST.ashx", "/user/updatePassword", req => WithCaller(req, (acc, op) => UpdatePassword(op, req)));
             Route("/upload/avatar", req => WithCaller(req, (acc, op) => UploadAvatar(acc, op, req)));
             // group settings (frmSetting.GetSettings/UpdateSettings) and the on-duty schedule (JsOnDutyObject)

@@ -18,36 +18,36 @@ namespace SybeTec.Forms
         void InitConfig()
         {
 			JObject config = new JObject();
-            config.Add("AppTitle", GetSessionKey());
-            config.Add("AccountID", Config.AccountID);
-            config.Add("OperatorID", Config.OperatorID);
-            config.Add("OperatorName", Config.OperatorName);
-            config.Add("GroupID", Config.GroupID);
-            config.Add("ServerURL", Config.ServerURL);
-            config.Add("UploadURL", JToken.FromObject(GetUploadUrl()));
-            config.Add("AvatarURL", JToken.FromObject(GetAvatarUrl()));
-            config.Add("Generalnum", Config.Generalnum);
-            config.Add("GeneralIds", Config.GeneralIds);
-            config.Add("Seatnum", Config.Seatnum);
-            config.Add("Avatar", Config.Avatar);
-            config.Add("SendShortCut", Config.UserSetting.SendShortCut);
-            config.Add("UserSetting", JToken.FromObject(Config.UserSetting));
-            RoleItem role = SybeTec.Code.OperatorCacheManager.GetCacheModel<RoleItem>(string.Concat("roleid=", Config.RoleID), "");
-            config.Add("RoleItem", role == null ? "" : EscapeScript(JsonConvert.SerializeObject(role)));
-            config.Add("AccountPermission", Config.AccountPermission.ToString());
-            config.Add("Version", JToken.FromObject(GetAppVersion()));
-            config.Add("ClientIP", GetLocalAddress());
-            config.Add("OperatorList", JToken.FromObject(SybeTec.Code.OperatorCacheManager.GetOperators()));
-            config.Add("GeneralItems", JToken.FromObject(SybeTec.Code.OperatorCacheManager.GetCacheList<GeneralItem>(null, "")));
-            config.Add("DataAccessAppID", Config.DataAccessAppID);
-            config.Add("DataAccessAppSecret", Config.DataAccessAppSecret);
-            config.Add("DataAccessCustomURL", Config.DataAccessCustomURL);
-            config.Add("DataAccessTokenURL", Config.DataAccessTokenURL);
-            config.Add("DataAccessOrderGetURL", Config.DataAccessOrderGetURL);
-            config.Add("DataAccessWorkOrderPushUrl", Config.DataAccessWorkOrderPushUrl);
+            config.Add("str_2718", GetSessionKey());
+            config.Add("str_2080", Config.AccountID);
+            config.Add("str_2130", Config.OperatorID);
+            config.Add("str_2102", Config.OperatorName);
+            config.Add("str_3840", Config.GroupID);
+            config.Add("str_3858", Config.ServerURL);
+            config.Add("str_3880", JToken.FromObject(GetAppVersion()));
+            config.Add("str_3902", GetComputerName());
+            config.Add("str_7908", Config.Generalnum);
+            config.Add("str_7932", Config.GeneralIds);
+            config.Add("str_7956", Config.Seatnum);
+            config.Add("str_3924", Config.Avatar);
+            config.Add("str_7974", Config.UserSetting.SendShortCut);
+            config.Add("str_3948", JToken.FromObject(Config.UserSetting));
+            RoleItem role = SybeTec.Code.OperatorCacheManager.GetCacheModel<RoleItem>(string.Concat("str_3974", Config.RoleID), "");
+            config.Add("str_3992", role == null ? "" : EscapeScript(JsonConvert.SerializeObject(role)));
+            config.Add("str_4018", Config.AccountPermission.ToString());
+            config.Add("str_3000", GetMachineCode());
+            config.Add("str_8002", GetLocalAddress());
+            config.Add("str_8026", JToken.FromObject(SybeTec.Code.OperatorCacheManager.GetOperators()));
+            config.Add("str_4646", JToken.FromObject(SybeTec.Code.OperatorCacheManager.GetCacheList<GeneralItem>(null, "")));
+            config.Add("str_8054", Config.DataAccessAppID);
+            config.Add("str_8088", Config.DataAccessAppSecret);
+            config.Add("str_8130", Config.DataAccessCustomURL);
+            config.Add("str_8172", Config.DataAccessTokenURL);
+            config.Add("str_8212", Config.DataAccessOrderGetURL);
+            config.Add("str_8258", Config.DataAccessWorkOrderPushUrl);
 
             string json = JsonConvert.SerializeObject(config, Newtonsoft.Json.Formatting.None);
-            this.ExecuteJavascript(string.Concat("InitConfig(", json, ");"));
+            this.ExecuteJavascript(string.Concat("str_8314", json, "str_500"));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -56,7 +56,7 @@ namespace SybeTec.Forms
             Dictionary<long, SimpleOperatorItem> dictionary = null;
             dictionary = new Dictionary<long, SimpleOperatorItem> { };
             SimpleOperatorItem cachedItem;
-            SimpleOperatorItem myselfitem = SybeTec.Code.OperatorCacheManager.GetCacheModel<SimpleOperatorItem>(string.Concat("operatorid=", Config.OperatorID), "");
+            SimpleOperatorItem myselfitem = SybeTec.Code.OperatorCacheManager.GetCacheModel<SimpleOperatorItem>(string.Concat("str_8354", Config.OperatorID), "");
             dictionary.Add(Config.OperatorID, new SimpleOperatorItem()
             {
                 operatorname = Config.OperatorName,
@@ -84,7 +84,7 @@ namespace SybeTec.Forms
                             }
                             else
                             {
-                                cachedItem = SybeTec.Code.OperatorCacheManager.GetCacheModel<SimpleOperatorItem>(string.Concat("operatorid=", parseId), "");
+                                cachedItem = SybeTec.Code.OperatorCacheManager.GetCacheModel<SimpleOperatorItem>(string.Concat("str_8354", parseId), "");
                                 if (cachedItem != null)
                                 {
                                     dictionary.Add(parseId, cachedItem);
@@ -120,7 +120,7 @@ namespace SybeTec.Forms
             }
             catch (Exception ex)
             {
-                MsgHelper.ShowMessage(string.Concat("--关闭客户端异常:", ex.ToString()));
+                MsgHelper.ShowMessage(string.Concat("str_8380", ex.ToString()));
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -138,39 +138,39 @@ namespace SybeTec.Forms
                     return;
                 }
                 SysShutDown_Handler();
-                MsgHelper.ShowMessage(string.Concat("--同步数据失败:", e.Error));
+                MsgHelper.ShowMessage(string.Concat("str_8422", e.Error));
                 SetConnected(false);
                 string message = string.Empty;
                 string command = GetErrorCommand();
-                if (e.Error.IndexOf("登录已失效") == 0)
+                if (e.Error.IndexOf("str_8478") == 0)
                 {
                     message = GetExpiredMessage();
                 }
-                else if (e.Error.IndexOf("已在其它地方登录") == 0)
+                else if (e.Error.IndexOf("str_8502") == 0)
                 {
                     message = GetReplacedMessage();
                 }
-                else if (e.Error.IndexOf("账号已停用") == 0)
+                else if (e.Error.IndexOf("str_8524") == 0)
                 {
                     message = GetDisabledMessage();
                 }
-                else if (e.Error.IndexOf("客服已停用") == 0)
+                else if (e.Error.IndexOf("str_8554") == 0)
                 {
                     message = GetDisabledMessage();
                 }
-                else if (e.Error.IndexOf("网络连接失败") == 0)
+                else if (e.Error.IndexOf("str_8584") == 0)
                 {
                     message = GetConnectionMessage();
                 }
-                else if (e.Error.IndexOf("连接服务器发生异常") == 0)
+                else if (e.Error.IndexOf("str_8612") == 0)
                 {
                     message = SynchData.Instance.CatchError(e.Error);
                 }
-                else if (e.Error.IndexOf("服务器异常") == 0)
+                else if (e.Error.IndexOf("str_8636") == 0)
                 {
                     message = SynchData.Instance.CatchError(e.Error);
                 }
-                else if (e.Error.IndexOf("上传文件发生异常!") == 0)
+                else if (e.Error.IndexOf("str_8664") == 0)
                 {
                     message = GetBusyMessage();
                 }
@@ -182,7 +182,7 @@ namespace SybeTec.Forms
             }
             catch (Exception ex)
             {
-                MsgHelper.ShowMessage(string.Concat("--同步数据失败:", ex.ToString()));
+                MsgHelper.ShowMessage(string.Concat("str_8422", ex.ToString()));
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -195,7 +195,7 @@ namespace SybeTec.Forms
             try
             {
                 JObject jObject = new JObject();
-                jObject.Add("servertime", new DateTime(SynchData.ServerTicks).ToString("yyyy-MM-dd HH:mm:ss"));
+                jObject.Add("str_8754", new DateTime(SynchData.ServerTicks).ToString("str_1874"));
                 this.ExecuteJavascript(string.Concat("synchdata(", JsonConvert.SerializeObject(jObject, Newtonsoft.Json.Formatting.None), ");"));
                 InvokeOnUi(() =>
                 {
@@ -204,7 +204,7 @@ namespace SybeTec.Forms
             }
             catch (Exception ex)
             {
-                MsgHelper.ShowMessage(string.Concat("--处理同步数据失败:", ex.ToString()));
+                MsgHelper.ShowMessage(string.Concat("str_8820", ex.ToString()));
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -216,26 +216,26 @@ namespace SybeTec.Forms
                 bool e = jobject != null;
                 if (e)
                 {
-                    string operatorValue = jobject["generalid"].ToString();
-                    string generalIds = jobject["generalids"].ToString();
-                    string generalNum = jobject["generalnum"].ToString();
+                    string operatorValue = jobject["str_8880"].ToString();
+                    string generalIds = jobject["str_8902"].ToString();
+                    string generalNum = jobject["str_8926"].ToString();
                     Dictionary<string, object> dict1 = new Dictionary<string, object>();
-                    dict1["generalid"] = operatorValue;
+                    dict1["str_8880"] = operatorValue;
                     if (!string.IsNullOrEmpty(generalIds))
                     {
-                        dict1["generalids"] = generalIds;
+                        dict1["str_8902"] = generalIds;
                         Config.GeneralIds = generalIds;
                     }
-                    dict1["generalnum"] = generalNum;
-                    SybeTec.Code.OperatorCacheManager.UpdateCacheModel<OperatorItem>(dict1, string.Concat("OperatorID='", m.sender, "'"));
+                    dict1["str_8926"] = generalNum;
+                    SybeTec.Code.OperatorCacheManager.UpdateCacheModel<OperatorItem>(dict1, string.Concat("str_8950", m.sender, "str_382"));
                     Config.Generalnum = generalNum;
 
-                    this.Chromium.ExecuteJavascript(string.Concat("UpdateOperatorInfo(", JsonConvert.SerializeObject(jobject, Newtonsoft.Json.Formatting.None), ");"));
+                    this.Chromium.ExecuteJavascript(string.Concat("str_8978", JsonConvert.SerializeObject(jobject, Newtonsoft.Json.Formatting.None), "str_500"));
                 }
             }
             catch (Exception ex)
             {
-                MsgHelper.ShowMessage(string.Concat("--更新坐席信息失败:", ex.ToString()));
+                MsgHelper.ShowMessage(string.Concat("str_9030", ex.ToString()));
             }
         }
 

@@ -84,7 +84,7 @@ namespace SybeTec.Code.JSObjects
             {
                 List<CallOutWork> outworklist = new HistoryData().GetCallOutWorkList(begintime, endtime, operatorId);
                 dataTable = CheckData.ToDataTable<CallOutWork>(outworklist);
-                columns.Add(GetString(10484), GetString(32018));
+                columns.Add(GetString(5810), GetString(32018));
                 columns.Add(GetString(32080), GetString(31948));
                 columns.Add(GetString(32104), GetString(31978));
                 columns.Add(GetString(32128), GetString(32008));
@@ -109,7 +109,7 @@ namespace SybeTec.Code.JSObjects
             {
                 List<CustomerWork> customerworklist = new HistoryData().GetCustomerWorkList(begintime, endtime, filter);
                 dataTable = CheckData.ToDataTable<CustomerWork>(customerworklist);
-                columns.Add("operatorname", GetString(32018));
+                columns.Add(GetString(10484), GetString(32018));
                 columns.Add(GetString(32154), GetString(32184));
                 columns.Add(GetString(32198), GetString(32224));
                 foreach (DataRow row in dataTable.Rows)
@@ -122,7 +122,7 @@ namespace SybeTec.Code.JSObjects
             {
                 List<CustomerAttendance> list = new HistoryData().GetCustomerAttendanceList(begintime, endtime, filter);
                 dataTable = CheckData.ToDataTable<CustomerAttendance>(list);
-                columns.Add("operatorname", GetString(32018));
+                columns.Add(GetString(10484), GetString(32018));
                 columns.Add(GetString(32154), GetString(32262));
                 columns.Add(GetString(32274), GetString(32300));
                 columns.Add(GetString(32312), GetString(32340));

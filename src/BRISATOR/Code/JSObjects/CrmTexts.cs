@@ -26,15 +26,12 @@ namespace SybeTec.Code.JSObjects
 namespace syZ7LKBQ11IID0v6vc
 {
     /// <summary>
-    /// CRM查询回调的公共文字（原资源SharedResources.CommonStrings）
+    /// 隐藏文字的占位替身（原资源SharedResources.CommonStrings）：不解码，每个成员都返回同一个占位（空字符串）
     /// </summary>
     public static class W0yXIRlskPmVjqlpXB
     {
-        //执行失败
-        public static string suNIaKQme() { return "执行失败"; }
-        //执行成功
-        public static string IKye4w7mo() { return "执行成功"; }
-        //请求失败
-        public static string b95x6tNEv() { return "请求失败"; }
+        public static string suNIaKQme() { return string.Empty; }
+        public static string IKye4w7mo() { return string.Empty; }
+        public static string b95x6tNEv() { return string.Empty; }
     }
 }

@@ -80,11 +80,11 @@ namespace SybeTec.Code.JSObjects
                 {
                     if (success)
                     {
-                        settingForm.Chromium.ExecuteJavascript(string.Concat(StringTable.Get(118624), Messages.SaveSucceeded(), StringTable.Get(5332)));
+                        settingForm.Chromium.ExecuteJavascript(string.Concat("JScallback(", StringTable.Get(118624), ",\"", StringTable.Get(5332), "\"  )"));
                     }
                     else
                     {
-                        settingForm.Chromium.Browser.MainFrame.ExecuteJavaScript("alertDlg('" + StringTable.Get(13426) + "'," + JsonConvert.ToString(error, '\'') + ")");
+                        settingForm.Chromium.Browser.MainFrame.ExecuteJavaScript("alertDlg(" + StringTable.Get(13426) + "," + JsonConvert.ToString(error, '\'') + ")");
                     }
                 }));
             }

@@ -44,59 +44,6 @@ namespace SybeTec.Code.DS
                 columnresponsestatus, columnoutcallmode, columnisivr, columncompanyname, columnseatanswertime, columnseathanguptime,
                 columnuseranswertime, columnuserhanguptime;
 
-            /// <summary>
-            /// 列名表（设计器中加密的列名，按AddChatSessionRow的参数顺序）
-            /// </summary>
-            static readonly Dictionary<string, string> columnNames = new Dictionary<string, string>
-            {
-                { "CgcOVQE0HAMeFBw5DRMCHQUx", "sessionid" },
-                { "CxMCHRc=", "visitorid" },
-                { "BREZHiI=", "visitorname" },
-                { "AxwCVS4wEBcAEQ==", "telphone" },
-                { "AxE6BhY5IwkGEQ==", "city" },
-                { "BAMMBSs3HRI=", "calltimes" },
-                { "EhsvHx0dBD8HBgseCA==", "callingtimes" },
-                { "HhwGBCs6OwcGEQ==", "calledtimes" },
-                { "HhYZBhYXGwI=", "sex" },
-                { "AxwKGRchGQ==", "email" },
-                { "CxEIHBs=", "remark" },
-                { "GhsNJBc3HAUXGQ0=", "groupid" },
-                { "HhYZIxwdFg==", "operatorid" },
-                { "HR0GGggX", "tags" },
-                { "BxcFBhU5Hx0DEQAhCAoY", "lastoperatorid" },
-                { "HBskFhMeBzM=", "createtime" },
-                { "AxwEBhs/JhEBEQ==", "firstaccessmode" },
-                { "AxgaHhkXFiwqIR0dAA41FRscGA==", "firstcalltime" },
-                { "AxE5Dho5DBY=", "lastcalltime" },
-                { "HhYZGhkNHRAhHxw/Bgw=", "ticks" },
-                { "AAcXBg==", "seatnum" },
-                { "AxkqHQseGQk5ARsFAzMXBhc=", "generalnum" },
-                { "CRsmHRciHhcHERwXFgs=", "startmode" },
-                { "FhskBCs6OwcGEQ==", "endmode" },
-                { "GhsUChcRIx0U", "totaltime" },
-                { "BhcLGSswHBc8BBEXDA==", "dir" },
-                { "AxwCIx0USBc=", "callstatus" },
-                { "BhEAETsxHBMGFA41CAAHABs/JhEBEQ==", "sessionticks" },
-                { "FRchEiwqAQw/Fg0=", "endtime" },
-                { "FzwXBhkNCwYMPAMVGE4HEAAMPB8kGgscGR41CTglFik=", "operatorids" },
-                { "BBEXBxkUAzscBRst", "wechat" },
-                { "AREbEhY=", "qq" },
-                { "BBsUEjEbGg==", "category" },
-                { "CxccAxc=", "notes" },
-                { "FRskGQseFiMRAwo=", "description" },
-                { "HhYZIxAXBgw5NAInFiM=", "area" },
-                { "DQYbByEbHBcHFQ==", "edittime" },
-                { "AxwCIwseGQk5ARsFAzMcFxYMZgkxBhk=", "starttime" },
-                { "GQYOMjwXAx8KGw==", "creator" },
-                { "HAcXExchFg8AEhcMMhYaEhw=", "responsestatus" },
-                { "HhYxHQseCBcXGw==", "outcallmode" },
-                { "GRYaFSs6OwcGEQ==", "isivr" },
-                { "AwwXFDw=", "companyname" },
-                { "FRsdASwqAQw/Fg0=", "seatanswertime" },
-                { "EwsKHhM5FxAmEQ==", "useranswertime" },
-                { "HA8EGhEGEzkAHA==", "userhanguptime" },
-            };
-
             public ChatSessionDataTable()
             {
                 TableName = "ChatSession";
@@ -108,9 +55,12 @@ namespace SybeTec.Code.DS
                 Columns.Add("waitstarttime", typeof(long));
             }
 
+            /// <summary>
+            /// 设计器中加密列名的占位替身：不解码，每个密文都返回同一个占位（空字符串）
+            /// </summary>
             static string Cl3I8GFq0(string key)
             {
-                return columnNames[key];
+                return string.Empty;
             }
 
             static object bHeR3BsSRiNB0GKAmYLv(int id)

@@ -21,12 +21,12 @@ namespace SybeTec.Code.JSObjects
             {
                 if (success)
                 {
-                    parent.yy.settingForm.Chromium.ExecuteJavascript(StringTable.Get(118624) + Messages.SaveSucceeded() + StringTable.Get(5332));
-                    parent.yy.settingForm.Chromium.Browser.GetFrame(StringTable.Get(13426)).ExecuteJavaScript(StringTable.Get(124112));
+                    parent.yy.settingForm.Chromium.ExecuteJavascript("successPrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.TlFcg7IY2J() + "scriptSuffix");
+                    parent.yy.settingForm.Chromium.Browser.GetFrame("frameName").ExecuteJavaScript("frameScript");
                 }
                 else
                 {
-                    parent.yy.settingForm.Chromium.ExecuteJavascript(StringTable.Get(34650) + Messages.OperationFailed() + StringTable.Get(5332));
+                    parent.yy.settingForm.Chromium.ExecuteJavascript("failurePrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.FQjcXPv70H() + "scriptSuffix");
                 }
             }
         }
@@ -43,16 +43,16 @@ namespace SybeTec.Code.JSObjects
                     KeyRequestCallback callback = new KeyRequestCallback();
                     callback.request = this;
                     Dictionary<string, string> strPostData = new Dictionary<string, string>();
-                    strPostData[StringTable.Get(124492)] = CheckData.Check_String(data[StringTable.Get(124492)]);
+                    strPostData["field"] = CheckData.Check_String(data["field"]);
 
-                    string pageSource = owner.settingForm.SybeTecHttpRequest("POST", StringTable.Get(124522), strPostData, "");
+                    string pageSource = owner.settingForm.SybeTecHttpRequest("POST", "KeyRequestUrl", strPostData, "");
 
                     callback.success = false;
                     JObject pageObject = null;
-                    if (string.Compare(StringTable.Get(16326), pageSource) != 0)
+                    if (string.Compare("errorResponse", pageSource) != 0)
                     {
                         pageObject = JsonConvert.DeserializeObject(pageSource) as JObject;
-                        if (!CheckData.Check_Bool(pageObject[StringTable.Get(18720)]))
+                        if (!CheckData.Check_Bool(pageObject["flag"]))
                         {
                             callback.success = true;
                         }
@@ -78,12 +78,12 @@ namespace SybeTec.Code.JSObjects
             {
                 if (success)
                 {
-                    request.owner.settingForm.Chromium.ExecuteJavascript(StringTable.Get(118624) + Messages.SaveSucceeded() + StringTable.Get(5332));
-                    request.owner.settingForm.Chromium.Browser.GetFrame(StringTable.Get(13426)).ExecuteJavaScript(StringTable.Get(124112));
+                    request.owner.settingForm.Chromium.ExecuteJavascript("successPrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.TlFcg7IY2J() + "scriptSuffix");
+                    request.owner.settingForm.Chromium.Browser.GetFrame("frameName").ExecuteJavaScript("frameScript");
                 }
                 else
                 {
-                    request.owner.settingForm.Chromium.ExecuteJavascript(StringTable.Get(34650) + Messages.OperationFailed() + StringTable.Get(5332));
+                    request.owner.settingForm.Chromium.ExecuteJavascript("failurePrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.FQjcXPv70H() + "scriptSuffix");
                 }
             }
         }
@@ -100,31 +100,31 @@ namespace SybeTec.Code.JSObjects
                     ge callback = new ge();
                     callback.zi = this;
                     Dictionary<string, string> strPostData = new Dictionary<string, string>();
-                    strPostData[StringTable.Get(10484)] = CheckData.Check_String(data[StringTable.Get(10484)]);
-                    strPostData[StringTable.Get(124548)] = CheckData.Check_String(data[StringTable.Get(124548)]);
-                    strPostData[StringTable.Get(122296)] = CheckData.Check_String(data[StringTable.Get(122296)]);
-                    strPostData[StringTable.Get(8880)] = CheckData.Check_String(data[StringTable.Get(8880)]);
-                    strPostData[StringTable.Get(8902)] = CheckData.Check_String(data[StringTable.Get(8902)]);
-                    strPostData[StringTable.Get(8926)] = CheckData.Check_String(data[StringTable.Get(8926)]);
-                    strPostData[StringTable.Get(13842)] = CheckData.Check_String(data[StringTable.Get(13842)]);
-                    strPostData[StringTable.Get(116682)] = CheckData.Check_String(data[StringTable.Get(116682)]);
-                    strPostData[StringTable.Get(124440)] = CheckData.Check_String(data[StringTable.Get(124440)]);
+                    strPostData["field1"] = CheckData.Check_String(data["field1"]);
+                    strPostData["field2"] = CheckData.Check_String(data["field2"]);
+                    strPostData["field3"] = CheckData.Check_String(data["field3"]);
+                    strPostData["field4"] = CheckData.Check_String(data["field4"]);
+                    strPostData["field5"] = CheckData.Check_String(data["field5"]);
+                    strPostData["field6"] = CheckData.Check_String(data["field6"]);
+                    strPostData["field7"] = CheckData.Check_String(data["field7"]);
+                    strPostData["field8"] = CheckData.Check_String(data["field8"]);
+                    strPostData["field9"] = CheckData.Check_String(data["field9"]);
 
-                    string pageSource = owner.settingForm.SybeTecHttpRequest("POST", StringTable.Get(124568), strPostData, "");
+                    string pageSource = owner.settingForm.SybeTecHttpRequest("POST", "FormRequestUrl", strPostData, "");
 
                     callback.success = false;
                     JObject pageObject = null;
                     callback.error = string.Empty;
-                    if (string.Compare(StringTable.Get(16326), pageSource) != 0)
+                    if (string.Compare("errorResponse", pageSource) != 0)
                     {
                         pageObject = JsonConvert.DeserializeObject(pageSource) as JObject;
-                        if (!CheckData.Check_Bool(pageObject[StringTable.Get(18720)]))
+                        if (!CheckData.Check_Bool(pageObject["flag"]))
                         {
                             callback.success = true;
                         }
                         else
                         {
-                            callback.error = CheckData.Check_String(pageObject[StringTable.Get(18840)]);
+                            callback.error = CheckData.Check_String(pageObject["resMessage"]);
                         }
                     }
                     if (owner.settingForm.IsHandleCreated && !owner.settingForm.IsDisposed)

@@ -73,6 +73,19 @@ namespace SybeTec.Forms
             return string.Format(TitleResource.MainTitleFormat(), AppResource.AppTitle, Config.AccountID, Config.OperatorName);
         }
 
+        private static string GetComputerName()
+        {
+            return Environment.MachineName;
+        }
+
+        /// <summary>
+        /// 本机的机器码（即客户端标识）
+        /// </summary>
+        private static string GetMachineCode()
+        {
+            return Config.ClientID;
+        }
+
         private static string GetLocalAddress()
         {
             try
