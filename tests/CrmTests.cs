@@ -89,6 +89,8 @@ namespace SybeTec.Tests
                 Assert.Equal("王五", (string)page["rows"][0]["name"]);
                 Assert.Equal(2, (int)page["tags"].Single(t => (long)t["dictid"] == 21)["num"]);
                 Assert.Equal(2, (int)page["groups"].Single(t => (long)t["dictid"] == 11)["num"]);
+                crm.CallFunction("JsCrmObject.GetCustomerByWhere", "[{\"currPage\":1,\"pageSize\":4,\"callback\":\"showAll\"}]");
+                Assert.Equal(new[] { "王五", "李四", "张三" }, Callback(crm, "showAll")["rows"].Select(r => (string)r["name"]));
             }
         }
 

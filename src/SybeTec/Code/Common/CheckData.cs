@@ -241,7 +241,7 @@ namespace SybeTec.Code.Common
         /// </summary>
         public static List<T> TableToList<T>(this DataTable table) where T : new()
         {
-            return table == null ? new List<T>() : RowsToList<T>(table.Select());
+            return table == null ? new List<T>() : RowsToList<T>(table.Rows.Cast<DataRow>().ToArray());
         }
 
         /// <summary>
