@@ -65,7 +65,7 @@ namespace SybeTec.Tests
                 CRMContent first = SyncCrm();
                 Assert.Equal(3, first.CustomList.Count);
                 Assert.Equal("张三", new CRMData().GetCustomItemByID("c0001").name);
-                Assert.Equal(21, new CRMData().GetCustomTagList("c0003").Single().tagid);
+                Assert.Equal(11, new CRMData().GetCustomTagList("c0003").Single().tagid);
                 CRMContent second = SyncCrm();
                 Assert.Empty(second.CustomList);
                 Assert.Empty(second.CustomTagList);
@@ -80,15 +80,15 @@ namespace SybeTec.Tests
             {
                 frmCrm crm = OpenCrm(app);
                 SyncCrm();
-                SettingCacheManager.AddCacheModel(new DictionaryItem { dictid = 21, name = "意向客户", kind = 1 });
-                SettingCacheManager.AddCacheModel(new DictionaryItem { dictid = 11, name = "上海", kind = 2 });
+                SettingCacheManager.AddCacheModel(new DictionaryItem { dictid = 11, name = "意向客户", kind = 1 });
+                SettingCacheManager.AddCacheModel(new DictionaryItem { dictid = 21, name = "VIP客户组", kind = 2 });
                 crm.CallFunction("JsCrmObject.GetCustomerByWhere", "[{\"keyword\":\"上海\",\"currPage\":1,\"pageSize\":1,\"callback\":\"showCustomers\"}]");
                 JObject page = Callback(crm, "showCustomers");
                 Assert.Equal(2, (int)page["totalCount"]);
                 Assert.Equal(2, (int)page["totalPage"]);
                 Assert.Equal("王五", (string)page["rows"][0]["name"]);
-                Assert.Equal(2, (int)page["tags"].Single(t => (long)t["dictid"] == 21)["num"]);
-                Assert.Equal(2, (int)page["groups"].Single(t => (long)t["dictid"] == 11)["num"]);
+                Assert.Equal(2, (int)page["tags"].Single(t => (long)t["dictid"] == 11)["num"]);
+                Assert.Equal(2, (int)page["groups"].Single(t => (long)t["dictid"] == 21)["num"]);
                 crm.CallFunction("JsCrmObject.GetCustomerByWhere", "[{\"currPage\":1,\"pageSize\":4,\"callback\":\"showAll\"}]");
                 Assert.Equal(new[] { "王五", "李四", "张三" }, Callback(crm, "showAll")["rows"].Select(r => (string)r["name"]));
             }
@@ -118,11 +118,11 @@ namespace SybeTec.Tests
             {
                 frmCrm crm = OpenCrm(app);
                 SyncCrm();
-                crm.CallFunction("JsCrmObject.AddCustomer", "[{\"customid\":\"c0002\",\"name\":\"李四\",\"tel\":\"13900000002\",\"company\":\"北京新公司\",\"tagid\":21,\"callback\":\"customerSaved\"}]");
+                crm.CallFunction("JsCrmObject.AddCustomer", "[{\"customid\":\"c0002\",\"name\":\"李四\",\"tel\":\"13900000002\",\"company\":\"北京新公司\",\"tagid\":11,\"callback\":\"customerSaved\"}]");
                 Callback(crm, "customerSaved");
                 Assert.Equal("北京新公司", new CRMData().GetCustomItemByID("c0002").company);
-                Assert.Equal(21, new CRMData().GetCustomTagList("c0002").Single().tagid);
-                Assert.Equal(21, server.Server.Store.FindAccount(10000).customertags.Single(t => t.customid == "c0002").tagid);
+                Assert.Equal(11, new CRMData().GetCustomTagList("c0002").Single().tagid);
+                Assert.Equal(11, server.Server.Store.FindAccount(10000).customertags.Single(t => t.customid == "c0002").tagid);
             }
         }
 
@@ -137,7 +137,7 @@ namespace SybeTec.Tests
                 crm.CallFunction("JsCrmObject.GetCustomerInfoByID", "[{\"customid\":\"c0001\",\"callback\":\"showCustomer\"}]");
                 JObject info = Callback(crm, "showCustomer");
                 Assert.Equal("上海一号贸易", (string)info["custom"]["company"]);
-                Assert.Equal(21, (int)info["tags"][0]["tagid"]);
+                Assert.Equal(11, (int)info["tags"][0]["tagid"]);
             }
         }
 

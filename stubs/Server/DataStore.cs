@@ -172,8 +172,8 @@ namespace SybeTecServer
         public string country = "";
         public string province = "";
         public string city = "";
-        /// <summary>Online status (1 online, 2 short break, 3 away, 4 busy, 5 offline); set from the login's status field.</summary>
-        public int status = 5;
+        /// <summary>Online status as the client's EnumOperatorStatus (0 offline, 1 online, 2 busy, 3 hide, 4 leave, 5 talking, 6 temp); set from the login's status field.</summary>
+        public int status = 0;
         public DateTime lastlogintime;
         public string lastloginip = "";
         public string lastloginlocation = "";

@@ -134,7 +134,7 @@ namespace SybeTecServer
             {
                 OutTask task = FindOutTask(req);
                 if (task == null) return Reply.Json(new JObject { { "success", false } });
-                return Reply.Json(new JObject { { "success", true }, { "rowsData", JArray.FromObject(task.agenda) } });
+                return Reply.Json(new JObject { { "success", true }, { "rowsData", JArray.Parse(Expand(JArray.FromObject(task.agenda).ToString(), req)) } });
             }
         }
 
