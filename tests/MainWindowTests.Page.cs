@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
 using SybeTec.Code;
 using SybeTec.Code.Models;
 using SybeTec.Forms;
@@ -115,16 +116,60 @@ namespace SybeTec.Tests
             }
         }
 
+        /// <summary>The values at the top of the object a script carries (none if it carries none).</summary>
+        static List<string> TopValues(string script)
+        {
+            try
+            {
+                return JObject.Parse(script.Substring(script.IndexOf('{'), script.LastIndexOf('}') - script.IndexOf('{') + 1)).Properties().Select(p => p.Value).OfType<JValue>().Select(v => v.ToString()).ToList();
+            }
+            catch (Exception)
+            {
+                return new List<string>();
+            }
+        }
+
         [Fact]
-        public void SelectingASessionSendsItsHistoryAndTheListRefreshes()
+        public void LoggingInAgainGivesThePageTheNewOperatorAndLetsThemLogInAgain()
         {
             using (new TestServer())
             using (AppRunner app = StartMain())
             {
+                frmMain main = app.Main;
+                foreach (int round in new[] { 1, 2 })
+                {
+                    int sent = main.ScriptLog.Count;
+                    main.CallFunction("JsMainObject.logout", "[]");
+                    frmLogin login = AppRunner.Wait(() => Application.OpenForms.Cast<Form>().ToList().OfType<frmLogin>().FirstOrDefault(f => f.Visible), "the login window #" + round);
+                    login.CallFunction("fo.Login", "[{\"AccountID\":10000,\"OperatorID\":0,\"OperatorName\":\"agent1\",\"Password\":\"111111\",\"LoginStatus\":1,\"RemeberPassword\":false,\"AutoLogin\":false}]");
+                    AppRunner.Wait(() => main.Visible && main.Text.EndsWith("|agent1") ? main : null, "the main window for agent1 #" + round);
+                    // the page's configuration (found by what it carries, not by its function's or keys' names) is agent1's, not admin's
+                    List<string> config = AppRunner.Wait(() => main.ScriptLog.Skip(sent).Select(TopValues).FirstOrDefault(v => v.Contains("agent1")), "agent1's configuration #" + round);
+                    Assert.Contains("2", config);
+                    Assert.DoesNotContain("admin", config);
+                }
+            }
+        }
+
+        [Fact]
+        public void SelectingASessionSendsItsHistoryAndTheListRefreshes()
+        {
+            HistoryTests.ClearHistory();
+            using (TestServer server = new TestServer())
+            using (AppRunner app = StartMain())
+            {
+                // the session's number called yesterday and ten days ago, another number yesterday: only the first is of its last 7 days
+                List<CallRecord> calls = server.Server.Store.FindAccount(10000).calls;
+                calls.Add(new CallRecord { callid = "c2001", usertel = "13900000002", calltype = 1, status = 1, calltime = DateTime.Now.AddDays(-1) });
+                calls.Add(new CallRecord { callid = "c2002", usertel = "13900000002", calltype = 1, status = 1, calltime = DateTime.Now.AddDays(-10) });
+                calls.Add(new CallRecord { callid = "c2003", usertel = "13900000001", calltype = 1, status = 1, calltime = DateTime.Now.AddDays(-1) });
+                HistoryTests.FillHistory(server);
                 app.Main.CallFunction("JsMainLeftObject.jschat", "[{\"SessionId\":\"20240002\"}]");
                 string script = AppRunner.WaitForScript(app.Main, "[callback] getFENSALIXJson(");
                 Assert.Equal("20240002", AppGlobal.SelectedSessionid);
                 Assert.Contains("\"telphone\":\"13900000002\"", script.Replace("\\\"", "\""));
+                JObject data = JObject.Parse((string)JToken.Parse(script.Substring(script.IndexOf('(') + 1, script.LastIndexOf(')') - script.IndexOf('(') - 1)));
+                Assert.Equal(new[] { "c2001" }, data["history"].Select(r => (string)r["callid"]));
 
                 int before = app.Main.ScriptLog.Count(s => s.StartsWith("[chatmain] OnLoadGetCurrentUserJSON("));
                 app.Main.CallFunction("JsMainLeftObject.jsconnector", "[]");

@@ -53,7 +53,7 @@ namespace SybeTec.Forms
                     DateTime endtime = DateTime.Now;
                     string telphone = scacheModel.telphone;
                     var historyData = new HistoryData().GetHistoryData(starttime,
-                                       endtime, telphone, "", 60000, 0);
+                                       endtime, string.Format("WHERE [usertel]='{0}' and [ActualTime]>='{1:yyyy-MM-dd HH:mm:ss}' and [ActualTime]<='{2:yyyy-MM-dd HH:mm:ss}'", (telphone + "").Replace("'", "''"), starttime, endtime), "", 60000, 0);
                     sessiondata.Add("historylist", (historyData != null) ? JToken.FromObject(historyData) : null);
                     this.Chromium.Browser.GetFrame("chatmain").ExecuteJavaScript("OnLoadSessionLogJSON(" + JsonConvert.SerializeObject(sessiondata, Formatting.None, Consts.DateTimeConverter) + ")");
                 }

@@ -77,6 +77,7 @@ namespace SybeTec.Forms
             }
             this.Hide();
             notifyIcon.Visible = false;
+            this.Text = string.Empty;
         }
 
         /// <summary>
@@ -96,6 +97,7 @@ namespace SybeTec.Forms
                 notifyIcon.Visible = true;
                 frmMain_Load(this, EventArgs.Empty);
                 ShowWindow(false);
+                InitConfig();
             }
             else
             {
