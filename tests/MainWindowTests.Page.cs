@@ -105,6 +105,26 @@ namespace SybeTec.Tests
         }
 
         [Fact]
+        public void LoggingInAgainGivesThePageTheNewOperatorAndLetsThemLogInAgain()
+        {
+            using (new TestServer())
+            using (AppRunner app = StartMain())
+            {
+                frmMain main = app.Main;
+                foreach (int round in new[] { 1, 2 })
+                {
+                    int sent = main.ScriptLog.Count;
+                    main.CallFunction("JsMainObject.logout", "[]");
+                    frmLogin login = AppRunner.Wait(() => Application.OpenForms.Cast<Form>().ToList().OfType<frmLogin>().FirstOrDefault(f => f.Visible), "the login window #" + round);
+                    login.CallFunction("fo.Login", "[{\"AccountID\":10000,\"OperatorID\":0,\"OperatorName\":\"agent1\",\"Password\":\"111111\",\"LoginStatus\":1,\"RemeberPassword\":false,\"AutoLogin\":false}]");
+                    AppRunner.Wait(() => main.Visible && main.Text.EndsWith("|agent1") ? main : null, "the main window for agent1 #" + round);
+                    string config = AppRunner.Wait(() => main.ScriptLog.Skip(sent).FirstOrDefault(l => l.StartsWith("str_8314{")), "agent1's configuration #" + round);
+                    Assert.Contains("\"str_2130\":2,\"str_2102\":\"agent1\"", config);
+                }
+            }
+        }
+
+        [Fact]
         public void ServerMessagesReachTheOperatorPanel()
         {
             using (TestServer server = new TestServer())

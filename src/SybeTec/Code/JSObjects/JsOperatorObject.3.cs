@@ -53,12 +53,12 @@ namespace SybeTec.Code.JSObjects
                     frmSetting form = zi.owner.settingForm;
                     if (success)
                     {
-                        form.Chromium.ExecuteJavascript(StringTable.Get(118624) + Messages.SaveSucceeded() + StringTable.Get(5332));
-                        form.Chromium.Browser.GetFrame(StringTable.Get(13426)).ExecuteJavaScript(StringTable.Get(124112));
+                        form.Chromium.ExecuteJavascript("successPrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.TlFcg7IY2J() + "scriptSuffix");
+                        form.Chromium.Browser.GetFrame("frameName").ExecuteJavaScript("frameScript");
                     }
                     else
                     {
-                        form.Chromium.ExecuteJavascript(StringTable.Get(34650) + (string.IsNullOrEmpty(error) ? Messages.OperationFailed() : error) + StringTable.Get(5332));
+                        form.Chromium.ExecuteJavascript("failurePrefix" + (string.IsNullOrEmpty(error) ? GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.FQjcXPv70H() : error) + "scriptSuffix");
                     }
                 }
             }
