@@ -6,7 +6,9 @@ dotnet build tests/SybeTec.Tests.csproj || exit 1
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 total=0; failed=0; skipped=0
 for class in $(grep -ho 'public \(partial \)\?class [A-Za-z]*Tests' tests/*.cs | awk '{print $NF}' | sort -u); do
-    out=$(timeout 900 xvfb-run -a mono "$runner" tests/bin/Debug/net48/SybeTec.Tests.dll -class "SybeTec.Tests.$class" 2>&1)
+    home=$(mktemp -d)   # a fresh HOME, so nothing an earlier run left there (~/.mono/mwf_config's last folder...) decides a test
+    out=$(HOME="$home" timeout 900 xvfb-run -a mono "$runner" tests/bin/Debug/net48/SybeTec.Tests.dll -class "SybeTec.Tests.$class" 2>&1)
+    rm -rf "$home"
     echo "$out" | grep -v '^=== TEST EXECUTION SUMMARY'
     summary=$(echo "$out" | grep -E 'Total: [0-9]+' | tail -1)
     if [ -z "$summary" ]; then
