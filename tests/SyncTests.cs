@@ -52,10 +52,11 @@ namespace SybeTec.Tests
             try
             {
                 using (new TestServer())
-                using (AppRunner.StartLoggedIn())
+                using (AppRunner app = AppRunner.StartLoggedIn())
                 {
                     DeleteLocal("workorder.db");
-                    SynchCommonData.SynchWorkOrder();
+                    // on the main window's thread, as its poll does: once its load has started the syncs (an earlier test's exit stopped them)
+                    app.Main.Invoke(new Action(SynchCommonData.SynchWorkOrder));
                     // admin handles 101 (untreated) and 103 (handled); agent1 handles 102 (untreated)
                     Assert.Equal(new[] { 1, 2 }, AppRunner.Wait(() => counts, "the untreated counts"));
                     Assert.Empty(SynchCommonData.DownLoadWorkOrders());
