@@ -27,6 +27,7 @@ namespace SybeTec.Code.Common
                 startPosition = 0;
                 fStream = new FileStream(strFileName, FileMode.Create);
             }
+            Stream httpFileStream = null;
             try
             {
                 HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(fileUrl);
@@ -34,7 +35,12 @@ namespace SybeTec.Code.Common
                 {
                     httpWebRequest.AddRange((int)startPosition);
                 }
-                Stream httpFileStream = httpWebRequest.GetResponse().GetResponseStream();
+                HttpWebResponse httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+                if (startPosition > 0 && httpResponse.StatusCode != HttpStatusCode.PartialContent)
+                {
+                    fStream.SetLength(0);       //服务器不支持断点，返回的是整个文件，从头写入
+                }
+                httpFileStream = httpResponse.GetResponseStream();
 
                 byte[] btBuffer = new byte[512];                //一次性从http流里获取512字节数据
                 bool bCon = true;                               //循环条件
@@ -58,6 +64,7 @@ namespace SybeTec.Code.Common
             catch (Exception)
             {
                 fStream.Close();
+                if (httpFileStream != null) httpFileStream.Close();
                 bFlag = false;
             }
             return bFlag;
@@ -80,6 +87,7 @@ namespace SybeTec.Code.Common
                 request.ServicePoint.Expect100Continue = false;
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 long length = response.ContentLength;
+                if (length < 0) length = long.MaxValue;     //没有Content-Length（如分块传输）时读到流结束
                 if (length > 0)
                 {
                     byte[] buffer = new byte[4096];

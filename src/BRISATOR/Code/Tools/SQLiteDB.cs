@@ -40,6 +40,7 @@ namespace SybeTec.Code.Tools
                 }
                 catch (Exception ex)
                 {
+                    created.Remove(typeof(T));
                     LogHelper.Log("--建表异常:" + ex.ToString());
                 }
             }

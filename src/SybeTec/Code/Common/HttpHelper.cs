@@ -85,6 +85,8 @@ namespace SybeTec.Code.Common
             {
                 Error = true;
                 ErrorMsg = ex.Message;
+                WebException webEx = ex as WebException;
+                if (webEx != null && webEx.Response != null) webEx.Response.Close();
                 return null;
             }
             finally

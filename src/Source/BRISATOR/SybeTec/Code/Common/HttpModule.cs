@@ -76,7 +76,7 @@ namespace SybeTec.Code.Common
                 Stream s = response.GetResponseStream();
                 int Length = (int)response.ContentLength;
                 int offset = 0;
-                var buffer = new byte[Length];
+                var buffer = Length < 0 ? ReadToEnd(s) : new byte[Length];
                 while (Length > 0)
                 {
                     int len = s.Read(buffer, offset, Length);
@@ -92,6 +92,16 @@ namespace SybeTec.Code.Common
             catch
             {
                 return null;
+            }
+        }
+
+        //没有Content-Length（如分块传输）时读到流结束
+        private static byte[] ReadToEnd(Stream s)
+        {
+            using (MemoryStream ms = new MemoryStream())
+            {
+                s.CopyTo(ms);
+                return ms.ToArray();
             }
         }
 
@@ -148,7 +158,7 @@ namespace SybeTec.Code.Common
                 Stream s = response.GetResponseStream();
                 int Length = (int)response.ContentLength;
                 int offset = 0;
-                var buffer = new byte[Length];
+                var buffer = Length < 0 ? ReadToEnd(s) : new byte[Length];
                 while (Length > 0)
                 {
                     int len = s.Read(buffer, offset, Length);
