@@ -1,6 +1,8 @@
+using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using SybeTec.Forms;
+using SybeTecServer;
 using Xunit;
 using static SybeTec.Tests.HistoryTests;
 
@@ -10,6 +12,7 @@ namespace SybeTec.Tests
     public class ReportTests
     {
         const string Day = "[{\"datatype\":\"2024-05-06;2024-05-06\",\"num\":0,\"name\":\"\"}]";
+        const string TwoDays = "[{\"datatype\":\"2024-05-06;2024-05-07\",\"num\":0,\"name\":\"\"}]";
 
         static JToken Row(JToken rows, string key, object value)
         {
@@ -38,6 +41,10 @@ namespace SybeTec.Tests
             using (TestServer server = new TestServer())
             using (AppRunner app = AppRunner.StartLoggedIn())
             {
+                // a call on the second day, and an outbound call with no operator (an automatic one) that was answered
+                server.Server.Store.FindAccount(10000).calls.AddRange(new[] {
+                    new CallRecord { callid = "c1010", calltype = 1, status = 1, accepttime = 6, handletime = 40, operatorid = 2, calltime = new DateTime(2024, 5, 7, 9, 10, 0) },
+                    new CallRecord { callid = "c1011", calltype = 0, status = 1, handletime = 30, calltime = new DateTime(2024, 5, 6, 11, 15, 0) } });
                 FillHistory(server);
                 frmReport report = Open<frmReport>(app);
                 report.CallFunction("JsReportObject.OnSearch", Day);
@@ -47,6 +54,14 @@ namespace SybeTec.Tests
                 report.CallFunction("JsReportObject.GetCallOut", Day);
                 JToken ten = Argument(report, "funcationback")[10];
                 Assert.Equal(new object[] { 2L, 1L, "0.50", "60" }, new[] { "calloutsum", "callnum", "callrate", "duration" }.Select(k => ((JValue)ten[k]).Value));
+                Assert.Equal("30", (string)Argument(report, "funcationback")[11]["duration"]);
+
+                // a range of two days: the hours of both days
+                report.CallFunction("JsReportObject.OnSearch", TwoDays);
+                JToken nextNine = Argument(report, "ShowReport", 2)[33];
+                Assert.Equal(new object[] { "2024-05-07 09:00:00--2024-05-07 09:59:59", 1L, "40" }, new[] { "calltimes", "throughnum", "duration" }.Select(k => ((JValue)nextNine[k]).Value));
+                report.CallFunction("JsReportObject.GetCallOut", TwoDays);
+                Assert.Equal(new object[] { 1L, "90" }, new[] { "callnum", "duration" }.Select(k => ((JValue)Argument(report, "funcationback", 2)[35][k]).Value));
             }
         }
 
@@ -81,11 +96,15 @@ namespace SybeTec.Tests
             using (TestServer server = new TestServer())
             using (AppRunner app = AppRunner.StartLoggedIn())
             {
+                // agent2 online, offline, then online again to the end of the day
+                server.Server.Store.FindAccount(10000).operatorlog.AddRange(new[] { 1, 0, 1 }.Select((status, i) =>
+                    new OperatorLogEntry { operatorid = 3, operatorname = "agent2", status = status, time = new DateTime(2024, 5, 6, 9 + 3 * i, 0, 0), ip = "192.168.1.12", location = "上海" }));
                 FillHistory(server);
                 frmReport report = Open<frmReport>(app);
                 report.CallFunction("JsReportObject.GetContactors", Day);
                 JToken work = JToken.Parse((string)Argument(report, "GetCustomerWorkList"));
                 Assert.Equal(new[] { 32400.0, 150 }, new[] { (double)Row(work, "operatorname", "admin")["onlinetime"], (double)Row(work, "operatorname", "admin")["duration"] });
+                Assert.Equal(3 * 3600 + 9 * 3600 - 1, (double)Row(work, "operatorname", "agent2")["onlinetime"]);
             }
         }
     }

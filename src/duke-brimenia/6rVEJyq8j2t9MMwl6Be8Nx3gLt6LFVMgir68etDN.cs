@@ -118,17 +118,17 @@ namespace SybeTec.Code.Data
 									}
 									if (nStatus != -1 && dtActTime != DateTime.MinValue)
 									{
-										dtOldActTime = DateTime.Now;
+										dtOldActTime = end < DateTime.Now ? end : DateTime.Now;
 										// 处理最后一个状态的情况
-										if(nStatus == 1 && _HistoryAttendanceItem.onlinetime == 0)
+										if(nStatus == 1)
 										{
 											_HistoryAttendanceItem.onlinetime += (dtOldActTime - dtActTime).TotalSeconds;
 										}
-										else if(nStatus == 2 && _HistoryAttendanceItem.leavetime == 0)
+										else if(nStatus == 2)
 										{
 											_HistoryAttendanceItem.leavetime += (dtOldActTime - dtActTime).TotalSeconds;
 										}
-										else if(nStatus == 3 && _HistoryAttendanceItem.busytime == 0)
+										else if(nStatus == 3)
 										{
 											_HistoryAttendanceItem.busytime += (dtOldActTime - dtActTime).TotalSeconds;
 										}
@@ -251,7 +251,7 @@ namespace SybeTec.Code.Data
 									}
 									if (nCurrentStatus != -1 && dtCurrentTime != DateTime.MinValue)
 									{
-										dtOldTime = DateTime.Now;
+										dtOldTime = end < DateTime.Now ? end : DateTime.Now;
 										// 处理最后一个状态的情况
 										AttendanceDetail _AttendanceDetail = new AttendanceDetail();
 										_AttendanceDetail.operatorname = operatorname;

@@ -121,6 +121,8 @@ namespace SybeTec.Forms
                 catch (Exception ex)
                 {
                     LogHelper.Log("通话记录查询出现异常:" + ex.ToString());
+                    if (this.IsHandleCreated && !this.IsDisposed)
+                        this.BeginInvoke(new Action(() => this.Chromium.ExecuteJavascript("setCallResult('" + PageLanguages.PageLang.HistoryData_Fail + "')")));
                 }
             }).BeginInvoke(null, null);
         }

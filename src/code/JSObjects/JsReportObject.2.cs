@@ -44,7 +44,7 @@ namespace SybeTec.Code.JSObjects
                             }
                             begintime = DateTime.Now.AddDays(timeflag);
                             endtime = DateTime.Now;
-                            if (timeflag == -1)
+                            if (CheckData.Check_Int(times) == -1)
                             {
                                 endtime = DateTime.Now.AddDays(-1);
                             }
@@ -102,7 +102,7 @@ namespace SybeTec.Code.JSObjects
                             }
                             begintime = DateTime.Now.AddDays(timeflag);
                             endtime = DateTime.Now;
-                            if (timeflag == -1)
+                            if (CheckData.Check_Int(times) == -1)
                             {
                                 endtime = DateTime.Now.AddDays(-1);
                             }

@@ -40,7 +40,7 @@ namespace SybeTec.Code.JSObjects
                         begintime = DateTime.Now.AddDays(cday);
                         endtime = DateTime.Now;
 
-                        bool be = cday == -1;
+                        bool be = CheckData.Check_Int(times) == -1;
                         if (be)
                         {
                             endtime = DateTime.Now.AddDays(-1);
@@ -103,7 +103,7 @@ namespace SybeTec.Code.JSObjects
                         begintime = DateTime.Now.AddDays(cday);
                         endtime = DateTime.Now;
 
-                        bool be = cday == -1;
+                        bool be = CheckData.Check_Int(times) == -1;
                         if (be)
                         {
                             endtime = DateTime.Now.AddDays(-1);

@@ -177,6 +177,8 @@ namespace SybeTec.Code.JSObjects
                 catch (Exception ex)
                 {
                     LogHelper.Log(GetString(32394) + ex.ToString());
+                    if (owner.fReport.IsHandleCreated && !owner.fReport.IsDisposed)
+                        owner.fReport.BeginInvoke(new Action(() => owner.fReport.Chromium.ExecuteJavascript("HandleReportCallBack(null,500)")));
                 }
             }
         }

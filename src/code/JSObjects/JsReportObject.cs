@@ -150,7 +150,7 @@ namespace SybeTec.Code.JSObjects
                     var now = DateTime.Now;
                     beginTime = now.AddDays(dType);
                     endTime = DateTime.Now;
-                    if (dType == -1)
+                    if (Convert.ToInt32(dataType) == -1)
                     {
                         endTime = DateTime.Now.AddDays(-1d);
                     }

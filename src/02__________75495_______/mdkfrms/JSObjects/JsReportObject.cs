@@ -42,7 +42,7 @@ namespace SybeTec.Code.JSObjects
                     DateTime now = DateTime.Now;
                     begintime = now.AddDays(num);
                     endtime = DateTime.Now;
-                    if (num == -1)
+                    if (Convert.ToInt32(times) == -1)
                     {
                         now = DateTime.Now;
                         endtime = now.AddDays(-1);
@@ -84,7 +84,7 @@ namespace SybeTec.Code.JSObjects
             {
                 List<CallOutWork> outworklist = new HistoryData().GetCallOutWorkList(begintime, endtime, operatorId);
                 dataTable = CheckData.ToDataTable<CallOutWork>(outworklist);
-                columns.Add(GetString(5810), GetString(32018));
+                columns.Add(GetString(10484), GetString(32018));
                 columns.Add(GetString(32080), GetString(31948));
                 columns.Add(GetString(32104), GetString(31978));
                 columns.Add(GetString(32128), GetString(32008));

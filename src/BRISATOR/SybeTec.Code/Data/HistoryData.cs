@@ -236,6 +236,7 @@ namespace SybeTec.Code.Data
                         }
                         catch (Exception ex)
                         {
+                            items = null;
                             SybeTec.Code.Common.LogHelper.Log("会话列表数据库查询出错:" + ex.ToString());
                         }
                         conn.Close();

@@ -40,7 +40,7 @@ namespace SybeTec.Code.JSObjects
                             date++;
                         begintime = DateTime.Now.AddDays(date);
                         endtime = DateTime.Now;
-                        if (date == -1)
+                        if (CheckData.Check_Int(times) == -1)
                             endtime = DateTime.Now.AddDays(-1);
                     }
                 }

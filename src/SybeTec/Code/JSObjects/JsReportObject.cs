@@ -63,7 +63,18 @@ namespace SybeTec.Code.JSObjects
                                               "P2V99R10Oa.GetDataTable(" + CoachDriverFormDT.DataTableToJsondata() + "," + 1 + ");");//导入数据到表格里
                             #endregion
                         };
-                        action.BeginInvoke(null, null);
+                        action.BeginInvoke(ar =>
+                        {
+                            try
+                            {
+                                action.EndInvoke(ar);
+                            }
+                            catch (Exception ex)
+                            {
+                                LogHelper.Log("获取详细报表异常：" + ex.ToString());
+                                ReportObject.ExecuteJavascript("P2V99R10Oa.removeOverlay();");
+                            }
+                        }, null);
                     }
                 }
             }
@@ -108,7 +119,7 @@ namespace SybeTec.Code.JSObjects
                             string spath = "";
                             using (var fbd = new FolderBrowserDialog())
                             {
-                                DialogResult result = fbd.ShowDialog();
+                                DialogResult result = (DialogResult)fReport.Invoke(new Func<DialogResult>(() => fbd.ShowDialog()));
                                 if (!string.IsNullOrWhiteSpace(fbd.SelectedPath))
                                 {
                                     spath = fbd.SelectedPath;

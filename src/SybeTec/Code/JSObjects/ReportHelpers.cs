@@ -29,7 +29,7 @@ namespace SybeTec.Code.JSObjects
                     int days = Convert.ToInt32(times);
                     if (days < -1) days++;
                     begin = DateTime.Now.AddDays(days);
-                    if (days == -1) end = begin;
+                    if (Convert.ToInt32(times) == -1) end = begin;
                 }
             }
             string where = string.Format("WHERE ActualTime BETWEEN '{0:yyyy-MM-dd} 00:00:00' AND '{1:yyyy-MM-dd} 23:59:59'", begin, end);

@@ -246,7 +246,7 @@ namespace SybeTec.Code.Data
 
                                 #region 拆分日期到小时
                                 begin = new DateTime(begin.Year, begin.Month, begin.Day, 0, 0, 0);
-                                end = new DateTime(begin.Year, begin.Month, begin.Day, 23, 59, 59);
+                                end = new DateTime(end.Year, end.Month, end.Day, 23, 59, 59);
                                 while (begin <= end)
                                 {
                                     string beginTime = begin.ToString("yyyy-MM-dd HH:mm:ss");
@@ -283,6 +283,7 @@ namespace SybeTec.Code.Data
                                     //平均处理时间
                                     strSql = " and [InOperatorID] > '0'";
                                     string HandleTime = dt.Compute("Sum([HandleTime])", colums + strSql).ToString();
+                                    HandleTime = (HandleTime == "") ? "0" : HandleTime;
 
                                     if (item.throughnum > 0)
                                     {
@@ -365,7 +366,7 @@ namespace SybeTec.Code.Data
                                 DataTable dt = sh.Select(sql, parms);
                                 #region 拆分日期到小时
                                 begin = new DateTime(begin.Year, begin.Month, begin.Day, 0, 0, 0);
-                                end = new DateTime(begin.Year, begin.Month, begin.Day, 23, 59, 59);
+                                end = new DateTime(end.Year, end.Month, end.Day, 23, 59, 59);
                                 while (begin <= end)
                                 {
                                     string beginTime = begin.ToString("yyyy-MM-dd HH:mm:ss");
@@ -385,7 +386,7 @@ namespace SybeTec.Code.Data
                                         item.callrate = string.Format("{0:N2}", (Convert.ToDouble(item.callnum) / Convert.ToDouble(item.calloutsum)));
                                     }
                                     //平均处理时间
-                                    strSql = " and [InOperatorID] > '0'";
+                                    strSql = " and [HandleTime]>0";
                                     string HandleTime = dt.Compute("Sum([HandleTime])", colums + strSql).ToString();
                                     if (item.callnum > 0)
                                     {

@@ -42,7 +42,7 @@ namespace SybeTec.Code.JSObjects
                         }
                         begintime = DateTime.Now.AddDays(days);
                         endtime = DateTime.Now;
-                        if (days == -1)
+                        if (CheckData.Check_Int(times) == -1)
                         {
                             endtime = DateTime.Now.AddDays(-1);
                         }
@@ -97,7 +97,7 @@ namespace SybeTec.Code.JSObjects
                         }
                         begintime = DateTime.Now.AddDays(days);
                         endtime = DateTime.Now;
-                        if (days == -1)
+                        if (CheckData.Check_Int(times) == -1)
                         {
                             endtime = DateTime.Now.AddDays(-1);
                         }

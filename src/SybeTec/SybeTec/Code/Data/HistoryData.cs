@@ -170,7 +170,7 @@ namespace SybeTec.Code.Data
                             string search = string.Empty;
                             string sql = string.Empty;
                             string s;
-                            s = "select distinct groupid,operatorid from report_group where starttime>=@starttime and endtime<=@endtime ";
+                            s = "select distinct operatorid from report_group where starttime>=@starttime and endtime<=@endtime ";
                             param.Add(KEY_STARTTIME, begin);
                             param.Add(KEY_ENDTIME, end);
                             if (operatorid > 0)
@@ -273,7 +273,7 @@ namespace SybeTec.Code.Data
                             string s;
                             param.Add(KEY_STARTTIME, begin);
                             param.Add(KEY_ENDTIME, end);
-                            s = "select distinct groupid,operatorid from report_group where starttime>=@starttime and endtime<=@endtime ";
+                            s = "select distinct operatorid from report_group where starttime>=@starttime and endtime<=@endtime ";
                             if (operatorid > 0)
                             {
                                 s = s + " and operatorid=" + operatorid;
@@ -433,8 +433,8 @@ namespace SybeTec.Code.Data
                                 }
                                 if (preStatus != -1 && prestatusdt != DateTime.MinValue)
                                 {
-                                    nowstatusdt = DateTime.Now;
-                                    if (preStatus == 1 && c.onlinetime == 0)
+                                    nowstatusdt = end < DateTime.Now ? end : DateTime.Now;
+                                    if (preStatus == 1)
                                     {
                                         c.onlinetime += (nowstatusdt - prestatusdt).TotalSeconds;
                                     }

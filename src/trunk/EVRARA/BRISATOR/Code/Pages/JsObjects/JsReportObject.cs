@@ -39,7 +39,7 @@ namespace SybeTec.Code.JSObjects
                             }
                             this.begintime = DateTime.Now.AddDays(days);
                             this.endtime = DateTime.Now;
-                            if (days == -1)
+                            if (CheckData.Check_Int(this.times) == -1)
                             {
                                 this.endtime = DateTime.Now.AddDays(-1);
                             }
@@ -102,6 +102,8 @@ namespace SybeTec.Code.JSObjects
                 catch (Exception exception)
                 {
                     LogHelper.Log("AddDatatoXls: " + exception.ToString());
+                    if (this.abr.fReport.IsHandleCreated && !this.abr.fReport.IsDisposed)
+                        this.abr.fReport.BeginInvoke(new Action(new XlsExportResult { owner = this }.Notify));
                 }
             }
         }
@@ -162,6 +164,8 @@ namespace SybeTec.Code.JSObjects
                 catch (Exception exception)
                 {
                     LogHelper.Log("AddDatatoXlsweixiuxinxi: " + exception.ToString());
+                    if (this.abv.fReport.IsHandleCreated && !this.abv.fReport.IsDisposed)
+                        this.abv.fReport.BeginInvoke(new Action(new JsReportObject.hm { abx = this }.aby));
                 }
             }
         }
