@@ -246,5 +246,33 @@ namespace SybeTec.Tests
                 Assert.All(task.rows, r => Assert.Equal(3, r.operatorid));
             }
         }
+
+        [Fact]
+        public void ImportReadsEachValueUnderItsTitle()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "batch_titles.xls");
+            HSSFWorkbook book = new HSSFWorkbook();
+            ISheet sheet = book.CreateSheet("Sheet1");
+            IRow head = sheet.CreateRow(0), row = sheet.CreateRow(1);
+            head.CreateCell(0).SetCellValue("name");
+            head.CreateCell(1).SetCellValue("name");
+            head.CreateCell(2).SetCellValue("phone");
+            head.CreateCell(3).SetCellValue(2024);
+            head.CreateCell(5).SetCellValue("remark");
+            row.CreateCell(0).SetCellValue("张三");
+            row.CreateCell(1).SetCellValue("张三丰");
+            row.CreateCell(2).SetCellFormula("13812345677+1");
+            row.CreateCell(5).SetCellValue("老客户");
+            HSSFFormulaEvaluator.EvaluateAllFormulaCells(book);
+            using (FileStream fs = File.Create(file)) book.Write(fs);
+            using (TestServer server = new TestServer())
+            using (AppRunner app = AppRunner.StartLoggedIn())
+            {
+                frmBatchOutTask dialog = OpenTask(app, Open(app), 0);
+                Browse(dialog, file);
+                JToken item = Argument(AppRunner.WaitForScript(dialog, "receiveBatchAssignOutTaskFile("))["list"].Single();
+                Assert.Equal("张三|13812345678|老客户", item["name"] + "|" + item["phone"] + "|" + item["remark"]);
+            }
+        }
     }
 }

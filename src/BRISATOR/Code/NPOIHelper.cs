@@ -39,13 +39,14 @@ namespace SybeTec.Code.Common
                     Dictionary<string, int> titles = new Dictionary<string, int>();
                     //获取表头部分，忽略重复表头
                     foreach (ICell c in rowTitle.Cells) {
-                        bool isnew = !titles.ContainsKey(c.StringCellValue);
+                        bool isnew = !titles.ContainsKey(c.ToString());
                         if (isnew) {
-                            titles.Add(c.StringCellValue, c.ColumnIndex);
+                            titles.Add(c.ToString(), c.ColumnIndex);
                         }
                     }
 
                     if (titles.Count == 0) return dt;
+                    List<int> columns = titles.Values.ToList();
 
                     dt = new DataTable();
                     foreach (KeyValuePair<string, int> kv in titles)
@@ -62,11 +63,11 @@ namespace SybeTec.Code.Common
                         DataRow drow = dt.NewRow();
                         for (int j = 0; j < titles.Count; j++ )
                         {
-                            c2 = rowTitle.GetCell(j);
+                            c2 = rowTitle.GetCell(columns[j]);
                             if (c2 == null) { value = DBNull.Value; }
                             else
                             {
-                                switch (c2.CellType)
+                                switch (c2.CellType == CellType.Formula ? c2.CachedFormulaResultType : c2.CellType)
                                 {
                                     case CellType.Blank:
                                         value = DBNull.Value;
@@ -84,7 +85,7 @@ namespace SybeTec.Code.Common
                                         value = c2.StringCellValue;
                                         break;
                                     default:
-                                        value = c2.StringCellValue;
+                                        value = c2.ToString();
                                         break;
                                 }
                             }
@@ -128,14 +129,15 @@ namespace SybeTec.Code.Common
                     //获取表头部分，忽略重复表头
                     foreach (ICell c in rowTitle.Cells)
                     {
-                        bool isnew = !titles.ContainsKey(c.StringCellValue);
+                        bool isnew = !titles.ContainsKey(c.ToString());
                         if (isnew)
                         {
-                            titles.Add(c.StringCellValue, c.ColumnIndex);
+                            titles.Add(c.ToString(), c.ColumnIndex);
                         }
                     }
 
                     if (titles.Count == 0) return dt;
+                    List<int> columns = titles.Values.ToList();
 
                     dt = new DataTable();
                     foreach (KeyValuePair<string, int> kv in titles)
@@ -152,11 +154,11 @@ namespace SybeTec.Code.Common
                         DataRow drow = dt.NewRow();
                         for (int j = 0; j < titles.Count; j++)
                         {
-                            c2 = rowTitle.GetCell(j);
+                            c2 = rowTitle.GetCell(columns[j]);
                             if (c2 == null) { value = DBNull.Value; }
                             else
                             {
-                                switch (c2.CellType)
+                                switch (c2.CellType == CellType.Formula ? c2.CachedFormulaResultType : c2.CellType)
                                 {
                                     case CellType.Blank:
                                         value = DBNull.Value;
@@ -174,7 +176,7 @@ namespace SybeTec.Code.Common
                                         value = c2.StringCellValue;
                                         break;
                                     default:
-                                        value = c2.StringCellValue;
+                                        value = c2.ToString();
                                         break;
                                 }
                             }
@@ -458,6 +460,8 @@ namespace SybeTec.Code.Common
                                             cell.CellStyle = tf;
                                         }
                                         break;
+                                    case "System.Byte":
+                                    case "System.Int16":
                                     case "System.Int32":
                                         if (flag)
                                         {
@@ -475,6 +479,7 @@ namespace SybeTec.Code.Common
                                         }
                                         break;
                                     case "System.Decimal":
+                                    case "System.Single":
                                     case "System.Double":
                                         if (flag)
                                         {
@@ -500,6 +505,7 @@ namespace SybeTec.Code.Common
                                         }
                                         break;
                                     case "System.String":
+                                    default:
                                         if (flag)
                                         {
                                             cell = dataRow.CreateCell(childindex, CellType.String);

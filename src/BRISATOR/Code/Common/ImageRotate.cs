@@ -74,6 +74,7 @@ namespace SybeTec.Code.Common
                     imageAttr.SetColorMatrix(new ColorMatrix(new float[][] { new float[] { num2, 0f, 0f, 0f, 0f }, new float[] { 0f, num2, 0f, 0f, 0f }, new float[] { 0f, 0f, num2, 0f, 0f }, new float[] { 0f, 0f, 0f, 1f, 0f }, new float[] { num, num, num, 0f, 1f } }));
                     imageAttr.SetGamma(this._gamma);
                     graphics.DrawImage(image, new Rectangle(Point.Empty, image.Size), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, imageAttr);
+                    imageAttr.Dispose();
                 }
                 finally
                 {

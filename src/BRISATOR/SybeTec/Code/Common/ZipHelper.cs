@@ -22,7 +22,7 @@ namespace SybeTec.Code.Common
             try
             {
 
-                dir = dir.TrimEnd(new char[] { '\\' });
+                dir = dir.TrimEnd(new char[] { '\\', '/' });
 
                 bool b = false;
                 using (ZipOutputStream zos = new ZipOutputStream(File.Create(zipfile)))
@@ -34,7 +34,7 @@ namespace SybeTec.Code.Common
                         {
                             FileInfo fi = new FileInfo(fileName);
                             byte[] buffer = new byte[4096];
-                            ZipEntry entry = new ZipEntry(fileName.Replace(dir + "/", ""));
+                            ZipEntry entry = new ZipEntry(fileName.Replace(dir + "\\", "").Replace(dir + "/", ""));
                             entry.DateTime = fi.LastWriteTime;
                             zos.PutNextEntry(entry);
                             using (FileStream fs = File.OpenRead(fileName))
@@ -100,6 +100,7 @@ namespace SybeTec.Code.Common
                             {
                                 Directory.CreateDirectory(fi.DirectoryName);
                             }
+                            if (entry.IsDirectory) continue;
                             if (File.Exists(target) && ((File.GetAttributes(target)) != FileAttributes.Normal)) File.SetAttributes(target, FileAttributes.Normal);
                             FileStream streamWriter = File.Create(target);
                             int size = 2048;

@@ -268,12 +268,13 @@ namespace SybeTec.Code.Common
             {
                 results = new byte[bufferSize];
                 fops = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                fops.Seek(bufferSize * index, SeekOrigin.Current);
+                fops.Seek((long)bufferSize * index, SeekOrigin.Current);
                 int len = fops.Read(results, 0, bufferSize);
                 Array.Resize(ref results, len);
             }
             catch
             {
+                results = null;
             }
             finally
             {
@@ -297,7 +298,7 @@ namespace SybeTec.Code.Common
             FileStream fops = null;
             try
             {
-                int pos = bufferSize * index;
+                long pos = (long)bufferSize * index;
                 // 如果文件大小小于块大小
                 // 那么文件大小就是块大小
                 if (fileSize <= bufferSize)
@@ -308,7 +309,7 @@ namespace SybeTec.Code.Common
                 // 那么块大小即等于文件大小减去块大小乘以块的索引
                 else if ((totalBuffer - 1) == index)
                 {
-                    bufferSize = (int)(fileSize - (bufferSize * index));
+                    bufferSize = (int)(fileSize - pos);
                 }
                 results = new byte[bufferSize];
                 fops = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
@@ -317,6 +318,7 @@ namespace SybeTec.Code.Common
             }
             catch
             {
+                results = null;
             }
             finally
             {
@@ -345,7 +347,7 @@ namespace SybeTec.Code.Common
                 {
                     fops = new FileStream(file, FileMode.Open,
                         FileAccess.ReadWrite, FileShare.ReadWrite);
-                    fops.Seek(bufferSize * index, SeekOrigin.Current);
+                    fops.Seek((long)bufferSize * index, SeekOrigin.Current);
                     fops.Write(buffer, 0, buffer.Length);
                     results = true;
                 }
