@@ -412,6 +412,7 @@ namespace SybeTec.Code.JSObjects
                 catch (Exception ex)
                 {
                     success = false;
+                    json = new JObject();
                     LogHelper.Log(GetString(27564) + ex.Message + GetString(27638) + response);
                 }
             }

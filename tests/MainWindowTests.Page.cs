@@ -125,6 +125,19 @@ namespace SybeTec.Tests
         }
 
         [Fact]
+        public void SelectingASessionNotInTheCacheStillSendsTheOperator()
+        {
+            using (new TestServer())
+            using (AppRunner app = StartMain())
+            {
+                app.Main.CallFunction("JsMainLeftObject.jschat", "[{\"SessionId\":\"424242\"}]");
+                string sent = AppRunner.WaitForScript(app.Main, "[callback] getFENSALIXJson(");
+                Assert.Contains("\"operatorname\":\"admin\"", sent);
+                Assert.Contains("\"sid\":null", sent);
+            }
+        }
+
+        [Fact]
         public void ServerMessagesReachTheOperatorPanel()
         {
             using (TestServer server = new TestServer())

@@ -89,6 +89,7 @@ namespace SybeTec.Forms
                             Dictionary<string, object> setting = new Dictionary<string, object>();
                             setting["OperatorStatus"] = status;
                             OperatorCacheManager.UpdateCacheModel<OperatorItem>(setting, "OperatorID='" + Config.OperatorID + "'");
+                            success = true;
                         }
                     }
                     if (this.IsHandleCreated && !this.IsDisposed)

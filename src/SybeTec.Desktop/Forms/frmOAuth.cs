@@ -227,7 +227,7 @@ namespace SybeTec.Forms
 							Config.MaxGeneral = CheckData.Check_Int(data[ConstResource.str("frmOAuth_maxgeneral")]);
 							Config.RecordURL = CheckData.Check_String(data[ConstResource.str("frmOAuth_recordurl")]);
 							Config.LoginTicks = CheckData.Check_Long(data[ConstResource.str("frmOAuth_loginticks")]);
-							OperatorItem operatorItem = OperatorCacheManager.GetCacheModel<OperatorItem>(ConstResource.str("frmOAuth_operatorCacheKey") + Config.OperatorID, "");
+							OperatorItem operatorItem = OperatorCacheManager.GetCacheModel<OperatorItem>(ConstResource.str("frmOAuth_operatorCacheKey") + Config.OperatorID, "") ?? new OperatorItem();
 							Config.Avatar = operatorItem.avatar;
 							Config.Generalnum = operatorItem.generalnum;
 							Config.GeneralIds = operatorItem.generalids;
@@ -302,6 +302,14 @@ namespace SybeTec.Forms
 						this.BeginInvoke(new Action(delegate()
 						{
 							errorlog.tip = LangResource.GetLangResourceStr("Login_Tips_22");
+							this.lblmessage.Text = errorlog.tip;
+						}));
+					}
+					else if (ex.Message.IndexOf(ConstResource.str("frmOAuth_socket")) < 0 && this.IsHandleCreated && !this.IsDisposed)
+					{
+						this.BeginInvoke(new Action(delegate()
+						{
+							errorlog.tip = LangResource.GetLangResourceStr("OAuth_Tips_Unknown");
 							this.lblmessage.Text = errorlog.tip;
 						}));
 					}

@@ -321,7 +321,7 @@ namespace SybeTec.Forms
                             Config.RecordURL = jObject["Data"]["recordurl"].Check_String();
                             Config.LoginStatus = data["LoginStatus"].Check_Int();
                             Config.LoginTicks = jObject["Data"]["loginticks"].Check_Long();
-                            OperatorItem operatorItem = SybeTec.Code.OperatorCacheManager.GetCacheModel<OperatorItem>("operatorid=" + Config.OperatorID, "");
+                            OperatorItem operatorItem = SybeTec.Code.OperatorCacheManager.GetCacheModel<OperatorItem>("operatorid=" + Config.OperatorID, "") ?? new OperatorItem();
                             Config.Avatar = operatorItem.avatar;
                             Config.Generalnum = operatorItem.generalnum;
                             Config.GeneralIds = operatorItem.generalids;
@@ -406,6 +406,14 @@ namespace SybeTec.Forms
                         this.BeginInvoke(new Action(() =>
                         {
                             error.tip = LoginTip.ConnectFailed();
+                            this.ExecuteJavascript("receivedMessage(JSON.stringify({\"MessageType\":\"msg\",\"data\":" + JsonConvert.SerializeObject(error, Formatting.None) + "}));");
+                        }));
+                    }
+                    else if (exception.Message.IndexOf("服务器连接失败!") < 0 && this.IsHandleCreated && !this.IsDisposed)
+                    {
+                        this.BeginInvoke(new Action(() =>
+                        {
+                            error.tip = LoginTip.UnknownError();
                             this.ExecuteJavascript("receivedMessage(JSON.stringify({\"MessageType\":\"msg\",\"data\":" + JsonConvert.SerializeObject(error, Formatting.None) + "}));");
                         }));
                     }

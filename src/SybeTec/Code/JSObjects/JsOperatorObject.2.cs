@@ -33,14 +33,14 @@ namespace SybeTec.Code.JSObjects
             string temp = string.Empty;
             if(success)
             {
-                settingForm.Chromium.ExecuteJavascript("FENSALIXExecCode='('+CleanCSharpVar(decodeURIComponent('success('" + BridgeMessages.SuccessMessage() + "')')||'null')+')';FENSALIXDataBackPost();");
+                settingForm.Chromium.ExecuteJavascript("FENSALIXExecCode='('+CleanCSharpVar(decodeURIComponent('" + ToBridgeLiteral("success('" + HttpUtility.JavaScriptStringEncode(BridgeMessages.SuccessMessage()) + "')") + "')||'null')+')';FENSALIXDataBackPost();");
 
                 temp = "success()";
                 settingForm.Chromium.Browser.GetFrame("bridge-iframe").ExecuteJavaScript("FENSALIXExecCode='('+CleanCSharpVar(decodeURIComponent('" + temp + "')||'null')+')';FENSALIXDataBackPost();");
             }
             else
             {
-                temp = BridgeMessages.ErrorMessage();
+                temp = BridgeMessages.ErrorMessage() + error;
 
                 bool isEmpty = error == "" ? true : false;
 
@@ -49,7 +49,7 @@ namespace SybeTec.Code.JSObjects
                     temp = BridgeMessages.EmptyErrorMessage();
                 }
 
-                settingForm.Chromium.ExecuteJavascript("FENSALIXExecCode='('+CleanCSharpVar(decodeURIComponent('error('" + temp + "')')||'null')+')';FENSALIXDataBackPost();");
+                settingForm.Chromium.ExecuteJavascript("FENSALIXExecCode='('+CleanCSharpVar(decodeURIComponent('" + ToBridgeLiteral("error('" + HttpUtility.JavaScriptStringEncode(temp) + "')") + "')||'null')+')';FENSALIXDataBackPost();");
             }
         }
 
@@ -67,7 +67,7 @@ namespace SybeTec.Code.JSObjects
             }
             else
             {
-                settingForm.Chromium.ExecuteJavascript("FENSALIXExecCode='('+CleanCSharpVar(decodeURIComponent('error('" + BridgeMessages.FailMessage() + "')')||'null')+')';FENSALIXDataBackPost();");
+                settingForm.Chromium.ExecuteJavascript("FENSALIXExecCode='('+CleanCSharpVar(decodeURIComponent('" + ToBridgeLiteral("error('" + HttpUtility.JavaScriptStringEncode(BridgeMessages.FailMessage()) + "')") + "')||'null')+')';FENSALIXDataBackPost();");
             }
         }
 
