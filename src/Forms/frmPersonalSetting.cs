@@ -338,10 +338,12 @@ namespace SybeTec.Forms
                 dialog.Filter = Properties.Resources.SoundFileFilter;
                 if (dialog.ShowDialog() != DialogResult.OK)
                 {
+                    dialog.Dispose();
                     return;
                 }
 
                 string source = dialog.FileName;
+                dialog.Dispose();
                 FileInfo fi = new FileInfo(source);
                 if (fi.Length > Config.Sound_Size_Max)
                 {

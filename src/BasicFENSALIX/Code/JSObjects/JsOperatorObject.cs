@@ -105,9 +105,9 @@ namespace SybeTec.Code.JSObjects
                 paramDict[JS_Parameter.User_Password] = CheckData.Check_String(data[JS_Parameter.User_Password]);
 
                 string callback_json = settingForm.SybeTecHttpRequest(HttpConstant.POST, ApiURLModel.Api_In_SaveUserPwd, paramDict, "");
-                JObject success_obj = JsonConvert.DeserializeObject(callback_json) as JObject;
-                bool success = !CheckData.Check_Bool(success_obj[JS_Parameter.Success]);
-                string error = CheckData.Check_String(success_obj[JS_Parameter.Error]);
+                JObject success_obj = string.Compare(Resources.RequestFail, callback_json) != 0 ? JsonConvert.DeserializeObject(callback_json) as JObject : null;
+                bool success = success_obj != null && !CheckData.Check_Bool(success_obj[JS_Parameter.Success]);
+                string error = success_obj == null ? string.Empty : CheckData.Check_String(success_obj[JS_Parameter.Error]);
                 if (success)
                 {
                     error = string.Empty;

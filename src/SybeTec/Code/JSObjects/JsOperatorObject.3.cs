@@ -168,6 +168,8 @@ namespace SybeTec.Code.JSObjects
                 catch (Exception ex)
                 {
                     LogHelper.Log("operatorManager_" + act + "_ERR:" + ex.ToString());
+                    if (obj.settingForm.IsHandleCreated && !obj.settingForm.IsDisposed)
+                        obj.settingForm.BeginInvoke(new Action(() => obj.settingForm.Chromium.Browser.GetFrame("operatorManager").ExecuteJavaScript("OperatorCfg.showResult(" + JsonConvert.SerializeObject(new { success = false, error = string.Empty }, Formatting.None) + ");")));
                 }
             }
         }

@@ -20,8 +20,8 @@ namespace SybeTec.Code.JSObjects
                     Dictionary<string, string> parmDic = new Dictionary<string, string>();
                     string json = settingForm.SybeTecHttpRequest(Resources.JsOperatorObject,
                         Resources.MenuGet, parmDic, "");
-                    JObject o = JsonConvert.DeserializeObject(json) as JObject;
-                    if (!CheckData.Check_Bool(o[Resources.IsError]))
+                    JObject o = string.Compare(Resources.RequestFail, json) != 0 ? JsonConvert.DeserializeObject(json) as JObject : null;
+                    if (o != null && !CheckData.Check_Bool(o[Resources.IsError]))
                     {
                         success = true;
                     }
