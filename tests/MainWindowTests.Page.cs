@@ -133,7 +133,7 @@ namespace SybeTec.Tests
                 app.Main.CallFunction("JsMainLeftObject.jschat", "[{\"SessionId\":\"424242\"}]");
                 string sent = AppRunner.WaitForScript(app.Main, "[callback] getFENSALIXJson(");
                 Assert.Contains("\"operatorname\":\"admin\"", sent);
-                Assert.Contains("\"sid\":null", sent);
+                Assert.Contains("\"sid\":null,\"history\":null", sent);
             }
         }
 

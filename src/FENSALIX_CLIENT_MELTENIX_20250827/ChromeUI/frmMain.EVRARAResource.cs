@@ -33,7 +33,7 @@ namespace SybeTec.Forms
                     var before = now.AddDays(-7);
                     var end = DateTime.Now;
                     var phone = (session == null ? null : session.telphone) + "";
-                    var history = new HistoryData().GetHistoryData(before, end, string.Format("WHERE [usertel]='{0}' and [ActualTime]>='{1:yyyy-MM-dd HH:mm:ss}' and [ActualTime]<='{2:yyyy-MM-dd HH:mm:ss}'", phone.Replace("'", "''"), before, end), "", 60000, 0);
+                    var history = session == null ? null : new HistoryData().GetHistoryData(before, end, string.Format("WHERE [usertel]='{0}' and [ActualTime]>='{1:yyyy-MM-dd HH:mm:ss}' and [ActualTime]<='{2:yyyy-MM-dd HH:mm:ss}'", phone.Replace("'", "''"), before, end), "", 60000, 0);
                     data.Add("vid", op == null ? null : JToken.FromObject(op));
                     data.Add("sid", session == null ? null : JToken.FromObject(session));
                     data.Add("history", history == null ? null : JToken.FromObject(history));
