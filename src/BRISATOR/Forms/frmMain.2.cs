@@ -46,7 +46,7 @@ namespace SybeTec.Forms
 
                     // 客服信息
                     var operatorModel = OperatorCacheManager.GetCacheModel<OperatorItem>(KeyConst.OperatorModelKey + Config.OperatorID, "");
-                    sessiondata.Add("operatorid", JToken.FromObject(operatorModel));
+                    sessiondata.Add("operatorid", operatorModel == null ? null : JToken.FromObject(operatorModel));
 
                     // 加载历史会话
                     DateTime starttime = DateTime.Now.AddDays(-7);
@@ -92,7 +92,7 @@ namespace SybeTec.Forms
 
                 // 客服信息
                 var operatorModel = OperatorCacheManager.GetCacheModel<OperatorItem>(KeyConst.OperatorModelKey + Config.OperatorID, "");
-                memberdata.Add("operatorid", JToken.FromObject(operatorModel));
+                memberdata.Add("operatorid", operatorModel == null ? null : JToken.FromObject(operatorModel));
                 this.Chromium.Browser.GetFrame("chatmain").ExecuteJavaScript("OnLoadSessionMemberJSON(" + JsonConvert.SerializeObject(memberdata, Formatting.None, Consts.DateTimeConverter) + ")");
             }
         }
