@@ -173,6 +173,7 @@ namespace SybeTec.Tests
         public void NewTaskFromImportedMobileNumbers()
         {
             string wrong = WriteSheet("batch_wrong.xls", new[] { "name", "mobile" }, new object[] { "张三", "13812345678" });
+            string noRemark = WriteSheet("batch_noremark.xls", new[] { "name", "phone" }, new object[] { "王五", "13700001111" });
             string sheet = WriteSheet("batch_numbers.xls", new[] { "name", "phone", "remark" },
                 new object[] { "张三", "13812345678", "老客户" },
                 new object[] { "李四", 15900001111d, "" },
@@ -186,8 +187,12 @@ namespace SybeTec.Tests
                 Browse(dialog, wrong);
                 AppRunner.WaitForScript(dialog, "showTip('The selected file does not match the import template.');");
 
+                Browse(dialog, noRemark);
+                Assert.Equal("13700001111", (string)Argument(AppRunner.WaitForScript(dialog, "receiveBatchAssignOutTaskFile("))["list"].Single()["phone"]);
+
+                int n = dialog.ScriptLog.Count;
                 Browse(dialog, sheet);
-                JObject imported = Argument(AppRunner.WaitForScript(dialog, "receiveBatchAssignOutTaskFile("));
+                JObject imported = Argument(WaitAfter(dialog, n, "receiveBatchAssignOutTaskFile("));
                 Assert.Equal(new[] { "13812345678", "15900001111" }, imported["list"].Select(r => (string)r["phone"]));
 
                 dialog.CallFunction(Task + "BatchAssignOutTaskFile", "[{\"taskname\":\"四月提醒\",\"destuserids\":\"2,3\",\"outstatus\":0,\"rows\":" + imported["list"] + "}]");
@@ -220,7 +225,7 @@ namespace SybeTec.Tests
                 dialog.CallFunction(Task + "BatchDeleteOutTask", "[]");
                 Assert.Contains("{\"dialog\":{\"outcallid\":2}}", AppRunner.WaitForScript(dialog, "_backstagemgr.batchMethod.callback('deleteout',"));
                 Assert.Null(server.Server.Store.FindAccount(10000).FindBatchTask(2));
-                dialog.Invoke(new Action(dialog.Close));
+                dialog.CallFunction(Task + "Batch_CloseDialog", "[]");
                 WaitClosed(dialog);
             }
         }

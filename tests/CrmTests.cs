@@ -123,6 +123,12 @@ namespace SybeTec.Tests
                 Assert.Equal("北京新公司", new CRMData().GetCustomItemByID("c0002").company);
                 Assert.Equal(11, new CRMData().GetCustomTagList("c0002").Single().tagid);
                 Assert.Equal(11, server.Server.Store.FindAccount(10000).customertags.Single(t => t.customid == "c0002").tagid);
+                List<CustomerTag> tags = server.Server.Store.FindAccount(10000).customertags;
+                tags.Single(t => t.id == 1).isdel = 1;
+                tags.Add(new CustomerTag { id = 4, tagid = 12, customid = "c0001", operatorid = 2, ticks = 7 });
+                crm.CallFunction("JsCrmObject.AddCustomer", "[{\"customid\":\"c0001\",\"name\":\"张三\",\"tel\":\"13900000001\",\"callback\":\"otherSaved\"}]");
+                Callback(crm, "otherSaved");
+                Assert.Equal(new[] { "4:12" }, new CRMData().GetCustomTagList("c0001").Select(t => t.id + ":" + t.tagid));
             }
         }
 
@@ -196,7 +202,8 @@ namespace SybeTec.Tests
                     Assert.Equal("姓名", book.GetSheetAt(0).GetRow(0).GetCell(0).StringCellValue);
                     Assert.Equal(2, book.GetSheetAt(0).LastRowNum);
                 }
-                string rows = "[{\"CaseNum\":\"A1\",\"Phone\":\"13900000001\",\"StudentName\":\"张三\",\"Channel\":\"官网\",\"Status\":1,\"Consultant\":\"陈\",\"SRConsultant\":\"老师\",\"StudentContent\":\"已回访\",\"OperatorID\":1,\"VisitDate\":\"2024-02-01\",\"DealTime\":\"\",\"CreateTime\":\"2024-01-01\",\"UpdateTime\":\"2024-01-02\"}]";
+                string rows = "[{\"CaseNum\":\"A1\",\"Phone\":\"13900000001\",\"StudentName\":\"张三\",\"Channel\":\"官网\",\"Status\":1,\"Consultant\":\"陈\",\"SRConsultant\":\"老师\",\"StudentContent\":\"已回访\",\"OperatorID\":1,\"VisitDate\":\"2024-02-01\",\"DealTime\":\"\",\"CreateTime\":\"2024-01-01\",\"UpdateTime\":\"2024-01-02\"},"
+                    + "{\"CaseNum\":\"A2\",\"Phone\":\"13900000002\",\"StudentName\":\"李四\",\"Status\":0,\"OperatorID\":null}]";
                 crm.CallFunction("JsCrmObject.saveExcelFile", JsonConvert.SerializeObject(new[] { new { excelString = rows } }));
                 AppRunner.AnswerFileDialog(xlsx);
                 AppRunner.WaitForScript(crm, "alert('文件保存成功')");
@@ -206,6 +213,7 @@ namespace SybeTec.Tests
                     Assert.Equal("139****0001", row.GetCell(1).StringCellValue);
                     Assert.Equal("成功", row.GetCell(4).StringCellValue);
                     Assert.Equal("admin", row.GetCell(7).StringCellValue);
+                    Assert.Equal("李四", book.GetSheetAt(0).GetRow(2).GetCell(2).StringCellValue);
                 }
             }
         }
@@ -225,6 +233,10 @@ namespace SybeTec.Tests
                 AppRunner.WaitForScript(crm, "showError('" + SybeTec.Code.JSObjects.CrmMessages.GetContentMatchedMessage() + "')");
                 crm.CallFunction("JsCrmObject.SendDataRequestX", "[{\"currPage\":1,\"pageSize\":2,\"url\":\"customers\",\"type\":\"POST\",\"data\":\"\"}]");
                 Assert.Contains("\"totalPage\":2,\"total\":3", AppRunner.WaitForScript(crm, "[SybeTec] try{dataRequestXCallback("));
+                crm.CallFunction("JsCrmObject.CrmExecuteSQL", "[{\"token\":\"t1\",\"keyWhere\":\"name='张三'\"}]");
+                string sql = AppRunner.WaitForScript(crm, "[main] crm_ExecuteSQL_CallBack(");
+                JArray args = JArray.Parse("[" + sql.Substring(31, sql.Length - 32) + "]");
+                Assert.Equal("name='张三'", (string)JObject.Parse((string)args[1])["keyWhere"]);
                 crm.CallFunction("JsCrmObject.CrmExecuteScalar", "[{\"token\":\"张\"}]");
                 AppRunner.WaitForScript(crm, "crm_ExecuteScalar_CallBack('");
                 crm.CallFunction("JsCrmObject.GetExpendData", "[{\"calledid\":1}]");

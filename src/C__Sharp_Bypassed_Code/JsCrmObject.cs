@@ -28,7 +28,7 @@ namespace SybeTec.Code.JSObjects
                 if (a)
                 {
                     jData = JsonConvert.DeserializeObject(s) as JObject;
-                    bool b = !CheckData.Check_Bool(jData["Error"]);
+                    bool b = jData != null && !CheckData.Check_Bool(jData["Error"]);
                     if (b)
                     {
                         success = true;
@@ -78,7 +78,7 @@ namespace SybeTec.Code.JSObjects
                 if (a)
                 {
                     jData = JsonConvert.DeserializeObject(s) as JObject;
-                    bool b = !CheckData.Check_Bool(jData["Error"]);
+                    bool b = jData != null && !CheckData.Check_Bool(jData["Error"]);
                     if (b)
                     {
                         success = true;

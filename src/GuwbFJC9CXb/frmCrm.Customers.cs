@@ -59,6 +59,7 @@ namespace SybeTec.Forms
             catch (Exception ex)
             {
                 LogHelper.Log("GetCustomerByWhere:" + ex.ToString());
+                ShowError(CrmMessages.GetFailMessage());
             }
         }
 
@@ -84,12 +85,17 @@ namespace SybeTec.Forms
                 {
                     crm.UpdateCustomItem(item);
                     List<CustomTagItem> localTags = crm.GetCustomTagList(item.customid);
+                    foreach (CustomTagItem tag in localTags ?? new List<CustomTagItem>())
+                    {
+                        if (!tags.Any(t => t.id == tag.id))
+                        {
+                            tag.isdel = 1;
+                            crm.AddCustomTagItem(tag);
+                        }
+                    }
                     foreach (CustomTagItem tag in tags)
                     {
-                        if (localTags == null || localTags.Count == 0)
-                            crm.AddCustomTagItem(tag);
-                        else
-                            crm.UpdateCustomTagColumns(item.customid, tag.tagid, tag.operatorid);
+                        crm.AddCustomTagItem(tag);
                     }
                 }
                 ShowSuccess(Prompts.SucceededText());
@@ -98,6 +104,7 @@ namespace SybeTec.Forms
             catch (Exception ex)
             {
                 LogHelper.Log("AddCustomer:" + ex.ToString());
+                ShowError(CrmMessages.GetFailMessage());
             }
         }
 
@@ -124,6 +131,7 @@ namespace SybeTec.Forms
             catch (Exception ex)
             {
                 LogHelper.Log("GetCustomerInfoByID:" + ex.ToString());
+                ShowError(CrmMessages.GetFailMessage());
             }
         }
 
@@ -154,6 +162,7 @@ namespace SybeTec.Forms
             catch (Exception ex)
             {
                 LogHelper.Log("GetCustomerServicesInfoByID:" + ex.ToString());
+                ShowError(CrmMessages.GetFailMessage());
             }
         }
 
@@ -176,6 +185,7 @@ namespace SybeTec.Forms
             catch (Exception ex)
             {
                 LogHelper.Log("AddCustomerServices:" + ex.ToString());
+                ShowError(CrmMessages.GetFailMessage());
             }
         }
 
@@ -197,6 +207,7 @@ namespace SybeTec.Forms
             catch (Exception ex)
             {
                 LogHelper.Log("ChangeOrderStatus:" + ex.ToString());
+                ShowError(CrmMessages.GetFailMessage());
             }
         }
 
@@ -220,6 +231,7 @@ namespace SybeTec.Forms
             catch (Exception ex)
             {
                 LogHelper.Log("GetUserByWhere:" + ex.ToString());
+                ShowError(CrmMessages.GetFailMessage());
             }
         }
 
@@ -252,6 +264,7 @@ namespace SybeTec.Forms
             catch (Exception ex)
             {
                 LogHelper.Log("SetCustomerOwner:" + ex.ToString());
+                ShowError(CrmMessages.GetFailMessage());
             }
         }
 
@@ -295,6 +308,7 @@ namespace SybeTec.Forms
             catch (Exception ex)
             {
                 LogHelper.Log("OutResult:" + ex.ToString());
+                ShowError("导出失败");
             }
         }
 

@@ -416,7 +416,7 @@ namespace SybeTec.Code.Data
             if (string.IsNullOrEmpty(_ConnectionString))
             {
                 LogHelper.Log("本地数据库文件未找到！");
-                return result;
+                return false;
             }
             if (dicData == null || dicData.Count == 0 || string.IsNullOrEmpty(id)) return result;
 
@@ -466,7 +466,7 @@ namespace SybeTec.Code.Data
             if (string.IsNullOrEmpty(_ConnectionString))
             {
                 LogHelper.Log("本地数据库文件未找到！");
-                return result;
+                return false;
             }
 
             try
@@ -490,6 +490,7 @@ namespace SybeTec.Code.Data
                         }
                         catch (Exception ex)
                         {
+                            result = false;
                             LogHelper.Log("更新客户类型表失败：" + ex.ToString());
                         }
                         conn.Close();
@@ -684,7 +685,7 @@ namespace SybeTec.Code.Data
                 }
                 if (ignoredeleted)
                 {
-                    strSql = strSql + " and isdel=0";
+                    strSql = strSql + (string.IsNullOrEmpty(where) ? " where" : " and") + " isdel=0";
                 }
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {

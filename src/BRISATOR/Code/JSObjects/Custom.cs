@@ -353,35 +353,46 @@ namespace SybeTec.Code.JSObjects
                 }
                 new Action(() =>
                 {
-                    string extname = string.Empty;
-                    if (ofd.SafeFileName.LastIndexOf('.') > -1)
+                    try
                     {
-                        extname = ofd.SafeFileName.Substring(ofd.SafeFileName.LastIndexOf('.'));
+                        string extname = string.Empty;
+                        if (ofd.SafeFileName.LastIndexOf('.') > -1)
+                        {
+                            extname = ofd.SafeFileName.Substring(ofd.SafeFileName.LastIndexOf('.'));
+                        }
+                        Dictionary<string, string> postdata = new Dictionary<string, string>();
+                        postdata["fileExt"] = extname;
+                        string response = settingForm.SybeTecHttpRequest("clientApi", "uploadSoundFile", postdata, filename);
+                        if (string.Compare("", response) == 0)
+                        {
+                            return;
+                        }
+                        JObject jdata = JsonConvert.DeserializeObject(response) as JObject;
+                        if (!settingForm.IsHandleCreated || settingForm.IsDisposed)
+                        {
+                            return;
+                        }
+                        if (jdata == null)
+                        {
+                            settingForm.BeginInvoke(new Action(ShowUploadResponseInvalid));
+                            return;
+                        }
+                        if (Convert.ToBoolean(jdata["error"]))
+                        {
+                            settingForm.BeginInvoke(new Action(ShowUploadFailed));
+                            return;
+                        }
+                        string message = jdata["message"] == null ? string.Empty : jdata["message"].ToString();
+                        settingForm.BeginInvoke(new Action(() => settingForm.Chromium.Browser.GetFrame(Consts.FRAMENAMEMAIN).ExecuteJavaScript(string.Concat("showUploadTip(", JsonConvert.SerializeObject(message), ");"))));
                     }
-                    Dictionary<string, string> postdata = new Dictionary<string, string>();
-                    postdata["fileExt"] = extname;
-                    string response = settingForm.SybeTecHttpRequest("clientApi", "uploadSoundFile", postdata, filename);
-                    if (string.Compare("", response) == 0)
+                    catch (Exception ex)
                     {
-                        return;
+                        LogHelper.Log("JsCustomObject.LoadSoundFileAndCacheToServer.Exception:" + ex.ToString());
+                        if (settingForm.IsHandleCreated && !settingForm.IsDisposed)
+                        {
+                            settingForm.BeginInvoke(new Action(ShowUploadFailed));
+                        }
                     }
-                    JObject jdata = JsonConvert.DeserializeObject(response) as JObject;
-                    if (!settingForm.IsHandleCreated || settingForm.IsDisposed)
-                    {
-                        return;
-                    }
-                    if (jdata == null)
-                    {
-                        settingForm.BeginInvoke(new Action(ShowUploadResponseInvalid));
-                        return;
-                    }
-                    if (Convert.ToBoolean(jdata["error"]))
-                    {
-                        settingForm.BeginInvoke(new Action(ShowUploadFailed));
-                        return;
-                    }
-                    string message = jdata["message"] == null ? string.Empty : jdata["message"].ToString();
-                    settingForm.Chromium.Browser.GetFrame(Consts.FRAMENAMEMAIN).ExecuteJavaScript(string.Concat("showUploadTip(", JsonConvert.SerializeObject(message), ");"));
                 }).BeginInvoke(null, null);
             }
             catch (Exception ex)

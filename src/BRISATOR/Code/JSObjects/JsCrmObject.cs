@@ -34,7 +34,7 @@ namespace SybeTec.Code.JSObjects
                 if (String.Compare("连接服务器发生异常", result) != 0)
                 {
                     jData = JsonConvert.DeserializeObject(result) as JObject;
-                    if (!CheckData.Check_Bool(jData["error"]))
+                    if (jData != null && !CheckData.Check_Bool(jData["error"]))
                     {
                         success = true;
                     }
@@ -84,7 +84,7 @@ namespace SybeTec.Code.JSObjects
                 if (String.Compare("连接服务器发生异常", result) != 0)
                 {
                     jData = JsonConvert.DeserializeObject(result) as JObject;
-                    if (!CheckData.Check_Bool(jData["error"]))
+                    if (jData != null && !CheckData.Check_Bool(jData["error"]))
                     {
                         success = true;
                     }

@@ -106,7 +106,7 @@ namespace SybeTec.Code.JSObjects
                                     if (String.Compare("连接服务器发生异常", resMsg) != 0)
                                     {
                                         jData = JsonConvert.DeserializeObject(resMsg) as JObject;
-                                        if (!CheckData.Check_Bool(jData["error"]))
+                                        if (jData != null && !CheckData.Check_Bool(jData["error"]))
                                         {
                                             success = true;
                                         }
@@ -231,7 +231,7 @@ namespace SybeTec.Code.JSObjects
                                     if (String.Compare("连接服务器发生异常", resMsg) != 0)
                                     {
                                         jData = JsonConvert.DeserializeObject(resMsg) as JObject;
-                                        if (!CheckData.Check_Bool(jData["error"]))
+                                        if (jData != null && !CheckData.Check_Bool(jData["error"]))
                                         {
                                             success = true;
                                         }
@@ -289,15 +289,22 @@ namespace SybeTec.Code.JSObjects
                             new Action(() =>
                             {
                                 bool success = false;
-                                DataTable dt = JsonConvert.DeserializeObject<DataTable>(CheckData.Check_String(outtask["rows"]));
-                                Dictionary<string, string> header = new Dictionary<string, string>();
-                                header.Add("name", "名称");
-                                header.Add("type", "类型");
-                                header.Add("createDate", "创建时间");
-                                header.Add("state", "状态");
-                                if (dt != null && dt.Rows.Count > 0)
+                                try
                                 {
-                                    success = NPOIHelper.PageSaveToXls(filename, dt, header);
+                                    DataTable dt = JsonConvert.DeserializeObject<DataTable>(CheckData.Check_String(outtask["rows"]));
+                                    Dictionary<string, string> header = new Dictionary<string, string>();
+                                    header.Add("name", "名称");
+                                    header.Add("type", "类型");
+                                    header.Add("createDate", "创建时间");
+                                    header.Add("state", "状态");
+                                    if (dt != null && dt.Rows.Count > 0)
+                                    {
+                                        success = NPOIHelper.PageSaveToXls(filename, dt, header);
+                                    }
+                                }
+                                catch (Exception e)
+                                {
+                                    LogHelper.Log("ExportExcels" + e.ToString());
                                 }
                                 if (frmOutbound.IsHandleCreated && !frmOutbound.IsDisposed)
                                 {
@@ -310,6 +317,7 @@ namespace SybeTec.Code.JSObjects
                                         }
                                         else
                                         {
+                                            frmOutbound.Chromium.ExecuteJavascript("hideExportInfo();");
                                             frmOutbound.Chromium.ExecuteJavascript("alert('" + "导出失败！" + "')");
                                         }
                                     }));
@@ -364,7 +372,7 @@ namespace SybeTec.Code.JSObjects
                                 if (String.Compare("连接服务器发生异常", resMsg) != 0)
                                 {
                                     jData = JsonConvert.DeserializeObject(resMsg) as JObject;
-                                    if (!CheckData.Check_Bool(jData["error"]))
+                                    if (jData != null && !CheckData.Check_Bool(jData["error"]) && jData["data"] != null)
                                     {
                                         success = true;
                                     }

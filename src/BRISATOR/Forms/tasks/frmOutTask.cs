@@ -57,7 +57,7 @@ namespace SybeTec.Forms
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
-            if (m.Msg == 0x104)
+            if (m.Msg == 0x100)
             {
                 if (m.WParam.ToInt32() == (int)Keys.F12)
                 {

@@ -390,10 +390,10 @@ namespace SybeTec.Code.Data
             if (String.IsNullOrEmpty(_ConnectionString))
             {
                 LogHelper.Log("数据库连接字符串异常");
-                return ret;
+                return false;
             }
 
-            if (dicData == null || dicData.Count == 0 || String.IsNullOrEmpty(id)) return ret;
+            if (dicData == null || dicData.Count == 0 || String.IsNullOrEmpty(id)) return false;
 
             try
             {
@@ -412,6 +412,7 @@ namespace SybeTec.Code.Data
                         }
                         catch (Exception ex)
                         {
+                            ret = false;
                             LogHelper.Log("WorkOrderData UpdateWorkOrderColumns : " + ex.ToString());
                         }
 

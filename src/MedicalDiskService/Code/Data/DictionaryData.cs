@@ -349,7 +349,7 @@ namespace SybeTec.Code.Data
             if (string.IsNullOrEmpty(_ConnectionString))
             {
                 LogHelper.Log("连接为空，请检查配置！");
-                return returnBool;
+                return false;
             }
             else
             {
@@ -370,6 +370,7 @@ namespace SybeTec.Code.Data
                             }
                             catch (Exception ex)
                             {
+                                returnBool = false;
                                 LogHelper.Log("更新数据字典出错：" + ex.ToString());
                             }
 

@@ -23,9 +23,9 @@ namespace SybeTec.Code.JSObjects
                     JObject result = new JObject();
                     var p = jData["keyWhere"] == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(jData["keyWhere"]);
                     result.Add("keyWhere", p);
-                    this.frm.Chromium.Browser.GetFrame("main").ExecuteJavaScript("crm_ExecuteSQL_CallBack('" + CheckData.Check_String(data["token"]) + "','" +
-                        Newtonsoft.Json.JsonConvert.SerializeObject(result, Formatting.None, Consts.DateTimeConverter)
-                        + "')");
+                    this.frm.Chromium.Browser.GetFrame("main").ExecuteJavaScript("crm_ExecuteSQL_CallBack(" + JsonConvert.SerializeObject(CheckData.Check_String(data["token"])) + "," +
+                        JsonConvert.SerializeObject(Newtonsoft.Json.JsonConvert.SerializeObject(result, Formatting.None, Consts.DateTimeConverter))
+                        + ")");
                 }
                 else
                 {

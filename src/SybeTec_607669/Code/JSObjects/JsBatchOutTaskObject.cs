@@ -29,7 +29,7 @@ namespace SybeTec.Code.JSObjects
             this.AddFunction("DownloadBatchCallOutFile").Execute += new CfrV8HandlerExecuteEventHandler(OnDownloadBatchCallOutFile);
             this.AddFunction("BatchGetStatDetailData").Execute += new CfrV8HandlerExecuteEventHandler(OnBatchGetStatDetailData);
             this.AddFunction("Batch_BrowseFile").Execute += new CfrV8HandlerExecuteEventHandler(OnBrowseFile);
-            this.AddFunction("Batch_CloseDialog").Execute += new CfrV8HandlerExecuteEventHandler(OnOpenBrowser);
+            this.AddFunction("Batch_CloseDialog").Execute += new CfrV8HandlerExecuteEventHandler(OnCloseDialog);
         }
 
         void OnBatchAssignOutTask(object sender, CfrV8HandlerExecuteEventArgs e)
@@ -94,6 +94,11 @@ namespace SybeTec.Code.JSObjects
             {
                 SybeTec.Code.Common.LogHelper.Log("frmMainPc.AssignOutTask error:" + ex.ToString());
             }
+        }
+
+        void OnCloseDialog(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            batchForm.BeginInvoke(new Action(batchForm.Close));
         }
 
         void OnOpenBrowser(object sender, CfrV8HandlerExecuteEventArgs e)
@@ -164,7 +169,7 @@ namespace SybeTec.Code.JSObjects
                         JObject item = new JObject();
                         item.Add("name", CheckData.Check_String(row["name"]));
                         item.Add("phone", phone);
-                        item.Add("remark", CheckData.Check_String(row["remark"]));
+                        item.Add("remark", table.Columns.Contains("remark") ? CheckData.Check_String(row["remark"]) : "");
                         list.Add(item);
                     }
                     SybeTec.Code.Common.LogHelper.Log("Invalid phone numbers in import file:" + invalidPhones);

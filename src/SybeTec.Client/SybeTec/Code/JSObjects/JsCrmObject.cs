@@ -90,7 +90,7 @@ namespace SybeTec.Code.JSObjects
                     string consultant = CheckData.Check_String(dataTable.Rows[i]["Consultant"]);
                     string srConsultant = CheckData.Check_String(dataTable.Rows[i]["SRConsultant"]);
                     string consultantName = "无";
-                    if (!string.IsNullOrEmpty(consultant) && !string.IsNullOrEmpty(srConsultant))
+                    if (!string.IsNullOrEmpty(consultant))
                     {
                         if (string.Compare(consultant, "无") == 0)
                         {
@@ -136,7 +136,7 @@ namespace SybeTec.Code.JSObjects
                     operatorItems = OperatorCacheManager.GetOperators();
                     foreach (var one in operatorItems)
                     {
-                        long CReportedID = Convert.ToInt64(dataTable.Rows[i]["OperatorID"]);
+                        long CReportedID = CheckData.Check_Long(dataTable.Rows[i]["OperatorID"]);
                         if (CReportedID == one.operatorid)
                         {
                             dataTable.Rows[i]["Operator"] = one.operatorname;

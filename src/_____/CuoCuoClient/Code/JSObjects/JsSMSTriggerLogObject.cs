@@ -80,7 +80,7 @@ namespace SybeTec.Code.JSObjects
                                 res_data.Add(Consts.JS_INTER_DATA, listData == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(listData));
                                 res_data.Add(Consts.JS_INTER_CURR_LIST, currPage);
                                 res_data.Add(Consts.JS_INTER_PAGE_SIZE, pageSize);
-                                res_data.Add(Consts.JS_INTER_TOTAL_SIZE, (int)Math.Ceiling(CheckData.Check_Double(responseJsonData[Consts.API_KEY_TOTAL]) / pageSize));
+                                res_data.Add(Consts.JS_INTER_TOTAL_SIZE, pageSize > 0 ? (int)Math.Ceiling(CheckData.Check_Double(responseJsonData[Consts.API_KEY_TOTAL]) / pageSize) : 0);
                                 res_data.Add(Consts.JS_INTER_TOTAL_COUNT, CheckData.Check_Int(responseJsonData[Consts.API_KEY_TOTAL]));
                                 frm.Chromium.Browser.GetFrame(Consts.JS_FRAME_NAME).ExecuteJavaScript(Consts.JS_ADD_TRIGGER_LOG_CALLBACK + JsonConvert.SerializeObject(res_data, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }) + Consts.JS_FUNC_END);
                             }));
@@ -156,7 +156,7 @@ namespace SybeTec.Code.JSObjects
                                 res_data.Add(Consts.JS_INTER_DATA, listData == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(listData));
                                 res_data.Add(Consts.JS_INTER_CURR_LIST, currPage);
                                 res_data.Add(Consts.JS_INTER_PAGE_SIZE, pageSize);
-                                res_data.Add(Consts.JS_INTER_TOTAL_SIZE, (int)Math.Ceiling(CheckData.Check_Double(responseJsonData[Consts.API_KEY_TOTAL]) / pageSize));
+                                res_data.Add(Consts.JS_INTER_TOTAL_SIZE, pageSize > 0 ? (int)Math.Ceiling(CheckData.Check_Double(responseJsonData[Consts.API_KEY_TOTAL]) / pageSize) : 0);
                                 res_data.Add(Consts.JS_INTER_TOTAL_COUNT, CheckData.Check_Int(responseJsonData[Consts.API_KEY_TOTAL]));
                                 frm.Chromium.Browser.GetFrame(Consts.JS_FRAME_NAME).ExecuteJavaScript(Consts.JS_GET_TRIGGER_LOG_LIST_CALLBACK + JsonConvert.SerializeObject(res_data, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }) + Consts.JS_FUNC_END);
                             }));
