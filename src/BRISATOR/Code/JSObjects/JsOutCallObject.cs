@@ -310,14 +310,13 @@ namespace SybeTec.Code.JSObjects
                                 {
                                     frmOutbound.BeginInvoke(new Action(() =>
                                     {
+                                        frmOutbound.Chromium.ExecuteJavascript("hideExportInfo();");
                                         if (success)
                                         {
-                                            frmOutbound.Chromium.ExecuteJavascript("hideExportInfo();");
                                             frmOutbound.Chromium.ExecuteJavascript("showMessage('" + "导出成功！" + "')");
                                         }
                                         else
                                         {
-                                            frmOutbound.Chromium.ExecuteJavascript("hideExportInfo();");
                                             frmOutbound.Chromium.ExecuteJavascript("alert('" + "导出失败！" + "')");
                                         }
                                     }));
