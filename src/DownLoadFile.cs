@@ -63,8 +63,8 @@ namespace SybeTec.Code.Common
             }
             catch (Exception)
             {
-                fStream.Close();
                 if (httpFileStream != null) httpFileStream.Close();
+                try { fStream.Close(); } catch (IOException) { }   //写入出错后关闭时会再次写缓冲并出错，文件句柄仍已释放
                 bFlag = false;
             }
             return bFlag;

@@ -49,6 +49,8 @@ namespace SybeTec.Code.JSObjects
             catch (Exception ex)
             {
                 LogHelper.Log("【CrmGetVerifyCode】" + ex.ToString());
+                if (frm.IsHandleCreated && !frm.IsDisposed && onCompleted != null)
+                    frm.BeginInvoke(new Action(() => onCompleted(false, null)));
             }
         }
 
@@ -108,6 +110,8 @@ namespace SybeTec.Code.JSObjects
             catch (Exception ex)
             {
                 LogHelper.Log("【CrmVerifyCode】" + ex.ToString());
+                if (frm.IsHandleCreated && !frm.IsDisposed)
+                    frm.BeginInvoke(new Action(() => frm.Chromium.ExecuteJavascript("showCrmError('" + "failed" + "');")));
             }
         }
     }
