@@ -106,7 +106,7 @@ namespace SybeTec.Forms
                     DataTable rows = data.GetHistoryData(begin, end, where, orderby, size, index);
                     if (rows == null) throw new Exception("通话记录查询失败");     //查询出错时HistoryData已记录并返回null
                     JObject result = new JObject();
-                    result.Add("rows", rows == null ? new JArray() : JArray.FromObject(rows));
+                    result.Add("rows", JArray.FromObject(rows));
                     result.Add("total", total);
                     result.Add("pages", pages);
                     result.Add("page", index);
