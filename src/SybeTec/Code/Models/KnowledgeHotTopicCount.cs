@@ -1,6 +1,6 @@
 namespace SybeTec.Code.Models
 {
-    public class KnowledageHotTopicCount
+    public class KnowledgeHotTopicCount
     {
         public long questionid { get; set; }
         public string question { get; set; }
@@ -9,7 +9,7 @@ namespace SybeTec.Code.Models
         /// 标准构造函数
         /// </summary>
 
-        public KnowledageHotTopicCount()
+        public KnowledgeHotTopicCount()
         {
         }
     }

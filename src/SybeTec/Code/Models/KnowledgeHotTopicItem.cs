@@ -2,9 +2,9 @@ using System;
 
 namespace SybeTec.Code.Models
 {
-    public class KnowledageHotTopicItem
+    public class KnowledgeHotTopicItem
     {
-        public KnowledageHotTopicItem()
+        public KnowledgeHotTopicItem()
         {
             createtime = DateTime.Now;
         }
