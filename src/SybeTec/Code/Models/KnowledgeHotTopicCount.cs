@@ -1,6 +1,6 @@
 namespace SybeTec.Code.Models
 {
-    public class KnowledgeHotTopicCount
+    public class KnowledageHotTopicCount
     {
         public long questionid { get; set; }
         public string question { get; set; }
@@ -9,7 +9,7 @@ namespace SybeTec.Code.Models
         /// 标准构造函数
         /// </summary>
 
-        public KnowledgeHotTopicCount()
+        public KnowledageHotTopicCount()
         {
         }
     }

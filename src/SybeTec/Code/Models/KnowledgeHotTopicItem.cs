@@ -2,9 +2,9 @@ using System;
 
 namespace SybeTec.Code.Models
 {
-    public class KnowledgeHotTopicItem
+    public class KnowledageHotTopicItem
     {
-        public KnowledgeHotTopicItem()
+        public KnowledageHotTopicItem()
         {
             createtime = DateTime.Now;
         }
