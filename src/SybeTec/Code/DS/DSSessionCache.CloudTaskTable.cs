@@ -111,7 +111,7 @@ namespace SybeTec.Code.DS {
             internal static object CloneTableSchema(object a) => ((global::System.Data.DataTable)a).Clone();
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void InitializeColumns(object a) => ((CloudTaskDataTable)a).DItCprqJLG();
+            internal static void InitializeColumns(object a) => ((CloudTaskDataTable)a).InitClass();
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             internal static object GetColumns(object a) => ((global::System.Data.DataTable)a).Columns;

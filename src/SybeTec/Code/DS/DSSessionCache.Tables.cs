@@ -148,7 +148,7 @@ namespace SybeTec.Code.DS
                 InitializeColumns(this);
             }
 
-            internal void DItCprqJLG()
+            internal void InitClass()
             {
                 DSOperatorCache.AddModelColumns(this, "id", typeof(DummyCloudTaskItem));
                 appnameColumn = Columns["appname"];
