@@ -8,13 +8,13 @@ namespace BRISATOR
 	internal static class SystemMenuHelper
 	{
 		[DllImport("user32.dll", EntryPoint = "GetSystemMenu", CharSet = CharSet.Auto, SetLastError = true)]
-		private static extern IntPtr GetSystemMenu(IntPtr p0, bool p1);
+		private static extern IntPtr GetSystemMenu(IntPtr hWnd, bool bRevert);
 
 		[DllImport("user32.dll", EntryPoint = "AppendMenu", CharSet = CharSet.Auto, SetLastError = true)]
-		private static extern bool AppendMenu(IntPtr p0, int p1, int p2, string p3);
+		private static extern bool AppendMenu(IntPtr hMenu, int uFlags, int uIDNewItem, string lpNewItem);
 
 		[DllImport("user32.dll", EntryPoint = "InsertMenu", CharSet = CharSet.Auto, SetLastError = true)]
-		private static extern bool InsertMenu(IntPtr p0, int p1, int p2, int p3, string p4);
+		private static extern bool InsertMenu(IntPtr hMenu, int uPosition, int uFlags, int uIDNewItem, string lpNewItem);
 
 		public static int WmSysCommand;
 
@@ -25,11 +25,11 @@ namespace BRISATOR
 		public static int MenuItemId;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static void AddSystemMenuItem(object a)
+		public static void AddSystemMenuItem(object form)
 		{
 			//只有Windows窗口有系统菜单（user32）
 			if (Environment.OSVersion.Platform != PlatformID.Win32NT) return;
-			IntPtr intPtr = SystemMenuHelper.GetSystemMenu(SystemMenuHelper.GetHandle(a), false);
+			IntPtr intPtr = SystemMenuHelper.GetSystemMenu(SystemMenuHelper.GetHandle(form), false);
 			AppendMenu(intPtr, SystemMenuHelper.MfSeparator, 0, string.Empty);
 			AppendMenu(intPtr, SystemMenuHelper.MfString, SystemMenuHelper.MenuItemId, (string)SystemMenuHelper.GetString(14684));
 		}
@@ -45,9 +45,9 @@ namespace BRISATOR
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static IntPtr GetHandle(object a)
+		internal static IntPtr GetHandle(object control)
 		{
-			return ((Control)a).Handle;
+			return ((Control)control).Handle;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
