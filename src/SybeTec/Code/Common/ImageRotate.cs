@@ -18,16 +18,16 @@ namespace SybeTec.Code.Common
         public ImageRotate()
         {
             this._rotation = 0;
-            this._brigh = 0f;
-            this._contr = 1f;
-            this._gamma = 1f;
+            this._brigh = DEFAULT_BRIGH;
+            this._contr = DEFAULT_CONTR;
+            this._gamma = DEFAULT_GAMMA;
         }
 
         public bool HasChanged()
         {
-            bool flag = this._hasChanged;
+            bool changed = this._hasChanged;
             this._hasChanged = false;
-            return flag;
+            return changed;
         }
 
         public void IncRotate(int i)
@@ -48,9 +48,8 @@ namespace SybeTec.Code.Common
             }
         }
 
-        public Image apply(Image img)
+        public Image apply(Image image)
         {
-            Image image = img;
             if (this._rotation == 1)
             {
                 image.RotateFlip(RotateFlipType.Rotate90FlipNone);
@@ -63,15 +62,15 @@ namespace SybeTec.Code.Common
             {
                 image.RotateFlip(RotateFlipType.Rotate270FlipNone);
             }
-            if ((this.brigh != 0.0) || (this.contr != 1.0) || (this.gamma != 1.0))
+            if ((this.brigh != DEFAULT_BRIGH) || (this.contr != DEFAULT_CONTR) || (this.gamma != DEFAULT_GAMMA))
             {
                 Graphics graphics = Graphics.FromImage(image);
                 try
                 {
-                    float num = this._brigh;
-                    float num2 = this._contr;
+                    float brightness = this._brigh;
+                    float contrast = this._contr;
                     ImageAttributes imageAttr = new ImageAttributes();
-                    imageAttr.SetColorMatrix(new ColorMatrix(new float[][] { new float[] { num2, 0f, 0f, 0f, 0f }, new float[] { 0f, num2, 0f, 0f, 0f }, new float[] { 0f, 0f, num2, 0f, 0f }, new float[] { 0f, 0f, 0f, 1f, 0f }, new float[] { num, num, num, 0f, 1f } }));
+                    imageAttr.SetColorMatrix(new ColorMatrix(new float[][] { new float[] { contrast, 0f, 0f, 0f, 0f }, new float[] { 0f, contrast, 0f, 0f, 0f }, new float[] { 0f, 0f, contrast, 0f, 0f }, new float[] { 0f, 0f, 0f, 1f, 0f }, new float[] { brightness, brightness, brightness, 0f, 1f } }));
                     imageAttr.SetGamma(this._gamma);
                     graphics.DrawImage(image, new Rectangle(Point.Empty, image.Size), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, imageAttr);
                     imageAttr.Dispose();
@@ -91,21 +90,21 @@ namespace SybeTec.Code.Common
         {
             get
             {
-                return (double) this._brigh;
+                return this._brigh;
             }
             set
             {
-                float num = this._brigh;
+                float old = this._brigh;
                 if (value == 9001.0)
                 {
-                    this._brigh = 0f;
+                    this._brigh = DEFAULT_BRIGH;
                 }
                 else
                 {
                     this._brigh = (float) Math.Max(value, -0.99);
-                    this._brigh = (float) Math.Min((double) this._brigh, 0.99);
+                    this._brigh = (float) Math.Min(this._brigh, 0.99);
                 }
-                if (num != this._brigh)
+                if (old != this._brigh)
                 {
                     this._hasChanged = true;
                 }
@@ -116,21 +115,21 @@ namespace SybeTec.Code.Common
         {
             get
             {
-                return (double) this._contr;
+                return this._contr;
             }
             set
             {
-                float num = this._contr;
+                float old = this._contr;
                 if (value == 9001.0)
                 {
-                    this._contr = 1f;
+                    this._contr = DEFAULT_CONTR;
                 }
                 else
                 {
                     this._contr = (float) Math.Max(value, 0.01);
-                    this._contr = (float) Math.Min((double) this._contr, 10.0);
+                    this._contr = (float) Math.Min(this._contr, 10.0);
                 }
-                if (num != this._contr)
+                if (old != this._contr)
                 {
                     this._hasChanged = true;
                 }
@@ -141,21 +140,21 @@ namespace SybeTec.Code.Common
         {
             get
             {
-                return (double) this._gamma;
+                return this._gamma;
             }
             set
             {
-                float num = this._gamma;
+                float old = this._gamma;
                 if (value == 9001.0)
                 {
-                    this._gamma = 1f;
+                    this._gamma = DEFAULT_GAMMA;
                 }
                 else
                 {
                     this._gamma = (float) Math.Max(value, 0.01);
-                    this._gamma = (float) Math.Min((double) this._gamma, 10.0);
+                    this._gamma = (float) Math.Min(this._gamma, 10.0);
                 }
-                if (num != this._gamma)
+                if (old != this._gamma)
                 {
                     this._hasChanged = true;
                 }
