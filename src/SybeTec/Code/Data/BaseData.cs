@@ -48,8 +48,7 @@ namespace SybeTec.Code.Data
                 {
                     string SourceSqliteFile = Config.AppStartPath + template;
                     File.Copy(SourceSqliteFile, NewSqliteFile);
-                    bool SetHistory = UserHistoryPwd;
-                    if (SetHistory)
+                    if (UserHistoryPwd)
                     {
 
                         string encrypt_key = Config.EncryptKey;
@@ -69,8 +68,7 @@ namespace SybeTec.Code.Data
         public virtual string GetSQLiteConnectionString(string sqlitePath)
         {
             string connstring = string.Format("Data Source={0}{1}", sqlitePath, ";");
-            bool SetHistory = UserHistoryPwd;
-            if (SetHistory)
+            if (UserHistoryPwd)
             {
                 connstring = string.Format(connstring, Config.HistoryPWD);
             }
