@@ -18,225 +18,225 @@ namespace SybeTec.Code.DS {
             }
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetTableName(object a, object d) => ((global::System.Data.DataTable)a).TableName = (string)d;
+            internal static void SetTableName(object table, object value) => ((global::System.Data.DataTable)table).TableName = (string)value;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void BeginTableInit(object a) => ((global::System.Data.DataTable)a).BeginInit();
+            internal static void BeginTableInit(object table) => ((global::System.Data.DataTable)table).BeginInit();
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void EndTableInit(object a) => ((global::System.Data.DataTable)a).EndInit();
+            internal static void EndTableInit(object table) => ((global::System.Data.DataTable)table).EndInit();
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetTableName(object a) => ((global::System.Data.DataTable)a).TableName;
+            internal static object GetTableName(object table) => ((global::System.Data.DataTable)table).TableName;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static bool GetCaseSensitive(object a) => ((global::System.Data.DataTable)a).CaseSensitive;
+            internal static bool GetCaseSensitive(object table) => ((global::System.Data.DataTable)table).CaseSensitive;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetDataSet(object a) => ((global::System.Data.DataTable)a).DataSet;
+            internal static object GetDataSet(object table) => ((global::System.Data.DataTable)table).DataSet;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static bool GetDataSetCaseSensitive(object a) => ((global::System.Data.DataSet)a).CaseSensitive;
+            internal static bool GetDataSetCaseSensitive(object dataSet) => ((global::System.Data.DataSet)dataSet).CaseSensitive;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetCaseSensitive(object a, bool d) => ((global::System.Data.DataTable)a).CaseSensitive = d;
+            internal static void SetCaseSensitive(object table, bool value) => ((global::System.Data.DataTable)table).CaseSensitive = value;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetLocale(object a) => ((global::System.Data.DataTable)a).Locale;
+            internal static object GetLocale(object table) => ((global::System.Data.DataTable)table).Locale;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetDataSetLocale(object a) => ((global::System.Data.DataSet)a).Locale;
+            internal static object GetDataSetLocale(object dataSet) => ((global::System.Data.DataSet)dataSet).Locale;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static bool NotEqualStrings(object a, object d) {
-                return (string)a != (string)d;
+            internal static bool NotEqualStrings(object left, object right) {
+                return (string)left != (string)right;
             }
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetLocale(object a, object d) => ((global::System.Data.DataTable)a).Locale = (global::System.Globalization.CultureInfo)d;
+            internal static void SetLocale(object table, object value) => ((global::System.Data.DataTable)table).Locale = (global::System.Globalization.CultureInfo)value;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetNamespace(object a) => ((global::System.Data.DataTable)a).Namespace;
+            internal static object GetNamespace(object table) => ((global::System.Data.DataTable)table).Namespace;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetDataSetNamespace(object a) => ((global::System.Data.DataSet)a).Namespace;
+            internal static object GetDataSetNamespace(object dataSet) => ((global::System.Data.DataSet)dataSet).Namespace;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetNamespace(object a, object d) => ((global::System.Data.DataTable)a).Namespace = (string)d;
+            internal static void SetNamespace(object table, object value) => ((global::System.Data.DataTable)table).Namespace = (string)value;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetPrefix(object a) => ((global::System.Data.DataTable)a).Prefix;
+            internal static object GetPrefix(object table) => ((global::System.Data.DataTable)table).Prefix;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetPrefix(object a, object d) => ((global::System.Data.DataTable)a).Prefix = (string)d;
+            internal static void SetPrefix(object table, object value) => ((global::System.Data.DataTable)table).Prefix = (string)value;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static int GetMinimumCapacity(object a) => ((global::System.Data.DataTable)a).MinimumCapacity;
+            internal static int GetMinimumCapacity(object table) => ((global::System.Data.DataTable)table).MinimumCapacity;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetMinimumCapacity(object a, int d) => ((global::System.Data.DataTable)a).MinimumCapacity = d;
+            internal static void SetMinimumCapacity(object table, int value) => ((global::System.Data.DataTable)table).MinimumCapacity = value;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetRows(object a) => ((global::System.Data.DataTable)a).Rows;
+            internal static object GetRows(object table) => ((global::System.Data.DataTable)table).Rows;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static int GetRowCount(object a) => ((global::System.Data.InternalDataCollectionBase)a).Count;
+            internal static int GetRowCount(object collection) => ((global::System.Data.InternalDataCollectionBase)collection).Count;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetRowAt(object a, int d) => ((global::System.Data.DataRowCollection)a)[d];
+            internal static object GetRowAt(object rows, int index) => ((global::System.Data.DataRowCollection)rows)[index];
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object CombineDelegates(object a, object d) {
-                return global::System.Delegate.Combine((global::System.Delegate)a, (global::System.Delegate)d);
+            internal static object CombineDelegates(object source, object value) {
+                return global::System.Delegate.Combine((global::System.Delegate)source, (global::System.Delegate)value);
             }
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object RemoveDelegate(object a, object d) {
-                return global::System.Delegate.Remove((global::System.Delegate)a, (global::System.Delegate)d);
+            internal static object RemoveDelegate(object source, object value) {
+                return global::System.Delegate.Remove((global::System.Delegate)source, (global::System.Delegate)value);
             }
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void AddRow(object a, object d) => ((global::System.Data.DataRowCollection)a).Add((global::System.Data.DataRow)d);
+            internal static void AddRow(object rows, object row) => ((global::System.Data.DataRowCollection)rows).Add((global::System.Data.DataRow)row);
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object NewRow2(object a) => ((global::System.Data.DataTable)a).NewRow();
+            internal static object NewTableRow(object table) => ((global::System.Data.DataTable)table).NewRow();
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetRowItemArray(object a, object d) => ((global::System.Data.DataRow)a).ItemArray = (object[])d;
+            internal static void SetRowItemArray(object row, object value) => ((global::System.Data.DataRow)row).ItemArray = (object[])value;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object FindRow(object a, object d) => ((global::System.Data.DataRowCollection)a).Find((object[])d);
+            internal static object FindRow(object rows, object keys) => ((global::System.Data.DataRowCollection)rows).Find((object[])keys);
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object CloneTableSchema(object a) => ((global::System.Data.DataTable)a).Clone();
+            internal static object CloneTableSchema(object table) => ((global::System.Data.DataTable)table).Clone();
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void InitializeColumns(object a) => ((CloudTaskDataTable)a).InitClass();
+            internal static void InitializeColumns(object table) => ((CloudTaskDataTable)table).InitClass();
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetColumns(object a) => ((global::System.Data.DataTable)a).Columns;
+            internal static object GetColumns(object table) => ((global::System.Data.DataTable)table).Columns;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetColumnByName(object a, object d) => ((global::System.Data.DataColumnCollection)a)[(string)d];
+            internal static object GetColumnByName(object columns, object name) => ((global::System.Data.DataColumnCollection)columns)[(string)name];
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static global::System.Type GetTableType(global::System.RuntimeTypeHandle a) {
-                return global::System.Type.GetTypeFromHandle(a);
+            internal static global::System.Type GetTableType(global::System.RuntimeTypeHandle handle) {
+                return global::System.Type.GetTypeFromHandle(handle);
             }
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void AddColumn(object a, object d) => ((global::System.Data.DataColumnCollection)a).Add((global::System.Data.DataColumn)d);
+            internal static void AddColumn(object columns, object column) => ((global::System.Data.DataColumnCollection)columns).Add((global::System.Data.DataColumn)column);
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetConstraints(object a) => ((global::System.Data.DataTable)a).Constraints;
+            internal static object GetConstraints(object table) => ((global::System.Data.DataTable)table).Constraints;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void AddConstraint(object a, object d) => ((global::System.Data.ConstraintCollection)a).Add((global::System.Data.Constraint)d);
+            internal static void AddConstraint(object constraints, object constraint) => ((global::System.Data.ConstraintCollection)constraints).Add((global::System.Data.Constraint)constraint);
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetAllowDBNull(object a, bool d) => ((global::System.Data.DataColumn)a).AllowDBNull = d;
+            internal static void SetAllowDBNull(object column, bool value) => ((global::System.Data.DataColumn)column).AllowDBNull = value;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetUnique(object a, bool d) => ((global::System.Data.DataColumn)a).Unique = d;
+            internal static void SetUnique(object column, bool value) => ((global::System.Data.DataColumn)column).Unique = value;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void RaiseRowChanged(object a, object d) => ((CloudTaskDataTable)a).OnRowChanged((global::System.Data.DataRowChangeEventArgs)d);
+            internal static void RaiseRowChanged(object table, object args) => ((CloudTaskDataTable)table).OnRowChanged((global::System.Data.DataRowChangeEventArgs)args);
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetEventRow(object a) => ((global::System.Data.DataRowChangeEventArgs)a).Row;
+            internal static object GetEventRow(object args) => ((global::System.Data.DataRowChangeEventArgs)args).Row;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static global::System.Data.DataRowAction GetEventAction(object a) => ((global::System.Data.DataRowChangeEventArgs)a).Action;
+            internal static global::System.Data.DataRowAction GetEventAction(object args) => ((global::System.Data.DataRowChangeEventArgs)args).Action;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void InvokeRowChangeHandler(object a, object d, object e) => ((CloudTaskRowChangeEventHandler)a).Invoke(d, (CloudTaskRowChangeEvent)e);
+            internal static void InvokeRowChangeHandler(object handler, object sender, object args) => ((CloudTaskRowChangeEventHandler)handler).Invoke(sender, (CloudTaskRowChangeEvent)args);
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void RaiseRowChanging(object a, object d) => ((CloudTaskDataTable)a).OnRowChanging((global::System.Data.DataRowChangeEventArgs)d);
+            internal static void RaiseRowChanging(object table, object args) => ((CloudTaskDataTable)table).OnRowChanging((global::System.Data.DataRowChangeEventArgs)args);
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void RaiseRowDeleted(object a, object d) => ((CloudTaskDataTable)a).OnRowDeleted((global::System.Data.DataRowChangeEventArgs)d);
+            internal static void RaiseRowDeleted(object table, object args) => ((CloudTaskDataTable)table).OnRowDeleted((global::System.Data.DataRowChangeEventArgs)args);
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void RaiseRowDeleting(object a, object d) => ((CloudTaskDataTable)a).OnRowDeleting((global::System.Data.DataRowChangeEventArgs)d);
+            internal static void RaiseRowDeleting(object table, object args) => ((CloudTaskDataTable)table).OnRowDeleting((global::System.Data.DataRowChangeEventArgs)args);
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void RemoveRow(object a, object d) => ((global::System.Data.DataRowCollection)a).Remove((global::System.Data.DataRow)d);
+            internal static void RemoveRow(object rows, object row) => ((global::System.Data.DataRowCollection)rows).Remove((global::System.Data.DataRow)row);
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetSchemaAnyNamespace(object a, object d) => ((global::System.Xml.Schema.XmlSchemaAny)a).Namespace = (string)d;
+            internal static void SetSchemaAnyNamespace(object any, object value) => ((global::System.Xml.Schema.XmlSchemaAny)any).Namespace = (string)value;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetMinOccurs(object a, decimal d) => ((global::System.Xml.Schema.XmlSchemaParticle)a).MinOccurs = d;
+            internal static void SetMinOccurs(object particle, decimal value) => ((global::System.Xml.Schema.XmlSchemaParticle)particle).MinOccurs = value;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetMaxOccurs(object a, decimal d) => ((global::System.Xml.Schema.XmlSchemaParticle)a).MaxOccurs = d;
+            internal static void SetMaxOccurs(object particle, decimal value) => ((global::System.Xml.Schema.XmlSchemaParticle)particle).MaxOccurs = value;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetProcessContents(object a, global::System.Xml.Schema.XmlSchemaContentProcessing d) => ((global::System.Xml.Schema.XmlSchemaAny)a).ProcessContents = d;
+            internal static void SetProcessContents(object any, global::System.Xml.Schema.XmlSchemaContentProcessing value) => ((global::System.Xml.Schema.XmlSchemaAny)any).ProcessContents = value;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetSchemaItems(object a) => ((global::System.Xml.Schema.XmlSchemaGroupBase)a).Items;
+            internal static object GetSchemaItems(object group) => ((global::System.Xml.Schema.XmlSchemaGroupBase)group).Items;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static int AddSchemaObject(object a, object d) => ((global::System.Xml.Schema.XmlSchemaObjectCollection)a).Add((global::System.Xml.Schema.XmlSchemaObject)d);
+            internal static int AddSchemaObject(object items, object item) => ((global::System.Xml.Schema.XmlSchemaObjectCollection)items).Add((global::System.Xml.Schema.XmlSchemaObject)item);
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetAttributeName(object a, object d) => ((global::System.Xml.Schema.XmlSchemaAttribute)a).Name = (string)d;
+            internal static void SetAttributeName(object attribute, object value) => ((global::System.Xml.Schema.XmlSchemaAttribute)attribute).Name = (string)value;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetAttributeFixedValue(object a, object d) => ((global::System.Xml.Schema.XmlSchemaAttribute)a).FixedValue = (string)d;
+            internal static void SetAttributeFixedValue(object attribute, object value) => ((global::System.Xml.Schema.XmlSchemaAttribute)attribute).FixedValue = (string)value;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetComplexTypeAttributes(object a) => ((global::System.Xml.Schema.XmlSchemaComplexType)a).Attributes;
+            internal static object GetComplexTypeAttributes(object type) => ((global::System.Xml.Schema.XmlSchemaComplexType)type).Attributes;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetComplexTypeParticle(object a, object d) => ((global::System.Xml.Schema.XmlSchemaComplexType)a).Particle = (global::System.Xml.Schema.XmlSchemaParticle)d;
+            internal static void SetComplexTypeParticle(object type, object value) => ((global::System.Xml.Schema.XmlSchemaComplexType)type).Particle = (global::System.Xml.Schema.XmlSchemaParticle)value;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetDataSetSchema(object a) => ((DSSessionCache)a).GetSchemaSerializable();
+            internal static object GetDataSetSchema(object dataSet) => ((DSSessionCache)dataSet).GetSchemaSerializable();
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetTargetNamespace(object a) => ((global::System.Xml.Schema.XmlSchema)a).TargetNamespace;
+            internal static object GetTargetNamespace(object schema) => ((global::System.Xml.Schema.XmlSchema)schema).TargetNamespace;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static bool ContainsSchema(object a, object d) => ((global::System.Xml.Schema.XmlSchemaSet)a).Contains((string)d);
+            internal static bool ContainsSchema(object schemas, object targetNamespace) => ((global::System.Xml.Schema.XmlSchemaSet)schemas).Contains((string)targetNamespace);
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void WriteSchema(object a, object d) => ((global::System.Xml.Schema.XmlSchema)a).Write((global::System.IO.Stream)d);
+            internal static void WriteSchema(object schema, object stream) => ((global::System.Xml.Schema.XmlSchema)schema).Write((global::System.IO.Stream)stream);
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetSchemasByNamespace(object a, object d) => ((global::System.Xml.Schema.XmlSchemaSet)a).Schemas((string)d);
+            internal static object GetSchemasByNamespace(object schemas, object targetNamespace) => ((global::System.Xml.Schema.XmlSchemaSet)schemas).Schemas((string)targetNamespace);
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetSchemaEnumerator(object a) => ((global::System.Collections.IEnumerable)a).GetEnumerator();
+            internal static object GetSchemaEnumerator(object items) => ((global::System.Collections.IEnumerable)items).GetEnumerator();
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetCurrentItem(object a) => ((global::System.Collections.IEnumerator)a).Current;
+            internal static object GetCurrentItem(object enumerator) => ((global::System.Collections.IEnumerator)enumerator).Current;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetStreamLength(object a, long d) => ((global::System.IO.Stream)a).SetLength(d);
+            internal static void SetStreamLength(object stream, long value) => ((global::System.IO.Stream)stream).SetLength(value);
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static long GetStreamLength(object a) => ((global::System.IO.Stream)a).Length;
+            internal static long GetStreamLength(object stream) => ((global::System.IO.Stream)stream).Length;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void SetStreamPosition(object a, long d) => ((global::System.IO.Stream)a).Position = d;
+            internal static void SetStreamPosition(object stream, long value) => ((global::System.IO.Stream)stream).Position = value;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static long GetStreamPosition(object a) => ((global::System.IO.Stream)a).Position;
+            internal static long GetStreamPosition(object stream) => ((global::System.IO.Stream)stream).Position;
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static int ReadStreamByte(object a) => ((global::System.IO.Stream)a).ReadByte();
+            internal static int ReadStreamByte(object stream) => ((global::System.IO.Stream)stream).ReadByte();
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static bool MoveNextItem(object a) => ((global::System.Collections.IEnumerator)a).MoveNext();
+            internal static bool MoveNextItem(object enumerator) => ((global::System.Collections.IEnumerator)enumerator).MoveNext();
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void CloseStream(object a) => ((global::System.IO.Stream)a).Close();
+            internal static void CloseStream(object stream) => ((global::System.IO.Stream)stream).Close();
             
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object AddSchema(object a, object d) => ((global::System.Xml.Schema.XmlSchemaSet)a).Add((global::System.Xml.Schema.XmlSchema)d);
+            internal static object AddSchema(object schemas, object schema) => ((global::System.Xml.Schema.XmlSchemaSet)schemas).Add((global::System.Xml.Schema.XmlSchema)schema);
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]

@@ -12,51 +12,51 @@ namespace SybeTec.Code.DS {
     public partial class DSSessionCache : global::System.Data.DataSet {
         public partial class CloudTaskRow : global::System.Data.DataRow {
                     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetAppnameColumn(object a)
+            internal static object GetAppnameColumn(object table)
             {
-                return ((CloudTaskDataTable)a).appnameColumn;
+                return ((CloudTaskDataTable)table).appnameColumn;
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetOtherColumn(object a)
+            internal static object GetOtherColumn(object table)
             {
-                return ((CloudTaskDataTable)a).otherColumn;
+                return ((CloudTaskDataTable)table).otherColumn;
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetSendcountColumn(object a)
+            internal static object GetSendcountColumn(object table)
             {
-                return ((CloudTaskDataTable)a).sendcountColumn;
+                return ((CloudTaskDataTable)table).sendcountColumn;
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetSendTrueCountColumn(object a)
+            internal static object GetSendTrueCountColumn(object table)
             {
-                return ((CloudTaskDataTable)a).send_true_countColumn;
+                return ((CloudTaskDataTable)table).send_true_countColumn;
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetSendFalseCountColumn(object a)
+            internal static object GetSendFalseCountColumn(object table)
             {
-                return ((CloudTaskDataTable)a).send_false_countColumn;
+                return ((CloudTaskDataTable)table).send_false_countColumn;
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetOpennameColumn(object a)
+            internal static object GetOpennameColumn(object table)
             {
-                return ((CloudTaskDataTable)a).opennameColumn;
+                return ((CloudTaskDataTable)table).opennameColumn;
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetOperatornameColumn(object a)
+            internal static object GetOperatornameColumn(object table)
             {
-                return ((CloudTaskDataTable)a).operatornameColumn;
+                return ((CloudTaskDataTable)table).operatornameColumn;
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static bool IsColumnNull(object a, object d)
+            internal static bool IsColumnNull(object row, object column)
             {
-                return ((global::System.Data.DataRow)a).IsNull((global::System.Data.DataColumn)d);
+                return ((global::System.Data.DataRow)row).IsNull((global::System.Data.DataColumn)column);
             }
     }
     }
