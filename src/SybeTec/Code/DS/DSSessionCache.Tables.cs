@@ -148,7 +148,7 @@ namespace SybeTec.Code.DS
                 InitializeColumns(this);
             }
 
-            internal void DItCprqJLG()
+            internal void InitClass()
             {
                 DSOperatorCache.AddModelColumns(this, "id", typeof(DummyCloudTaskItem));
                 appnameColumn = Columns["appname"];
@@ -195,20 +195,6 @@ namespace SybeTec.Code.DS
 
             public CloudTaskRow Row { get; }
             public DataRowAction Action { get; }
-        }
-    }
-}
-
-namespace ResourceManager2
-{
-    /// <summary>
-    /// 数据集架构用的字符串（取自字符串表）
-    /// </summary>
-    internal static class StringTable
-    {
-        internal static object RKbMAHmicU(int id)
-        {
-            return SybeTec.Code.Common.StringTable.Get(id);
         }
     }
 }
