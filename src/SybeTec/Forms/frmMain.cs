@@ -1,313 +1,371 @@
-using SybeTec.Code;
-using SybeTec.Code.Common;
-using SybeTec.Code.Models;
-using Net.HtmlUI;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using System;
-using System.Collections.Generic;
-using System.Data;
-using System.IO;
+using System.Collections.Concurrent;
+using System.ComponentModel;
+using System.Drawing;
 using System.Linq;
-using System.Runtime.Remoting;
-using System.Text;
 using System.Windows.Forms;
-using static SybeTec.Code.Config;
+using SybeTec.Code;
+using Chromium;
+using Chromium.Event;
+using Chromium.WebBrowser;
+using Chromium.WebBrowser.Event;
+using Net.HtmlUI;
 
 namespace SybeTec.Forms
 {
     public partial class frmMain : Formium
     {
-        private void HandlQueueReult(string result)
+        private bool _flag_frmLayoutLoaded
+        {
+            get
+            {
+                return _flagLayoutLoaded;
+            }
+            set
+            {
+                _flagLayoutLoaded = value;
+                if (_flagLayoutLoaded)
+                {
+                    notifyIcon.Tag = null;
+                    UpdateStatus();
+                }
+            }
+        }
+
+        private void LoadEvent(object sender, CfxOnLoadEndEventArgs e)
         {
             try
             {
-                #region 显示会话
-                if (string.IsNullOrEmpty(result))
+                if (e.Frame.IsMain)
                 {
-                    return;
+                    InitConfig();
+                    inited = true;
+                    RefreshChatList();
                 }
-                var resultList = result.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                if (resultList.Length == 0)
-                {
-                    return;
-                }
-                var allsessions = new List<SessionItem>();
-                var cacheItems = new Dictionary<string, object>();
-                SessionItem chatsession = null;
-                for (var i = 0; i < resultList.Length; i++)
-                {
-                    var sessionInfo = SessionCacheManager.GetCacheModel<SessionItem>(KeyConst.SessionModelKey + resultList[i] + "'", "");
-                    if (sessionInfo == null || sessionInfo.totalwaittime == 0)
-                    {
-                        continue;
-                    }
-                    sessionInfo.totalwaittime = 0;
-                    cacheItems["totalwaittime"] = sessionInfo.totalwaittime;
-                    SessionCacheManager.UpdateCacheModel<SessionItem>(cacheItems, KeyConst.SessionModelKey + sessionInfo.sessionid + "'");
-                    allsessions.Add(sessionInfo);
-                    var isOpenCurrentSession = string.Compare(sessionInfo.sessionid, AppGlobal.SelectedSessionid.ToString()) == 0;
-                    if (isOpenCurrentSession)
-                    {
-                        chatsession = sessionInfo;
-                    }
-                }
-
-                Invoke(new Action(() => ShowSessions(allsessions, chatsession)));
-
-                #endregion
-
             }
             catch (Exception ex)
             {
-                LogHelper.Log("处理队列消息失败：" + ex.ToString());
+                Console.WriteLine("frmMain.LoadEvent：" + ex.ToString());
             }
         }
 
-        private void HandlSesssionLog(List<string> newSessionIDs, List<string> waitSessionIDs)
+        private void LoadResourceEvent(object sender, CfxOnBeforeResourceLoadEventArgs e)
         {
+           
             try
             {
-                if (newSessionIDs.Count == 0 && waitSessionIDs.Count == 0) { return; }
-
-                StringBuilder sb = new StringBuilder();
-                if (UserSetting.NewChatRemind == 1 && newSessionIDs.Count > 0 && UserSetting.NewChatTip == 1)
-                {
-                    sb.Append(string.Format(ResourcesHelper.GetString("主面板.您有{0}个新会话"), newSessionIDs.Count) + "\n");
-                }
-                if (UserSetting.NewWaitRemind == 1 && waitSessionIDs.Count > 0 && UserSetting.NewWaitTip == 1)
-                {
-                    sb.Append(string.Format(ResourcesHelper.GetString("主面板.您有{0}个新等待"), waitSessionIDs.Count) + "\n");
-                }
-                if (sb.Length > 0)
-                {
-                    notifyIcon.ShowBalloonTip(1000, AppResource.AppTitle, sb.ToString(), ToolTipIcon.Info);
-                }
-
-                var path = string.Empty;
-                if (UserSetting.NewChatRemind == 1 && newSessionIDs.Count > 0)
-                {
-                    if (UserSetting.NewChatSound == 1)
-                    {
-                        path = Path.Combine(Config.SoundDir, "NewChat.wav");
-                        if (File.Exists(path))
-                        {
-                            SoundPlayer.PlaySoundFile(path);
-                        }
-                    }
-                    if (UserSetting.NewChatPop == 1)
-                    {
-                        RecoverWindow();
-                    }
-                    else if (UserSetting.NewChatTip == 1)
-                    {
-                        WinAPI.FlashWindow(this.Handle, true);
-                    }
-                }
-
-
-                if (UserSetting.NewWaitRemind == 1 && waitSessionIDs.Count > 0)
-                {
-                    if (UserSetting.NewWaitSound == 1)
-                    {
-                        path = Path.Combine(Config.SoundDir, "NewWait.wav");
-                        if (File.Exists(path))
-                        {
-                            SoundPlayer.PlaySoundFile(path);
-                        }
-                    }
-                    if (UserSetting.NewWaitPop == 1)
-                    {
-                        RecoverWindow();
-                    }
-                    else if (UserSetting.NewWaitTip == 1)
-                    {
-                        WinAPI.FlashWindow(this.Handle, true);
-                    }
-                }
-
-                if ((newSessionIDs.Count > 0 || waitSessionIDs.Count > 0) && (!IsShowing()))
-                {
-                    notifyIcon.Tag = 1;
-                }
-                if (this.Visible && (newSessionIDs.Count > 0 || waitSessionIDs.Count > 0))
-                {
-                    WinAPI.FlashWindow(this.Handle, true);
-                }
-
+                SetListener(e.Frame, true);
             }
             catch (Exception ex)
             {
-                LogHelper.Log("处理会话记录消息失败：" + ex.ToString());
+
+                Console.WriteLine("frmMain.LoadResourceEvent：" + ex.ToString());
             }
         }
 
-        private bool IsFormActive()
+
+        private void frmMain_Load(object sender, EventArgs e)
         {
-            var index = -1;
-            for (int i = 0; i < Application.OpenForms.Count; i++)
+            this.WindowState = FormWindowState.Maximized;
+
+            UpdateStatus();
+
+            this.Text = string.Format(Properties.Resources.MainTitleFormat, AppResource.AppTitle, Config.AccountID, Config.OperatorName);
+            notifyIcon.Text = string.Format(Properties.Resources.TrayTextFormat, Application.ProductVersion, Config.AccountID, Config.OperatorName);
+
+            SyncClientCache();
+
+            if (CommonHelper.GetClientMode() == "")
             {
-                if (Application.OpenForms[i].Name == "frmMain" || Application.OpenForms[i].Name == "FORM_NAME_2")
-                {
-                    index = i;
-                    break;
-                }
-            }
-
-            if (index == -1)
-            {
-                return false;
-            }
-
-            return WinAPI.GetActiveWindow() == Application.OpenForms[index].Handle;
-        }
-
-
-        private bool HasModalForm(Form form)
-        {
-            if (form.Modal)
-            {
-                return true;
-            }
-
-            var found = false;
-            if (form.OwnedForms.Length != 0)
-            {
-                for (int i = 0; i < form.OwnedForms.Length; i++)
-                {
-                    found = HasModalForm(form.OwnedForms[i]);
-                    if (found)
-                    {
-                        break;
-                    }
-                }
-            }
-
-            return found;
-        }
-
-
-
-        private void RecoverWindow()
-        {
-            SetShowState(true);
-            if (Visible && HasModalForm(this) && ContainsFocus)
-            {
-                return;
-            }
-
-            this.Visible = true;
-            if (!Visible)
-            {
-                return;
-            }
-
-            if (!IsFormActive())
-            {
-                if (WindowState == FormWindowState.Minimized)
-                {
-                    this.WindowState = FormWindowState.Maximized;
-                }
-                Show();
-
-                try
-                {
-                    var hwnd = WinAPI.FindWindow(null, string.Format("{0}|{1}|{2}", AppResource.AppTitle, Config.AccountID, Config.OperatorName));
-                    if (hwnd != 0)
-                    {
-                        WinAPI.SetForegroundWindow(hwnd);
-                    }
-                }
-                catch { }
-
-                if (!Focused)
-                {
-                    Activate();
-                }
-                BringToFront();
+                notifyIcon.Visible = false;
             }
         }
 
-        private string UpdateSessionWaitTime(MessageItem msg)
+        /// <summary>
+        /// 检查是否登录
+        /// </summary>
+        /// <returns></returns>
+        internal bool GetLogin()
         {
-            string sessionId;
+            if (!string.IsNullOrWhiteSpace(SybeTec.Code.Config.Auth_Did)
+                && !string.IsNullOrWhiteSpace(SybeTec.Code.Config.Auth_Code)
+                && SybeTec.Code.Config.Auth_Aid != 0)
+            {
+                frmOAuth frmOAuth = new frmOAuth();
+                return frmOAuth.ShowDialog(this) == DialogResult.OK;
+            }
+            frmLogin frmLogin = new frmLogin();
+            return frmLogin.ShowDialog(this) == DialogResult.OK;
+        }
+
+        /// <summary>
+        /// 还原状态
+        /// </summary>
+        private void UpdateStatus()
+        {
+            ShowMenu();
+        }
+
+        /// <summary>
+        /// 根据当前状态设置托盘图标和菜单
+        /// </summary>
+        private void ShowMenu()
+        {
             try
             {
-                var content = JsonConvert.DeserializeObject<JObject>(msg.content);
-                if (content != null)
+                EnumOperatorStatus status = (EnumOperatorStatus)SybeTec.Code.Config.LoginStatus;
+                if (status == EnumOperatorStatus.online)
                 {
-                    SessionCacheManager.UpdateCacheModel<SessionItem>(new Dictionary<string, object>
-                    {
-                        { "totalwaittime", (int)content["totalwaittime"] },
-                        { "waitstarttime", (long)content["waitstarttime"] }
-                    }, KeyConst.SessionModelKey + msg.sessionid + "'");
-                    sessionId = msg.sessionid;
+                    notifyIcon.Icon = Properties.Resources.Online;
+                }
+                else if (status == EnumOperatorStatus.busy)
+                {
+                    notifyIcon.Icon = Properties.Resources.Busy;
+                }
+                else if (status == EnumOperatorStatus.leave)
+                {
+                    notifyIcon.Icon = Properties.Resources.Leave;
+                }
+                else if (status == EnumOperatorStatus.offline)
+                {
+                    notifyIcon.Icon = Properties.Resources.Offline;
+                }
+                else if (status == EnumOperatorStatus.hide)
+                {
+                    notifyIcon.Icon = Properties.Resources.Hide;
                 }
                 else
                 {
-                    sessionId = string.Empty;
+                    notifyIcon.Icon = Properties.Resources.Online;
                 }
+                // 根据当前状态设置选中的菜单项
+                CommonHelper.ExecuteWebBrowerJS(this, string.Concat(new object[]
+			    {
+				    "ChangeRadio(",
+				    (int)status,
+				    ",",
+				    SybeTec.Code.Config.OperatorID,
+				    ");"
+			    }));
             }
             catch (Exception ex)
             {
-                LogHelper.Log("更新会话信息失败：" + ex.ToString());
-                sessionId = string.Empty;
+                Console.WriteLine("" + ex.ToString());
             }
-            return sessionId;
         }
 
-        private void UpdateSessionInfo(MessageItem msg)
+        /// <summary>
+        /// 同步本地数据
+        /// </summary>
+        private void SyncClientCache()
         {
             try
             {
-                var content = JsonConvert.DeserializeObject<JObject>(msg.content);
-                if (content != null)
+                if (_synch_data == null)
                 {
-                    content = JsonConvert.DeserializeObject<JObject>(content["session"].ToString());
-                    if (content == null)
+                    _synch_data = new SynchData();
+                    _synch_data.RegistEvent(new OnSynchDataSuccessHandler(OnSynchDataSuccess));
+                    _synch_data.RegistErrorEvent(new OnSynchDataErrorHandler(OnSynchDataError));
+                }
+                InitializeData();
+                InitializeEvents();
+                InitializeServices();
+                Signalr_Temp.Start();
+                SynchCommonData.StartSyn();
+                SysShutDown = false;
+                SynchData.RegistCompletedEvent(new SynchCompletedHandler(SynchCompleted));
+                timerPatchVersion.Interval = 120000;
+                timerPatchVersion.Start();
+                timer4.Interval = 500;
+                timer4.Start();
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("" + ex.ToString());
+            }
+        }
+
+        private void SynchCompleted()
+        {
+            Asynch(new Action(OnSynchCompleted));
+        }
+
+        private void frmMain_Closing(object sender, FormClosingEventArgs e)
+        {
+            if (!SysShutDown)
+            {
+                if (CommonHelper.GetClientMode() == "")
+                {
+                    CommonHelper.ExecuteWebBrowerJS(this, string.Concat(new string[]
                     {
-                        return;
-                    }
-                    var cacheItems = new Dictionary<string, object>();
-                    foreach (var item in content)
+                        "",
+                        CommonHelper.GetSeatId(),
+                        "",
+                        CommonHelper.GetSessionId(),
+                        ""
+                    }));
+                    e.Cancel = true;
+                    return;
+                }
+                if (!SybeTec.Code.Config.UserSetting.CloseDotExit)
+                {
+                    //返回操作员登录窗口
+                    Logout();
+                    e.Cancel = true;
+                    return;
+                }
+                if (!this.Visible)
+                {
+                    return;
+                }
+                //最小化托盘-坐席窗体
+                WindowState = FormWindowState.Minimized;
+                this.ShowInTaskbar = false;
+                _flag_frmLayoutLoaded = false;
+                e.Cancel = true;
+                return;
+            }
+            if (e.CloseReason != CloseReason.ApplicationExitCall)
+            {
+                Application.Exit();
+            }
+        }
+
+        private void contextMenuStrip_Opening(object sender, CancelEventArgs e)
+        {
+            menuItemShow.Text = this.Visible ? Properties.Resources.HideWindow : Properties.Resources.ShowWindow;
+            EnumOperatorStatus status = (EnumOperatorStatus)SybeTec.Code.Config.LoginStatus;
+            menuItemOnline.Enabled = !(status == EnumOperatorStatus.online);
+            menuItemBusy.Enabled = !(status == EnumOperatorStatus.busy);
+            menuItemLeave.Enabled = !(status == EnumOperatorStatus.leave);
+            menuItemHide.Enabled = !(status == EnumOperatorStatus.hide);
+        }
+
+        private void frmMain_MouseClick(object sender, MouseEventArgs e)
+        {
+            if (e.Button != MouseButtons.Right)
+            {
+                ShowWindow(false);
+            }
+        }
+
+        private void ShowWindow(bool toggle = false)
+        {
+            try
+            {
+                if (toggle)
+                {
+                    if (this.Visible)
                     {
-                        cacheItems[item.Key] = item.Value;
+                        this.WindowState = FormWindowState.Minimized;
+                        this.ShowInTaskbar = false;
                     }
-                    SessionCacheManager.UpdateCacheModel<SessionItem>(cacheItems, KeyConst.SessionModelKey + msg.sessionid + "'");
-                    if (!IsHandleCreated || IsDisposed)
+                    else
                     {
-                        return;
+                        this.ShowInTaskbar = true;
+                        if (this.WindowState == FormWindowState.Minimized)
+                        {
+                            this.WindowState = FormWindowState.Maximized;
+                        }
+                        this.Show();
+                        this.Activate();
+                        _flag_frmLayoutLoaded = true;
                     }
-                    Invoke(new Action(() => RefreshSession(msg)));
+                }
+                else
+                {
+                    if (!this.Visible)
+                    {
+                        this.ShowInTaskbar = true;
+                    }
+                    if (this.WindowState == FormWindowState.Minimized)
+                    {
+                        this.WindowState = FormWindowState.Maximized;
+                    }
+                    this.Show();
+                    this.Activate();
+                    _flag_frmLayoutLoaded = true;
                 }
             }
             catch (Exception ex)
             {
-                LogHelper.Log("更新会话信息失败：" + ex.ToString());
+                Console.WriteLine("" + ex.ToString());
             }
         }
 
-        private long UpdateOperatorStatus(MessageItem msg)
+        /// <summary>
+        /// 退出登录
+        /// </summary>
+        public void Logout()
         {
-            long operatorId = 0L;
+            ShowFlash();
+            Asynch(delegate()
+            {
+                ShowLoginPage();
+            });
+        }
+
+        /// <summary>
+        /// 退出应用程序
+        /// </summary>
+        public void Exit()
+        {
             try
             {
-                var cacheItems = new Dictionary<string, object>();
-                cacheItems.Add("status", CheckData.Check_Int(msg.content));
-                operatorId = Convert.ToInt64(msg.sender);
-                OperatorCacheManager.UpdateCacheModel<OperatorItem>(cacheItems, KeyConst.OperatorModelKey + operatorId);
+                SysShutDown_Handler();
+                Application.Exit();
             }
             catch (Exception ex)
             {
-                LogHelper.Log("更新坐席状态失败：" + ex.ToString());
+                Console.WriteLine("Exception:frmMain.Exit" + ex.ToString());
             }
-            return operatorId;
         }
 
+        public void ChangeStatus(EnumOperatorStatus status)
+        {
+            this.Asynch(delegate ()
+            {
+                switch (status)
+                {
+                    case EnumOperatorStatus.talking:
+                    case EnumOperatorStatus.busy:
+                        SetFlashTray(TrayStatus.Busy);
+                        break;
 
+                    case EnumOperatorStatus.temp:
+                    case EnumOperatorStatus.leave:
+                        SetFlashTray(TrayStatus.Leave);
+                        break;
 
+                    case EnumOperatorStatus.hide:
+                        SetFlashTray(TrayStatus.Hide);
+                        break;
+
+                    case EnumOperatorStatus.online:
+                        SetFlashTray(TrayStatus.Online);
+                        break;
+
+                    case EnumOperatorStatus.offline:
+                        SetFlashTray(TrayStatus.Offline);
+                        break;
+                    default:
+                        return;
+                }
+
+                Set_ClientStatus(status);
+
+                String result = this.JSCall("cetstatus", new object[] { (int)status, Config.AccountID });
+                Console.WriteLine("frmMain.ChangeStatus-result:" + result);
+            });
+
+        }
+
+        public void ChangeAutoCall(int status)
+        {
+            Asynch(delegate()
+            {
+                JSCall("SetAutoCall", status);//设置坐席自动接听
+            });
+        }
     }
-
-
-
 }

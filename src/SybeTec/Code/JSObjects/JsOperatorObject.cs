@@ -1,142 +1,261 @@
-using System;
-using System.Collections.Generic;
-using Chromium;
-using Chromium.WebBrowser;
 using Chromium.Remote;
 using Chromium.Remote.Event;
-using Chromium.Event;
-using SybeTec.Code.Common;
+using SybeTec.Code.Models;
+using SybeTec.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
 namespace SybeTec.Code.JSObjects
 {
-    public partial class JsOperatorObject : JSObject
+    public partial class JsOperatorObject : Chromium.WebBrowser.JSObject
     {
-        private sealed class ResultCallback
-        {
-            public bool success;
-            public fz parent;
+		List<OperatorItem> scan_routea_cachedata = null;
+		List<OperatorGroupItem> group_equipmenta_cachedata = null;
+		List<RoleItem> role_group_cachedata = null;
+		List<GeneralItem> keeper_workdata_cachedata = null;
 
-            internal void Invoke()
-            {
-                if (success)
-                {
-                    parent.yy.settingForm.Chromium.ExecuteJavascript("successPrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.TlFcg7IY2J() + "scriptSuffix");
-                    parent.yy.settingForm.Chromium.Browser.GetFrame("frameName").ExecuteJavaScript("frameScript");
-                }
-                else
-                {
-                    parent.yy.settingForm.Chromium.ExecuteJavascript("failurePrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.FQjcXPv70H() + "scriptSuffix");
-                }
-            }
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		internal JsOperatorObject(frmSetting frm)
+        {
+            settingForm = frm;
+            base.AddFunction("executeCRUDPINUp").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.CRUDPINUp);
+            base.AddFunction("executeCommDelete").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.executeCommDelete);
+            base.AddFunction("executeCommGetDataEdit").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.executeCommGetDataEdit);
+            base.AddFunction("executeCommGetData").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.executeCommGetData);
+            base.AddFunction("executeCommChange").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.executeCommChange);
+            base.AddFunction("executeCommSave").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.executeCommSave);
+            base.AddFunction("executeDeleteOperator").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.executeDeleteOperator);
+            base.AddFunction("executeAddOperator").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.executeAddOperator);
+            base.AddFunction("clearCachedData_OperatorList").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.clearCachedData_OperatorList);
+            base.AddFunction("setCachedData_OperatorList").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.setCachedData_OperatorList);
+            base.AddFunction("executeGetOperatorList").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.executeGetOperatorList);
         }
 
-        private sealed class KeyRequest
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void executeGetOperatorList(object sender, CfrV8HandlerExecuteEventArgs e)
         {
-            public JObject data;
-            public JsOperatorObject owner;
-
-            internal void Run()
+            try
             {
-                try
-                {
-                    KeyRequestCallback callback = new KeyRequestCallback();
-                    callback.request = this;
-                    Dictionary<string, string> strPostData = new Dictionary<string, string>();
-                    strPostData["field"] = CheckData.Check_String(data["field"]);
+                if (e.Arguments == null || e.Arguments.Length == 0)
+                    return;
 
-                    string pageSource = owner.settingForm.SybeTecHttpRequest("POST", "KeyRequestUrl", strPostData, "");
+                var jsonStr = (e.Arguments[0]).ToString();
+                var inputJson = JsonConvert.DeserializeObject<JObject>(jsonStr);
+                if (inputJson == null)
+                    return;
 
-                    callback.success = false;
-                    JObject pageObject = null;
-                    if (string.Compare("errorResponse", pageSource) != 0)
-                    {
-                        pageObject = JsonConvert.DeserializeObject(pageSource) as JObject;
-                        if (!CheckData.Check_Bool(pageObject["flag"]))
-                        {
-                            callback.success = true;
-                        }
-                    }
-                    if (owner.settingForm.IsHandleCreated && !owner.settingForm.IsDisposed)
-                    {
-                        owner.settingForm.BeginInvoke(new Action(callback.Invoke));
-                    }
-                }
-                catch (Exception ex)
+                new Action(() =>
                 {
-                    LogHelper.Log("function KeyRequest error:" + ex.ToString());
-                }
+                    if (scan_routea_cachedata == null)
+                        GetCachedData_OperatorList(inputJson, "scan_routea");
+
+                    HandlerMgr.Instance.OperatorList(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                }).BeginInvoke(null, null);
             }
+            catch (Exception exc) { MessageBox.Show("executeOperatorList :" + exc.ToString()); }
+
         }
 
-        private sealed class KeyRequestCallback
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void setCachedData_OperatorList(object sender, CfrV8HandlerExecuteEventArgs e)
         {
-            public bool success;
-            public KeyRequest request;
-
-            internal void Invoke()
+            try
             {
-                if (success)
+                if (e.Arguments == null || e.Arguments.Length == 0)
+                    return;
+
+                var jsonStr = (e.Arguments[0]).ToString();
+                var inputJson = JsonConvert.DeserializeObject<JObject>(jsonStr);
+                if (inputJson == null)
+                    return;
+
+                new Action(() =>
                 {
-                    request.owner.settingForm.Chromium.ExecuteJavascript("successPrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.TlFcg7IY2J() + "scriptSuffix");
-                    request.owner.settingForm.Chromium.Browser.GetFrame("frameName").ExecuteJavaScript("frameScript");
-                }
-                else
-                {
-                    request.owner.settingForm.Chromium.ExecuteJavascript("failurePrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.FQjcXPv70H() + "scriptSuffix");
-                }
+                    HandlerMgr.Instance.SetCachedData_OperatorList(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                }).BeginInvoke(null, null);
             }
+            catch (Exception exc) { MessageBox.Show("setCachedData_OperatorList :" + exc.ToString()); }
         }
 
-        private sealed partial class FormRequest
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void clearCachedData_OperatorList(object sender, CfrV8HandlerExecuteEventArgs e)
         {
-            public JObject data;
-            public JsOperatorObject owner;
-
-            internal void Run()
+            try
             {
-                try
-                {
-                    ge callback = new ge();
-                    callback.zi = this;
-                    Dictionary<string, string> strPostData = new Dictionary<string, string>();
-                    strPostData["field1"] = CheckData.Check_String(data["field1"]);
-                    strPostData["field2"] = CheckData.Check_String(data["field2"]);
-                    strPostData["field3"] = CheckData.Check_String(data["field3"]);
-                    strPostData["field4"] = CheckData.Check_String(data["field4"]);
-                    strPostData["field5"] = CheckData.Check_String(data["field5"]);
-                    strPostData["field6"] = CheckData.Check_String(data["field6"]);
-                    strPostData["field7"] = CheckData.Check_String(data["field7"]);
-                    strPostData["field8"] = CheckData.Check_String(data["field8"]);
-                    strPostData["field9"] = CheckData.Check_String(data["field9"]);
+                if (e.Arguments == null || e.Arguments.Length == 0)
+                    return;
 
-                    string pageSource = owner.settingForm.SybeTecHttpRequest("POST", "FormRequestUrl", strPostData, "");
+                var jsonStr = (e.Arguments[0]).ToString();
+                var inputJson = JsonConvert.DeserializeObject<JObject>(jsonStr);
+                if (inputJson == null)
+                    return;
 
-                    callback.success = false;
-                    JObject pageObject = null;
-                    callback.error = string.Empty;
-                    if (string.Compare("errorResponse", pageSource) != 0)
-                    {
-                        pageObject = JsonConvert.DeserializeObject(pageSource) as JObject;
-                        if (!CheckData.Check_Bool(pageObject["flag"]))
-                        {
-                            callback.success = true;
-                        }
-                        else
-                        {
-                            callback.error = CheckData.Check_String(pageObject["resMessage"]);
-                        }
-                    }
-                    if (owner.settingForm.IsHandleCreated && !owner.settingForm.IsDisposed)
-                    {
-                        owner.settingForm.BeginInvoke(new Action(callback.zj));
-                    }
-                }
-                catch (Exception ex)
+                new Action(() =>
                 {
-                    LogHelper.Log("function FormRequest error:" + ex.ToString());
-                }
+                    HandlerMgr.Instance.ClearCachedData_OperatorList(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                }).BeginInvoke(null, null);
             }
+            catch (Exception exc) { MessageBox.Show("clearCachedData_OperatorList :" + exc.ToString()); }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void executeAddOperator(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            try
+            {
+                if (e.Arguments == null || e.Arguments.Length == 0)
+                    return;
+
+                var jsonStr = (e.Arguments[0]).ToString();
+                var inputJson = JsonConvert.DeserializeObject<JObject>(jsonStr);
+                if (inputJson == null)
+                    return;
+
+                new Action(() =>
+                {
+                    HandlerMgr.Instance.AddOperator(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                }).BeginInvoke(null, null);
+            }
+            catch (Exception exc) { MessageBox.Show("executeAddOperator :" + exc.ToString()); }
+
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void executeDeleteOperator(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            try
+            {
+                if (e.Arguments == null || e.Arguments.Length == 0)
+                    return;
+
+                var jsonStr = (e.Arguments[0]).ToString();
+                var inputJson = JsonConvert.DeserializeObject<JObject>(jsonStr);
+                if (inputJson == null)
+                    return;
+
+                new Action(() =>
+                {
+                    HandlerMgr.Instance.DeleteOperator(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                }).BeginInvoke(null, null);
+            }
+            catch (Exception exc) { MessageBox.Show("executeDeleteOperator :" + exc.ToString()); }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void executeCommSave(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            try
+            {
+                if (e.Arguments == null || e.Arguments.Length == 0)
+                    return;
+
+                var jsonStr = (e.Arguments[0]).ToString();
+                var inputJson = JsonConvert.DeserializeObject<JObject>(jsonStr);
+                if (inputJson == null)
+                    return;
+
+                new Action(() =>
+                {
+                    HandlerMgr.Instance.CommSave(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                }).BeginInvoke(null, null);
+            }
+            catch (Exception exc) { MessageBox.Show("executeCommSave :" + exc.ToString()); }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void executeCommChange(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            try
+            {
+                if (e.Arguments == null || e.Arguments.Length == 0)
+                    return;
+
+                var jsonStr = (e.Arguments[0]).ToString();
+                var inputJson = JsonConvert.DeserializeObject<JObject>(jsonStr);
+                if (inputJson == null)
+                    return;
+
+                new Action(() =>
+                {
+                    HandlerMgr.Instance.CommChange(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                }).BeginInvoke(null, null);
+            }
+            catch (Exception exc) { MessageBox.Show("executeCommChange :" + exc.ToString()); }
+        }
+        
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void executeCommGetData(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            try
+            {
+                if (e.Arguments == null || e.Arguments.Length == 0)
+                    return;
+
+                var jsonStr = (e.Arguments[0]).ToString();
+                var inputJson = JsonConvert.DeserializeObject<JObject>(jsonStr);
+                if (inputJson == null)
+                    return;
+
+                new Action(() =>
+                {
+                    HandlerMgr.Instance.CommGetData(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                }).BeginInvoke(null, null);
+            }
+            catch (Exception exc) { MessageBox.Show("executeCommGetData :" + exc.ToString()); }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void executeCommGetDataEdit(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            try
+            {
+                if (e.Arguments == null || e.Arguments.Length == 0)
+                    return;
+
+                var jsonStr = (e.Arguments[0]).ToString();
+                var inputJson = JsonConvert.DeserializeObject<JObject>(jsonStr);
+                if (inputJson == null)
+                    return;
+
+                new Action(() =>
+                {
+                    HandlerMgr.Instance.CommGetDataEdit(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                }).BeginInvoke(null, null);
+            }
+            catch (Exception exc) { MessageBox.Show("executeCommGetDataEdit :" + exc.ToString()); }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void executeCommDelete(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            try
+            {
+                if (e.Arguments == null || e.Arguments.Length == 0)
+                    return;
+
+                var jsonStr = (e.Arguments[0]).ToString();
+                var inputJson = JsonConvert.DeserializeObject<JObject>(jsonStr);
+                if (inputJson == null)
+                    return;
+
+                new Action(() =>
+                {
+                    HandlerMgr.Instance.CommDelete(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                }).BeginInvoke(null, null);
+            }
+            catch (Exception exc) { MessageBox.Show("executeCommDelete :" + exc.ToString()); }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void CRUDPINUp(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            new Action(() =>
+            {
+                HandlerMgr.Instance.InitActiveX(this);
+            }).BeginInvoke(null, null);
         }
     }
 }
