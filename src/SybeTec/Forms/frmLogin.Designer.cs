@@ -18,12 +18,12 @@ namespace SybeTec.Forms
             this.GlobalObject.Add("JsLoginObject", new JsLoginObject(this));
         }
 
-        private void BeCtxtMnu(object sender, CfxOnBeforeContextMenuEventArgs e)
+        private void ContextMenu_OnBeforeContextMenu(object sender, CfxOnBeforeContextMenuEventArgs e)
         {
             CustomMenuHandler.ContextMenuHandler_OnBeforeContextMenu(sender, e);
         }
 
-        private void CmdCtxtMnu(object sender, CfxOnContextMenuCommandEventArgs e)
+        private void ContextMenu_OnContextMenuCommand(object sender, CfxOnContextMenuCommandEventArgs e)
         {
             CustomMenuHandler.ContextMenuHandler_OnContextMenuCommand(sender, e);
         }

@@ -39,19 +39,19 @@ namespace SybeTec.Forms
             this.ResumeLayout(false);
             this.GlobalObject.Add("fo", new JSObject { { "Login", new Action<JObject>(Login) }, { "CancelLogin", new Action(CancelLogin) }, { "DeleteAccount", new Action<long, long>(DeleteAccount) } });
             this.LoadHandler.OnLoadEnd += Browser_OnLoadEnd;
-            this.Chromium.ContextMenuHandler.OnBeforeContextMenu += this.BeCtxtMnu;
-            this.Chromium.ContextMenuHandler.OnContextMenuCommand += this.CmdCtxtMnu;
+            this.Chromium.ContextMenuHandler.OnBeforeContextMenu += this.ContextMenu_OnBeforeContextMenu;
+            this.Chromium.ContextMenuHandler.OnContextMenuCommand += this.ContextMenu_OnContextMenuCommand;
             this.DragHandler.OnDragEnter += (s, args) =>
             {
                 args.SetReturnValue(true);
             };
         }
-        private void frmLogin_Load(object a, EventArgs d)
+        private void frmLogin_Load(object sender, EventArgs e)
         {
         }
 
         //加载完成界面
-        private void Browser_OnLoadEnd(object a, CfxOnLoadEndEventArgs d)
+        private void Browser_OnLoadEnd(object sender, CfxOnLoadEndEventArgs e)
         {
             new Action(LoadCacheAccounts).BeginInvoke(null, null);
         }
@@ -382,9 +382,8 @@ namespace SybeTec.Forms
                         }
                     }));
                 }
-                catch (Exception exception1)
+                catch (Exception exception)
                 {
-                    Exception exception = exception1;
                     if (exception.Message.IndexOf("服务器连接失败!") > -1)
                     {
                         if (!this.IsHandleCreated || this.IsDisposed)
@@ -427,18 +426,17 @@ namespace SybeTec.Forms
         }
         #endregion
         #region "--删除账号"
-        public void DeleteAccount(long accountid, long OperatorID)
+        public void DeleteAccount(long accountid, long operatorid)
         {
             new Action(() =>
             {
                 try
                 {
-                    Config.DeleteCacheOperators(accountid, OperatorID);
+                    Config.DeleteCacheOperators(accountid, operatorid);
                 }
                 catch (Exception exception)
                 {
-                    Exception exception1 = exception;
-                    LogHelper.Log("--删除异常:" + exception1.ToString());
+                    LogHelper.Log("--删除异常:" + exception.ToString());
                 }
             }).BeginInvoke(null, null);
         }

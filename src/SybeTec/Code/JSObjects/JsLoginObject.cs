@@ -25,9 +25,9 @@ namespace SybeTec.Code.JSObjects
             JSFunction BackCancel = AddFunction("BackCancel");
             BackCancel.Execute += new CfrV8HandlerExecuteEventHandler(BackCancel_Execute);
             JSFunction IsLogin = AddFunction("IsLogin");
-            IsLogin.Execute += new CfrV8HandlerExecuteEventHandler(DeleteAccount_Execute);
+            IsLogin.Execute += new CfrV8HandlerExecuteEventHandler(IsLogin_Execute);
             JSFunction DeleteAccount = AddFunction("DeleteAccount");
-            DeleteAccount.Execute += new CfrV8HandlerExecuteEventHandler(IsLogin_Execute);
+            DeleteAccount.Execute += new CfrV8HandlerExecuteEventHandler(DeleteAccount_Execute);
         }
         private void GoTologin_Execute(object sender, CfrV8HandlerExecuteEventArgs e)
         {
@@ -35,7 +35,7 @@ namespace SybeTec.Code.JSObjects
             {
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    string wayTOLogin = (string)e.Arguments[0].StringValue;
+                    string wayTOLogin = e.Arguments[0].StringValue;
                     if (string.Compare(wayTOLogin, "ffa") == 0)
                     {
                         CheckData.OpenBrowser(Settings.Url);
@@ -59,15 +59,15 @@ namespace SybeTec.Code.JSObjects
                 LogHelper.Log("取消登录抛UI事件出错:" + ex.ToString());
             }
         }
-        private void IsLogin_Execute(object sender, CfrV8HandlerExecuteEventArgs e)
+        private void DeleteAccount_Execute(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
                     long accountid = CheckData.Check_Long(e.Arguments[0]);
-                    long OperatorID = CheckData.Check_Long(e.Arguments[1]);
-                    frm.DeleteAccount(accountid, OperatorID);
+                    long operatorid = CheckData.Check_Long(e.Arguments[1]);
+                    frm.DeleteAccount(accountid, operatorid);
                 }
             }
             catch (Exception ex)
@@ -76,7 +76,7 @@ namespace SybeTec.Code.JSObjects
             }
         }
 
-        private void DeleteAccount_Execute(object sender, CfrV8HandlerExecuteEventArgs e)
+        private void IsLogin_Execute(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
