@@ -42,7 +42,7 @@ namespace SybeTec.Code.JSObjects
             {
                 temp = BridgeMessages.ErrorMessage() + error;
 
-                bool isEmpty = error == "" ? true : false;
+                bool isEmpty = error == "";
 
                 if (isEmpty)
                 {

@@ -23,28 +23,28 @@ namespace SybeTec.Code.JSObjects
                     {
                         success = true;
                         if (json["data"]["dbMap"] != null)
-                            scan_routea_cachedata = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SybeTec.Code.Models.OperatorItem>>(json["data"]["dbMap"].ToString());
+                            operator_cachedata = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SybeTec.Code.Models.OperatorItem>>(json["data"]["dbMap"].ToString());
                         if (json["data"]["roleMap"] != null)
-                            group_equipmenta_cachedata = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SybeTec.Code.Models.OperatorGroupItem>>(json["data"]["roleMap"].ToString());
+                            group_cachedata = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SybeTec.Code.Models.OperatorGroupItem>>(json["data"]["roleMap"].ToString());
                         //roleLevelMap角色
                         if (json["data"]["roleLevelMap"] != null)
-                            role_group_cachedata = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SybeTec.Code.Models.RoleItem>>(json["data"]["roleLevelMap"].ToString());
-                        if (role_group_cachedata != null)
+                            role_cachedata = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SybeTec.Code.Models.RoleItem>>(json["data"]["roleLevelMap"].ToString());
+                        if (role_cachedata != null)
                         {
-                            foreach (var r in role_group_cachedata)
+                            foreach (var r in role_cachedata)
                             {
                                 r.plist = SybeTec.Code.PermissionHelper.GetOperatorPermissionString(r.permission);
                             }
                         }
                         //pageMap页面权限
                         if (json["data"]["pageMap"] != null)
-                            keeper_workdata_cachedata = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SybeTec.Code.Models.GeneralItem>>(json["data"]["pageMap"].ToString());
+                            general_cachedata = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SybeTec.Code.Models.GeneralItem>>(json["data"]["pageMap"].ToString());
 
                         data = new Newtonsoft.Json.Linq.JObject();
-                        data.Add("dbMap", scan_routea_cachedata == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(scan_routea_cachedata));
-                        data.Add("roleMap", group_equipmenta_cachedata == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(group_equipmenta_cachedata));
-                        data.Add("roleLevelMap", role_group_cachedata == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(role_group_cachedata));
-                        data.Add("pageMap", keeper_workdata_cachedata == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(keeper_workdata_cachedata));
+                        data.Add("dbMap", operator_cachedata == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(operator_cachedata));
+                        data.Add("roleMap", group_cachedata == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(group_cachedata));
+                        data.Add("roleLevelMap", role_cachedata == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(role_cachedata));
+                        data.Add("pageMap", general_cachedata == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(general_cachedata));
                     }
                 }
 

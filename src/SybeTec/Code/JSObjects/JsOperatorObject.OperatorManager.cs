@@ -35,22 +35,22 @@ namespace SybeTec.Code.JSObjects
             }
         }
 
-        private sealed class fz
+        private sealed class RequestOwner
         {
-            public JsOperatorObject yy;
+            public JsOperatorObject owner;
         }
 
         private sealed partial class FormRequest
         {
-            private sealed class ge
+            private sealed class FormRequestCallback
             {
-                public FormRequest zi;
+                public FormRequest request;
                 public bool success;
                 public string error;
 
-                internal void zj()
+                internal void Invoke()
                 {
-                    frmSetting form = zi.owner.settingForm;
+                    frmSetting form = request.owner.settingForm;
                     if (success)
                     {
                         form.Chromium.ExecuteJavascript("successPrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.TlFcg7IY2J() + "scriptSuffix");
@@ -86,10 +86,10 @@ namespace SybeTec.Code.JSObjects
             //清除缓存，下次显示列表时重新读取
             public void ClearCachedData_OperatorList(JsOperatorObject obj, string cachedata, JObject data)
             {
-                obj.scan_routea_cachedata = null;
-                obj.group_equipmenta_cachedata = null;
-                obj.role_group_cachedata = null;
-                obj.keeper_workdata_cachedata = null;
+                obj.operator_cachedata = null;
+                obj.group_cachedata = null;
+                obj.role_cachedata = null;
+                obj.general_cachedata = null;
             }
 
             public void AddOperator(JsOperatorObject obj, string cachedata, JObject data)

@@ -15,18 +15,18 @@ namespace SybeTec.Code.JSObjects
         private sealed class ResultCallback
         {
             public bool success;
-            public fz parent;
+            public RequestOwner parent;
 
             internal void Invoke()
             {
                 if (success)
                 {
-                    parent.yy.settingForm.Chromium.ExecuteJavascript("successPrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.TlFcg7IY2J() + "scriptSuffix");
-                    parent.yy.settingForm.Chromium.Browser.GetFrame("frameName").ExecuteJavaScript("frameScript");
+                    parent.owner.settingForm.Chromium.ExecuteJavascript("successPrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.TlFcg7IY2J() + "scriptSuffix");
+                    parent.owner.settingForm.Chromium.Browser.GetFrame("frameName").ExecuteJavaScript("frameScript");
                 }
                 else
                 {
-                    parent.yy.settingForm.Chromium.ExecuteJavascript("failurePrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.FQjcXPv70H() + "scriptSuffix");
+                    parent.owner.settingForm.Chromium.ExecuteJavascript("failurePrefix" + GoPVfHUZoLR71TfRZv.c0atsdwfXJZMLKy4w7.FQjcXPv70H() + "scriptSuffix");
                 }
             }
         }
@@ -97,8 +97,8 @@ namespace SybeTec.Code.JSObjects
             {
                 try
                 {
-                    ge callback = new ge();
-                    callback.zi = this;
+                    FormRequestCallback callback = new FormRequestCallback();
+                    callback.request = this;
                     Dictionary<string, string> strPostData = new Dictionary<string, string>();
                     strPostData["field1"] = CheckData.Check_String(data["field1"]);
                     strPostData["field2"] = CheckData.Check_String(data["field2"]);
@@ -129,7 +129,7 @@ namespace SybeTec.Code.JSObjects
                     }
                     if (owner.settingForm.IsHandleCreated && !owner.settingForm.IsDisposed)
                     {
-                        owner.settingForm.BeginInvoke(new Action(callback.zj));
+                        owner.settingForm.BeginInvoke(new Action(callback.Invoke));
                     }
                 }
                 catch (Exception ex)

@@ -12,10 +12,10 @@ namespace SybeTec.Code.JSObjects
 {
     public partial class JsOperatorObject : Chromium.WebBrowser.JSObject
     {
-		List<OperatorItem> scan_routea_cachedata = null;
-		List<OperatorGroupItem> group_equipmenta_cachedata = null;
-		List<RoleItem> role_group_cachedata = null;
-		List<GeneralItem> keeper_workdata_cachedata = null;
+		List<OperatorItem> operator_cachedata = null;
+		List<OperatorGroupItem> group_cachedata = null;
+		List<RoleItem> role_cachedata = null;
+		List<GeneralItem> general_cachedata = null;
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal JsOperatorObject(frmSetting frm)
@@ -49,10 +49,10 @@ namespace SybeTec.Code.JSObjects
 
                 new Action(() =>
                 {
-                    if (scan_routea_cachedata == null)
+                    if (operator_cachedata == null)
                         GetCachedData_OperatorList(inputJson, "scan_routea");
 
-                    HandlerMgr.Instance.OperatorList(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                    HandlerMgr.Instance.OperatorList(this, JsonConvert.SerializeObject(operator_cachedata), inputJson);
                 }).BeginInvoke(null, null);
             }
             catch (Exception exc) { MessageBox.Show("executeOperatorList :" + exc.ToString()); }
@@ -74,7 +74,7 @@ namespace SybeTec.Code.JSObjects
 
                 new Action(() =>
                 {
-                    HandlerMgr.Instance.SetCachedData_OperatorList(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                    HandlerMgr.Instance.SetCachedData_OperatorList(this, JsonConvert.SerializeObject(operator_cachedata), inputJson);
                 }).BeginInvoke(null, null);
             }
             catch (Exception exc) { MessageBox.Show("setCachedData_OperatorList :" + exc.ToString()); }
@@ -95,7 +95,7 @@ namespace SybeTec.Code.JSObjects
 
                 new Action(() =>
                 {
-                    HandlerMgr.Instance.ClearCachedData_OperatorList(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                    HandlerMgr.Instance.ClearCachedData_OperatorList(this, JsonConvert.SerializeObject(operator_cachedata), inputJson);
                 }).BeginInvoke(null, null);
             }
             catch (Exception exc) { MessageBox.Show("clearCachedData_OperatorList :" + exc.ToString()); }
@@ -116,7 +116,7 @@ namespace SybeTec.Code.JSObjects
 
                 new Action(() =>
                 {
-                    HandlerMgr.Instance.AddOperator(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                    HandlerMgr.Instance.AddOperator(this, JsonConvert.SerializeObject(operator_cachedata), inputJson);
                 }).BeginInvoke(null, null);
             }
             catch (Exception exc) { MessageBox.Show("executeAddOperator :" + exc.ToString()); }
@@ -138,7 +138,7 @@ namespace SybeTec.Code.JSObjects
 
                 new Action(() =>
                 {
-                    HandlerMgr.Instance.DeleteOperator(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                    HandlerMgr.Instance.DeleteOperator(this, JsonConvert.SerializeObject(operator_cachedata), inputJson);
                 }).BeginInvoke(null, null);
             }
             catch (Exception exc) { MessageBox.Show("executeDeleteOperator :" + exc.ToString()); }
@@ -159,7 +159,7 @@ namespace SybeTec.Code.JSObjects
 
                 new Action(() =>
                 {
-                    HandlerMgr.Instance.CommSave(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                    HandlerMgr.Instance.CommSave(this, JsonConvert.SerializeObject(operator_cachedata), inputJson);
                 }).BeginInvoke(null, null);
             }
             catch (Exception exc) { MessageBox.Show("executeCommSave :" + exc.ToString()); }
@@ -180,7 +180,7 @@ namespace SybeTec.Code.JSObjects
 
                 new Action(() =>
                 {
-                    HandlerMgr.Instance.CommChange(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                    HandlerMgr.Instance.CommChange(this, JsonConvert.SerializeObject(operator_cachedata), inputJson);
                 }).BeginInvoke(null, null);
             }
             catch (Exception exc) { MessageBox.Show("executeCommChange :" + exc.ToString()); }
@@ -201,7 +201,7 @@ namespace SybeTec.Code.JSObjects
 
                 new Action(() =>
                 {
-                    HandlerMgr.Instance.CommGetData(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                    HandlerMgr.Instance.CommGetData(this, JsonConvert.SerializeObject(operator_cachedata), inputJson);
                 }).BeginInvoke(null, null);
             }
             catch (Exception exc) { MessageBox.Show("executeCommGetData :" + exc.ToString()); }
@@ -222,7 +222,7 @@ namespace SybeTec.Code.JSObjects
 
                 new Action(() =>
                 {
-                    HandlerMgr.Instance.CommGetDataEdit(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                    HandlerMgr.Instance.CommGetDataEdit(this, JsonConvert.SerializeObject(operator_cachedata), inputJson);
                 }).BeginInvoke(null, null);
             }
             catch (Exception exc) { MessageBox.Show("executeCommGetDataEdit :" + exc.ToString()); }
@@ -243,7 +243,7 @@ namespace SybeTec.Code.JSObjects
 
                 new Action(() =>
                 {
-                    HandlerMgr.Instance.CommDelete(this, JsonConvert.SerializeObject(scan_routea_cachedata), inputJson);
+                    HandlerMgr.Instance.CommDelete(this, JsonConvert.SerializeObject(operator_cachedata), inputJson);
                 }).BeginInvoke(null, null);
             }
             catch (Exception exc) { MessageBox.Show("executeCommDelete :" + exc.ToString()); }
