@@ -59,7 +59,7 @@ namespace SybeTec.Forms
                 }
             }
 
-            HandlSesssionLog(chatremind, waitremind);
+            HandleSessionLog(chatremind, waitremind);
         }
 
         /// <summary>

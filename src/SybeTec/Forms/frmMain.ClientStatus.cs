@@ -107,11 +107,11 @@ namespace SybeTec.Forms
         /// </summary>
         /// <param name="my"></param>
         /// <param name="data"></param>
-        public static void Send_ToPage(Net.HtmlUI.Formium my, object data)
+        public static void Send_ToPage(Net.HtmlUI.Formium form, object data)
         {
-            my.Invoke(new Action(() =>
+            form.Invoke(new Action(() =>
             {
-                my.ExecuteJavascript("window.onClientMessage(" + JsonConvert.SerializeObject(data, Formatting.None) + ")");
+                form.ExecuteJavascript("window.onClientMessage(" + JsonConvert.SerializeObject(data, Formatting.None) + ")");
             }));
         }
 

@@ -141,7 +141,7 @@ namespace SybeTec.Forms
         public void DoUpdateSessionCacheHistory(MessageItem msg)
         {
             JObject rev=JsonConvert.DeserializeObject<JObject>(HttpUtility.UrlDecode(msg.content));
-            if ((object)rev == null)
+            if (rev == null)
                 return;
             Dictionary<string, object> dic = new Dictionary<string, object>();
             Dictionary<string, object> dic1 = new Dictionary<string, object>();
@@ -158,7 +158,7 @@ namespace SybeTec.Forms
                 dic1[item.Key] = item.Value;
             }
             SessionItem session = SessionCacheManager.GetCacheModel<SessionItem>(KeyConst.SessionModelKey + sessionid + "'", "");
-            if ((object)session == null)
+            if (session == null)
             {
                 return;
             }
@@ -180,7 +180,7 @@ namespace SybeTec.Forms
         public void DoUpdateSessionCacheInfo(MessageItem msg)
         {
             JObject rev = JsonConvert.DeserializeObject<JObject>(HttpUtility.UrlDecode(msg.content));
-            if ((object)rev == null)
+            if (rev == null)
                 return;
             Dictionary<string, object> dic = new Dictionary<string, object>();
             foreach (var item in rev)
@@ -189,7 +189,7 @@ namespace SybeTec.Forms
                     dic[item.Key] = item.Value;
             }
             SessionItem session = SessionCacheManager.GetCacheModel<SessionItem>(KeyConst.SessionModelKey + msg.sessionid + "'", "");
-            if ((object)session == null)
+            if (session == null)
             {
                 return;
             }

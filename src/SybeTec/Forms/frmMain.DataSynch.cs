@@ -44,8 +44,8 @@ namespace SybeTec.Forms
                 }
 
                 string session_id = "";
-                var messaagelist = SessionCacheManager.GetCacheList<SessionItem>(session_id, JVal(10614));
-                data.Add(JVal(10642), messaagelist == null ? null : Encode(messaagelist));
+                var messagelist = SessionCacheManager.GetCacheList<SessionItem>(session_id, JVal(10614));
+                data.Add(JVal(10642), messagelist == null ? null : Encode(messagelist));
 
                 this.Asynch(() =>
                 {

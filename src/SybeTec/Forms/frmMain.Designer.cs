@@ -20,7 +20,7 @@ namespace SybeTec.Forms
         private ToolStripMenuItem menuItemLogout;
         private ToolStripMenuItem menuItemQuit;
         private Timer timerPatchVersion;
-        private Timer timer4;
+        private Timer timerSynch;
 
         public frmMain()
         {
@@ -41,7 +41,7 @@ namespace SybeTec.Forms
             this.menuItemLogout = new ToolStripMenuItem();
             this.menuItemQuit = new ToolStripMenuItem();
             this.timerPatchVersion = new Timer(this.components);
-            this.timer4 = new Timer(this.components);
+            this.timerSynch = new Timer(this.components);
             this.SuspendLayout();
             this.menuItemShow.Text = Properties.Resources.HideWindow;
             this.menuItemShow.Click += (s, e) => ShowWindow(true);

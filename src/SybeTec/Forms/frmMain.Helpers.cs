@@ -39,7 +39,7 @@ namespace SybeTec.Forms
 
         private Timer synchTimer
         {
-            get { return timer4; }
+            get { return timerSynch; }
         }
 
         [DllImport("user32.dll")]

@@ -18,7 +18,7 @@ namespace SybeTec.Forms
 {
     public partial class frmMain : Formium
     {
-        private void HandlQueueReult(string result)
+        private void HandleQueueResult(string result)
         {
             try
             {
@@ -64,7 +64,7 @@ namespace SybeTec.Forms
             }
         }
 
-        private void HandlSesssionLog(List<string> newSessionIDs, List<string> waitSessionIDs)
+        private void HandleSessionLog(List<string> newSessionIDs, List<string> waitSessionIDs)
         {
             try
             {

@@ -21,8 +21,7 @@ namespace SybeTec.Forms
 	{
 		internal static void SetToolStripItemEnabled(object obj, bool value)
 		{
-			ToolStripItem obj2 = (ToolStripItem)obj;
-			obj2.Enabled = value;
+			((ToolStripItem)obj).Enabled = value;
 		}
 
 		internal static MouseButtons GetMouseButton(object obj)
@@ -232,9 +231,7 @@ namespace SybeTec.Forms
 
 		internal static object BeginInvokeOn(object a, object b)
 		{
-			Control a2 = (Control)a;
-			Delegate method = (Delegate)b;
-			return a2.BeginInvoke(method);
+			return ((Control)a).BeginInvoke((Delegate)b);
 		}
 
 		internal static object GetOpenForms()

@@ -53,8 +53,7 @@ namespace SybeTec.Forms
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Dictionary<long, SimpleOperatorItem> GetChatGroups()
         {
-            Dictionary<long, SimpleOperatorItem> dictionary = null;
-            dictionary = new Dictionary<long, SimpleOperatorItem> { };
+            Dictionary<long, SimpleOperatorItem> dictionary = new Dictionary<long, SimpleOperatorItem> { };
             SimpleOperatorItem cachedItem;
             SimpleOperatorItem myselfitem = SybeTec.Code.OperatorCacheManager.GetCacheModel<SimpleOperatorItem>(string.Concat("str_8354", Config.OperatorID), "");
             dictionary.Add(Config.OperatorID, new SimpleOperatorItem()
@@ -68,7 +67,7 @@ namespace SybeTec.Forms
                 string[] friends = Config.UserSetting.FriendlyObjects.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
                 if (friends.Length > 0)
                 {
-                    int parseId; ;
+                    int parseId;
                     foreach (string friend in friends)
                     {
                         parseId = CheckData.Check_Int(friend);
@@ -213,8 +212,7 @@ namespace SybeTec.Forms
             try
             {
                 JObject jobject = JsonConvert.DeserializeObject<JObject>(UnescapeMessage(m.content));
-                bool e = jobject != null;
-                if (e)
+                if (jobject != null)
                 {
                     string operatorValue = jobject["str_8880"].ToString();
                     string generalIds = jobject["str_8902"].ToString();

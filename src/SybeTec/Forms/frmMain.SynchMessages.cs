@@ -138,7 +138,7 @@ namespace SybeTec.Forms
           }
         }
 
-        HandlSesssionLog(chatremind, waitremind);
+        HandleSessionLog(chatremind, waitremind);
         if (!IsHandleCreated || IsDisposed) return;
         BeginInvoke(new Action(() => {
           Chromium.Browser.MainFrame.ExecuteJavaScript("parent.sysmsg(" + JsonConvert.SerializeObject(new {

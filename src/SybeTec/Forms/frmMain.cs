@@ -176,8 +176,8 @@ namespace SybeTec.Forms
                 SynchData.RegistCompletedEvent(new SynchCompletedHandler(SynchCompleted));
                 timerPatchVersion.Interval = 120000;
                 timerPatchVersion.Start();
-                timer4.Interval = 500;
-                timer4.Start();
+                timerSynch.Interval = 500;
+                timerSynch.Start();
             }
             catch (Exception ex)
             {
