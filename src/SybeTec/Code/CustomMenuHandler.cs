@@ -15,7 +15,7 @@ namespace SybeTec.Code
             try
             {
                 bool isDefault = e.CommandId == 1;
-                if (isDefault == true)
+                if (isDefault)
                 {
                 }
             }

@@ -52,36 +52,36 @@ namespace SybeTec.Forms
         {
             try
             {
-                JObject obj2 = new JObject();
-                obj2.Add("currentColumns", Config.UserSetting.HistoryColumns);
-                obj2.Add("avatar", Config.Avatar);
-                obj2.Add("avatarURL", Config.AvatarURL);
-                obj2.Add("uploadURL", Config.UploadURL);
-                obj2.Add("serverURL", Config.ServerURL);
-                obj2.Add("groupID", Config.GroupID);
-                obj2.Add("operatorID", Config.OperatorID);
-                obj2.Add("operatorName", Config.OperatorName);
-                obj2.Add("SMSHost", Config.SMSHost);
-                obj2.Add("MPHost", Config.MPHost);
-                obj2.Add("generalNum", Config.Generalnum);
-                obj2.Add("maxGeneral", Config.MaxGeneral);
-                obj2.Add("generalIds", Config.GeneralIds);
-                obj2.Add("accountID", Config.AccountID);
-                obj2.Add("customerFields", Config.CustomerFieldsName);
-                obj2.Add("version", AppResource.AppTitle);
-                RoleItem item1 = OperatorCacheManager.GetCacheModel<RoleItem>("roleid=" + Config.RoleID, "");
-                obj2.Add("perView", item1 == null ? "" : PermissionHelper.GetOperatorPermissionString(item1.permission));
+                JObject pageParams = new JObject();
+                pageParams.Add("currentColumns", Config.UserSetting.HistoryColumns);
+                pageParams.Add("avatar", Config.Avatar);
+                pageParams.Add("avatarURL", Config.AvatarURL);
+                pageParams.Add("uploadURL", Config.UploadURL);
+                pageParams.Add("serverURL", Config.ServerURL);
+                pageParams.Add("groupID", Config.GroupID);
+                pageParams.Add("operatorID", Config.OperatorID);
+                pageParams.Add("operatorName", Config.OperatorName);
+                pageParams.Add("SMSHost", Config.SMSHost);
+                pageParams.Add("MPHost", Config.MPHost);
+                pageParams.Add("generalNum", Config.Generalnum);
+                pageParams.Add("maxGeneral", Config.MaxGeneral);
+                pageParams.Add("generalIds", Config.GeneralIds);
+                pageParams.Add("accountID", Config.AccountID);
+                pageParams.Add("customerFields", Config.CustomerFieldsName);
+                pageParams.Add("version", AppResource.AppTitle);
+                RoleItem role = OperatorCacheManager.GetCacheModel<RoleItem>("roleid=" + Config.RoleID, "");
+                pageParams.Add("perView", role == null ? "" : PermissionHelper.GetOperatorPermissionString(role.permission));
                 List<OperatorGroupItem> cacheList = OperatorCacheManager.GetCacheList<OperatorGroupItem>(null, "");
-                obj2.Add("operatorGroups", cacheList == null ? null : JToken.FromObject(cacheList));
+                pageParams.Add("operatorGroups", cacheList == null ? null : JToken.FromObject(cacheList));
                 List<SimpleOperatorItem> operators = OperatorCacheManager.GetOperators();
-                obj2.Add("operators", operators == null ? null : JToken.FromObject(operators));
+                pageParams.Add("operators", operators == null ? null : JToken.FromObject(operators));
 
-                obj2.Add("generals", JToken.FromObject(OperatorCacheManager.GetCacheList<GeneralItem>(null, "")));
-                this.ExecuteJavascript("ExecuteParms(" + JsonConvert.SerializeObject(obj2, Formatting.None) + ")");
+                pageParams.Add("generals", JToken.FromObject(OperatorCacheManager.GetCacheList<GeneralItem>(null, "")));
+                this.ExecuteJavascript("ExecuteParms(" + JsonConvert.SerializeObject(pageParams, Formatting.None) + ")");
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                LogHelper.Log("页面加载异常:" + exception1.ToString());
+                LogHelper.Log("页面加载异常:" + ex.ToString());
             }
         }
 

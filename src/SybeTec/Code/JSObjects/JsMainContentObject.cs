@@ -47,7 +47,7 @@ namespace SybeTec.Code.JSObjects
 
         private static string ReadString(JObject data, int key)
         {
-            return (string)CheckData.Check_String(data[GetString(key)]);
+            return CheckData.Check_String(data[GetString(key)]);
         }
 
         private void InvokeOnForm(Action action)
