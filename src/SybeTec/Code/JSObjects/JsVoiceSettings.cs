@@ -40,8 +40,6 @@ namespace SybeTec.Code.JSObjects
                         new Action(() =>
                         {
                             string text = "";
-                            bool flag = false;
-                            bool flag2 = false;
                             try
                             {
                                 Dictionary<string, string> dictionary = new Dictionary<string, string>();
@@ -49,12 +47,10 @@ namespace SybeTec.Code.JSObjects
                                 text = this.form.SybeTecHttpRequest("GET", "GetVoice", dictionary, "");
                                 bool success = false;
                                 JObject jObject = null;
-                                flag = (string.Compare("0", text) != 0);
-                                if (flag)
+                                if (string.Compare("0", text) != 0)
                                 {
                                     jObject = (JsonConvert.DeserializeObject(text) as JObject);
-                                    flag2 = !CheckData.Check_Bool(jObject["success"]);
-                                    if (flag2)
+                                    if (!CheckData.Check_Bool(jObject["success"]))
                                     {
                                         success = true;
                                     }
@@ -96,19 +92,15 @@ namespace SybeTec.Code.JSObjects
         private void LoadSpeakVoice()
         {
             string text = "";
-            bool flag = false;
-            bool flag2 = false;
             try
             {
                 text = this.form.SybeTecHttpRequest("GET", "配置讲话声音", null, "");
                 bool success = false;
                 JObject jData = null;
-                flag = (string.Compare("0", text) != 0);
-                if (flag)
+                if (string.Compare("0", text) != 0)
                 {
                     jData = (JsonConvert.DeserializeObject(text) as JObject);
-                    flag2 = !CheckData.Check_Bool(jData["success"]);
-                    if (flag2)
+                    if (!CheckData.Check_Bool(jData["success"]))
                     {
                         success = true;
                     }
@@ -137,19 +129,15 @@ namespace SybeTec.Code.JSObjects
         private void LoadReplyVoice()
         {
             string text = "";
-            bool flag = false;
-            bool flag2 = false;
             try
             {
                 text = this.form.SybeTecHttpRequest("GET", "配置回复声音", null, "");
                 bool success = false;
                 JObject jData = null;
-                flag = (string.Compare("0", text) != 0);
-                if (flag)
+                if (string.Compare("0", text) != 0)
                 {
                     jData = (JsonConvert.DeserializeObject(text) as JObject);
-                    flag2 = !CheckData.Check_Bool(jData["success"]);
-                    if (flag2)
+                    if (!CheckData.Check_Bool(jData["success"]))
                     {
                         success = true;
                     }
