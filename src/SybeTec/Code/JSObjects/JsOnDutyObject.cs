@@ -20,8 +20,8 @@ namespace SybeTec.Code.JSObjects
         internal JsOnDutyObject(Forms.frmSetting frm)
         {
             this.frm = frm;
-            this.AddFunction("SaveOnDutyInfo").Execute += new CfrV8HandlerExecuteEventHandler(GetOnDutyInfo);
-            this.AddFunction("GetOnDutyInfo").Execute += new CfrV8HandlerExecuteEventHandler(SaveOnDutyInfo);
+            this.AddFunction("SaveOnDutyInfo").Execute += new CfrV8HandlerExecuteEventHandler(SaveOnDutyInfo);
+            this.AddFunction("GetOnDutyInfo").Execute += new CfrV8HandlerExecuteEventHandler(GetOnDutyInfo);
             this.AddFunction("GetOnDutyAllInfo").Execute += new CfrV8HandlerExecuteEventHandler(GetOnDutyAllInfo);
         }
 
@@ -40,7 +40,7 @@ namespace SybeTec.Code.JSObjects
                     {
                         List<object> list = new List<object>();
                         list.Add(data);
-                        string jsoncmd = frm.UpdateSettings(list, (long)1);
+                        string jsoncmd = frm.UpdateSettings(list, 1L);
                         bool success = false;
                         JObject jData = null;
                         string result = string.Empty;
@@ -54,7 +54,7 @@ namespace SybeTec.Code.JSObjects
                                 result = CheckData.Check_String(jData[Resources.sValue]);
                         }
 
-                        while (this.frm.IsHandleCreated && !this.frm.IsDisposed)
+                        if (this.frm.IsHandleCreated && !this.frm.IsDisposed)
                         {
                             frm.BeginInvoke((Action)(() =>
                             {
@@ -63,7 +63,6 @@ namespace SybeTec.Code.JSObjects
                                 else
                                     frm.Chromium.ExecuteJavascript("showError('" + TipsHelper.FailTips() + "')");
                             }));
-                            break;
                         }
                     }
                     catch (Exception ex)
@@ -77,7 +76,7 @@ namespace SybeTec.Code.JSObjects
                 LogHelper.Log("获取排班清单失败：" + ex.ToString());
             }
         }
-        void SaveOnDutyInfo(object sender, CfrV8HandlerExecuteEventArgs e)
+        void GetOnDutyInfo(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             // Invoke the C# function asynchronously...
             new Action(() =>
@@ -101,7 +100,7 @@ namespace SybeTec.Code.JSObjects
                             result = true;
                     }
 
-                    while (this.frm.IsHandleCreated && !this.frm.IsDisposed)
+                    if (this.frm.IsHandleCreated && !this.frm.IsDisposed)
                     {
                         frm.BeginInvoke((Action)(() =>
                         {
@@ -110,7 +109,6 @@ namespace SybeTec.Code.JSObjects
                             else
                                 frm.Chromium.ExecuteJavascript("showError('" + TipsHelper.FailTips() + "')");
                         }));
-                        break;
                     }
                 }
                 catch (Exception ex)
@@ -120,7 +118,7 @@ namespace SybeTec.Code.JSObjects
             }).BeginInvoke(null, null);
 
         }
-        void GetOnDutyInfo(object sender, CfrV8HandlerExecuteEventArgs e)
+        void SaveOnDutyInfo(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
@@ -149,7 +147,7 @@ namespace SybeTec.Code.JSObjects
                                    value = CheckData.Check_String(jData[Resources.sValue]);
                            }
 
-                           while (this.frm.IsHandleCreated && !this.frm.IsDisposed)
+                           if (this.frm.IsHandleCreated && !this.frm.IsDisposed)
                            {
                                frm.BeginInvoke((Action)(() =>
                                {
@@ -163,7 +161,6 @@ namespace SybeTec.Code.JSObjects
                                        frm.Chromium.ExecuteJavascript("showError('" + TipsHelper.FailTips() + "')");
                                    }
                                }));
-                               break;
                            }
                        }
                        catch (Exception ex)
