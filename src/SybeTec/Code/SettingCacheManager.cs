@@ -93,9 +93,9 @@ public class SettingCacheManager
                 list = CheckData.RowsToList<T>(dsCache.Dictionary.Select(where, orderby));
             }
         }
-        catch (Exception ex2)
+        catch (Exception ex)
         {
-            LogHelper.Log("SettingCacheManager.GetCacheList()出错：" + ex2.ToString());
+            LogHelper.Log("SettingCacheManager.GetCacheList()出错：" + ex.ToString());
         }
         finally
         {
@@ -217,10 +217,10 @@ public class SettingCacheManager
                 TokenItem tokenItem = CheckData.ChangeType<TokenItem>(item);
                 if (tokenItem != null)
                 {
-                    DataRow dataRow2 = dsCache.Tokens.FindBykind(tokenItem.kind);
-                    if (dataRow2 != null)
+                    DataRow tokenRow = dsCache.Tokens.FindBykind(tokenItem.kind);
+                    if (tokenRow != null)
                     {
-                        CheckData.ModifyModel<T>(dataRow2, item, "");
+                        CheckData.ModifyModel<T>(tokenRow, item, "");
                     }
                     else
                     {
