@@ -68,7 +68,7 @@ namespace SybeTec.Forms
                     {
                         dic[kvp.Key] = kvp.Value;
                     }
-                    SessionCacheManager.UpdateCacheModel<SessionItem>(dic,Strings.SESSION_APPEND + balanceitem.sessionid + Strings.XML_NPC);
+                    SessionCacheManager.UpdateCacheModel<SessionItem>(dic,Strings.SESSION_KEY_PREFIX + balanceitem.sessionid + Strings.SESSION_KEY_SUFFIX);
                 }
                 return Tuple.Create(balanceitem.sessionid, operatorids);
             }

@@ -60,8 +60,8 @@ namespace SybeTec.Code.Common
         public const string Operatorid = "operatorid";
         public const string Userstatus = "userstatus";
         public const string History = "history";
-        public const string SESSION_APPEND = "sessionid='";
-        public const string XML_NPC = "'";
+        public const string SESSION_KEY_PREFIX = "sessionid='";
+        public const string SESSION_KEY_SUFFIX = "'";
         public const string CODE_CHECKDATA_ERROR = "--解析会话分配消息失败:";
     }
 }
