@@ -108,7 +108,7 @@ namespace SybeTec.Code.JSObjects
         public const string sSuccess = "success";
         public const string sValue = "value";
 
-        public const string JsOperatorObject = "nWinFormium";
+        public const string OperatorApi = "nWinFormium";
         public const string MenuGet = "menu/get";
         public const string ChildMenuGet = "menu/child";
         public const string UserLogin = "operator/login";

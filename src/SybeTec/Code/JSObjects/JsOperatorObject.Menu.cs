@@ -18,7 +18,7 @@ namespace SybeTec.Code.JSObjects
                 {
                     bool success = false;
                     Dictionary<string, string> parmDic = new Dictionary<string, string>();
-                    string json = settingForm.SybeTecHttpRequest(Resources.JsOperatorObject,
+                    string json = settingForm.SybeTecHttpRequest(Resources.OperatorApi,
                         Resources.MenuGet, parmDic, "");
                     JObject o = string.Compare(Resources.RequestFail, json) != 0 ? JsonConvert.DeserializeObject(json) as JObject : null;
                     if (o != null && !CheckData.Check_Bool(o[Resources.IsError]))
@@ -59,7 +59,7 @@ namespace SybeTec.Code.JSObjects
                     string error;
                     Dictionary<string, string> parmDic = new Dictionary<string, string>();
                     parmDic[Resources.Account] = CheckData.Check_String(data[Resources.Account]);
-                    string json = settingForm.SybeTecHttpRequest(Resources.JsOperatorObject,
+                    string json = settingForm.SybeTecHttpRequest(Resources.OperatorApi,
                         Resources.ChildMenuGet, parmDic, "");
                     success = false;
                     JObject o = null;
@@ -115,7 +115,7 @@ namespace SybeTec.Code.JSObjects
                     Dictionary<string, string> parmDic = new Dictionary<string, string>();
                     parmDic[Resources.Account] = CheckData.Check_String(data[Resources.Account]);
                     parmDic[Resources.Password] = CheckData.Check_String(data[Resources.Password]);
-                    string json = settingForm.SybeTecHttpRequest(Resources.JsOperatorObject,
+                    string json = settingForm.SybeTecHttpRequest(Resources.OperatorApi,
                         Resources.UserLogin, parmDic, "");
                     success = false;
                     JObject o = null;
