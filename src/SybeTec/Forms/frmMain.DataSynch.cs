@@ -67,7 +67,7 @@ namespace SybeTec.Forms
             try
             {
                 var count = 1000;
-                var start = (long)0;
+                var start = 0L;
                 var end = Config.LoginTicks;
                 var sessions = SynchCommonData.SynchSessions(start, end, count);
                 while (sessions != null && sessions.Count > 0)
@@ -87,7 +87,7 @@ namespace SybeTec.Forms
                     }
                 }
 
-                start = (long)0;
+                start = 0L;
                 end = Config.LoginTicks;
                 var messages = SynchCommonData.SynchMsgs(start, end, count);
                 while (messages != null && messages.Count > 0)

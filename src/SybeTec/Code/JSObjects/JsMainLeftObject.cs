@@ -13,14 +13,14 @@ namespace SybeTec.Code.JSObjects
         {
             frm_main = frm;
 
-            this.AddFunction("jschat").Execute += JsMainLeftObject_Execute;
+            this.AddFunction("jschat").Execute += Jschat_Execute;
             //js调用c#前端的方法，方法格式：jsconnector.方法名
-            this.AddFunction("jsconnector").Execute += JsMainLeftObject_Execute1;
+            this.AddFunction("jsconnector").Execute += Jsconnector_Execute;
         }
 
 
 
-        private void JsMainLeftObject_Execute1(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
+        private void Jsconnector_Execute(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
@@ -33,7 +33,7 @@ namespace SybeTec.Code.JSObjects
             }
         }
 
-        private void JsMainLeftObject_Execute(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
+        private void Jschat_Execute(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
@@ -42,8 +42,7 @@ namespace SybeTec.Code.JSObjects
                     JObject jo = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     string session_id = "";
 
-                    bool flag = (jo == null);
-                    if (flag)
+                    if (jo == null)
                     {
                         return;
                     }
