@@ -15,7 +15,7 @@ using SybeTec.Code.Models;
 namespace SybeTec.Forms
 {
     /// <summary>
-    /// 主窗口各部分调用、而各部分中没有的成员
+    /// 主窗口的状态数据和辅助方法
     /// </summary>
     public partial class frmMain
     {

@@ -5,7 +5,7 @@ using SybeTec.Code.Common;
 namespace SybeTec.Forms
 {
     /// <summary>
-    /// 主窗口各部分调用的成员
+    /// 客户端状态和坐席状态修改后的重新显示
     /// </summary>
     public partial class frmMain
     {
