@@ -49,24 +49,24 @@ namespace SybeTec.Forms
         {
             try
             {
-                JObject pvd = new JObject();
-                pvd.Add("AutoLogin", Config.UserSetting.AutoLogin);
-                pvd.Add("MainTopMost", Config.UserSetting.MainTopMost);
-                pvd.Add("ChatListAutoClear", Settings.Default.ChatListAutoClear);
-                pvd.Add("ChatListTimeout", Settings.Default.ChatListTimeout);
-                pvd.Add("NewWaitRemindType", Config.UserSetting.NewWaitRemind);
-                pvd.Add("NewWaitTip", Config.UserSetting.NewWaitTip);
-                pvd.Add("NewWaitSound", Config.UserSetting.NewWaitSound);
-                pvd.Add("WaitPop", Config.UserSetting.NewWaitPop);
-                pvd.Add("NewWaitRemind", Config.GetSoundFile(RemindKind.NewWait));
-                pvd.Add("NewChatRemindType", Config.UserSetting.NewChatRemind);
-                pvd.Add("NewChatTip", Config.UserSetting.NewChatTip);
-                pvd.Add("NewChatSound", Config.UserSetting.NewChatSound);
-                pvd.Add("NewChatPop", Config.UserSetting.NewChatPop);
-                pvd.Add("NewChatRemind", Config.GetSoundFile(RemindKind.NewChat));
-                pvd.Add("AutoSynchHistory", Settings.Default.AutoSynchHistory);
+                JObject items = new JObject();
+                items.Add("AutoLogin", Config.UserSetting.AutoLogin);
+                items.Add("MainTopMost", Config.UserSetting.MainTopMost);
+                items.Add("ChatListAutoClear", Settings.Default.ChatListAutoClear);
+                items.Add("ChatListTimeout", Settings.Default.ChatListTimeout);
+                items.Add("NewWaitRemindType", Config.UserSetting.NewWaitRemind);
+                items.Add("NewWaitTip", Config.UserSetting.NewWaitTip);
+                items.Add("NewWaitSound", Config.UserSetting.NewWaitSound);
+                items.Add("WaitPop", Config.UserSetting.NewWaitPop);
+                items.Add("NewWaitRemind", Config.GetSoundFile(RemindKind.NewWait));
+                items.Add("NewChatRemindType", Config.UserSetting.NewChatRemind);
+                items.Add("NewChatTip", Config.UserSetting.NewChatTip);
+                items.Add("NewChatSound", Config.UserSetting.NewChatSound);
+                items.Add("NewChatPop", Config.UserSetting.NewChatPop);
+                items.Add("NewChatRemind", Config.GetSoundFile(RemindKind.NewChat));
+                items.Add("AutoSynchHistory", Settings.Default.AutoSynchHistory);
 
-                this.ExecuteJavascript(string.Format("InitializeItems({0})", JsonConvert.SerializeObject(pvd, Formatting.None)));
+                this.ExecuteJavascript(string.Format("InitializeItems({0})", JsonConvert.SerializeObject(items, Formatting.None)));
             }
             catch (Exception ex)
             {
