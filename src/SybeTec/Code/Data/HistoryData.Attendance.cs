@@ -14,7 +14,7 @@ namespace SybeTec.Code.Data
 	{
 		static HistoryData()
 		{
-			Mc6GhptRew = new ReaderWriterLockSlim();
+			_HistoryRew = new ReaderWriterLockSlim();
 		}
 
 		private static string EscapeSql(string value)
@@ -33,7 +33,7 @@ namespace SybeTec.Code.Data
 			{
 				try
 				{
-					Mc6GhptRew.EnterReadLock();
+					_HistoryRew.EnterReadLock();
 					using (SQLiteConnection oSQLiteConnection = new SQLiteConnection(_ConnectionString))
 					{
 						using (SQLiteCommand oSQLiteCommand = new SQLiteCommand())
@@ -155,7 +155,7 @@ namespace SybeTec.Code.Data
 				}
 				finally
 				{
-					Mc6GhptRew.ExitReadLock();
+					_HistoryRew.ExitReadLock();
 				}
 
 			}
@@ -177,7 +177,7 @@ namespace SybeTec.Code.Data
 			{
 				try
 				{
-					Mc6GhptRew.EnterReadLock();
+					_HistoryRew.EnterReadLock();
 					using (SQLiteConnection oSQLiteConnection = new SQLiteConnection(_ConnectionString))
 					{
 						using (SQLiteCommand oSQLiteCommand = new SQLiteCommand())
@@ -283,7 +283,7 @@ namespace SybeTec.Code.Data
 				}
 				finally
 				{
-					Mc6GhptRew.ExitReadLock();
+					_HistoryRew.ExitReadLock();
 				}
 			}
 			return list;

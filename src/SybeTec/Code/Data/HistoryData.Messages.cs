@@ -28,7 +28,7 @@ namespace SybeTec.Code.Data
                 LogHelper.Log("错误：数据库或数据表不存在");
                 return isSuccess;
             }
-            Mc6GhptRew.EnterWriteLock();
+            _HistoryRew.EnterWriteLock();
             try
             {
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
@@ -113,7 +113,7 @@ namespace SybeTec.Code.Data
             }
             finally
             {
-                Mc6GhptRew.ExitWriteLock();
+                _HistoryRew.ExitWriteLock();
             }
             return isSuccess;
         }
@@ -132,7 +132,7 @@ namespace SybeTec.Code.Data
                 LogHelper.Log("错误：数据库或数据库中没有HSession表");
                 return item;
             }
-            Mc6GhptRew.EnterReadLock();
+            _HistoryRew.EnterReadLock();
             try
             {
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
@@ -170,7 +170,7 @@ namespace SybeTec.Code.Data
             }
             finally
             {
-                Mc6GhptRew.ExitReadLock();
+                _HistoryRew.ExitReadLock();
             }
             return item;
         }
@@ -195,7 +195,7 @@ namespace SybeTec.Code.Data
                 return items;
             }
 
-            Mc6GhptRew.EnterReadLock();
+            _HistoryRew.EnterReadLock();
             try
             {
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
@@ -249,7 +249,7 @@ namespace SybeTec.Code.Data
             }
             finally
             {
-                Mc6GhptRew.ExitReadLock();
+                _HistoryRew.ExitReadLock();
             }
 
             return items;
@@ -274,7 +274,7 @@ namespace SybeTec.Code.Data
                 SybeTec.Code.Common.LogHelper.Log("EMsg_Post_Anonymity表数据库不存在！");
                 return items;
             }
-            Mc6GhptRew.EnterReadLock();
+            _HistoryRew.EnterReadLock();
             try
             {
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
@@ -328,7 +328,7 @@ namespace SybeTec.Code.Data
             }
             finally
             {
-                Mc6GhptRew.ExitReadLock();
+                _HistoryRew.ExitReadLock();
             }
             return items;
         }

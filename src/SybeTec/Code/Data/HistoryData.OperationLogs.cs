@@ -28,7 +28,7 @@ namespace SybeTec.Code.Data
             }
             try
             {
-                Mc6GhptRew.EnterWriteLock();
+                _HistoryRew.EnterWriteLock();
                 using (SQLiteConnection connection = new SQLiteConnection(_ConnectionString))
                 {
                     connection.Open();
@@ -123,7 +123,7 @@ namespace SybeTec.Code.Data
             }
             finally
             {
-                Mc6GhptRew.ExitWriteLock();
+                _HistoryRew.ExitWriteLock();
             }
             return result;
         }
@@ -143,7 +143,7 @@ namespace SybeTec.Code.Data
             }
             try
             {
-                Mc6GhptRew.EnterWriteLock();
+                _HistoryRew.EnterWriteLock();
                 using (SQLiteConnection connection = new SQLiteConnection(_ConnectionString))
                 {
                     connection.Open();
@@ -244,7 +244,7 @@ namespace SybeTec.Code.Data
             }
             finally
             {
-                Mc6GhptRew.ExitWriteLock();
+                _HistoryRew.ExitWriteLock();
             }
 
             return result;

@@ -23,7 +23,7 @@ namespace SybeTec.Code.Data
                 return res;
             }
 
-            lock (Mc6GhptRew)
+            lock (_HistoryRew)
             {
                 try
                 {

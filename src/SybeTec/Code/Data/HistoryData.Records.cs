@@ -33,7 +33,7 @@ namespace SybeTec.Code.Data
             {
                 try
                 {
-                    Mc6GhptRew.EnterWriteLock();
+                    _HistoryRew.EnterWriteLock();
                     using (SQLiteConnection cn = new SQLiteConnection(this._ConnectionString))
                     {
                         using (SQLiteCommand cmd = new SQLiteCommand())
@@ -85,7 +85,7 @@ namespace SybeTec.Code.Data
                 }
                 finally
                 {
-                    Mc6GhptRew.ExitWriteLock();
+                    _HistoryRew.ExitWriteLock();
                 }
 
             }
@@ -112,7 +112,7 @@ namespace SybeTec.Code.Data
             {
                 try
                 {
-                    Mc6GhptRew.EnterWriteLock();
+                    _HistoryRew.EnterWriteLock();
                     using (SQLiteConnection cn = new SQLiteConnection(this._ConnectionString))
                     {
                         using (SQLiteCommand cmd = new SQLiteCommand())
@@ -147,7 +147,7 @@ namespace SybeTec.Code.Data
                 }
                 finally
                 {
-                    Mc6GhptRew.ExitWriteLock();
+                    _HistoryRew.ExitWriteLock();
                 }
             }
             return total;
@@ -168,7 +168,7 @@ namespace SybeTec.Code.Data
             if (dicData == null || dicData.Count == 0) return false;
             try
             {
-                Mc6GhptRew.EnterWriteLock();
+                _HistoryRew.EnterWriteLock();
                 using (SQLiteConnection cn = new SQLiteConnection(this._ConnectionString))
                 {
                     using (SQLiteCommand cmd = new SQLiteCommand())
@@ -196,7 +196,7 @@ namespace SybeTec.Code.Data
             }
             finally
             {
-                Mc6GhptRew.ExitWriteLock();
+                _HistoryRew.ExitWriteLock();
             }
             return result;
         }
@@ -219,7 +219,7 @@ namespace SybeTec.Code.Data
             {
                 try
                 {
-                    Mc6GhptRew.EnterReadLock();
+                    _HistoryRew.EnterReadLock();
                     using (SQLiteConnection cn = new SQLiteConnection(this._ConnectionString))
                     {
                         using (SQLiteCommand cmd = new SQLiteCommand())
@@ -316,7 +316,7 @@ namespace SybeTec.Code.Data
                 }
                 finally
                 {
-                    Mc6GhptRew.ExitReadLock();
+                    _HistoryRew.ExitReadLock();
                 }
 
             }
@@ -341,7 +341,7 @@ namespace SybeTec.Code.Data
             {
                 try
                 {
-                    Mc6GhptRew.EnterReadLock();
+                    _HistoryRew.EnterReadLock();
                     using (SQLiteConnection cn = new SQLiteConnection(this._ConnectionString))
                     {
                         using (SQLiteCommand cmd = new SQLiteCommand())
@@ -416,7 +416,7 @@ namespace SybeTec.Code.Data
                 }
                 finally
                 {
-                    Mc6GhptRew.ExitReadLock();
+                    _HistoryRew.ExitReadLock();
                 }
 
             }

@@ -23,7 +23,7 @@ namespace SybeTec.Code.Data
             {
                 try
                 {
-                    Mc6GhptRew.EnterWriteLock();
+                    _HistoryRew.EnterWriteLock();
                     using (SQLiteConnection cn = new SQLiteConnection(_ConnectionString))
                     {
                         cn.Open();
@@ -141,7 +141,7 @@ namespace SybeTec.Code.Data
                 }
                 finally
                 {
-                    Mc6GhptRew.ExitWriteLock();
+                    _HistoryRew.ExitWriteLock();
                 }
             }
             else

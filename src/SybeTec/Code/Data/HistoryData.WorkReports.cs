@@ -30,7 +30,7 @@ namespace SybeTec.Code.Data
             }
             try
             {
-                Mc6GhptRew.EnterReadLock();
+                _HistoryRew.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {
                     using (SQLiteCommand cmd = new SQLiteCommand())
@@ -131,7 +131,7 @@ namespace SybeTec.Code.Data
             }
             finally
             {
-                Mc6GhptRew.ExitReadLock();
+                _HistoryRew.ExitReadLock();
             }
             return dic;
         }
@@ -154,7 +154,7 @@ namespace SybeTec.Code.Data
             }
             try
             {
-                Mc6GhptRew.EnterReadLock();
+                _HistoryRew.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {
                     using (SQLiteCommand cmd = new SQLiteCommand())
@@ -232,7 +232,7 @@ namespace SybeTec.Code.Data
             }
             finally
             {
-                Mc6GhptRew.ExitReadLock();
+                _HistoryRew.ExitReadLock();
             }
             return list;
         }
@@ -255,7 +255,7 @@ namespace SybeTec.Code.Data
             }
             try
             {
-                Mc6GhptRew.EnterReadLock();
+                _HistoryRew.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {
                     using (SQLiteCommand cmd = new SQLiteCommand())
@@ -329,7 +329,7 @@ namespace SybeTec.Code.Data
             }
             finally
             {
-                Mc6GhptRew.ExitReadLock();
+                _HistoryRew.ExitReadLock();
             }
             return list;
         }
@@ -353,7 +353,7 @@ namespace SybeTec.Code.Data
             }
             try
             {
-                Mc6GhptRew.EnterReadLock();
+                _HistoryRew.EnterReadLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {
                     using (SQLiteCommand cmd = new SQLiteCommand())
@@ -457,7 +457,7 @@ namespace SybeTec.Code.Data
             }
             finally
             {
-                Mc6GhptRew.ExitReadLock();
+                _HistoryRew.ExitReadLock();
             }
             return list;
         }

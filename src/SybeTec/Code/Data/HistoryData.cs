@@ -17,7 +17,7 @@ namespace SybeTec.Code.Data
         private const string KEY_ENDTIME = "endtime";
         private const string KEY_OPERATORID = "operatorid";
 
-        private static ReaderWriterLockSlim Mc6GhptRew;
+        private static ReaderWriterLockSlim _HistoryRew;
 
         public HistoryData()
         {
