@@ -29,14 +29,14 @@ namespace SybeTec.Code.JSObjects
         {
             fReport = frm;
 
-            AddFunction("getData").Execute += I72UH4OReQ;
-            AddFunction("GetReport").Execute += tOwUECnKuF;
-            AddFunction("GetInbound").Execute += SbvUfAo4Yb;
-            AddFunction("GetCallOut").Execute += S2lUM7bT0m;
-            AddFunction("GetIdle").Execute += KOJU0t3gPh;
-            AddFunction("GetContactors").Execute += d8UUnt1s2E;
-            AddFunction("GetOperators").Execute += R7eUrOvKNj;
-            AddFunction("OnSearch").Execute += RM5UCafxJL;
+            AddFunction("getData").Execute += OnGetData;
+            AddFunction("GetReport").Execute += OnGetReport;
+            AddFunction("GetInbound").Execute += OnGetInbound;
+            AddFunction("GetCallOut").Execute += OnGetCallOut;
+            AddFunction("GetIdle").Execute += OnGetIdle;
+            AddFunction("GetContactors").Execute += OnGetContactors;
+            AddFunction("GetOperators").Execute += OnGetOperators;
+            AddFunction("OnSearch").Execute += OnSearch;
             AddFunction("GetTeams").Execute += OnGetTeams;
             AddFunction("GetHistory").Execute += OnGetHistory;
             AddFunction("OnSaveExcel").Execute += OnSaveExcel;
@@ -88,7 +88,7 @@ namespace SybeTec.Code.JSObjects
                 var operatorid = Convert.ToInt64(jo["num"]);
                 var datatype = Convert.ToInt32(jo["page"]);
                 var operatorname = jo["name"].ToString();
-                new Action(new hj { times = times, operatorid = operatorid, datatype = datatype, operatorname = operatorname, filename = filename, abr = this }.abs).BeginInvoke(null, null);
+                new Action(new XlsExportTask { times = times, operatorid = operatorid, datatype = datatype, operatorname = operatorname, filename = filename, owner = this }.Run).BeginInvoke(null, null);
             }
             catch (Exception ex)
             {
@@ -114,7 +114,7 @@ namespace SybeTec.Code.JSObjects
                 var times = jo["datatype"].ToString();
                 var operatorid = Convert.ToInt64(jo["num"]);
                 var datatype = Convert.ToInt32(jo["page"]);
-                new Action(new hl { times = times, operatorid = operatorid, datatype = datatype, filename = filename, abv = this }.abw).BeginInvoke(null, null);
+                new Action(new HistoryXlsExportTask { times = times, operatorid = operatorid, datatype = datatype, filename = filename, owner = this }.Run).BeginInvoke(null, null);
             }
             catch (Exception ex)
             {

@@ -45,58 +45,58 @@ namespace SybeTec.Code.JSObjects
         }
 
         //getData：坐席考勤明细
-        private void I72UH4OReQ(object sender, CfrV8HandlerExecuteEventArgs e)
+        private void OnGetData(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             JObject jo = ReportArgs(e);
             if (jo == null) return;
-            hh task = new hh { times = CheckData.Check_String(jo["datatype"]), operatorid = operatorid, operatorname = CheckData.Check_String(jo["name"]), abn = this };
-            new Action(task.abo).BeginInvoke(null, null);
+            AttendanceDetailTask task = new AttendanceDetailTask { times = CheckData.Check_String(jo["datatype"]), operatorid = operatorid, operatorname = CheckData.Check_String(jo["name"]), owner = this };
+            new Action(task.Run).BeginInvoke(null, null);
         }
 
         //GetReport：电话接入统计
-        private void tOwUECnKuF(object sender, CfrV8HandlerExecuteEventArgs e)
+        private void OnGetReport(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             JObject jo = ReportArgs(e);
             if (jo != null) loadVoice(CheckData.Check_String(jo["datatype"]));
         }
 
         //GetInbound：来电处理（按坐席）
-        private void SbvUfAo4Yb(object sender, CfrV8HandlerExecuteEventArgs e)
+        private void OnGetInbound(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             JObject jo = ReportArgs(e);
             if (jo != null) loadCallInReport(CheckData.Check_String(jo["datatype"]));
         }
 
         //GetCallOut：外呼统计（按小时）
-        private void S2lUM7bT0m(object sender, CfrV8HandlerExecuteEventArgs e)
+        private void OnGetCallOut(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             JObject jo = ReportArgs(e);
             if (jo != null) loadVoiceOut(CheckData.Check_String(jo["datatype"]));
         }
 
         //GetIdle：坐席考勤统计
-        private void KOJU0t3gPh(object sender, CfrV8HandlerExecuteEventArgs e)
+        private void OnGetIdle(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             JObject jo = ReportArgs(e);
             if (jo != null) GetCustomerAttendanceList(CheckData.Check_String(jo["datatype"]), CheckData.Check_String(jo["name"]));
         }
 
         //GetContactors：坐席工作统计
-        private void d8UUnt1s2E(object sender, CfrV8HandlerExecuteEventArgs e)
+        private void OnGetContactors(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             JObject jo = ReportArgs(e);
             if (jo != null) GetCustomerWorkList(CheckData.Check_String(jo["datatype"]), CheckData.Check_String(jo["name"]));
         }
 
         //GetOperators：去电处理（按坐席）
-        private void R7eUrOvKNj(object sender, CfrV8HandlerExecuteEventArgs e)
+        private void OnGetOperators(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             JObject jo = ReportArgs(e);
             if (jo != null) loadCallOutWorkReport(CheckData.Check_String(jo["datatype"]));
         }
 
         //OnSearch：来电统计（按小时）
-        private void RM5UCafxJL(object sender, CfrV8HandlerExecuteEventArgs e)
+        private void OnSearch(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             JObject jo = ReportArgs(e);
             if (jo != null) Search(CheckData.Check_String(jo["datatype"]));
@@ -124,21 +124,21 @@ namespace SybeTec.Code.JSObjects
             dicFormPathValue.Clear();
         }
 
-        private sealed partial class hh
+        private sealed partial class AttendanceDetailTask
         {
             public string times;
             public DateTime begintime;
             public DateTime endtime;
             public string operatorname;
             public long operatorid;
-            public JsReportObject abn;
+            public JsReportObject owner;
         }
 
-        private sealed partial class hm
+        private sealed partial class HistoryXlsExportResult
         {
-            internal void aby()
+            internal void Notify()
             {
-                BrowserCore browser = this.abx.abv.fReport.Chromium;
+                BrowserCore browser = this.owner.owner.fReport.Chromium;
                 if (this.success)
                 {
                     browser.ExecuteJavascript("HideLoading();");
@@ -198,7 +198,7 @@ namespace SybeTec.Code.JSObjects
             {
                 Directory.CreateDirectory(owner.fReport.dlgFilePath);
                 string filename = ReportFile(owner.fReport.dlgFilePath, Settings.TeamReportName + "_" + times, ".xlsx");
-                new hj { times = times, operatorid = operatorid, datatype = 0, filename = filename, abr = owner }.abs();
+                new XlsExportTask { times = times, operatorid = operatorid, datatype = 0, filename = filename, owner = owner }.Run();
             }
         }
     }

@@ -11,9 +11,9 @@ namespace SybeTec.Code.JSObjects
 
     public partial class JsReportObject : JSObject
     {
-        private sealed partial class hh
+        private sealed partial class AttendanceDetailTask
         {
-            internal void abo()
+            internal void Run()
             {
                 try
                 {
@@ -48,11 +48,11 @@ namespace SybeTec.Code.JSObjects
                     this.begintime = new DateTime(this.begintime.Year, this.begintime.Month, this.begintime.Day, 0, 0, 0);
                     this.endtime = new DateTime(this.endtime.Year, this.endtime.Month, this.endtime.Day, 23, 59, 59);
                     display.list = new HistoryData().GetAttendanceDetailList(this.begintime, this.endtime, this.operatorname);
-                    if (!this.abn.fReport.IsHandleCreated || this.abn.fReport.IsDisposed)
+                    if (!this.owner.fReport.IsHandleCreated || this.owner.fReport.IsDisposed)
                     {
                         return;
                     }
-                    this.abn.fReport.BeginInvoke(new Action(display.ShowList));
+                    this.owner.fReport.BeginInvoke(new Action(display.ShowList));
                 }
                 catch (Exception exception)
                 {
@@ -64,24 +64,24 @@ namespace SybeTec.Code.JSObjects
         private sealed class AttendanceDetailDisplay
         {
             public List<AttendanceDetail> list;
-            public JsReportObject.hh owner;
+            public JsReportObject.AttendanceDetailTask owner;
 
             internal void ShowList()
             {
-                this.owner.abn.fReport.Chromium.ExecuteJavascript(string.Concat(new string[] { "ShowAttendanceDetail(", JsonConvert.SerializeObject(this.list, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }), ", ", this.owner.operatorid.ToString(), ");" }));
+                this.owner.owner.fReport.Chromium.ExecuteJavascript(string.Concat(new string[] { "ShowAttendanceDetail(", JsonConvert.SerializeObject(this.list, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }), ", ", this.owner.operatorid.ToString(), ");" }));
             }
         }
 
-        private sealed class hj
+        private sealed class XlsExportTask
         {
             public string times;
             public long operatorid;
             public int datatype;
             public string operatorname;
             public string filename;
-            public JsReportObject abr;
+            public JsReportObject owner;
 
-            internal void abs()
+            internal void Run()
             {
                 Dictionary<string, string> sheettransfer = null;
                 try
@@ -91,19 +91,19 @@ namespace SybeTec.Code.JSObjects
                     result.success = false;
                     result.dt = new DataTable();
                     sheettransfer = new Dictionary<string, string>();
-                    result.dt = this.abr.GetReportTable(this.times, this.operatorid, this.datatype, this.operatorname, ref sheettransfer);
+                    result.dt = this.owner.GetReportTable(this.times, this.operatorid, this.datatype, this.operatorname, ref sheettransfer);
                     result.success = NPOIHelper.PageSaveToXls(this.filename, result.dt, sheettransfer);
-                    if (!this.abr.fReport.IsHandleCreated || this.abr.fReport.IsDisposed)
+                    if (!this.owner.fReport.IsHandleCreated || this.owner.fReport.IsDisposed)
                     {
                         return;
                     }
-                    this.abr.fReport.BeginInvoke(new Action(result.Notify));
+                    this.owner.fReport.BeginInvoke(new Action(result.Notify));
                 }
                 catch (Exception exception)
                 {
                     LogHelper.Log("AddDatatoXls: " + exception.ToString());
-                    if (this.abr.fReport.IsHandleCreated && !this.abr.fReport.IsDisposed)
-                        this.abr.fReport.BeginInvoke(new Action(new XlsExportResult { owner = this }.Notify));
+                    if (this.owner.fReport.IsHandleCreated && !this.owner.fReport.IsDisposed)
+                        this.owner.fReport.BeginInvoke(new Action(new XlsExportResult { owner = this }.Notify));
                 }
             }
         }
@@ -112,11 +112,11 @@ namespace SybeTec.Code.JSObjects
         {
             public bool success;
             public DataTable dt;
-            public JsReportObject.hj owner;
+            public JsReportObject.XlsExportTask owner;
 
             internal void Notify()
             {
-                BrowserCore browser = this.owner.abr.fReport.Chromium;
+                BrowserCore browser = this.owner.owner.fReport.Chromium;
                 if (this.success)
                 {
                     if (this.dt == null || this.dt.Rows.Count == 0)
@@ -135,46 +135,46 @@ namespace SybeTec.Code.JSObjects
             }
         }
 
-        private sealed class hl
+        private sealed class HistoryXlsExportTask
         {
             public string times;
             public long operatorid;
             public int datatype;
             public string filename;
-            public JsReportObject abv;
+            public JsReportObject owner;
 
-            internal void abw()
+            internal void Run()
             {
                 Dictionary<string, string> sheettransfer = null;
                 try
                 {
-                    JsReportObject.hm result = new JsReportObject.hm();
-                    result.abx = this;
+                    JsReportObject.HistoryXlsExportResult result = new JsReportObject.HistoryXlsExportResult();
+                    result.owner = this;
                     result.success = false;
                     result.dt = new DataTable();
                     sheettransfer = new Dictionary<string, string>();
-                    result.dt = this.abv.GetReportData(this.times, this.operatorid, this.datatype, ref sheettransfer);
+                    result.dt = this.owner.GetReportData(this.times, this.operatorid, this.datatype, ref sheettransfer);
                     result.success = NPOIHelper.PageSaveToXls(this.filename, result.dt, sheettransfer);
-                    if (!this.abv.fReport.IsHandleCreated || this.abv.fReport.IsDisposed)
+                    if (!this.owner.fReport.IsHandleCreated || this.owner.fReport.IsDisposed)
                     {
                         return;
                     }
-                    this.abv.fReport.BeginInvoke(new Action(result.aby));
+                    this.owner.fReport.BeginInvoke(new Action(result.Notify));
                 }
                 catch (Exception exception)
                 {
                     LogHelper.Log("AddDatatoXlsweixiuxinxi: " + exception.ToString());
-                    if (this.abv.fReport.IsHandleCreated && !this.abv.fReport.IsDisposed)
-                        this.abv.fReport.BeginInvoke(new Action(new JsReportObject.hm { abx = this }.aby));
+                    if (this.owner.fReport.IsHandleCreated && !this.owner.fReport.IsDisposed)
+                        this.owner.fReport.BeginInvoke(new Action(new JsReportObject.HistoryXlsExportResult { owner = this }.Notify));
                 }
             }
         }
 
-        private sealed partial class hm
+        private sealed partial class HistoryXlsExportResult
         {
             public bool success;
             public DataTable dt;
-            public JsReportObject.hl abx;
+            public JsReportObject.HistoryXlsExportTask owner;
         }
     }
 }
