@@ -58,7 +58,7 @@ namespace SybeTec.Code.JSObjects
                 var endtime = DateTime.Now;
                 new Action(() =>
                 {
-                    var data = GetReportData(times, CheckData.Check_Long(operatorid), 0, ref dicFormPathValue);
+                    var data = GetReportData(times, CheckData.Check_Long(operatorid), 0, ref exportColumns);
                     WriteToFile(fReport.dlgFilePath, times + "_" + begintime,
                         ".xlsx", ref data);
                 }).BeginInvoke(null, null);

@@ -20,7 +20,7 @@ namespace SybeTec.Code.JSObjects
         //当前报表的坐席（0为全部）
         private long operatorid;
         //GetReportData填入的导出列名，WriteToFile写出后清空
-        private Dictionary<string, string> dicFormPathValue = new Dictionary<string, string>();
+        private Dictionary<string, string> exportColumns = new Dictionary<string, string>();
 
         private static string GetString(int id)
         {
@@ -120,8 +120,8 @@ namespace SybeTec.Code.JSObjects
         private void WriteToFile(string dir, string name, string ext, ref DataTable data)
         {
             Directory.CreateDirectory(dir);
-            NPOIHelper.PageSaveToXls(ReportFile(dir, name, ext), data, dicFormPathValue);
-            dicFormPathValue.Clear();
+            NPOIHelper.PageSaveToXls(ReportFile(dir, name, ext), data, exportColumns);
+            exportColumns.Clear();
         }
 
         private sealed partial class AttendanceDetailTask
