@@ -52,23 +52,23 @@ namespace SybeTec.Forms
             try
             {
                 JObject jsObject = new JObject();
-                jsObject.Add("AppTitle", (JToken)AppResource.AppTitle);
-                jsObject.Add("AccountID", (JToken)Config.AccountID);
-                jsObject.Add("OperatorID", (JToken)Config.OperatorID);
-                jsObject.Add("OperatorName", (JToken)Config.OperatorName);
-                jsObject.Add("GroupID", (JToken)Config.GroupID);
-                jsObject.Add("ServerURL", (JToken)Config.ServerURL);
-                jsObject.Add("AvatarURL", (JToken)Config.AvatarURL);
-                jsObject.Add("MPHost", (JToken)Config.MPHost);
-                jsObject.Add("SMSHost", (JToken)Config.SMSHost);
-                jsObject.Add("Avatar", (JToken)Config.Avatar);
-                jsObject.Add("HistoryColumns", (JToken)Config.UserSetting.HistoryColumns);
+                jsObject.Add("AppTitle", AppResource.AppTitle);
+                jsObject.Add("AccountID", Config.AccountID);
+                jsObject.Add("OperatorID", Config.OperatorID);
+                jsObject.Add("OperatorName", Config.OperatorName);
+                jsObject.Add("GroupID", Config.GroupID);
+                jsObject.Add("ServerURL", Config.ServerURL);
+                jsObject.Add("AvatarURL", Config.AvatarURL);
+                jsObject.Add("MPHost", Config.MPHost);
+                jsObject.Add("SMSHost", Config.SMSHost);
+                jsObject.Add("Avatar", Config.Avatar);
+                jsObject.Add("HistoryColumns", Config.UserSetting.HistoryColumns);
                 RoleItem roleModel = OperatorCacheManager.GetCacheModel<RoleItem>("roleid=" + Config.RoleID, "");
-                jsObject.Add("DataPermissions", (JToken)(roleModel == null ? "" : (string)PermissionHelper.GetOperatorPermissionString(roleModel.permission)));
+                jsObject.Add("DataPermissions", roleModel == null ? "" : PermissionHelper.GetOperatorPermissionString(roleModel.permission));
                 List<OperatorGroupItem> cacheList = OperatorCacheManager.GetCacheList<OperatorGroupItem>(null, "");
-                jsObject.Add("OperatorGroups", (JToken)(cacheList == null ? null : (JToken.FromObject(cacheList))));
+                jsObject.Add("OperatorGroups", cacheList == null ? null : JToken.FromObject(cacheList));
                 List<SimpleOperatorItem> operators = OperatorCacheManager.GetOperators();
-                jsObject.Add("Operators", (JToken)(operators == null ? null : (JToken.FromObject(operators))));
+                jsObject.Add("Operators", operators == null ? null : JToken.FromObject(operators));
                 this.ExecuteJavascript("DataManager.init(" + JsonConvert.SerializeObject(jsObject, Formatting.None) + ");");
             }
             catch (Exception ex)
