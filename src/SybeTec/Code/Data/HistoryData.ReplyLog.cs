@@ -27,52 +27,52 @@ namespace SybeTec.Code.Data
                     using (SQLiteConnection cn = new SQLiteConnection(_ConnectionString))
                     {
                         cn.Open();
-                        using (SQLiteTransaction sts = (SQLiteTransaction)cn.BeginTransaction())
+                        using (SQLiteTransaction sts = cn.BeginTransaction())
                         {
-                            using (SQLiteCommand cd0 = new SQLiteCommand(cn))
+                            using (SQLiteCommand nextIdCmd = new SQLiteCommand(cn))
                             {
-                                cd0.CommandText = @"select ifnull((select SQLITE_SEQUENCE.seq from SQLITE_SEQUENCE WHERE name ='聊天记录'),0)+1";
-                                SQLiteParameter p0 = new SQLiteParameter("@MsgLocalID", System.Data.DbType.Int64);
-                                cd0.Parameters.Add(p0);
-                                using (SQLiteCommand cd = new SQLiteCommand(cn))
+                                nextIdCmd.CommandText = @"select ifnull((select SQLITE_SEQUENCE.seq from SQLITE_SEQUENCE WHERE name ='聊天记录'),0)+1";
+                                SQLiteParameter pSeqMsgLocalID = new SQLiteParameter("@MsgLocalID", System.Data.DbType.Int64);
+                                nextIdCmd.Parameters.Add(pSeqMsgLocalID);
+                                using (SQLiteCommand insertCmd = new SQLiteCommand(cn))
                                 {
-                                    SQLiteParameter p1 = new SQLiteParameter("@ID", System.Data.DbType.Int64);
-                                    cd.Parameters.Add(p1);
-                                    SQLiteParameter p2 = new SQLiteParameter("@InputMessage", DbType.String);
-                                    cd.Parameters.Add(p2);
-                                    SQLiteParameter p5 = new SQLiteParameter("@Device", System.Data.DbType.String);
-                                    cd.Parameters.Add(p5);
-                                    SQLiteParameter p6 = new SQLiteParameter("@Handle", System.Data.DbType.String);
-                                    cd.Parameters.Add(p6);
-                                    SQLiteParameter p7 = new SQLiteParameter("@Content", System.Data.DbType.Int32);
-                                    cd.Parameters.Add(p7);
-                                    SQLiteParameter p8 = new SQLiteParameter("@ContactId", System.Data.DbType.Int32);
-                                    cd.Parameters.Add(p8);
-                                    SQLiteParameter p9 = new SQLiteParameter("@IsSend", System.Data.DbType.DateTime);
-                                    cd.Parameters.Add(p9);
-                                    SQLiteParameter p10 = new SQLiteParameter("@MsgLocalID", System.Data.DbType.Int64);
-                                    cd.Parameters.Add(p10);
-                                    SQLiteParameter p11 = new SQLiteParameter("@UIN", System.Data.DbType.String);
-                                    cd.Parameters.Add(p11);
-                                    SQLiteParameter p12 = new SQLiteParameter("@FriendID", System.Data.DbType.String);
-                                    cd.Parameters.Add(p12);
-                                    SQLiteParameter p13 = new SQLiteParameter("@NickName", System.Data.DbType.String);
-                                    cd.Parameters.Add(p13);
-                                    SQLiteParameter p14 = new SQLiteParameter("@DisplayName", System.Data.DbType.String);
-                                    cd.Parameters.Add(p14);
-                                    SQLiteParameter p15 = new SQLiteParameter("@sbType", System.Data.DbType.Int32);
-                                    cd.Parameters.Add(p15);
-                                    cd.CommandText = @"INSERT INTO ""聊天记录"" VALUES ( @ID, @InputMessage, @Device, @Handle, @Content, @ContactId, @IsSend, @MsgLocalID, @UIN, @FriendID, @NickName, @DisplayName, @sbType)";
-                                    using (SQLiteCommand cd1 = new SQLiteCommand(cn))
+                                    SQLiteParameter pID = new SQLiteParameter("@ID", System.Data.DbType.Int64);
+                                    insertCmd.Parameters.Add(pID);
+                                    SQLiteParameter pInputMessage = new SQLiteParameter("@InputMessage", DbType.String);
+                                    insertCmd.Parameters.Add(pInputMessage);
+                                    SQLiteParameter pDevice = new SQLiteParameter("@Device", System.Data.DbType.String);
+                                    insertCmd.Parameters.Add(pDevice);
+                                    SQLiteParameter pHandle = new SQLiteParameter("@Handle", System.Data.DbType.String);
+                                    insertCmd.Parameters.Add(pHandle);
+                                    SQLiteParameter pContent = new SQLiteParameter("@Content", System.Data.DbType.Int32);
+                                    insertCmd.Parameters.Add(pContent);
+                                    SQLiteParameter pContactId = new SQLiteParameter("@ContactId", System.Data.DbType.Int32);
+                                    insertCmd.Parameters.Add(pContactId);
+                                    SQLiteParameter pIsSend = new SQLiteParameter("@IsSend", System.Data.DbType.DateTime);
+                                    insertCmd.Parameters.Add(pIsSend);
+                                    SQLiteParameter pMsgLocalID = new SQLiteParameter("@MsgLocalID", System.Data.DbType.Int64);
+                                    insertCmd.Parameters.Add(pMsgLocalID);
+                                    SQLiteParameter pUIN = new SQLiteParameter("@UIN", System.Data.DbType.String);
+                                    insertCmd.Parameters.Add(pUIN);
+                                    SQLiteParameter pFriendID = new SQLiteParameter("@FriendID", System.Data.DbType.String);
+                                    insertCmd.Parameters.Add(pFriendID);
+                                    SQLiteParameter pNickName = new SQLiteParameter("@NickName", System.Data.DbType.String);
+                                    insertCmd.Parameters.Add(pNickName);
+                                    SQLiteParameter pDisplayName = new SQLiteParameter("@DisplayName", System.Data.DbType.String);
+                                    insertCmd.Parameters.Add(pDisplayName);
+                                    SQLiteParameter pSbType = new SQLiteParameter("@sbType", System.Data.DbType.Int32);
+                                    insertCmd.Parameters.Add(pSbType);
+                                    insertCmd.CommandText = @"INSERT INTO ""聊天记录"" VALUES ( @ID, @InputMessage, @Device, @Handle, @Content, @ContactId, @IsSend, @MsgLocalID, @UIN, @FriendID, @NickName, @DisplayName, @sbType)";
+                                    using (SQLiteCommand markCmd = new SQLiteCommand(cn))
                                     {
-                                        SQLiteParameter p16 = new SQLiteParameter("@start_time", System.Data.DbType.DateTime);
-                                        cd1.Parameters.Add(p16);
-                                        SQLiteParameter p17 = new SQLiteParameter("@row_count", System.Data.DbType.Int32);
-                                        cd1.Parameters.Add(p17);
-                                        SQLiteParameter p18 = new SQLiteParameter("@end_time", DbType.Int64);
-                                        cd1.Parameters.Add(p18);
+                                        SQLiteParameter pDataMonth = new SQLiteParameter("@start_time", System.Data.DbType.DateTime);
+                                        markCmd.Parameters.Add(pDataMonth);
+                                        SQLiteParameter pReadLine = new SQLiteParameter("@row_count", System.Data.DbType.Int32);
+                                        markCmd.Parameters.Add(pReadLine);
+                                        SQLiteParameter pTicks = new SQLiteParameter("@end_time", DbType.Int64);
+                                        markCmd.Parameters.Add(pTicks);
                                         int row_count = 0, synRowCount = mark.replylogreadline;
-                                        long msgLocalID = 0, insert_start_time = 0;
+                                        long msgLocalID = 0, nextId = 0;
                                         using (StreamReader sr = new StreamReader(ms, Encoding.UTF8))
                                         {
                                             string line;
@@ -91,41 +91,41 @@ namespace SybeTec.Code.Data
                                                     continue;
                                                 }
                                                 msgLocalID = values[0].Check_Long();
-                                                p0.Value = msgLocalID;
-                                                insert_start_time = cd0.ExecuteScalar().Check_Long();
-                                                if (insert_start_time == 0)
+                                                pSeqMsgLocalID.Value = msgLocalID;
+                                                nextId = nextIdCmd.ExecuteScalar().Check_Long();
+                                                if (nextId == 0)
                                                 {
                                                     continue;
                                                 }
-                                                p1.Value = insert_start_time;
-                                                p2.Value = values[1];
-                                                p5.Value = values[3];
-                                                p6.Value = values[4].Base64Decode();
-                                                p7.Value = values[5].Check_Int();
-                                                p8.Value = values[6].Check_Int();
-                                                p9.Value = new DateTime(values[7].Check_Long());
-                                                p10.Value = msgLocalID;
-                                                p11.Value = values[8];
-                                                p12.Value = values[9].Base64Decode();
-                                                p13.Value = values[2].Base64Decode();
-                                                p14.Value = string.Empty;
-                                                p15.Value = 1;
+                                                pID.Value = nextId;
+                                                pInputMessage.Value = values[1];
+                                                pDevice.Value = values[3];
+                                                pHandle.Value = values[4].Base64Decode();
+                                                pContent.Value = values[5].Check_Int();
+                                                pContactId.Value = values[6].Check_Int();
+                                                pIsSend.Value = new DateTime(values[7].Check_Long());
+                                                pMsgLocalID.Value = msgLocalID;
+                                                pUIN.Value = values[8];
+                                                pFriendID.Value = values[9].Base64Decode();
+                                                pNickName.Value = values[2].Base64Decode();
+                                                pDisplayName.Value = string.Empty;
+                                                pSbType.Value = 1;
                                                 if (values.Length > 10)
                                                 {
-                                                    p15.Value = values[10].Check_Int();
+                                                    pSbType.Value = values[10].Check_Int();
                                                 }
-                                                cd.ExecuteNonQuery();
+                                                insertCmd.ExecuteNonQuery();
                                             }
                                         }
                                         mark.replylogreadline = mark.replylogreadline + row_count;
-                                        p16.Value = mark.datamonth;
-                                        p17.Value = mark.replylogreadline;
-                                        p18.Value = mark.replylogticks;
-                                        cd1.CommandText = "update HistorySynMarkItem set replylogreadline=@row_count,replylogticks=@end_time where dm=@start_time";
-                                        if (cd1.ExecuteNonQuery() == 0)
+                                        pDataMonth.Value = mark.datamonth;
+                                        pReadLine.Value = mark.replylogreadline;
+                                        pTicks.Value = mark.replylogticks;
+                                        markCmd.CommandText = "update HistorySynMarkItem set replylogreadline=@row_count,replylogticks=@end_time where dm=@start_time";
+                                        if (markCmd.ExecuteNonQuery() == 0)
                                         {
-                                            cd1.CommandText = "insert into HistorySynMarkItem(dm,replylogreadline,replylogticks) values(@start_time,@row_count,@end_time)";
-                                            cd1.ExecuteNonQuery();
+                                            markCmd.CommandText = "insert into HistorySynMarkItem(dm,replylogreadline,replylogticks) values(@start_time,@row_count,@end_time)";
+                                            markCmd.ExecuteNonQuery();
                                         }
                                         result = true;
                                     }
