@@ -176,42 +176,42 @@ namespace SybeTec.Code
                         e.Result = new object[] { "error", helper.ErrorMsg };
                         return;
                     }
-                    string md5 = string.Empty;
+                    string state = string.Empty;
                     if (NetStream != null)
                     {
-                        byte[] buffer1 = new BinaryReader(NetStream.BaseStream).ReadBytes(0x100);
-                        string str3 = Encoding.UTF8.GetString(buffer1).Replace("\0", "");
-                        if (string.IsNullOrEmpty(str3))
+                        byte[] header = new BinaryReader(NetStream.BaseStream).ReadBytes(0x100);
+                        string headerText = Encoding.UTF8.GetString(header).Replace("\0", "");
+                        if (string.IsNullOrEmpty(headerText))
                         {
                             e.Result = new object[] { "error", "非法的访问url" };
                             return;
                         }
-                        string[] strArray = str3.Split(new char[] { '|' });
+                        string[] strArray = headerText.Split(new char[] { '|' });
                         if (strArray.Length < 1)
                         {
                             e.Result = new object[] { "error", "返回数据错误" };
                             return;
                         }
-                        md5 = strArray[0];
-                        if (string.Compare(md5, "end") == 0)
+                        state = strArray[0];
+                        if (string.Compare(state, "end") == 0)
                         {
                             postzt = "beginfileeditlog";
                         }
-                        else if (string.Compare(md5, "error") == 0)
+                        else if (string.Compare(state, "error") == 0)
                         {
                             this.CurrentFileNumber++;
                             postzt = "beginfileoperatorlog";
                         }
-                        else if (string.Compare(md5, "nofiledata") == 0)
+                        else if (string.Compare(state, "nofiledata") == 0)
                         {
                             this.CurrentFileNumber++;
                             postzt = "beginfilereplylog";
                         }
-                        else if (string.Compare(md5, "waitdownload") == 0)
+                        else if (string.Compare(state, "waitdownload") == 0)
                         {
                             postzt = "end";
                         }
-                        else if (string.Compare(md5, "okdata") == 0)
+                        else if (string.Compare(state, "okdata") == 0)
                         {
                             if (postzt.StartsWith("beginfilehistory"))
                             {
@@ -239,7 +239,7 @@ namespace SybeTec.Code
                                 return;
                             }
                         }
-                        else if (string.Compare(md5, "ok") == 0)
+                        else if (string.Compare(state, "ok") == 0)
                         {
                             bool zip = CheckData.Check_Int(strArray[1]) == 1;
                             long length = CheckData.Check_Long(strArray[2]);
@@ -255,15 +255,15 @@ namespace SybeTec.Code
                             MemoryStream destination = new MemoryStream();
                             try
                             {
-                                byte[] buffer2;
-                                int num2;
-                                long num3 = 0x400L;
-                                buffer2 = new byte[num3];
-                                num2 = NetStream.BaseStream.Read(buffer2, 0, (int) num3);
-                                while (num2 > 0)
+                                byte[] buffer;
+                                int read;
+                                int bufferSize = 0x400;
+                                buffer = new byte[bufferSize];
+                                read = NetStream.BaseStream.Read(buffer, 0, bufferSize);
+                                while (read > 0)
                                 {
-                                    destination.Write(buffer2, 0, num2);
-                                    num2 = NetStream.BaseStream.Read(buffer2, 0, (int) num3);
+                                    destination.Write(buffer, 0, read);
+                                    read = NetStream.BaseStream.Read(buffer, 0, bufferSize);
                                 }
                                 destination.Position = 0L;
                                 if (zip)
@@ -334,7 +334,7 @@ namespace SybeTec.Code
                         }
                         else
                         {
-                            e.Result = new object[] { "error", md5 };
+                            e.Result = new object[] { "error", state };
                             return;
                         }
                         continue;
