@@ -31,13 +31,13 @@ namespace SybeTec.Code.JSObjects
             AddFunction("HistoryData_CallOperator").Execute += UpdateHistoryItem;
         }
 
-        void RecordList(object a, CfrV8HandlerExecuteEventArgs d)
+        void RecordList(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (d.Arguments != null && d.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    viewer.RecordList(d.Arguments[0].StringValue);
+                    viewer.RecordList(e.Arguments[0].StringValue);
                 }
             }
             catch (Exception ex)
@@ -46,7 +46,7 @@ namespace SybeTec.Code.JSObjects
             }
         }
 
-        void ShowDevTools(object a, CfrV8HandlerExecuteEventArgs d)
+        void ShowDevTools(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             viewer.ShowDevTools();
         }
@@ -60,13 +60,13 @@ namespace SybeTec.Code.JSObjects
             viewer.Chromium.ExecuteJavascript(string.Concat("setCallResult('", PageLanguages.PageLang.HistoryData_Fail, "')"));
         }
 
-        void UpdateHistoryItem(object a, CfrV8HandlerExecuteEventArgs d)
+        void UpdateHistoryItem(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (d.Arguments != null && d.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    JObject data = JsonConvert.DeserializeObject<JObject>(d.Arguments[0].ToString());
+                    JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (data == null)
                     {
                         return;
@@ -151,13 +151,13 @@ namespace SybeTec.Code.JSObjects
             }
         }
 
-        void BeginSearch(object a, CfrV8HandlerExecuteEventArgs d)
+        void BeginSearch(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (d.Arguments != null && d.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    JObject pargs = JsonConvert.DeserializeObject<JObject>(d.Arguments[0].ToString());
+                    JObject pargs = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (pargs == null || pargs.Count == 0)
                         return;
                     viewer.BeginSearch(pargs);
@@ -168,13 +168,13 @@ namespace SybeTec.Code.JSObjects
                 LogHelper.Log("HistoryData_BeginSearchError" + ex.ToString());
             }
         }
-        void PageChange(object a, CfrV8HandlerExecuteEventArgs d)
+        void PageChange(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (d.Arguments != null && d.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    viewer.PageChange(d.Arguments[0].IntValue);
+                    viewer.PageChange(e.Arguments[0].IntValue);
                 }
             }
             catch (Exception ex)
@@ -182,7 +182,7 @@ namespace SybeTec.Code.JSObjects
                 LogHelper.Log("HistoryData_ChangePageError" + ex.ToString());
             }
         }
-        void Export(object a, CfrV8HandlerExecuteEventArgs d)
+        void Export(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
@@ -225,7 +225,7 @@ namespace SybeTec.Code.JSObjects
                             data.Columns.Add("statusname");
                             data.Columns.Add("operatorname");
                             data.Columns.Add("callresultname");
-                            List<SimpleOperatorItem> roleitems = OperatorCacheManager.GetOperators();
+                            List<SimpleOperatorItem> operators = OperatorCacheManager.GetOperators();
                             List<DictionaryItem> items = SettingCacheManager.GetCacheList<DictionaryItem>("", "seq");
                             int calltype = 0;
                             int status = 0;
@@ -270,11 +270,11 @@ namespace SybeTec.Code.JSObjects
                                         break;
                                 }
                                 row["statusname"] = statusname;
-                                for (int r = 0; r < roleitems.Count; r++)
+                                for (int r = 0; r < operators.Count; r++)
                                 {
-                                    if (SybeTec.Code.Common.CheckData.Check_Long(row["InOperatorID"]) == roleitems[r].operatorid)
+                                    if (SybeTec.Code.Common.CheckData.Check_Long(row["InOperatorID"]) == operators[r].operatorid)
                                     {
-                                        row["operatorname"] = roleitems[r].operatorname;
+                                        row["operatorname"] = operators[r].operatorname;
                                         break;
                                     }
                                 }
