@@ -19,10 +19,10 @@ namespace SybeTec.Code.Data
         /// <param name="endtime">结束时间</param>
         /// <param name="sql">查询条件</param>
         /// <param name="order">排序</param>
-        /// <param name="max">每页条数</param>
-        /// <param name="min">页码</param>
+        /// <param name="pageSize">每页条数</param>
+        /// <param name="pageIndex">页码</param>
         /// <returns></returns>
-        public DataTable GetHistoryData(DateTime begintime, DateTime endtime, string sql, string order, int max = 60000, int min = 0)
+        public DataTable GetHistoryData(DateTime begintime, DateTime endtime, string sql, string order, int pageSize = 60000, int pageIndex = 0)
         {
             DataTable dt = null;
             if (string.IsNullOrEmpty(this._ConnectionString))
@@ -66,8 +66,8 @@ namespace SybeTec.Code.Data
                                 }
                               
                                 sqlRows += string.Format("  LIMIT @PageSize OFFSET @PageOffset ");
-                                parms.Add("@PageSize", max);
-                                parms.Add("@PageOffset", (min - 1) * max);
+                                parms.Add("@PageSize", pageSize);
+                                parms.Add("@PageOffset", (pageIndex - 1) * pageSize);
                                 dt = sh.Select(sqlRows, parms);
                             }
                             catch (Exception ex)
