@@ -232,7 +232,7 @@ namespace SybeTec.Code.Data
                             {
                                 Dictionary<string, object> parms = new Dictionary<string, object>();
                                 items = new List<SybeTec.Code.Models.InboundItem>();
-                                string colums = string.Empty;//多条件查询所用词缀
+                                string hourFilter = string.Empty;//多条件查询所用词缀
                                 string strSql = string.Empty;//SQLite查询条件
                                 string sql = "SELECT [InOperatorID], [DistributeLastTime], [AcceptTime], [HandleTime] FROM [T_Record] WHERE [CallType]<>0 and [ActualTime]>=@begin and [ActualTime]<=@end ";
                                 parms.Add("@begin", begin);
@@ -253,22 +253,22 @@ namespace SybeTec.Code.Data
                                     string endTime = begin.AddHours(1).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss");
                                     SybeTec.Code.Models.InboundItem item = new SybeTec.Code.Models.InboundItem();
                                     item.calltimes = beginTime + "--" + endTime;
-                                    colums = "[DistributeLastTime]>='" + beginTime + "' and [DistributeLastTime]<='" + endTime + "'";
+                                    hourFilter = "[DistributeLastTime]>='" + beginTime + "' and [DistributeLastTime]<='" + endTime + "'";
                                     //总数
-                                    item.inboundnum = dt.Select(colums).Count();
+                                    item.inboundnum = dt.Select(hourFilter).Count();
                                     //未接
                                     strSql = " and [InOperatorID] = '0'";
-                                    item.missnum = dt.Select(colums + strSql).Count();
+                                    item.missnum = dt.Select(hourFilter + strSql).Count();
                                     //接通
                                     strSql = " and [InOperatorID] > '0'";
-                                    item.throughnum = dt.Select(colums + strSql).Count();
+                                    item.throughnum = dt.Select(hourFilter + strSql).Count();
                                     //未接率
                                     item.missrate = "0.00";
                                     //接通率
                                     item.throughrate = "0.00";
                                     //服务率
                                     strSql = " and [InOperatorID] > '0'";
-                                    int satisfiednum = dt.Select(colums + strSql).Count();
+                                    int satisfiednum = dt.Select(hourFilter + strSql).Count();
                                     item.servicesrate = "0.00";
                                     if (item.inboundnum > 0)
                                     {
@@ -278,11 +278,11 @@ namespace SybeTec.Code.Data
                                     }
                                     //平均响应时间
                                     strSql = " and [InOperatorID] > '0'";
-                                    string AcceptTime = dt.Compute("Sum([AcceptTime])", colums + strSql).ToString();
+                                    string AcceptTime = dt.Compute("Sum([AcceptTime])", hourFilter + strSql).ToString();
                                     AcceptTime = (AcceptTime == "") ? "0" : AcceptTime;
                                     //平均处理时间
                                     strSql = " and [InOperatorID] > '0'";
-                                    string HandleTime = dt.Compute("Sum([HandleTime])", colums + strSql).ToString();
+                                    string HandleTime = dt.Compute("Sum([HandleTime])", hourFilter + strSql).ToString();
                                     HandleTime = (HandleTime == "") ? "0" : HandleTime;
 
                                     if (item.throughnum > 0)
@@ -353,7 +353,7 @@ namespace SybeTec.Code.Data
                             {
                                 Dictionary<string, object> parms = new Dictionary<string, object>();
                                 items = new List<SybeTec.Code.Models.CallOutItem>();
-                                string colums = string.Empty;//多条件查询所用词缀
+                                string hourFilter = string.Empty;//多条件查询所用词缀
                                 string strSql = string.Empty;//SQLite查询条件
                                 string sql = "SELECT [DistributeLastTime], [CallType], [InOperatorID], [HandleTime] FROM [T_Record] WHERE [CallType]=0 and [ActualTime]>=@begin and [ActualTime]<=@end ";
                                 parms.Add("@begin", begin);
@@ -373,12 +373,12 @@ namespace SybeTec.Code.Data
                                     string endTime = begin.AddHours(1).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss");
                                     SybeTec.Code.Models.CallOutItem item = new SybeTec.Code.Models.CallOutItem();
                                     item.calltimes = beginTime + "--" + endTime;
-                                    colums = "[DistributeLastTime]>='" + beginTime + "' and [DistributeLastTime]<='" + endTime + "'";
+                                    hourFilter = "[DistributeLastTime]>='" + beginTime + "' and [DistributeLastTime]<='" + endTime + "'";
                                     //总数
-                                    item.calloutsum = dt.Select(colums).Count();
+                                    item.calloutsum = dt.Select(hourFilter).Count();
                                     //接通
                                     strSql = " and [HandleTime]>0";
-                                    item.callnum = dt.Select(colums + strSql).Count();
+                                    item.callnum = dt.Select(hourFilter + strSql).Count();
                                     //接通率
                                     item.callrate = "0.00";
                                     if (item.calloutsum > 0)
@@ -387,7 +387,7 @@ namespace SybeTec.Code.Data
                                     }
                                     //平均处理时间
                                     strSql = " and [HandleTime]>0";
-                                    string HandleTime = dt.Compute("Sum([HandleTime])", colums + strSql).ToString();
+                                    string HandleTime = dt.Compute("Sum([HandleTime])", hourFilter + strSql).ToString();
                                     if (item.callnum > 0)
                                     {
                                         item.duration = (Convert.ToInt32(HandleTime) / Convert.ToInt32(item.callnum)).ToString();
