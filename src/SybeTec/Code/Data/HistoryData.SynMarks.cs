@@ -17,7 +17,7 @@ namespace SybeTec.Code.Data
         public HistorySynMarkItem GetHistorySynMarkItem(DateTime dm)
         {
             HistorySynMarkItem model = null;
-            if (!CreateDbFile(_ConnectionString))
+            if (!DbFileExists(_ConnectionString))
             {
                 LogHelper.Log("创建数据库文件失败");
                 return model;
@@ -66,7 +66,7 @@ namespace SybeTec.Code.Data
         public bool UpdateHistorySynMarkItem(DateTime dm,int num,int line,long ticks)
         {
             bool result = false;
-            if (!CreateDbFile(_ConnectionString))
+            if (!DbFileExists(_ConnectionString))
             {
                 LogHelper.Log("创建数据库文件失败");
                 return result;
@@ -116,7 +116,7 @@ namespace SybeTec.Code.Data
         public bool UpdateHistorySynMarkItem(HistorySynMarkItem mark)
         {
             bool result = false;
-            if (!CreateDbFile(_ConnectionString))
+            if (!DbFileExists(_ConnectionString))
             {
                 LogHelper.Log("创建数据库文件失败");
                 return result;
@@ -166,7 +166,7 @@ namespace SybeTec.Code.Data
         public bool UpdateEditLogSynMarkItem(DateTime dm,int line,long ticks)
         {
             bool result = false;
-            if (!CreateDbFile(_ConnectionString))
+            if (!DbFileExists(_ConnectionString))
             {
                 LogHelper.Log("创建数据库文件失败");
                 return result;
@@ -215,7 +215,7 @@ namespace SybeTec.Code.Data
         public bool UpdateOperatorLogSynMarkItem(DateTime dm, int line, long ticks)
         {
             bool result = false;
-            if (!CreateDbFile(_ConnectionString))
+            if (!DbFileExists(_ConnectionString))
             {
                 LogHelper.Log("创建数据库文件失败");
                 return result;
@@ -264,7 +264,7 @@ namespace SybeTec.Code.Data
         public bool UpdateRelpyLogSynMarkItem(DateTime dm, int line, long ticks)
         {
             bool result = false;
-            if (!CreateDbFile(_ConnectionString))
+            if (!DbFileExists(_ConnectionString))
             {
                 LogHelper.Log("创建数据库文件失败");
                 return result;

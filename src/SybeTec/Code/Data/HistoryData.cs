@@ -31,7 +31,7 @@ namespace SybeTec.Code.Data
         /// <summary>
         /// 连接串指向的数据库文件是否存在
         /// </summary>
-        private static bool CreateDbFile(string connectionString)
+        private static bool DbFileExists(string connectionString)
         {
             if (string.IsNullOrEmpty(connectionString))
             {
