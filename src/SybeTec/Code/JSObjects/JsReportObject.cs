@@ -43,7 +43,6 @@ namespace SybeTec.Code.JSObjects
 
                         endtime = DateTime.Now;
 
-                        JsReportObject ReportObject = this;
                         Action action = () =>
                         {
                             //操作员信息
@@ -59,7 +58,7 @@ namespace SybeTec.Code.JSObjects
                                         + "，操作内容为" + new JsonHelper().Operationcontent(json["content"].ToString())
                                         + "。开始时间：" + begintime + "结束时间：" + endtime;
                             #region 成功
-                            ReportObject.ExecuteJavascript("P2V99R10Oa.removeOverlay();" +
+                            ExecuteJavascript("P2V99R10Oa.removeOverlay();" +
                                               "P2V99R10Oa.GetDataTable(" + CoachDriverFormDT.DataTableToJsondata() + "," + 1 + ");");//导入数据到表格里
                             #endregion
                         };
@@ -72,7 +71,7 @@ namespace SybeTec.Code.JSObjects
                             catch (Exception ex)
                             {
                                 LogHelper.Log("获取详细报表异常：" + ex.ToString());
-                                ReportObject.ExecuteJavascript("P2V99R10Oa.removeOverlay();");
+                                ExecuteJavascript("P2V99R10Oa.removeOverlay();");
                             }
                         }, null);
                     }
@@ -110,7 +109,6 @@ namespace SybeTec.Code.JSObjects
 
                         endtime = DateTime.Now;
 
-                        JsReportObject ReportObject = this;
                         Action action = () =>
                         {
                             //操作员信息
@@ -142,7 +140,7 @@ namespace SybeTec.Code.JSObjects
                             #endregion
 
                             #region 成功
-                            ReportObject.ShowMessageBox(1, "报表保存在您选择的路径下:" + spath);
+                            ShowMessageBox(1, "报表保存在您选择的路径下:" + spath);
                             #endregion
                         };
                         action.BeginInvoke(null, null);
