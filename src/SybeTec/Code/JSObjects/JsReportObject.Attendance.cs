@@ -25,8 +25,8 @@ namespace SybeTec.Code.JSObjects
                         bool isday = alltimes.Length > 1; //确认是否传入日期范围
                         if (isday)
                         {
-                            string minday = ((string[])times.Split(';'))[0];
-                            string maxday = ((string[])times.Split(';'))[1];
+                            string minday = times.Split(';')[0];
+                            string maxday = times.Split(';')[1];
 
                             begintime = CheckData.Check_DateTime(minday);
                             endtime = CheckData.Check_DateTime(maxday);
@@ -80,8 +80,8 @@ namespace SybeTec.Code.JSObjects
                         bool isday = alltimes.Length > 1; //确认是否传入日期范围
                         if (isday)
                         {
-                            string minday = ((string[])times.Split(';'))[0];
-                            string maxday = ((string[])times.Split(';'))[1];
+                            string minday = times.Split(';')[0];
+                            string maxday = times.Split(';')[1];
 
                             begintime = CheckData.Check_DateTime(minday);
                             endtime = CheckData.Check_DateTime(maxday);
