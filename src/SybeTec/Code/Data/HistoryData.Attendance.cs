@@ -58,22 +58,22 @@ namespace SybeTec.Code.Data
 								DataTable _DataTable = oSqliteHelper.Select(strSQLCustomer, _Dictionary);
 								int nStatus = -1;
 								DateTime dtActTime = DateTime.MinValue;
-								int nOldStatus = -1;
-								DateTime dtOldActTime = DateTime.MinValue;
+								int nRowStatus = -1;
+								DateTime dtRowActTime = DateTime.MinValue;
 								foreach (DataRow _DataRow in _DataTable.Rows)
 								{
-									CustomerAttendance _HistoryAttendanceItem = new CustomerAttendance();
+									CustomerAttendance _CustomerAttendance = new CustomerAttendance();
 
-									_HistoryAttendanceItem.operatorname = CheckData.Check_String(_DataRow["operator"]);
+									_CustomerAttendance.operatorname = CheckData.Check_String(_DataRow["operator"]);
 
-									OperatorItem _OperatorItem = OperatorCacheManager.GetCacheModel<OperatorItem>("operatorname='" + EscapeSql(_HistoryAttendanceItem.operatorname) + "'", "");
+									OperatorItem _OperatorItem = OperatorCacheManager.GetCacheModel<OperatorItem>("operatorname='" + EscapeSql(_CustomerAttendance.operatorname) + "'", "");
 									if (_OperatorItem == null)
 									{
 										continue;
 									}
-									_HistoryAttendanceItem.operatorid = _OperatorItem.operatorid;
+									_CustomerAttendance.operatorid = _OperatorItem.operatorid;
 
-									strOperatorName = _HistoryAttendanceItem.operatorname;
+									strOperatorName = _CustomerAttendance.operatorname;
 									// 统计操作员的话务时间
 									strSQL = GVPNbjM0iF93SXaTkb.xZwkZqCH6Q56oN29Db.RKbMAHmicU(67382) + EscapeSql(strOperatorName) + GVPNbjM0iF93SXaTkb.xZwkZqCH6Q56oN29Db.RKbMAHmicU(382);
 									strSQL += GVPNbjM0iF93SXaTkb.xZwkZqCH6Q56oN29Db.RKbMAHmicU(67728);
@@ -87,53 +87,53 @@ namespace SybeTec.Code.Data
 									foreach (DataRow _DataRowItem in _DataTableOperator.Rows)
 									{
 										
-										nOldStatus = CheckData.Check_Int( _DataRowItem["status"]);
-										dtOldActTime = CheckData.Check_DateTime( _DataRowItem["acttime"]);
+										nRowStatus = CheckData.Check_Int( _DataRowItem["status"]);
+										dtRowActTime = CheckData.Check_DateTime( _DataRowItem["acttime"]);
 										if (nStatus == -1)
 										{
-											nStatus = nOldStatus;
+											nStatus = nRowStatus;
 											dtActTime =  CheckData.Check_DateTime(_DataRowItem["acttime"]);
 										}
 										else
 										{
-											if (nOldStatus == nStatus)
+											if (nRowStatus == nStatus)
 											{
 												continue;
 											}
 											if (nStatus == 1)
 											{
-												_HistoryAttendanceItem.onlinetime += (dtOldActTime - dtActTime).TotalSeconds;
+												_CustomerAttendance.onlinetime += (dtRowActTime - dtActTime).TotalSeconds;
 											}
 											else if (nStatus == 2)
 											{
-												_HistoryAttendanceItem.leavetime += (dtOldActTime - dtActTime).TotalSeconds;
+												_CustomerAttendance.leavetime += (dtRowActTime - dtActTime).TotalSeconds;
 											}
 											else if (nStatus == 3)
 											{
-												_HistoryAttendanceItem.busytime += (dtOldActTime - dtActTime).TotalSeconds;
+												_CustomerAttendance.busytime += (dtRowActTime - dtActTime).TotalSeconds;
 											}
-											nStatus = nOldStatus;
+											nStatus = nRowStatus;
 											dtActTime =  CheckData.Check_DateTime( _DataRowItem["acttime"]);
 										}
 									}
 									if (nStatus != -1 && dtActTime != DateTime.MinValue)
 									{
-										dtOldActTime = end < DateTime.Now ? end : DateTime.Now;
+										dtRowActTime = end < DateTime.Now ? end : DateTime.Now;
 										// 处理最后一个状态的情况
 										if(nStatus == 1)
 										{
-											_HistoryAttendanceItem.onlinetime += (dtOldActTime - dtActTime).TotalSeconds;
+											_CustomerAttendance.onlinetime += (dtRowActTime - dtActTime).TotalSeconds;
 										}
 										else if(nStatus == 2)
 										{
-											_HistoryAttendanceItem.leavetime += (dtOldActTime - dtActTime).TotalSeconds;
+											_CustomerAttendance.leavetime += (dtRowActTime - dtActTime).TotalSeconds;
 										}
 										else if(nStatus == 3)
 										{
-											_HistoryAttendanceItem.busytime += (dtOldActTime - dtActTime).TotalSeconds;
+											_CustomerAttendance.busytime += (dtRowActTime - dtActTime).TotalSeconds;
 										}
 									}
-									list.Add(_HistoryAttendanceItem);
+									list.Add(_CustomerAttendance);
 
 								}
 							}
@@ -198,10 +198,10 @@ namespace SybeTec.Code.Data
 								DateTime dtCurrentTime = DateTime.MinValue;
 								string strCurrentIP = string.Empty;
 								string strCurrentLocation = string.Empty;
-								int nOldStatus = -1;
-								DateTime dtOldTime = DateTime.MinValue;
-								string strOldIP = string.Empty;
-								string strOldLocation = string.Empty;
+								int nRowStatus = -1;
+								DateTime dtRowTime = DateTime.MinValue;
+								string strRowIP = string.Empty;
+								string strRowLocation = string.Empty;
 								strSQL = GVPNbjM0iF93SXaTkb.xZwkZqCH6Q56oN29Db.RKbMAHmicU(67766) + EscapeSql(operatorname) + GVPNbjM0iF93SXaTkb.xZwkZqCH6Q56oN29Db.RKbMAHmicU(382);
 								strSQL += GVPNbjM0iF93SXaTkb.xZwkZqCH6Q56oN29Db.RKbMAHmicU(67602);
 								DataTable _DataTable = oSqliteHelper.Select(strSQL, _Dictionary);
@@ -210,27 +210,27 @@ namespace SybeTec.Code.Data
 									// 直接取当前坐席的状态
 									nCurrentStatus = -1;
 									dtCurrentTime = DateTime.MinValue;
-									strOldIP = string.Empty;
-									strOldLocation = string.Empty;
+									strRowIP = string.Empty;
+									strRowLocation = string.Empty;
 									strCurrentIP = string.Empty;
 									strCurrentLocation = string.Empty;
 									foreach (DataRow _DataRow in _DataTable.Rows)
 									{
-										nOldStatus =  CheckData.Check_Int(_DataRow["status"]);
-										dtOldTime =  CheckData.Check_DateTime(_DataRow["acttime"]);
-										strOldIP = CheckData.Check_String(_DataRow["actip"]);
-										strOldLocation = CheckData.Check_String(_DataRow["actlocation"]);
+										nRowStatus =  CheckData.Check_Int(_DataRow["status"]);
+										dtRowTime =  CheckData.Check_DateTime(_DataRow["acttime"]);
+										strRowIP = CheckData.Check_String(_DataRow["actip"]);
+										strRowLocation = CheckData.Check_String(_DataRow["actlocation"]);
 										// 和当前坐席状态不用则表示状态变更
 										if (nCurrentStatus == -1)
 										{
-											nCurrentStatus = nOldStatus;
-											dtCurrentTime = dtOldTime;
-											strCurrentIP = strOldIP;
-											strCurrentLocation = strOldLocation;
+											nCurrentStatus = nRowStatus;
+											dtCurrentTime = dtRowTime;
+											strCurrentIP = strRowIP;
+											strCurrentLocation = strRowLocation;
 										}
 										else
 										{
-											if (nOldStatus == nCurrentStatus)
+											if (nRowStatus == nCurrentStatus)
 											{
 												continue;
 											}
@@ -238,26 +238,26 @@ namespace SybeTec.Code.Data
 											_AttendanceDetail.operatorname = operatorname;
 											_AttendanceDetail.acttime = dtCurrentTime;
 											_AttendanceDetail.status = nCurrentStatus;
-											_AttendanceDetail.times = (dtOldTime - dtCurrentTime).TotalSeconds;
+											_AttendanceDetail.times = (dtRowTime - dtCurrentTime).TotalSeconds;
 											_AttendanceDetail.ip =  strCurrentIP;
 											_AttendanceDetail.iplocation =  strCurrentLocation;
 											list.Add(_AttendanceDetail);
 											
-											nCurrentStatus = nOldStatus;
-											dtCurrentTime = dtOldTime;
-											strCurrentIP = strOldIP;
-											strCurrentLocation = strOldLocation;
+											nCurrentStatus = nRowStatus;
+											dtCurrentTime = dtRowTime;
+											strCurrentIP = strRowIP;
+											strCurrentLocation = strRowLocation;
 										}
 									}
 									if (nCurrentStatus != -1 && dtCurrentTime != DateTime.MinValue)
 									{
-										dtOldTime = end < DateTime.Now ? end : DateTime.Now;
+										dtRowTime = end < DateTime.Now ? end : DateTime.Now;
 										// 处理最后一个状态的情况
 										AttendanceDetail _AttendanceDetail = new AttendanceDetail();
 										_AttendanceDetail.operatorname = operatorname;
 										_AttendanceDetail.acttime = dtCurrentTime;
 										_AttendanceDetail.status = nCurrentStatus;
-										_AttendanceDetail.times = (dtOldTime - dtCurrentTime).TotalSeconds;
+										_AttendanceDetail.times = (dtRowTime - dtCurrentTime).TotalSeconds;
 										_AttendanceDetail.ip =  strCurrentIP;
 										_AttendanceDetail.iplocation =  strCurrentLocation;
 										list.Add(_AttendanceDetail);
