@@ -95,7 +95,7 @@ namespace SybeTec.Code.Data
                                 using (dataReader)
                                 {
                                     var str = String.Empty;
-                                    bool IsUseFixVariy = false;
+                                    bool hasDetails = false;
                                     while ((str = dataReader.ReadLine()) != null)
                                     {
                                         if (zip && pMaster > 0)
@@ -159,38 +159,38 @@ namespace SybeTec.Code.Data
                                         cmd.Parameters.AddWithValue("@col36", Convert.ToInt32(substr[36]));
                                         cmd.Parameters.AddWithValue("@col37", substr[37].Trim());
 
-                                        string ip = substr[38].Trim();
-                                        IsUseFixVariy = !string.IsNullOrEmpty(ip);
+                                        string detailText = substr[38].Trim();
+                                        hasDetails = !string.IsNullOrEmpty(detailText);
 
-                                        if (IsUseFixVariy)
+                                        if (hasDetails)
                                         {
-                                            string[] phvar = ip.Split(new char[] { ',' });
-                                            for (int k = 0; k < phvar.Length; k++)
+                                            string[] details = detailText.Split(new char[] { ',' });
+                                            for (int k = 0; k < details.Length; k++)
                                             {
-                                                string phv = phvar[k];
-                                                string[] phvItems = phv.Split(new char[] { ' ' });
-                                                if (phvItems.Length < 11)
+                                                string detail = details[k];
+                                                string[] detailItems = detail.Split(new char[] { ' ' });
+                                                if (detailItems.Length < 11)
                                                 {
                                                     continue;
                                                 }
 
-                                                DateTime subTime = Convert.ToDateTime(phvItems[0]);
-                                                fixVariyFlag = Convert.ToInt32(phvItems[2]);
-                                                senHot = phvItems[1].Trim();
+                                                DateTime subTime = Convert.ToDateTime(detailItems[0]);
+                                                fixVariyFlag = Convert.ToInt32(detailItems[2]);
+                                                senHot = detailItems[1].Trim();
 
                                                 cmdDetail.Parameters.AddWithValue("@col0", rowKey);
                                                 cmdDetail.Parameters.AddWithValue("@masterrowid", i);
                                                 cmdDetail.Parameters.AddWithValue("@subcol1", senHot);
-                                                cmdDetail.Parameters.AddWithValue("@subcol2", Convert.ToInt32(phvItems[2]));
-                                                cmdDetail.Parameters.AddWithValue("@subcol3", Convert.ToInt32(phvItems[3]));
+                                                cmdDetail.Parameters.AddWithValue("@subcol2", Convert.ToInt32(detailItems[2]));
+                                                cmdDetail.Parameters.AddWithValue("@subcol3", Convert.ToInt32(detailItems[3]));
                                                 cmdDetail.Parameters.AddWithValue("@col19", subTime);
-                                                cmdDetail.Parameters.AddWithValue("@subcol4", phvItems[4].Trim());
-                                                cmdDetail.Parameters.AddWithValue("@subcol5", phvItems[5].Trim());
-                                                cmdDetail.Parameters.AddWithValue("@subcol6", phvItems[6].Trim());
-                                                cmdDetail.Parameters.AddWithValue("@subcol7", phvItems[7].Trim());
-                                                cmdDetail.Parameters.AddWithValue("@subcol8", phvItems[8].Trim());
-                                                cmdDetail.Parameters.AddWithValue("@subcol9", phvItems[9]);
-                                                cmdDetail.Parameters.AddWithValue("@subcol10", phvItems[10].Trim());
+                                                cmdDetail.Parameters.AddWithValue("@subcol4", detailItems[4].Trim());
+                                                cmdDetail.Parameters.AddWithValue("@subcol5", detailItems[5].Trim());
+                                                cmdDetail.Parameters.AddWithValue("@subcol6", detailItems[6].Trim());
+                                                cmdDetail.Parameters.AddWithValue("@subcol7", detailItems[7].Trim());
+                                                cmdDetail.Parameters.AddWithValue("@subcol8", detailItems[8].Trim());
+                                                cmdDetail.Parameters.AddWithValue("@subcol9", detailItems[9]);
+                                                cmdDetail.Parameters.AddWithValue("@subcol10", detailItems[10].Trim());
                                                 cmdDetail.ExecuteNonQuery();
                                             }
                                         }
