@@ -37,7 +37,7 @@ namespace SybeTec.Forms
                 if (e.Frame.IsMain)
                 {
                     var jsObj = new JObject();
-                    jsObj.Add("AppTitle", (string)Program.AppTitle);
+                    jsObj.Add("AppTitle", Program.AppTitle);
                     jsObj.Add("AccountID", Config.AccountID);
                     jsObj.Add("CurrentOperatorID", Config.OperatorID);
                     jsObj.Add("OperatorName", Config.OperatorName);
@@ -90,7 +90,7 @@ namespace SybeTec.Forms
         /// 显示开发者工具
         /// </summary>
         /// <returns></returns>
-        private void showdevtools_event(object sender, CfrV8HandlerExecuteEventArgs e)
+        private void ShowDevTools_Execute(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             ShowDevTools();
         }
@@ -128,7 +128,7 @@ namespace SybeTec.Forms
         public frmBatchOutTask()
         {
             InitializeComponent();
-            GlobalObject.AddFunction("showDevTools").Execute += showdevtools_event;
+            GlobalObject.AddFunction("showDevTools").Execute += ShowDevTools_Execute;
             GlobalObject.Add("JsBatchOutTaskObject", new Code.JSObjects.JsBatchOutTaskObject(this));
             LoadHandler.OnLoadEnd += browser_LoadEnd;
         }

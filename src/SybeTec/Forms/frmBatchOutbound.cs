@@ -29,7 +29,7 @@ namespace SybeTec.Forms
                 if (e.Frame.IsMain)
                 {
                     JObject resultData = new JObject();
-                    resultData.Add("app_title", (string)AppResource.AppTitle);
+                    resultData.Add("app_title", AppResource.AppTitle);
                     RoleItem roleItem = OperatorCacheManager.GetCacheModel<RoleItem>("roleid=" + Config.RoleID, "");
 
                     resultData.Add("operator_permission", roleItem == null ? "" : PermissionHelper.GetOperatorPermissionString(roleItem.permission));
@@ -61,7 +61,7 @@ namespace SybeTec.Forms
             }
         }
 
-        void frm_message_receiver_Load(object sender, EventArgs e)
+        void frmBatchOutbound_Load(object sender, EventArgs e)
         {
             if (Config.AccountID == 10000 || Config.AccountID == 10001)
                 WinAPI.RegisterDevToolsKey(this);
@@ -118,7 +118,7 @@ namespace SybeTec.Forms
             this.Name = "frmBatchOutbound";
             this.Text = "frmBatchOutbound";
             this.WindowState = FormWindowState.Maximized;
-            this.Load += new EventHandler(frm_message_receiver_Load);
+            this.Load += new EventHandler(frmBatchOutbound_Load);
             this.ResumeLayout(false);
         }
     }

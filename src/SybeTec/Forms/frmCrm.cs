@@ -54,7 +54,7 @@ namespace SybeTec.Forms
             }
             catch (Exception ex)
             {
-                SybeTec.Code.Common.LogHelper.Log("GuwbFJC9CXb/frmCrm.cs::Chromium_LoadEnd" + ex.ToString());
+                SybeTec.Code.Common.LogHelper.Log("frmCrm.cs::Chromium_LoadEnd" + ex.ToString());
             }
         }
 

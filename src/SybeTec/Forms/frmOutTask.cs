@@ -29,7 +29,7 @@ namespace SybeTec.Forms
             InitializeComponent();
             this.GlobalObject.Add("JsOutTaskObject", new JsOutTaskObject(this));
             this.GlobalObject.AddFunction("ShowDevTools").Execute += ShowDevTools_Execute;
-            this.LoadHandler.OnLoadEnd += Chormeium_LoadCompleted;
+            this.LoadHandler.OnLoadEnd += Chromium_LoadCompleted;
         }
 
         private void frmOutTask_Load(object sender, EventArgs e)
@@ -57,7 +57,7 @@ namespace SybeTec.Forms
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
-            if (m.Msg == 0x100)
+            if (m.Msg == WinAPI.WM_KEYDOWN)
             {
                 if (m.WParam.ToInt32() == (int)Keys.F12)
                 {
@@ -66,12 +66,11 @@ namespace SybeTec.Forms
             }
         }
 
-        void Chormeium_LoadCompleted(object sender, CfxOnLoadEndEventArgs e)
+        void Chromium_LoadCompleted(object sender, CfxOnLoadEndEventArgs e)
         {
             try
             {
-                bool isFiram = e.Frame.IsMain;
-                if (isFiram) // 只执行顶层窗口
+                if (e.Frame.IsMain) // 只执行顶层窗口
                 {
                     JObject dic = new JObject();                              // 公共信息
                     dic.Add("sysName", AppResource.AppTitle);                  // 系统名称

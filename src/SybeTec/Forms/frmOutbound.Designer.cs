@@ -11,8 +11,8 @@ namespace SybeTec.Forms
         {
             InitializeComponent();
             this.GlobalObject.Add("JsOutCallObject", new JsOutCallObject(this));
-            this.GlobalObject.AddFunction("ShowDevTools").Execute += Global_V8HandlerExec;
-            this.LoadHandler.OnLoadEnd += CfxOnLoadEnd;
+            this.GlobalObject.AddFunction("ShowDevTools").Execute += ShowDevTools_Execute;
+            this.LoadHandler.OnLoadEnd += Chromium_LoadEnd;
         }
     }
 }

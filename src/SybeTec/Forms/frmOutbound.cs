@@ -17,7 +17,7 @@ namespace SybeTec.Forms
 {
     public partial class frmOutbound : WinFormium
     {
-        private void CfxOnLoadEnd(object sender, CfxOnLoadEndEventArgs e)
+        private void Chromium_LoadEnd(object sender, CfxOnLoadEndEventArgs e)
         {
             try
             {
@@ -73,7 +73,7 @@ namespace SybeTec.Forms
                 Chromium.ShowDevTools();
         }
 
-        private void Global_V8HandlerExec(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
+        private void ShowDevTools_Execute(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             ShowDevTools();
         }

@@ -37,7 +37,7 @@ namespace SybeTec.Forms
                 if (!e.Frame.IsMain) return;
 
                 JObject passData = new JObject();
-                passData.Add("AppTitle", (string)AppResource.AppTitle);
+                passData.Add("AppTitle", AppResource.AppTitle);
                 passData.Add("AccountID", Config.AccountID);
                 passData.Add("OperatorID", Config.OperatorID);
                 passData.Add("OperatorName", Config.OperatorName);
