@@ -24,7 +24,7 @@ namespace SybeTec.Code.JSObjects
             {
                 try
                 {
-                    string param = (string)CheckData.Check_String(data["params"]);
+                    string param = CheckData.Check_String(data["params"]);
                     Dictionary<string, string> header = new Dictionary<string, string>();
                     header["params"] = param;
 
@@ -49,7 +49,7 @@ namespace SybeTec.Code.JSObjects
                                 this.frm.Chromium.ExecuteJavascript("showSuccess('" + CrmMessages.GetSuccessMessage() + "')");
                                 this.frm.Chromium.Browser.GetFrame("mainFrame").ExecuteJavaScript("refresh();");
                             }
-                            else if (reqData != null && (string)CheckData.Check_String(reqData["content"]) == "exists")
+                            else if (reqData != null && CheckData.Check_String(reqData["content"]) == "exists")
                             {
                                 this.frm.Chromium.ExecuteJavascript("showError('" + CrmMessages.GetContentMatchedMessage() + "')");
                             }
@@ -77,8 +77,8 @@ namespace SybeTec.Code.JSObjects
             {
                 try
                 {
-                    string param = (string)CheckData.Check_String(data["params"]);
-                    string paramData = (string)CheckData.Check_String(data["data"]);
+                    string param = CheckData.Check_String(data["params"]);
+                    string paramData = CheckData.Check_String(data["data"]);
                     Dictionary<string, string> header = new Dictionary<string, string>();
                     header["params"] = param;
                     header["data"] = paramData;

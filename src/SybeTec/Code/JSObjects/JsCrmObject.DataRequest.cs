@@ -67,7 +67,7 @@ namespace SybeTec.Code.JSObjects
                             ret.Add("message", jData["message"] == null ? null : JToken.FromObject(jData["message"]));
                             ret.Add("currPage", currPage);
                             ret.Add("pageSize", pageSize);
-                            ret.Add("totalPage", (int)(Math.Ceiling((double)(CheckData.Check_Double(jData["total"]) / pageSize))));
+                            ret.Add("totalPage", (int)Math.Ceiling(CheckData.Check_Double(jData["total"]) / pageSize));
                             ret.Add("total", CheckData.Check_Int(jData["total"]));
 
                             frm.Chromium.Browser.GetFrame("SybeTec").ExecuteJavaScript("try{dataRequestXCallback(" + Newtonsoft.Json.JsonConvert.SerializeObject(ret, Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter) + ")}catch(ex){}");

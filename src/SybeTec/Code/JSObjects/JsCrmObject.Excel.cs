@@ -21,29 +21,29 @@ namespace SybeTec.Code.JSObjects
         /// <example>                      
         /// 请求：CAgent.GetData({wmName:"saveExcelFile",jsonArgs:"{excelString:exestr}"});                      
         /// </example>
-        public void saveExcelFile(BrowserControl sz, Dictionary<string, object> args, Int32 opArg1, int opArg2, JObject jData)
+        public void saveExcelFile(BrowserControl browser, Dictionary<string, object> args, Int32 opArg1, int opArg2, JObject jData)
         {
             SaveFileDialog sfd = new SaveFileDialog();
             sfd.DefaultExt = "xls";
             sfd.Filter = "Excel文件(*.xls)|*.xls|Excel文件(*.xlsx)|*.xlsx";
             string defaultName = "新留资案件处理详情_" + DateTime.Now.ToString("yyyy-MM-dd");
             sfd.FileName = defaultName;
-            if (sz.Chromium.ShowSaveFileDialog(sfd) == DialogResult.OK)
+            if (browser.Chromium.ShowSaveFileDialog(sfd) == DialogResult.OK)
             {
                 bool success = jData != null;
                 if (!success)
                 {
-                    sz.Form.Chromium.ExecuteJavascript("showMessage('" + "数据获取失败" + "')");
+                    browser.Form.Chromium.ExecuteJavascript("showMessage('" + "数据获取失败" + "')");
                     return;
                 }
 
                 DataTable dataTable = JsonConvert.DeserializeObject<DataTable>(CheckData.Check_String(jData["excelString"]));
-                sz.Form.Chromium.ExecuteJavascript("showLoading('" + "正在导出数据" + "')");
+                browser.Form.Chromium.ExecuteJavascript("showLoading('" + "正在导出数据" + "')");
                 string filePath = sfd.FileName;
                 if (dataTable == null || dataTable.Rows.Count == 0)
                 {
-                    sz.Form.Chromium.ExecuteJavascript("hideLoading()");
-                    sz.Form.Chromium.ExecuteJavascript("alert('" + "文件保存失败" + "')");
+                    browser.Form.Chromium.ExecuteJavascript("hideLoading()");
+                    browser.Form.Chromium.ExecuteJavascript("alert('" + "文件保存失败" + "')");
                     return;
                 }
 
@@ -136,8 +136,8 @@ namespace SybeTec.Code.JSObjects
                     operatorItems = OperatorCacheManager.GetOperators();
                     foreach (var one in operatorItems)
                     {
-                        long CReportedID = CheckData.Check_Long(dataTable.Rows[i]["OperatorID"]);
-                        if (CReportedID == one.operatorid)
+                        long operatorId = CheckData.Check_Long(dataTable.Rows[i]["OperatorID"]);
+                        if (operatorId == one.operatorid)
                         {
                             dataTable.Rows[i]["Operator"] = one.operatorname;
                             break;
@@ -148,13 +148,13 @@ namespace SybeTec.Code.JSObjects
                 success = NPOIHelper.PageSaveToXls(filePath, dataTable, col);
                 if (success)
                 {
-                    sz.Form.Chromium.ExecuteJavascript("hideLoading()");
-                    sz.Form.Chromium.ExecuteJavascript("alert('" + "文件保存成功" + "')");
+                    browser.Form.Chromium.ExecuteJavascript("hideLoading()");
+                    browser.Form.Chromium.ExecuteJavascript("alert('" + "文件保存成功" + "')");
                 }
                 else
                 {
-                    sz.Form.Chromium.ExecuteJavascript("hideLoading()");
-                    sz.Form.Chromium.ExecuteJavascript("alert('" + "文件保存失败" + "')");
+                    browser.Form.Chromium.ExecuteJavascript("hideLoading()");
+                    browser.Form.Chromium.ExecuteJavascript("alert('" + "文件保存失败" + "')");
                 }
             }
         }

@@ -24,12 +24,10 @@ namespace SybeTec.Code.JSObjects
                 bool success = false;
                 JObject jData = null;
                 string s = frm.SybeTecHttpRequest("{}", "CrmGetVerifyCode", null, "");
-                bool a = string.Compare("连接服务器发生异常", s) != 0;
-                if (a)
+                if (string.Compare("连接服务器发生异常", s) != 0)
                 {
                     jData = JsonConvert.DeserializeObject(s) as JObject;
-                    bool b = jData != null && !CheckData.Check_Bool(jData["Error"]);
-                    if (b)
+                    if (jData != null && !CheckData.Check_Bool(jData["Error"]))
                     {
                         success = true;
                     }
@@ -60,28 +58,26 @@ namespace SybeTec.Code.JSObjects
             {
                 bool success = false;
                 JObject jData = null;
-                string d = CheckData.Check_String(data["code_b64"]);
-                string e = CheckData.Check_String(data["code_key"]);
-                string f = CheckData.Check_String(data["type"]);
-                string g = CheckData.Check_String(data["CHROME_OBJ"]);
-                string h = CheckData.Check_String(data["param5"]);
-                string k = CheckData.Check_String(data["param6"]);
-                string m = CheckData.Check_String(data["param7"]);
+                string codeB64 = CheckData.Check_String(data["code_b64"]);
+                string codeKey = CheckData.Check_String(data["code_key"]);
+                string type = CheckData.Check_String(data["type"]);
+                string chromeObj = CheckData.Check_String(data["CHROME_OBJ"]);
+                string param5 = CheckData.Check_String(data["param5"]);
+                string param6 = CheckData.Check_String(data["param6"]);
+                string param7 = CheckData.Check_String(data["param7"]);
                 Dictionary<string, string> post = new Dictionary<string, string>();
-                post["code_b64"] = d;
-                post["code_key"] = e;
-                post["type"] = f;
-                post["CHROME_OBJ"] = g;
-                post["param5"] = h;
-                post["param6"] = k;
-                post["param7"] = m;
+                post["code_b64"] = codeB64;
+                post["code_key"] = codeKey;
+                post["type"] = type;
+                post["CHROME_OBJ"] = chromeObj;
+                post["param5"] = param5;
+                post["param6"] = param6;
+                post["param7"] = param7;
                 string s = frm.SybeTecHttpRequest("{}", "CrmVerifyCode", post, "");
-                bool a = string.Compare("连接服务器发生异常", s) != 0;
-                if (a)
+                if (string.Compare("连接服务器发生异常", s) != 0)
                 {
                     jData = JsonConvert.DeserializeObject(s) as JObject;
-                    bool b = jData != null && !CheckData.Check_Bool(jData["Error"]);
-                    if (b)
+                    if (jData != null && !CheckData.Check_Bool(jData["Error"]))
                     {
                         success = true;
                     }

@@ -14,14 +14,13 @@ namespace SybeTec.Code.JSObjects
     {
         public void CrmExecuteSQL(JObject data)
         {
-            JObject jData = data as JObject;
             bool success = true;
             this.frm.BeginInvoke(new Action(() =>
             {
                 if (success)
                 {
                     JObject result = new JObject();
-                    var p = jData["keyWhere"] == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(jData["keyWhere"]);
+                    var p = data["keyWhere"] == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(data["keyWhere"]);
                     result.Add("keyWhere", p);
                     this.frm.Chromium.Browser.GetFrame("main").ExecuteJavaScript("crm_ExecuteSQL_CallBack(" + JsonConvert.SerializeObject(CheckData.Check_String(data["token"])) + "," +
                         JsonConvert.SerializeObject(Newtonsoft.Json.JsonConvert.SerializeObject(result, Formatting.None, Consts.DateTimeConverter))
@@ -40,7 +39,7 @@ namespace SybeTec.Code.JSObjects
             {
                 try
                 {
-                    string token = (string)CheckData.Check_String(data["token"]);
+                    string token = CheckData.Check_String(data["token"]);
                     Dictionary<string, string> dic = new Dictionary<string, string>();
                     dic["token"] = token;
                     string s = frm.SybeTecHttpRequest("v1/crm/post", "executeselect", dic, "");
@@ -83,7 +82,7 @@ namespace SybeTec.Code.JSObjects
         {
             try
             {
-                string token = (string)CheckData.Check_String(data["token"]);
+                string token = CheckData.Check_String(data["token"]);
                 bool success = false;
                 Dictionary<string, string> dic = new Dictionary<string, string>();
                 dic["token"] = token;
