@@ -14,25 +14,25 @@ namespace SybeTec.Code.JSObjects
         {
             this.frm = frm;
 
-            //1取外呼队列列表
+            //取外呼队列列表
             AddFunction("jsBatchOutCall_getTaskListData").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(getTaskListData);
             
-            //2做给批量的保存
+            //做给批量的保存
             AddFunction("jsBatchOutCall_saveOutcallTask").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(saveOutcallTask);
 
-            //3取任务明细分页数据
+            //取任务明细分页数据
             AddFunction("jsBatchOutCall_getOutcallTaskCountData").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(getOutcallTaskCount);
 
-            //4按任务编号提交
+            //按任务编号提交
             AddFunction("jsBatchOutCall_getOutcallTaskListData").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(getOutcallTaskList);
 
-            //5操作
+            //操作
             AddFunction("jsBatchOutCall_setAction").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(setAction);
         }
 
         #region 暴露给js的接口
         /// <summary>
-        /// 1取外呼队列列表
+        /// 取外呼队列列表
         /// </summary>
         private void getTaskListData(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
@@ -46,25 +46,25 @@ namespace SybeTec.Code.JSObjects
                         return;
                     }
 
-                    Action n = () =>
+                    Action act = () =>
                     {
                         try
                         {
-                            int currPage = (int)Common.CheckData.Check_Int(data["currPage"]);
-                            int pageSize = (int)Common.CheckData.Check_Int(data["pageSize"]);
-                            string remindName = (string)Common.CheckData.Check_String(data["remindName"]);
-                            string companyId = (string)Common.CheckData.Check_String(data["company_id"]);
-                            string remindStatus = (string)Common.CheckData.Check_String(data["remindStatus"]);
-                            string phone = (string)Common.CheckData.Check_String(data["phone"]);
-                            string userLastName = (string)Common.CheckData.Check_String(data["user_lastname"]);
+                            int currPage = Common.CheckData.Check_Int(data["currPage"]);
+                            int pageSize = Common.CheckData.Check_Int(data["pageSize"]);
+                            string remindName = Common.CheckData.Check_String(data["remindName"]);
+                            string companyId = Common.CheckData.Check_String(data["company_id"]);
+                            string remindStatus = Common.CheckData.Check_String(data["remindStatus"]);
+                            string phone = Common.CheckData.Check_String(data["phone"]);
+                            string userLastName = Common.CheckData.Check_String(data["user_lastname"]);
 
                             var dic = new Dictionary<string, string>();
-                            dic["currPage"] = (string)Common.CheckData.Check_String(currPage);
-                            dic["pageSize"] = (string)Common.CheckData.Check_String(pageSize);
-                            dic["remindName"] = (string)Common.CheckData.Check_String(remindName);
-                            dic["company_id"] = (string)Common.CheckData.Check_String(companyId);
-                            dic["remindStatus"] = (string)Common.CheckData.Check_String(remindStatus);
-                            dic["phone"] = (string)Common.CheckData.Check_String(phone);
+                            dic["currPage"] = Common.CheckData.Check_String(currPage);
+                            dic["pageSize"] = Common.CheckData.Check_String(pageSize);
+                            dic["remindName"] = Common.CheckData.Check_String(remindName);
+                            dic["company_id"] = Common.CheckData.Check_String(companyId);
+                            dic["remindStatus"] = Common.CheckData.Check_String(remindStatus);
+                            dic["phone"] = Common.CheckData.Check_String(phone);
                             dic["user_lastname"] = userLastName;
 
                             string s = frm.SybeTecHttpRequest("", "remind/taskList", dic, "");
@@ -103,22 +103,22 @@ namespace SybeTec.Code.JSObjects
                                 }
                             }));
                         }
-                        catch (Exception u)
+                        catch (Exception ex)
                         {
-                            Common.LogHelper.Log("JsObj_JsBatchOutCall.getTaskListData异常：" + u.ToString());
+                            Common.LogHelper.Log("JsObj_JsBatchOutCall.getTaskListData异常：" + ex.ToString());
                         }
                     };
-                    n.BeginInvoke(null, null);
+                    act.BeginInvoke(null, null);
                 }
             }
-            catch (Exception a)
+            catch (Exception ex)
             {
-                Common.LogHelper.Log("JsObj_JsBatchOutCall.getTaskListData异常：" + a.ToString());
+                Common.LogHelper.Log("JsObj_JsBatchOutCall.getTaskListData异常：" + ex.ToString());
             }
         }
 
         /// <summary>
-        /// 2做给批量的保存
+        /// 做给批量的保存
         /// </summary>
         private void saveOutcallTask(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
@@ -148,14 +148,14 @@ namespace SybeTec.Code.JSObjects
                     frm.BeginInvoke(new Action(afterTaskSaved));
                 }
             }
-            catch (Exception a)
+            catch (Exception ex)
             {
-                Common.LogHelper.Log("JsObj_JsBatchOutCall.saveOutcallTask异常：" + a.ToString());
+                Common.LogHelper.Log("JsObj_JsBatchOutCall.saveOutcallTask异常：" + ex.ToString());
             }
         }
 
         /// <summary>
-        /// 3取任务明细分页数据
+        /// 取任务明细分页数据
         /// </summary>
         private void getOutcallTaskCount(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
@@ -169,22 +169,22 @@ namespace SybeTec.Code.JSObjects
                         return;
                     }
 
-                    Action n = () =>
+                    Action act = () =>
                     {
                         try
                         {
-                            int currPage = (int)Common.CheckData.Check_Int(data["currPage"]);
-                            int pageSize = (int)Common.CheckData.Check_Int(data["pageSize"]);
-                            string remindId = (string)Common.CheckData.Check_String(data["remind_id"]);
-                            string userId = (string)Common.CheckData.Check_String(data["user_id"]);
-                            string companyId = (string)Common.CheckData.Check_String(data["company_id"]);
+                            int currPage = Common.CheckData.Check_Int(data["currPage"]);
+                            int pageSize = Common.CheckData.Check_Int(data["pageSize"]);
+                            string remindId = Common.CheckData.Check_String(data["remind_id"]);
+                            string userId = Common.CheckData.Check_String(data["user_id"]);
+                            string companyId = Common.CheckData.Check_String(data["company_id"]);
 
                             var dic = new Dictionary<string, string>();
-                            dic["remind_id"] = (string)Common.CheckData.Check_String(remindId);
-                            dic["user_id"] = (string)Common.CheckData.Check_String(userId);
-                            dic["company_id"] = (string)Common.CheckData.Check_String(companyId);
-                            dic["currPage"] = (string)Common.CheckData.Check_String(currPage);
-                            dic["pageSize"] = (string)Common.CheckData.Check_String(pageSize);
+                            dic["remind_id"] = Common.CheckData.Check_String(remindId);
+                            dic["user_id"] = Common.CheckData.Check_String(userId);
+                            dic["company_id"] = Common.CheckData.Check_String(companyId);
+                            dic["currPage"] = Common.CheckData.Check_String(currPage);
+                            dic["pageSize"] = Common.CheckData.Check_String(pageSize);
 
                             string s = frm.SybeTecHttpRequest("", "jsBatchOutCall_getOutcallTaskCountData", dic, "");
 
@@ -222,22 +222,22 @@ namespace SybeTec.Code.JSObjects
                                 }
                             }));
                         }
-                        catch (Exception u)
+                        catch (Exception ex)
                         {
-                            Common.LogHelper.Log("JsObj_JsBatchOutCall.getOutcallTaskCount异常：" + u.ToString());
+                            Common.LogHelper.Log("JsObj_JsBatchOutCall.getOutcallTaskCount异常：" + ex.ToString());
                         }
                     };
-                    n.BeginInvoke(null, null);
+                    act.BeginInvoke(null, null);
                 }
             }
-            catch (Exception a)
+            catch (Exception ex)
             {
-                Common.LogHelper.Log("JsObj_JsBatchOutCall.getOutcallTaskCount异常：" + a.ToString());
+                Common.LogHelper.Log("JsObj_JsBatchOutCall.getOutcallTaskCount异常：" + ex.ToString());
             }
         }
 
         /// <summary>
-        /// 4按任务编号提交
+        /// 按任务编号提交
         /// </summary>
         private void getOutcallTaskList(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
@@ -251,12 +251,12 @@ namespace SybeTec.Code.JSObjects
                         return;
                     }
 
-                    Action n = () =>
+                    Action act = () =>
                     {
                         try
                         {
                             var dic = new Dictionary<string, string>();
-                            dic["remind_id"] = (string)Common.CheckData.Check_String(data["remind_id"]);
+                            dic["remind_id"] = Common.CheckData.Check_String(data["remind_id"]);
 
                             string s = frm.SybeTecHttpRequest("", "jsBatchOutCall_getOutcallTaskListData", dic, "");
 
@@ -288,22 +288,22 @@ namespace SybeTec.Code.JSObjects
                                 }
                             }));
                         }
-                        catch (Exception u)
+                        catch (Exception ex)
                         {
-                            Common.LogHelper.Log("JsObj_JsBatchOutCall.getOutcallTaskList异常：" + u.ToString());
+                            Common.LogHelper.Log("JsObj_JsBatchOutCall.getOutcallTaskList异常：" + ex.ToString());
                         }
                     };
-                    n.BeginInvoke(null, null);
+                    act.BeginInvoke(null, null);
                 }
             }
-            catch (Exception a)
+            catch (Exception ex)
             {
-                Common.LogHelper.Log("JsObj_JsBatchOutCall.getOutcallTaskList异常：" + a.ToString());
+                Common.LogHelper.Log("JsObj_JsBatchOutCall.getOutcallTaskList异常：" + ex.ToString());
             }
         }
 
         /// <summary>
-        /// 5操作
+        /// 操作
         /// </summary>
         private void setAction(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
@@ -317,13 +317,13 @@ namespace SybeTec.Code.JSObjects
                         return;
                     }
 
-                    Action n = () =>
+                    Action act = () =>
                     {
                         try
                         {
                             var dic = new Dictionary<string, string>();
-                            dic["remind_id"] = (string)Common.CheckData.Check_String(data["remind_id"]);
-                            dic["company_id"] = (string)Common.CheckData.Check_String(data["company_id"]);
+                            dic["remind_id"] = Common.CheckData.Check_String(data["remind_id"]);
+                            dic["company_id"] = Common.CheckData.Check_String(data["company_id"]);
 
                             string s = frm.SybeTecHttpRequest("", "jsBatchOutCall_setAction", dic, "");
 
@@ -355,17 +355,17 @@ namespace SybeTec.Code.JSObjects
                                 }
                             }));
                         }
-                        catch (Exception u)
+                        catch (Exception ex)
                         {
-                            Common.LogHelper.Log("JsObj_JsBatchOutCall.setAction异常：" + u.ToString());
+                            Common.LogHelper.Log("JsObj_JsBatchOutCall.setAction异常：" + ex.ToString());
                         }
                     };
-                    n.BeginInvoke(null, null);
+                    act.BeginInvoke(null, null);
                 }
             }
-            catch (Exception a)
+            catch (Exception ex)
             {
-                Common.LogHelper.Log("JsObj_JsBatchOutCall.setAction异常：" + a.ToString());
+                Common.LogHelper.Log("JsObj_JsBatchOutCall.setAction异常：" + ex.ToString());
             }
         }
         #endregion

@@ -107,8 +107,7 @@ namespace SybeTec.Code.JSObjects
             {
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    string url = "";
-                    url = (string)HttpUtility.UrlDecode(e.Arguments[0].ToString());
+                    string url = HttpUtility.UrlDecode(e.Arguments[0].ToString());
                     Uri uri;
                     if (!string.IsNullOrEmpty(url)
                         && Uri.TryCreate(url, UriKind.Absolute, out uri)
@@ -126,13 +125,13 @@ namespace SybeTec.Code.JSObjects
 
         void OnBrowseFile(object sender, CfrV8HandlerExecuteEventArgs e)
         {
-            var f = new OpenFileDialog();
-            f.Filter = "XLS|*.xls|XLSX|*.xlsx";
-            if (f.ShowDialog() != DialogResult.OK)
+            var dialog = new OpenFileDialog();
+            dialog.Filter = "XLS|*.xls|XLSX|*.xlsx";
+            if (dialog.ShowDialog() != DialogResult.OK)
             {
                 return;
             }
-            string filename = f.FileName;
+            string filename = dialog.FileName;
             new Action(() => ImportFile(filename)).BeginInvoke(null, null);
         }
 
@@ -140,8 +139,7 @@ namespace SybeTec.Code.JSObjects
         {
             try
             {
-                DataTable table = null;
-                table = NPOIHelper.ReadToDataTable(filename, "Sheet1");
+                DataTable table = NPOIHelper.ReadToDataTable(filename, "Sheet1");
                 if (table == null || table.Rows.Count == 0)
                 {
                     batchForm.BeginInvoke(new Action(ShowImportEmptyTip));

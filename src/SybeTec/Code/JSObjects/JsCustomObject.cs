@@ -24,13 +24,13 @@ namespace SybeTec.Code.JSObjects
             AddFunction("SetSkipUpdate").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(SetSkipUpdate);
             AddFunction("LoadSoundFileAndCacheToServer").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(LoadSoundFileAndCacheToServer);
         }
-        private void SybeTecHttpRequest(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs d)
+        private void SybeTecHttpRequest(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (d.Arguments != null && d.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    var data = JsonConvert.DeserializeObject<JObject>(d.Arguments[0].ToString());
+                    var data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (data == null)
                     {
                         return;
@@ -87,13 +87,13 @@ namespace SybeTec.Code.JSObjects
             }
 
         }
-        private void InsertOperator(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs d)
+        private void InsertOperator(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (d.Arguments != null && d.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    var data = JsonConvert.DeserializeObject<JObject>(d.Arguments[0].ToString());
+                    var data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (data == null)
                     {
                         return;
@@ -160,14 +160,14 @@ namespace SybeTec.Code.JSObjects
                 SybeTec.Code.Common.LogHelper.Log("JsCustomObject.SybeTecUploadOperator.Exception:" + ex.ToString());
             }
         }
-        private void UploadOperator(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs d)
+        private void UploadOperator(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
 
             try
             {
-                if (d.Arguments != null && d.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    var data = JsonConvert.DeserializeObject<JObject>(d.Arguments[0].ToString());
+                    var data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (data == null)
                     {
                         return;
@@ -217,13 +217,13 @@ namespace SybeTec.Code.JSObjects
                 LogHelper.Log("JsCustomObject.SybeTecUploadOperator.Exception:" + ex.ToString());
             }
         }
-        private void SelectOperatorPage(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs d)
+        private void SelectOperatorPage(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (d.Arguments != null && d.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    var data = JsonConvert.DeserializeObject<JObject>(d.Arguments[0].ToString());
+                    var data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (data == null)
                     {
                         return;
@@ -274,13 +274,13 @@ namespace SybeTec.Code.JSObjects
                 LogHelper.Log("JsCustomObject.SybeTecSelectOperatorPage.Exception:" + ex.ToString());
             }
         }
-        private void SetSkipUpdate(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs d)
+        private void SetSkipUpdate(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (d.Arguments != null && d.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    var data = JsonConvert.DeserializeObject<JObject>(d.Arguments[0].ToString());
+                    var data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (data == null)
                     {
                         return;
@@ -334,7 +334,7 @@ namespace SybeTec.Code.JSObjects
                 LogHelper.Log("JsCustomObject.SetSkipUpdate.Exception:" + ex.ToString());
             }
         }
-        private void LoadSoundFileAndCacheToServer(object a, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs d)
+        private void LoadSoundFileAndCacheToServer(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             try
             {

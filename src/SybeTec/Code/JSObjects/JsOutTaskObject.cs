@@ -19,7 +19,7 @@ namespace SybeTec.Code.JSObjects
 
         internal JsOutTaskObject(Forms.frmOutTask frm)
         {
-            this.AddFunction("openExcelSelect").Execute += JsOutTaskObject_Execute;
+            this.AddFunction("openExcelSelect").Execute += OpenExcelSelect;
             this.AddFunction("GetPageList").Execute += GetPageList;
             this.AddFunction("OpenAgenda").Execute += OpenAgenda;
             this.AddFunction("GetViewExamResultAgenda").Execute += GetViewExamResultAgenda;
@@ -30,7 +30,7 @@ namespace SybeTec.Code.JSObjects
         }
 
 
-        private void JsOutTaskObject_Execute(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
+        private void OpenExcelSelect(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
             var dialog = new OpenFileDialog();
             dialog.Filter = Properties.Resources.ExcelFileFilter;
@@ -379,8 +379,7 @@ namespace SybeTec.Code.JSObjects
         {
             try
             {
-                DataTable data = null;
-                data = SybeTec.Code.Common.NPOIHelper.ReadToDataTable(filename, "Sheet1");
+                DataTable data = SybeTec.Code.Common.NPOIHelper.ReadToDataTable(filename, "Sheet1");
                 if (data == null || data.Rows.Count == 0)
                 {
                     frm.BeginInvoke(new Action(ShowImportEmpty));
@@ -396,7 +395,7 @@ namespace SybeTec.Code.JSObjects
                 JArray jArray = new JArray();
                 if (data != null && data.Rows.Count > 0)
                 {
-                    string temp = string.Empty;
+                    string invalidOrderNumbers = string.Empty;
                     foreach (DataRow item in data.Rows)
                     {
                         string orderNumber = item["orderNumber"].Check_String().Trim();
@@ -410,10 +409,10 @@ namespace SybeTec.Code.JSObjects
                         }
                         else
                         {
-                            temp = string.Concat(temp, orderNumber, ",");
+                            invalidOrderNumbers = string.Concat(invalidOrderNumbers, orderNumber, ",");
                         }
                     }
-                    Code.Common.LogHelper.Log("ImportExamResult invalid - " + temp);
+                    Code.Common.LogHelper.Log("ImportExamResult invalid - " + invalidOrderNumbers);
                 }
                 obj.Add("list", jArray);
                 if (!frm.IsHandleCreated || frm.IsDisposed) return;

@@ -41,14 +41,14 @@ namespace SybeTec.Code.JSObjects
                             JObject jData = null;
                             var currPage = CheckData.Check_Int(data["currPage"]);
                             var pageSize = CheckData.Check_Int(data["pageSize"]);
-                            var id = (string)CheckData.Check_String(data["id"]);
-                            var sendType = (string)CheckData.Check_String(data["sendType"]);
-                            var title = (string)CheckData.Check_String(data["title"]);
+                            var id = CheckData.Check_String(data["id"]);
+                            var sendType = CheckData.Check_String(data["sendType"]);
+                            var title = CheckData.Check_String(data["title"]);
                             var result = frm.SybeTecSmsHttpRequest("tangram", "getTasks",
                                 new Dictionary<string, string>()
                             {
-                                {"currPage",(string)CheckData.Check_String(currPage)},
-                                {"pageSize",(string)CheckData.Check_String(pageSize)},
+                                {"currPage",CheckData.Check_String(currPage)},
+                                {"pageSize",CheckData.Check_String(pageSize)},
                                 {"id",id},
                                 {"sendType",sendType},
                                 {"title",title}
@@ -77,7 +77,7 @@ namespace SybeTec.Code.JSObjects
                                 }
                                 else
                                 {
-                                    var code = (string)CheckData.Check_String(jData == null ? null : jData["code"]);
+                                    var code = CheckData.Check_String(jData == null ? null : jData["code"]);
                                     string strMsg = Properties.Resources.Tangram_RequestFailed;
                                     if (string.Compare(code, "1") == 0)
                                         strMsg = Properties.Resources.Tangram_ErrorCode1;
@@ -93,7 +93,7 @@ namespace SybeTec.Code.JSObjects
                             //判断Winform控件是否释放
                             if (frm.IsHandleCreated && !frm.IsDisposed)
                             {
-                                //调用Winform控件劲儿程安全回调函数
+                                //调用Winform控件线程安全回调函数
                                 frm.BeginInvoke(callback);
                             }
                         }
@@ -161,7 +161,7 @@ namespace SybeTec.Code.JSObjects
                                 }
                                 else
                                 {
-                                    var code = (string)CheckData.Check_String(jData == null ? null : jData["code"]);
+                                    var code = CheckData.Check_String(jData == null ? null : jData["code"]);
                                     string strMsg = Properties.Resources.Tangram_RequestFailed;
                                     if (string.Compare(code, "1") == 0)
                                         strMsg = Properties.Resources.Tangram_ErrorCode1;
@@ -177,7 +177,7 @@ namespace SybeTec.Code.JSObjects
                             //判断Winform控件是否释放
                             if (frm.IsHandleCreated && !frm.IsDisposed)
                             {
-                                //调用Winform控件劲儿程安全回调函数
+                                //调用Winform控件线程安全回调函数
                                 frm.BeginInvoke(callback);
                             }
                         }
@@ -216,7 +216,7 @@ namespace SybeTec.Code.JSObjects
                             var result = frm.SybeTecSmsHttpRequest("tangram", "taskPayBack",
                                 new Dictionary<string, string>()
                             {
-                                {"id",(string)CheckData.Check_String(data["id"])}
+                                {"id",CheckData.Check_String(data["id"])}
                             }, "");
 
                             if (string.Compare("", result) != 0)
@@ -237,7 +237,7 @@ namespace SybeTec.Code.JSObjects
                                 }
                                 else
                                 {
-                                    var code = (string)CheckData.Check_String(jData == null ? null : jData["code"]);
+                                    var code = CheckData.Check_String(jData == null ? null : jData["code"]);
                                     string strMsg = Properties.Resources.Tangram_RequestFailed;
                                     if (string.Compare(code, "1") == 0)
                                         strMsg = Properties.Resources.Tangram_ErrorCode1;
@@ -253,7 +253,7 @@ namespace SybeTec.Code.JSObjects
                             //判断Winform控件是否释放
                             if (frm.IsHandleCreated && !frm.IsDisposed)
                             {
-                                //调用Winform控件劲儿程安全回调函数
+                                //调用Winform控件线程安全回调函数
                                 frm.BeginInvoke(callback);
                             }
                         }
@@ -313,7 +313,7 @@ namespace SybeTec.Code.JSObjects
                                 }
                                 else
                                 {
-                                    var code = (string)CheckData.Check_String(jData == null ? null : jData["code"]);
+                                    var code = CheckData.Check_String(jData == null ? null : jData["code"]);
                                     string strMsg = Properties.Resources.Tangram_RequestFailed;
                                     if (string.Compare(code, "1") == 0)
                                         strMsg = Properties.Resources.Tangram_ErrorCode1;
@@ -329,7 +329,7 @@ namespace SybeTec.Code.JSObjects
                             //判断Winform控件是否释放
                             if (frm.IsHandleCreated && !frm.IsDisposed)
                             {
-                                //调用Winform控件劲儿程安全回调函数
+                                //调用Winform控件线程安全回调函数
                                 frm.BeginInvoke(callback);
                             }
                         }

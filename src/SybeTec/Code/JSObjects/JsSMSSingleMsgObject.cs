@@ -67,13 +67,13 @@ namespace SybeTec.Code.JSObjects
             form.Chromium.ExecuteJavascript("Messenger.prototype.ShowSuccess('" + msg + "','true',500);");
         }
 
-        private void ExportExcel(object a, CfrV8HandlerExecuteEventArgs d)
+        private void ExportExcel(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (d.Arguments != null && d.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    JObject data = JsonConvert.DeserializeObject<JObject>(d.Arguments[0].ToString());
+                    JObject data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (data == null)
                     {
                         return;
@@ -192,13 +192,13 @@ namespace SybeTec.Code.JSObjects
             ShowSuccessMessage(ExportLangResource.ExportSucceeded);
         }
 
-        private void SendSmsMsg(object a, CfrV8HandlerExecuteEventArgs d)
+        private void SendSmsMsg(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (d.Arguments != null && d.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    JObject obj = JsonConvert.DeserializeObject<JObject>(d.Arguments[0].ToString());
+                    JObject obj = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (obj == null)
                     {
                         return;
@@ -249,14 +249,14 @@ namespace SybeTec.Code.JSObjects
 
             }
         }
-        private void GetSmsData(object a, CfrV8HandlerExecuteEventArgs d)
+        private void GetSmsData(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (d.Arguments != null && d.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
 
-                    JObject obj = JsonConvert.DeserializeObject<JObject>(d.Arguments[0].ToString());
+                    JObject obj = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (obj == null)
                     {
                         return;
@@ -293,7 +293,7 @@ namespace SybeTec.Code.JSObjects
                                     result.Add("rows", retdata["data"] == null ? null : JToken.FromObject(retdata["data"]));
                                     result.Add("currPage", currPage);
                                     result.Add("pageSize", pageSize);
-                                    result.Add("totalPage", (int)Math.Ceiling((double)(CheckData.Check_Double(retdata["count"]) / pageSize)));
+                                    result.Add("totalPage", (int)Math.Ceiling(CheckData.Check_Double(retdata["count"]) / pageSize));
                                     result.Add("records", CheckData.Check_Int(retdata["count"]));
                                     form.Chromium.Browser.GetFrame("sheet").ExecuteJavaScript("ExSheet.LoadSMS(" + JsonConvert.SerializeObject(result, Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter) + ");");
                                 }
@@ -318,13 +318,13 @@ namespace SybeTec.Code.JSObjects
 
         }
 
-        private void GetSingleSmsList(object a, CfrV8HandlerExecuteEventArgs d)
+        private void GetSingleSmsList(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (d.Arguments != null && d.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    JObject obj = JsonConvert.DeserializeObject<JObject>(d.Arguments[0].ToString());
+                    JObject obj = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (obj == null)
                     {
                         return;
@@ -368,13 +368,13 @@ namespace SybeTec.Code.JSObjects
             }
 
         }
-        private void DelSmsMsg(object a, CfrV8HandlerExecuteEventArgs d)
+        private void DelSmsMsg(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             try
             {
-                if (d.Arguments != null && d.Arguments.Length > 0)
+                if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    JObject obj = JsonConvert.DeserializeObject<JObject>(d.Arguments[0].ToString());
+                    JObject obj = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (obj == null)
                     {
                         return;
