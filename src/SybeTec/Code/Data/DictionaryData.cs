@@ -30,7 +30,6 @@ namespace SybeTec.Code.Data
         }
 
         /// <summary>
-
         /// 获取数据字典最大的ticks
         /// </summary>
         public long GetMaxTicks()
@@ -74,10 +73,10 @@ namespace SybeTec.Code.Data
                 {
                     readerWriterLock.ExitReadLock();
                 }
-                bool isOpenOrClose = false;
+                bool hasCloudConnection = false;
                 string mySqlConnection = GetSQLiteConnectionString("dbSybeTecMySQL");
-                if (!string.IsNullOrEmpty(mySqlConnection)) isOpenOrClose = true;
-                if (!isOpenOrClose)
+                if (!string.IsNullOrEmpty(mySqlConnection)) hasCloudConnection = true;
+                if (!hasCloudConnection)
                 {
                     LogHelper.Log("没有云端连接，使用本地数据库。");
                 }
@@ -86,7 +85,6 @@ namespace SybeTec.Code.Data
         }
 
         /// <summary>
-
         /// 获取数据字典表
         /// </summary>
         public DataTable GetDictionaryItemTable()

@@ -17,7 +17,7 @@ namespace SybeTec.Code.Data
         /// <summary>
         /// 数据库并发锁
         /// </summary>
-        private static System.Threading.ReaderWriterLockSlim _rwLock_5017 = new System.Threading.ReaderWriterLockSlim();
+        private static System.Threading.ReaderWriterLockSlim _rwLock = new System.Threading.ReaderWriterLockSlim();
 
         /// <summary>
         /// 打开当前账号缓存目录下的知识问答库（不存在时从模板复制）
@@ -47,7 +47,7 @@ namespace SybeTec.Code.Data
             }
             try
             {
-                _rwLock_5017.EnterReadLock();
+                _rwLock.EnterReadLock();
                 string sql = "select max(ticks) from knowledge_type";
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {
@@ -76,7 +76,7 @@ namespace SybeTec.Code.Data
             }
             finally
             {
-                _rwLock_5017.ExitReadLock();
+                _rwLock.ExitReadLock();
             }
             return ticks;
         }
@@ -96,7 +96,7 @@ namespace SybeTec.Code.Data
             }
             try
             {
-                _rwLock_5017.EnterReadLock();
+                _rwLock.EnterReadLock();
                 string sql = "select max(ticks) from knowledge_question";
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {
@@ -125,7 +125,7 @@ namespace SybeTec.Code.Data
             }
             finally
             {
-                _rwLock_5017.ExitReadLock();
+                _rwLock.ExitReadLock();
             }
 
             return ticks;
@@ -150,7 +150,7 @@ namespace SybeTec.Code.Data
 
             try
             {
-                _rwLock_5017.EnterWriteLock();
+                _rwLock.EnterWriteLock();
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 {
                     using (SQLiteCommand comm = new SQLiteCommand())
@@ -244,7 +244,7 @@ namespace SybeTec.Code.Data
             }
             finally
             {
-                _rwLock_5017.ExitWriteLock();
+                _rwLock.ExitWriteLock();
             }
 
             return ret;
@@ -265,7 +265,7 @@ namespace SybeTec.Code.Data
             }
             try
             {
-                _rwLock_5017.EnterReadLock();
+                _rwLock.EnterReadLock();
                 string sql = @"select id,
        name,
        pid,
@@ -302,7 +302,7 @@ namespace SybeTec.Code.Data
             }
             finally
             {
-                _rwLock_5017.ExitReadLock();
+                _rwLock.ExitReadLock();
             }
 
             return lst;
@@ -323,7 +323,7 @@ namespace SybeTec.Code.Data
             }
             try
             {
-                _rwLock_5017.EnterReadLock();
+                _rwLock.EnterReadLock();
                 string sql = @"select id,
        question,
        typeid,
@@ -378,7 +378,7 @@ namespace SybeTec.Code.Data
             }
             finally
             {
-                _rwLock_5017.ExitReadLock();
+                _rwLock.ExitReadLock();
             }
 
             return lst;
@@ -419,7 +419,7 @@ namespace SybeTec.Code.Data
             }
             try
             {
-                _rwLock_5017.EnterReadLock();
+                _rwLock.EnterReadLock();
                 string sql = @"select * from (select id,
                     question,
                     typeid,
@@ -710,7 +710,7 @@ namespace SybeTec.Code.Data
             }
             finally
             {
-                _rwLock_5017.ExitReadLock();
+                _rwLock.ExitReadLock();
             }
 
             return lst;
