@@ -70,7 +70,7 @@ namespace SybeTec.Code.JSObjects
                     {
                         return;
                     }
-                    this.sz.frm.BeginInvoke(new Action(state.tc));
+                    this.sz.frm.BeginInvoke(new Action(state.ShowExpendData));
                 }
                 catch (Exception ex)
                 {

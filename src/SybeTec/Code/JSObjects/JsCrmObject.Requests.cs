@@ -70,7 +70,7 @@ namespace SybeTec.Code.JSObjects
             /// <summary>
             /// 扩展数据取回后（界面线程）：成功时交给页面，失败时提示
             /// </summary>
-            internal void tc()
+            internal void ShowExpendData()
             {
                 if (success)
                     this.tb.sz.frm.Chromium.ExecuteJavascript("GetExpendDataCallBack(" + JsonConvert.SerializeObject(jData["data"]) + ")");
