@@ -132,8 +132,7 @@ namespace SybeTec.Code.JSObjects
                         dataTable.Rows[i]["UpdateTimeText"] = "";
                     }
 
-                    List<SimpleOperatorItem> operatorItems;
-                    operatorItems = OperatorCacheManager.GetOperators();
+                    List<SimpleOperatorItem> operatorItems = OperatorCacheManager.GetOperators();
                     foreach (var one in operatorItems)
                     {
                         long operatorId = CheckData.Check_Long(dataTable.Rows[i]["OperatorID"]);

@@ -7,7 +7,7 @@ using SybeTec.Code.Common;
 namespace SybeTec.Code.JSObjects
 {
     /// <summary>
-    /// JsCrmObject的其他片段（CRM服务器请求、记录保存读取、验证码登录、扩展数据、导出Excel）在页面上的注册：
+    /// JsCrmObject的其余函数（CRM服务器请求、记录保存读取、验证码登录、扩展数据、导出Excel）在页面上的注册：
     /// 每个函数以方法名注册，参数为一个JSON对象，在线程池中执行
     /// </summary>
     public partial class JsCrmObject

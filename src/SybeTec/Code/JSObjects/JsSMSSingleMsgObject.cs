@@ -81,8 +81,7 @@ namespace SybeTec.Code.JSObjects
                     SaveFileDialog sfd = new SaveFileDialog();
                     sfd.Filter = "Excel（*.xls）|*.xls";
                     sfd.FileName = LangResource.SMS_ExportFileName + ".xls";
-                    bool isOK = sfd.ShowDialog() == DialogResult.OK;
-                    if (!isOK)
+                    if (sfd.ShowDialog() != DialogResult.OK)
                     {
                         return;
                     }
