@@ -14,7 +14,7 @@ using SybeTec.Code.Models;
 namespace SybeTec.Forms
 {
     /// <summary>
-    /// 则用于执行子任务的窗体
+    /// 用于执行子任务的窗体
     /// </summary>
     public class frmOutTask : WinFormium
     {
