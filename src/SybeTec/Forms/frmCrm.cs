@@ -60,14 +60,10 @@ namespace SybeTec.Forms
 
         private void frmCrm_Load(object sender, EventArgs e)
         {
-            if (Config.AccountID == 10000) { }
-            else if (Config.AccountID == 10001) { }
-            else
+            if (Config.AccountID == 10000 || Config.AccountID == 10001)
             {
-                return;
+                SystemMenuHelper.AddSystemMenuItem(this);
             }
-
-            SystemMenuHelper.AddSystemMenuItem(this);
         }
 
         private void ShowDevToolsFunction_Execute(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
