@@ -15,14 +15,14 @@ namespace SybeTec.Code.JSObjects
         {
             public JObject data;
             public SaveFileDialog sfd;
-            public JsCrmObject sz;
+            public JsCrmObject owner;
 
             internal void Run()
             {
                 try
                 {
-                    cx state = new cx();
-                    state.tb = this;
+                    ExpendDataResult state = new ExpendDataResult();
+                    state.request = this;
 
                     int calledId = CheckData.Check_Int(data["calledid"]);
                     int dcName = CheckData.Check_Int(data["dcname"]);
@@ -30,7 +30,7 @@ namespace SybeTec.Code.JSObjects
                     string softType = CheckData.Check_String(data["softtype"]);
                     string version = CheckData.Check_String(data["version"]);
 
-                    string value = this.sz.frm.SybeTecHttpRequest("post", "GetExpendData", new Dictionary<string, string>
+                    string value = this.owner.frm.SybeTecHttpRequest("post", "GetExpendData", new Dictionary<string, string>
                     {
                         {
                             "calledid",
@@ -66,11 +66,11 @@ namespace SybeTec.Code.JSObjects
                         }
                     }
 
-                    if (!this.sz.frm.IsHandleCreated || this.sz.frm.IsDisposed)
+                    if (!this.owner.frm.IsHandleCreated || this.owner.frm.IsDisposed)
                     {
                         return;
                     }
-                    this.sz.frm.BeginInvoke(new Action(state.ShowExpendData));
+                    this.owner.frm.BeginInvoke(new Action(state.ShowExpendData));
                 }
                 catch (Exception ex)
                 {
@@ -79,11 +79,11 @@ namespace SybeTec.Code.JSObjects
             }
         }
 
-        private sealed partial class cx
+        private sealed partial class ExpendDataResult
         {
             public bool success;
             public JObject jData;
-            public CrmDataClosure tb;
+            public CrmDataClosure request;
         }
     }
 }

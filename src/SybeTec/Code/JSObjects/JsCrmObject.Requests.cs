@@ -24,7 +24,7 @@ namespace SybeTec.Code.JSObjects
             this.RegisterAsyncJsFunction("LoadRecord", (s, e) => RunWithData(e, LoadRecord));
             this.RegisterAsyncJsFunction("GetVerifyCodeWorker", (s, e) => new Action(() => GetVerifyCodeWorker(ShowVerifyCode)).BeginInvoke(null, null));
             this.RegisterAsyncJsFunction("VerifyCodeWorker", (s, e) => RunWithData(e, VerifyCodeWorker));
-            this.RegisterAsyncJsFunction("GetExpendData", (s, e) => RunWithData(e, data => new CrmDataClosure { data = data, sz = this }.Run()));
+            this.RegisterAsyncJsFunction("GetExpendData", (s, e) => RunWithData(e, data => new CrmDataClosure { data = data, owner = this }.Run()));
             this.RegisterAsyncJsFunction("saveExcelFile", (s, e) => RunWithData(e, data => saveExcelFile(new BrowserControl(this.frm), null, 0, 0, data)));
         }
 
@@ -65,7 +65,7 @@ namespace SybeTec.Code.JSObjects
                 this.frm.Chromium.ExecuteJavascript(callBackFail + "()");
         }
 
-        private sealed partial class cx
+        private sealed partial class ExpendDataResult
         {
             /// <summary>
             /// 扩展数据取回后（界面线程）：成功时交给页面，失败时提示
@@ -73,9 +73,9 @@ namespace SybeTec.Code.JSObjects
             internal void ShowExpendData()
             {
                 if (success)
-                    this.tb.sz.frm.Chromium.ExecuteJavascript("GetExpendDataCallBack(" + JsonConvert.SerializeObject(jData["data"]) + ")");
+                    this.request.owner.frm.Chromium.ExecuteJavascript("GetExpendDataCallBack(" + JsonConvert.SerializeObject(jData["data"]) + ")");
                 else
-                    this.tb.sz.frm.Chromium.ExecuteJavascript("showError('" + CrmMessages.GetFailMessage() + "')");
+                    this.request.owner.frm.Chromium.ExecuteJavascript("showError('" + CrmMessages.GetFailMessage() + "')");
             }
         }
     }
