@@ -19,44 +19,44 @@ namespace SybeTec.Forms
 {
 	public partial class frmMain : Formium
 	{
-		internal static void SetToolStripItemEnabled(object obj, bool value)
+		internal static void SetToolStripItemEnabled(object item, bool value)
 		{
-			((ToolStripItem)obj).Enabled = value;
+			((ToolStripItem)item).Enabled = value;
 		}
 
-		internal static MouseButtons GetMouseButton(object obj)
+		internal static MouseButtons GetMouseButton(object eventArgs)
 		{
-			return ((MouseEventArgs)obj).Button;
+			return ((MouseEventArgs)eventArgs).Button;
 		}
 
-		internal static FormWindowState GetWindowState(object obj)
+		internal static FormWindowState GetWindowState(object form)
 		{
-			return ((Form)obj).WindowState;
+			return ((Form)form).WindowState;
 		}
 
-		internal static void BringControlToFront(object obj)
+		internal static void BringControlToFront(object control)
 		{
-			((Control)obj).BringToFront();
+			((Control)control).BringToFront();
 		}
 
-		internal static void ActivateForm(object obj)
+		internal static void ActivateForm(object form)
 		{
-			((Form)obj).Activate();
+			((Form)form).Activate();
 		}
 
-		internal static object StringToToken(object a)
+		internal static object StringToToken(object text)
 		{
-			return (JToken)(string)a;
+			return (JToken)(string)text;
 		}
 
-		internal static void AddJsonProperty(object obj, object a, object b)
+		internal static void AddJsonProperty(object jObject, object name, object value)
 		{
-			((JObject)obj).Add((string)a, (JToken)b);
+			((JObject)jObject).Add((string)name, (JToken)value);
 		}
 
-		internal static object LongToToken(long a)
+		internal static object LongToToken(long value)
 		{
-			return (JToken)a;
+			return (JToken)value;
 		}
 
 		internal static object GetUploadUrl()
@@ -69,24 +69,24 @@ namespace SybeTec.Forms
 			return global::SybeTec.Code.Config.AvatarURL;
 		}
 
-		internal static object IntToToken(int a)
+		internal static object IntToToken(int value)
 		{
-			return (JToken)a;
+			return (JToken)value;
 		}
 
-		internal static object ObjectToToken(object a)
+		internal static object ObjectToToken(object value)
 		{
-			return JToken.FromObject(a);
+			return JToken.FromObject(value);
 		}
 
-		internal static object ConcatTwo(object a, object b)
+		internal static object ConcatTwo(object first, object second)
 		{
-			return string.Concat(a, b);
+			return string.Concat(first, second);
 		}
 
-		internal static long GetRolePermission(object obj)
+		internal static long GetRolePermission(object role)
 		{
-			return ((RoleItem)obj).permission;
+			return ((RoleItem)role).permission;
 		}
 
 		internal static object GetOperatorPermissionText(long value)
@@ -104,24 +104,24 @@ namespace SybeTec.Forms
 			return global::SybeTec.Code.Config.AppVersion;
 		}
 
-		internal static object SerializeJson(object a, Formatting formatting)
+		internal static object SerializeJson(object value, Formatting formatting)
 		{
-			return JsonConvert.SerializeObject(a, formatting);
+			return JsonConvert.SerializeObject(value, formatting);
 		}
 
-		internal static object ConcatThree(object a, object b, object c)
+		internal static object ConcatThree(object first, object second, object third)
 		{
-			return string.Concat((string)a, (string)b, (string)c);
+			return string.Concat((string)first, (string)second, (string)third);
 		}
 
-		internal static void StopSynchData(object obj)
+		internal static void StopSynchData(object synchData)
 		{
-			((SynchData)obj).Stop();
+			((SynchData)synchData).Stop();
 		}
 
-		internal static void CloseOpenedForms(object a)
+		internal static void CloseOpenedForms(object form)
 		{
-			FormHelper.CloseOpenedForms((Form)a);
+			FormHelper.CloseOpenedForms((Form)form);
 		}
 
 		internal static void StopCommonSync()
@@ -139,9 +139,9 @@ namespace SybeTec.Forms
 			SessionCacheManager.Clear();
 		}
 
-		internal static void StopTimer(object obj)
+		internal static void StopTimer(object timer)
 		{
-			((Timer)obj).Stop();
+			((Timer)timer).Stop();
 		}
 
 		internal static object GetClientStateA()
@@ -169,9 +169,9 @@ namespace SybeTec.Forms
 			return ClientTexts.GetThirdText();
 		}
 
-		internal static object FormatText(object a, object b)
+		internal static object FormatText(object format, object arg)
 		{
-			return string.Format((string)a, b);
+			return string.Format((string)format, arg);
 		}
 
 		internal static object GetClientTextD()
@@ -179,59 +179,59 @@ namespace SybeTec.Forms
 			return ClientTexts.GetFourthText();
 		}
 
-		internal static object GetMessageContent(object obj)
+		internal static object GetMessageContent(object message)
 		{
-			return ((MessageItem)obj).content;
+			return ((MessageItem)message).content;
 		}
 
-		internal static object UrlDecode(object a)
+		internal static object UrlDecode(object text)
 		{
-			return HttpUtility.UrlDecode((string)a);
+			return HttpUtility.UrlDecode((string)text);
 		}
 
-		internal static object GetJsonValue(object a, object b)
+		internal static object GetJsonValue(object jObject, object name)
 		{
-			return ((JObject)a)[(string)b];
+			return ((JObject)jObject)[(string)name];
 		}
 
-		internal static object CheckString(object a)
+		internal static object CheckString(object value)
 		{
-			return global::SybeTec.Code.Common.CheckData.Check_String(a);
+			return global::SybeTec.Code.Common.CheckData.Check_String(value);
 		}
 
-		internal static object GetMessageSender(object obj)
+		internal static object GetMessageSender(object message)
 		{
-			return ((MessageItem)obj).sender;
+			return ((MessageItem)message).sender;
 		}
 
-		internal static bool ExecuteJavascript(object a, object b)
+		internal static bool ExecuteJavascript(object browser, object code)
 		{
-			return ((BrowserCore)a).ExecuteJavascript((string)b);
+			return ((BrowserCore)browser).ExecuteJavascript((string)code);
 		}
 
-		internal static object SplitText(object a, object b, StringSplitOptions stringSplitOptions)
+		internal static object SplitText(object text, object separators, StringSplitOptions stringSplitOptions)
 		{
-			return ((string)a).Split((char[])b, stringSplitOptions);
+			return ((string)text).Split((char[])separators, stringSplitOptions);
 		}
 
-		internal static int GetCallStatus(object obj)
+		internal static int GetCallStatus(object session)
 		{
-			return ((SessionItem)obj).callstatus;
+			return ((SessionItem)session).callstatus;
 		}
 
-		internal static void SetCallStatus(object obj, int value)
+		internal static void SetCallStatus(object session, int value)
 		{
-			((SessionItem)obj).callstatus = value;
+			((SessionItem)session).callstatus = value;
 		}
 
-		internal static object GetSessionId(object obj)
+		internal static object GetSessionId(object session)
 		{
-			return ((SessionItem)obj).sessionid;
+			return ((SessionItem)session).sessionid;
 		}
 
-		internal static object BeginInvokeOn(object a, object b)
+		internal static object BeginInvokeOn(object control, object method)
 		{
-			return ((Control)a).BeginInvoke((Delegate)b);
+			return ((Control)control).BeginInvoke((Delegate)method);
 		}
 
 		internal static object GetOpenForms()
@@ -239,124 +239,124 @@ namespace SybeTec.Forms
 			return Application.OpenForms;
 		}
 
-		internal static object GetOpenForm(object a, int index)
+		internal static object GetOpenForm(object forms, int index)
 		{
-			return ((FormCollection)a)[index];
+			return ((FormCollection)forms)[index];
 		}
 
-		internal static object GetControlName(object obj)
+		internal static object GetControlName(object control)
 		{
-			return ((Control)obj).Name;
+			return ((Control)control).Name;
 		}
 
-		internal static int GetCollectionCount(object obj)
+		internal static int GetCollectionCount(object collection)
 		{
-			return ((ReadOnlyCollectionBase)obj).Count;
+			return ((ReadOnlyCollectionBase)collection).Count;
 		}
 
-		internal static IntPtr GetControlHandle(object obj)
+		internal static IntPtr GetControlHandle(object control)
 		{
-			return ((Control)obj).Handle;
+			return ((Control)control).Handle;
 		}
 
-		internal static bool HandlesEqual(IntPtr a, IntPtr intPtr)
+		internal static bool HandlesEqual(IntPtr first, IntPtr second)
 		{
-			return a == intPtr;
+			return first == second;
 		}
 
-		internal static bool ControlContainsFocus(object obj)
+		internal static bool ControlContainsFocus(object control)
 		{
-			return ((Control)obj).ContainsFocus;
+			return ((Control)control).ContainsFocus;
 		}
 
-		internal static object GetOwnedForms(object obj)
+		internal static object GetOwnedForms(object form)
 		{
-			return ((Form)obj).OwnedForms;
+			return ((Form)form).OwnedForms;
 		}
 
-		internal static bool ControlCanFocus(object obj)
+		internal static bool ControlCanFocus(object control)
 		{
-			return ((Control)obj).CanFocus;
+			return ((Control)control).CanFocus;
 		}
 
-		internal static bool IsControlFocused(object obj)
+		internal static bool IsControlFocused(object control)
 		{
-			return ((Control)obj).Focused;
+			return ((Control)control).Focused;
 		}
 
-		internal static bool FocusControl(object obj)
+		internal static bool FocusControl(object control)
 		{
-			return ((Control)obj).Focus();
+			return ((Control)control).Focus();
 		}
 
-		internal static int CheckInt(object a)
+		internal static int CheckInt(object value)
 		{
-			return CheckData.Check_Int(a);
+			return CheckData.Check_Int(value);
 		}
 
-		internal static DateTime CheckDateTime(object a)
+		internal static DateTime CheckDateTime(object value)
 		{
-			return CheckData.Check_DateTime(a);
+			return CheckData.Check_DateTime(value);
 		}
 
-		internal static object GetMessageSessionId(object obj)
+		internal static object GetMessageSessionId(object message)
 		{
-			return ((MessageItem)obj).sessionid;
+			return ((MessageItem)message).sessionid;
 		}
 
-		internal static bool MoveNext(object obj)
+		internal static bool MoveNext(object enumerator)
 		{
-			return ((System.Collections.IEnumerator)obj).MoveNext();
+			return ((System.Collections.IEnumerator)enumerator).MoveNext();
 		}
 
-		internal static void DisposeObject(object obj)
+		internal static void DisposeObject(object disposable)
 		{
-			((IDisposable)obj).Dispose();
+			((IDisposable)disposable).Dispose();
 		}
 
-		internal static bool IsControlHandleCreated(object obj)
+		internal static bool IsControlHandleCreated(object control)
 		{
-			return ((Control)obj).IsHandleCreated;
+			return ((Control)control).IsHandleCreated;
 		}
 
-		internal static bool IsControlDisposed(object obj)
+		internal static bool IsControlDisposed(object control)
 		{
-			return ((Control)obj).IsDisposed;
+			return ((Control)control).IsDisposed;
 		}
 
-		internal static long CheckLong(object a)
+		internal static long CheckLong(object value)
 		{
-			return CheckData.Check_Long(a);
+			return CheckData.Check_Long(value);
 		}
 
-		internal static int GetDictionaryCount(object obj)
+		internal static int GetDictionaryCount(object dictionary)
 		{
-			return ((Dictionary<string, object>)obj).Count;
+			return ((Dictionary<string, object>)dictionary).Count;
 		}
 
-		internal static void DisposeForm(object obj, bool disposing)
+		internal static void DisposeForm(object form, bool disposing)
 		{
-			((frmMain)obj).Dispose(disposing);
+			((frmMain)form).Dispose(disposing);
 		}
 
-		internal static void SuspendControlLayout(object obj)
+		internal static void SuspendControlLayout(object control)
 		{
-			((Control)obj).SuspendLayout();
+			((Control)control).SuspendLayout();
 		}
 
-		internal static void SuspendFormLayout(object obj)
+		internal static void SuspendFormLayout(object form)
 		{
-			((ModernUIForm)obj).SuspendLayout();
+			((ModernUIForm)form).SuspendLayout();
 		}
 
-		internal static void SetNotifyIconMenu(object obj, object contextMenuStrip)
+		internal static void SetNotifyIconMenu(object notifyIcon, object contextMenuStrip)
 		{
-			((NotifyIcon)obj).ContextMenuStrip = (ContextMenuStrip)contextMenuStrip;
+			((NotifyIcon)notifyIcon).ContextMenuStrip = (ContextMenuStrip)contextMenuStrip;
 		}
 
-		internal static void AddNotifyIconMouseClick(object obj, object mouseEventHandler)
+		internal static void AddNotifyIconMouseClick(object notifyIcon, object mouseEventHandler)
 		{
-			((NotifyIcon)obj).MouseClick += (MouseEventHandler)mouseEventHandler;
+			((NotifyIcon)notifyIcon).MouseClick += (MouseEventHandler)mouseEventHandler;
 		}
 
 		internal static void SetImageScalingSize(object toolStrip, Size value)
@@ -369,24 +369,24 @@ namespace SybeTec.Forms
 			return ((ToolStrip)toolStrip).Items;
 		}
 
-		internal static void AddToolStripItems(object a, object b)
+		internal static void AddToolStripItems(object items, object newItems)
 		{
-			((ToolStripItemCollection)a).AddRange((ToolStripItem[])b);
+			((ToolStripItemCollection)items).AddRange((ToolStripItem[])newItems);
 		}
 
-		internal static void SetControlName(object a, object b)
+		internal static void SetControlName(object control, object name)
 		{
-			((Control)a).Name = (string)b;
+			((Control)control).Name = (string)name;
 		}
 
-		internal static void SetControlSize(object a, Size value)
+		internal static void SetControlSize(object control, Size value)
 		{
-			((Control)a).Size = value;
+			((Control)control).Size = value;
 		}
 
-		internal static void AddOpeningHandler(object a, object b)
+		internal static void AddOpeningHandler(object dropDown, object handler)
 		{
-			((ToolStripDropDown)a).Opening += (CancelEventHandler)b;
+			((ToolStripDropDown)dropDown).Opening += (CancelEventHandler)handler;
 		}
 
 		internal static object GetMenuImageA()
@@ -394,29 +394,29 @@ namespace SybeTec.Forms
 			return Properties.Resources.GetMenuImageA();
 		}
 
-		internal static void SetItemImage(object a, object b)
+		internal static void SetItemImage(object item, object image)
 		{
-			((ToolStripItem)a).Image = (Image)b;
+			((ToolStripItem)item).Image = (Image)image;
 		}
 
-		internal static void SetItemImageScaling(object a, ToolStripItemImageScaling value)
+		internal static void SetItemImageScaling(object item, ToolStripItemImageScaling value)
 		{
-			((ToolStripItem)a).ImageScaling = value;
+			((ToolStripItem)item).ImageScaling = value;
 		}
 
-		internal static void SetItemName(object a, object b)
+		internal static void SetItemName(object item, object name)
 		{
-			((ToolStripItem)a).Name = (string)b;
+			((ToolStripItem)item).Name = (string)name;
 		}
 
-		internal static void SetItemSize(object a, Size value)
+		internal static void SetItemSize(object item, Size value)
 		{
-			((ToolStripItem)a).Size = value;
+			((ToolStripItem)item).Size = value;
 		}
 
-		internal static void AddItemClickHandler(object a, object b)
+		internal static void AddItemClickHandler(object item, object handler)
 		{
-			((ToolStripItem)a).Click += (EventHandler)b;
+			((ToolStripItem)item).Click += (EventHandler)handler;
 		}
 
 		internal static object GetMenuImageB()
@@ -434,19 +434,19 @@ namespace SybeTec.Forms
 			return Properties.Resources.GetMenuImageD();
 		}
 
-		internal static void AddTimerTick(object a, object b)
+		internal static void AddTimerTick(object timer, object handler)
 		{
-			((Timer)a).Tick += (EventHandler)b;
+			((Timer)timer).Tick += (EventHandler)handler;
 		}
 
-		internal static void SetAutoScaleDimensions(object a, SizeF value)
+		internal static void SetAutoScaleDimensions(object container, SizeF value)
 		{
-			((ContainerControl)a).AutoScaleDimensions = value;
+			((ContainerControl)container).AutoScaleDimensions = value;
 		}
 
-		internal static void SetAutoScaleMode(object a, AutoScaleMode value)
+		internal static void SetAutoScaleMode(object container, AutoScaleMode value)
 		{
-			((ContainerControl)a).AutoScaleMode = value;
+			((ContainerControl)container).AutoScaleMode = value;
 		}
 
 		internal static void SetClientSize(object form, Size value)
@@ -454,39 +454,39 @@ namespace SybeTec.Forms
 			((Form)form).ClientSize = value;
 		}
 
-		internal static void SetFormMargin(object a, Padding value)
+		internal static void SetFormMargin(object form, Padding value)
 		{
-			((Form)a).Margin = value;
+			((Form)form).Margin = value;
 		}
 
-		internal static void SetFormName(object a, object b)
+		internal static void SetFormName(object form, object name)
 		{
-			((Control)a).Name = (string)b;
+			((Control)form).Name = (string)name;
 		}
 
-		internal static void SetStartPosition(object a, FormStartPosition value)
+		internal static void SetStartPosition(object form, FormStartPosition value)
 		{
-			((Form)a).StartPosition = value;
+			((Form)form).StartPosition = value;
 		}
 
-		internal static void AddFormClosingHandler(object a, object b)
+		internal static void AddFormClosingHandler(object form, object handler)
 		{
-			((Form)a).FormClosing += (FormClosingEventHandler)b;
+			((Form)form).FormClosing += (FormClosingEventHandler)handler;
 		}
 
-		internal static void AddFormLoadHandler(object a, object b)
+		internal static void AddFormLoadHandler(object form, object handler)
 		{
-			((Form)a).Load += (EventHandler)b;
+			((Form)form).Load += (EventHandler)handler;
 		}
 
-		internal static void ResumeControlLayout(object a, bool resume)
+		internal static void ResumeControlLayout(object control, bool resume)
 		{
-			((Control)a).ResumeLayout(resume);
+			((Control)control).ResumeLayout(resume);
 		}
 
-		internal static void ResumeFormLayout(object a, bool resume)
+		internal static void ResumeFormLayout(object form, bool resume)
 		{
-			((ModernUIForm)a).ResumeLayout(resume);
+			((ModernUIForm)form).ResumeLayout(resume);
 		}
 
 		internal static DateTime GetNow()
@@ -494,9 +494,9 @@ namespace SybeTec.Forms
 			return DateTime.Now;
 		}
 
-		internal static long GetOperatorId(object obj)
+		internal static long GetOperatorId(object operatorItem)
 		{
-			return ((SimpleOperatorItem)obj).operatorid;
+			return ((SimpleOperatorItem)operatorItem).operatorid;
 		}
 
 		internal static object GetClientStateC()
@@ -504,64 +504,64 @@ namespace SybeTec.Forms
 			return ClientState.GetThirdValue();
 		}
 
-		internal static int GetOperatorStatus(object obj)
+		internal static int GetOperatorStatus(object operatorItem)
 		{
-			return ((SimpleOperatorItem)obj).status;
+			return ((SimpleOperatorItem)operatorItem).status;
 		}
 
-		internal static object GetOperatorSessionId(object obj)
+		internal static object GetOperatorSessionId(object operatorItem)
 		{
-			return ((SimpleOperatorItem)obj).sessionid;
+			return ((SimpleOperatorItem)operatorItem).sessionid;
 		}
 
-		internal static int GetOperatorAutoCall(object obj)
+		internal static int GetOperatorAutoCall(object operatorItem)
 		{
-			return ((SimpleOperatorItem)obj).isautocall;
+			return ((SimpleOperatorItem)operatorItem).isautocall;
 		}
 
-		internal static void AddToJsonArray(object a, object b)
+		internal static void AddToJsonArray(object array, object item)
 		{
-			((JArray)a).Add((JToken)b);
+			((JArray)array).Add((JToken)item);
 		}
 
-		internal static object GetOperatorName(object obj)
+		internal static object GetOperatorName(object operatorItem)
 		{
-			return ((SimpleOperatorItem)obj).operatorname;
+			return ((SimpleOperatorItem)operatorItem).operatorname;
 		}
 
-		internal static int GetDummySessionCount(object obj)
+		internal static int GetDummySessionCount(object sessions)
 		{
-			return ((List<DummySessionItem>)obj).Count;
+			return ((List<DummySessionItem>)sessions).Count;
 		}
 
-		internal static long GetDummySessionTicks(object obj)
+		internal static long GetDummySessionTicks(object session)
 		{
-			return ((DummySessionItem)obj).sessionticks;
+			return ((DummySessionItem)session).sessionticks;
 		}
 
-		internal static int GetMessageCount(object obj)
+		internal static int GetMessageCount(object messages)
 		{
-			return ((List<MessageItem>)obj).Count;
+			return ((List<MessageItem>)messages).Count;
 		}
 
-		internal static long GetMessageTicks(object obj)
+		internal static long GetMessageTicks(object message)
 		{
-			return ((MessageItem)obj).ticks;
+			return ((MessageItem)message).ticks;
 		}
 
-		internal static int GetChatListTimeout(object obj)
+		internal static int GetChatListTimeout(object settings)
 		{
-			return ((Settings)obj).ChatListTimeout;
+			return ((Settings)settings).ChatListTimeout;
 		}
 
-		internal static int GetChatListAutoClear(object obj)
+		internal static int GetChatListAutoClear(object settings)
 		{
-			return ((Settings)obj).ChatListAutoClear;
+			return ((Settings)settings).ChatListAutoClear;
 		}
 
-		internal static int GetStringListCount(object obj)
+		internal static int GetStringListCount(object list)
 		{
-			return ((List<string>)obj).Count;
+			return ((List<string>)list).Count;
 		}
 	}
 }
